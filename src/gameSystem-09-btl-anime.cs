@@ -2,10 +2,7 @@ using UnityEngine;
 public partial class gameSystem
 {
   short[] btl_mon_atk_efe_dat;
-  short[][] skill_data_tbl;
   sbyte[] dam_move2;
-  int[] ptn_col_tbl;
-  int[,] num_size_tbl2;
   int[] tag_idx;
   short[] nor_atk_efe_no_tbl;
   int[] mov_efe_no;

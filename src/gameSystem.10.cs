@@ -1,8 +1,6 @@
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
 
-	public float[] layer_zoom = new float[2] { 1f, 1f };
 
 	private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();
 
@@ -10,7 +8,6 @@ public partial class gameSystem
 
 	private short[] sys01_ptn = new short[6] { 2, 2, 3, 3, 4, 4 };
 
-	private short[] sys02_ptn = new short[4] { 2, 0, 1, 0 };
 
 	private short[] sys04_ptn = new short[6] { 0, 1, 2, 1, 0, 0 };
 

@@ -9,18 +9,14 @@ using System.Runtime.CompilerServices;
 
 public partial class gameSystem
 {
-	GameObject[] gobj2d_tbl;
 
 	public bool[] cam_flush_flg;
 	public byte[] cam_flush_num;    //
 	public byte[] cam_flush_tim;    //
 	public Color[] cam_flush_col;    //
-	SHARED_DATA shared_data;
 	short[,] btl_bgm_bos_tbl;
-	short[][] skill_data_tbl;
 	string[] emy_anime_name_tbl;    //
 
-	public static bool japan = true;
 
 	static string[] ask_str2 = {
 		"戦闘を再開(評価系統+ )",

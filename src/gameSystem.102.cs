@@ -37,7 +37,7 @@ public partial class gameSystem
     }
     this.set_font_type2(KEY_DIR_10);
     this.__setColor(app, 16777215);
-    if (this.japan)
+    if (japan)
     {
       this.drawString_sub(app, "戦闘結果", KEY_DIR_9, KEY_DIR_SC_UP, 8);
       this.drawString_sub(app, "ＥＸＰ", 191, KEY_DIR_SC_UP, 8);
@@ -49,7 +49,7 @@ public partial class gameSystem
       this.drawString_sub(app, "EXP: ", 191, KEY_DIR_SC_UP, 8);
       this.drawStringRight_sub(app, "Max turn damage: " + (object) app.btl_high_total_dam2, 882, 605 + this.screen_ofy, 8);
     }
-    if (this.japan)
+    if (japan)
     {
       this.drawString_sub(app, "ＳＰ", 414, KEY_DIR_SC_UP, 8);
       this.drawString_sub(app, "ＧＯＬＤ", 551, KEY_DIR_SC_UP, 8);
@@ -68,7 +68,7 @@ public partial class gameSystem
     this.draw_kazu_str_sub(app, app.btl_get_gold, 1, 755, KEY_DIR_SC_DN, 1, 8, KEY_DIR_2, 0);
     this.draw_kazu_str_sub(app, app.skl_combo_draw_num_max, 1, 831, KEY_DIR_ASTER, 1, 8, KEY_DIR_2, 0);
     this.__setColor(app, 16773120);
-    if (this.japan)
+    if (japan)
       this.drawString_sub(app, "ボーナスポイント", KEY_DIR_9, KEY_DIR_MENU, 8);
     else
       this.drawString_sub(app, "Bonus: ", KEY_DIR_9, KEY_DIR_MENU, 8);
@@ -126,7 +126,7 @@ public partial class gameSystem
         if (this.btl_chr_hp_get(app, chr) <= 0)
           this.__setColor(app, 9737364);
         this.set_font_type2(KEY_DIR_6);
-        if (this.japan)
+        if (japan)
         {
           this.drawString_sub(app, "ＮＥＸＴ", baseX + 187, baseY + KEY_DIR_26, 8);
           this.drawString_sub(app, "Ｌｖ．", baseX + 308, baseY + KEY_DIR_SC_DN, 8);
@@ -209,7 +209,7 @@ public partial class gameSystem
             this.draw_kazu_str_sub(app, (int) app.scr_hensu[3667 + (int) app.scr_hensu[248 + (member - 6)]], 1, baseX + 359 - KEY_DIR_10, baseY + KEY_DIR_26, 1, 8, KEY_DIR_SC_UP, 0);
           else
             this.minus_draw_str(app, baseX + 359 - KEY_DIR_10, baseY + KEY_DIR_26, 2, 1, 8, KEY_DIR_SC_UP);
-          if (this.japan)
+          if (japan)
             this.drawString_sub(app, "戦闘", baseX + 359, baseY + KEY_DIR_26, 8);
           else
             this.drawString_sub(app, "Battle", baseX + 359, baseY + KEY_DIR_26, 8);
@@ -220,7 +220,7 @@ public partial class gameSystem
         if (this.btl_chr_hp_get(app, chr) <= 0)
           color = 9737364;
         this.__setColor(app, color);
-        if (this.japan)
+        if (japan)
         {
           this.drawString_sub(app, "Ｂ", baseX + 201, baseY + 69, 8);
           this.drawString_sub(app, "Ｓ", baseX + 201 + 14, baseY + 69, 8);
@@ -239,7 +239,7 @@ public partial class gameSystem
         this.__setColor(app, color);
         if (member >= 6)
         {
-          if (this.japan)
+          if (japan)
             this.drawString_sub(app, this.get_pname_chg(app, this.otomon_name[(int) app.scr_hensu[248 + (member - 6)]]), baseX + 228, baseY + KEY_DIR_SC_DN, 9);
           else
             this.drawString_sub(app, this.get_pname_chg(app, this.e_otomon_name[(int) app.scr_hensu[248 + (member - 6)]]), baseX + 228, baseY + KEY_DIR_SC_DN, 9);
@@ -279,7 +279,7 @@ public partial class gameSystem
       if (app.btl_chr_hp[chr] <= 0)
         color = 9737364;
       this.__setColor(app, color);
-      if (this.japan)
+      if (japan)
       {
         this.drawString_sub(app, "Ｈ", hpX + KEY_DIR_SC_UP, hpY + 8, 8);
         this.drawString_sub(app, "Ｐ", hpX + KEY_DIR_SC_UP + 14, hpY + 8, 8);
@@ -326,11 +326,11 @@ public partial class gameSystem
         // the name tables.
         if ((int) app.lvup_ani[0][chr] >= KEY_DIR_2)
         {
-          str = !this.japan ? this.e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1] + " learned!" : string.Format("{0}を習得！", (object) this.skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1]);
+          str = !japan ? e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1] + " learned!" : string.Format("{0}を習得！", (object) skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1]);
           this.window_draw(app, baseX + msgOfsX, baseY + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1), (float) (baseX + KEY_DIR_20 + msgOfsX), (float) (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
           this.__setColor(app, 16776960);
-          if (this.japan)
+          if (japan)
           {
             this.drawString_sub(app, str, baseX + 81 + msgOfsX, baseY + 116 + KEY_DIR_1, 0);
           }
@@ -347,11 +347,11 @@ public partial class gameSystem
         }
         else if ((int) app.get_skill_tbl_idx[chr] - 1 != -1)
         {
-          str = !this.japan ? this.e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1] + " learned!" : string.Format("{0}を習得！", (object) this.skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1]);
+          str = !japan ? e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1] + " learned!" : string.Format("{0}を習得！", (object) skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1]);
           this.window_draw(app, baseX + msgOfsX, baseY + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1), (float) (baseX + KEY_DIR_20 + msgOfsX), (float) (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
           this.__setColor(app, 16776960);
-          if (this.japan)
+          if (japan)
           {
             this.drawString_sub(app, str, baseX + 81 + msgOfsX, baseY + 116 + KEY_DIR_1, 0);
           }
@@ -372,7 +372,7 @@ public partial class gameSystem
           msgOfsX = 702;
         this.window_draw(app, baseX + msgOfsX, baseY + 116 + msgOfsY, 190, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
         this.__setColor(app, 16777215);
-        if (this.japan)
+        if (japan)
           this._drawString("レベルＵＰ！", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
         else
           this._drawString("Level up!", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -394,7 +394,7 @@ public partial class gameSystem
         {
           this.window_draw(app, baseX + msgOfsX, baseY + 116 + msgOfsY, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString(this.zoku_name_tbl[rankArea[0]] + "ランクＵＰ！", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString(this.e_zoku_name_tbl[rankArea[0]] + " rank up!", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -403,7 +403,7 @@ public partial class gameSystem
         {
           this.window_draw(app, baseX + msgOfsX, baseY + 116 + msgOfsY, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString(this.zoku_name_tbl[rankArea[1]] + "ランクＵＰ！", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString(this.e_zoku_name_tbl[rankArea[1]] + " rank up!", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -412,7 +412,7 @@ public partial class gameSystem
         {
           this.window_draw(app, baseX + msgOfsX, baseY + 116 + msgOfsY, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString(this.zoku_name_tbl[rankArea[2]] + "ランクＵＰ！", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString(this.e_zoku_name_tbl[rankArea[2]] + " rank up!", baseX + KEY_DIR_6 + msgOfsX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -440,11 +440,11 @@ public partial class gameSystem
           slideX = 478 + (320 - (int) app.lvup_ani[0][chr] * KEY_DIR_6);
         if ((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] != -1 && (int) app.lvup_ani[0][chr] < KEY_DIR_2)
         {
-          string str = !this.japan ? this.e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1] + " learned!" : string.Format("{0}を習得！", (object) this.skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1]);
+          string str = !japan ? e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1] + " learned!" : string.Format("{0}を習得！", (object) skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1]);
           this.window_draw(app, baseX + slideX, baseY + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1), (float) (baseX + KEY_DIR_20 + slideX), (float) (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
           this.__setColor(app, 16776960);
-          if (this.japan)
+          if (japan)
           {
             this.drawString_sub(app, str, baseX + 81 + slideX, baseY + 116 + KEY_DIR_1, 0);
           }
@@ -484,7 +484,7 @@ public partial class gameSystem
             slideX = 702 + (USER_KEY_BUTTON_MAX - (int) app.lvup_ani[0][chr] * 4);
           this.window_draw(app, baseX + slideX, baseY + 116 + msgOfsY, 190, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString("レベルＵＰ！", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString("Level up!", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -555,7 +555,7 @@ public partial class gameSystem
             slideX = 702 + (USER_KEY_BUTTON_MAX - (int) app.lvup_ani[0][chr] * 4);
           this.window_draw(app, baseX + slideX, baseY + 116 + msgOfsY, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString(this.zoku_name_tbl[rankArea[0]] + "ランクＵＰ！", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString(this.e_zoku_name_tbl[rankArea[0]] + " rank up!", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -582,7 +582,7 @@ public partial class gameSystem
             slideX = 702 + (USER_KEY_BUTTON_MAX - (int) app.lvup_ani[1][chr] * 4);
           this.window_draw(app, baseX + slideX, baseY + 116 + msgOfsY, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString(this.zoku_name_tbl[rankArea[1]] + "ランクＵＰ！", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString(this.e_zoku_name_tbl[rankArea[1]] + " rank up!", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -607,7 +607,7 @@ public partial class gameSystem
             slideX = 702 + (USER_KEY_BUTTON_MAX - (int) app.lvup_ani[2][chr] * 4);
           this.window_draw(app, baseX + slideX, baseY + 116 + msgOfsY, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
             this._drawString(this.zoku_name_tbl[rankArea[2]] + "ランクＵＰ！", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
           else
             this._drawString(this.e_zoku_name_tbl[rankArea[2]] + " rank up!", baseX + KEY_DIR_6 + slideX, baseY + 116 + KEY_DIR_1 + msgOfsY);
@@ -648,7 +648,7 @@ public partial class gameSystem
           this.window_draw(app, 80, 226 + itemY, 800, 63 + itemRows * KEY_DIR_18 - openStep * (8 - (int) app.btlaniTime), 8, 1, 100);
           this.set_font_type2(KEY_DIR_22);
           this.__setColor(app, 16776960);
-          if (this.japan)
+          if (japan)
             this.drawStringCenter("獲得アイテム", 480, 240 + itemY);
           else
             this.drawStringCenter("Battle Spoils: ", 480, 240 + itemY);
@@ -665,24 +665,24 @@ public partial class gameSystem
           int item = 0;
           while (item < (int) app.get_item_cnt)
           {
-            if (this.japan)
+            if (japan)
             {
               // IDs 100 to 179 are named through getWepSetIdx. An index of 0 or more gives
               // get_have_wep_name_code's name; a negative one gives the table name plus the
               // carry-limit note.
               if ((int) app.getItem[item] < 100 || (int) app.getItem[item] >= 180)
-                itemName = this.item_nam_tbl[(int) app.getItem[item]];
+                itemName = item_nam_tbl[(int) app.getItem[item]];
               else if ((int) app.getWepSetIdx[item] >= 0)
                 itemName = this.get_have_wep_name_code(app, (int) app.getWepSetIdx[item], 0);
               else
-                itemName = this.item_nam_tbl[(int) app.getItem[item]] + " は所持限界";
+                itemName = item_nam_tbl[(int) app.getItem[item]] + " は所持限界";
             }
             else if ((int) app.getItem[item] < 100 || (int) app.getItem[item] >= 180)
-              itemName = this.e_item_nam_tbl[(int) app.getItem[item]];
+              itemName = e_item_nam_tbl[(int) app.getItem[item]];
             else if ((int) app.getWepSetIdx[item] >= 0)
               itemName = this.get_have_wep_name_code(app, (int) app.getWepSetIdx[item], 0);
             else
-              itemName = this.e_item_nam_tbl[(int) app.getItem[item]] + " is too many to carry...";
+              itemName = e_item_nam_tbl[(int) app.getItem[item]] + " is too many to carry...";
             // Both builders are emptied per item before del_com_str fills them.
             nameSb.Length = workSb.Length = 0;
             // Two columns at x 330 and 630, with 32 px rows (drawn / 2 << 5). An odd count puts

@@ -1,15 +1,12 @@
 using System;
 
 public partial class gameSystem {
-	private gameSystem.SHARED_DATA shared_data;
-	private short[][] skill_data_tbl;
 	private short[][] bt_map_kousei_dat;
 	private short[] lv_toppa_bonus_taru_tbl;
 	private short[] hanten_emy_model_tbl;
 	private short[] hanten_otomo_model_tbl;
 	private short[][] puchi_trust_data_tbl;
 	private short[] gattai_magic_ptn_tbl;
-	private int[][] item_effect_no_tbl;
 	private int[][] soubi_kouka_tbl;
 
 	//戦闘マップの描画処理

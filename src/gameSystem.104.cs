@@ -36,17 +36,13 @@ public partial class gameSystem
     ImgCtrl[] imgCtrl;
     VersionData[] ver_data;
     public int search_fixpi = 12868;
-    public GameLib gameLibWork = new GameLib();
-    SHARED_DATA shared_data;
+    public static GameLib gameLibWork = new GameLib();
     short[][] btl_com_tbl;
-    short[][] skill_data_tbl;
     public string[] anime_name_tbl;
-    int[] tag_idx;
     short[] otachidai_kouka_tbl;
     short[] item_base_tbl;
     ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
     public static long BFIXED;
-    public static bool japan;
 
 
     /// <summary>

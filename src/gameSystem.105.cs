@@ -150,11 +150,11 @@ public partial class gameSystem
 	private int effect_request_sub(int efe_no, int x, int y, int z, int mode, int wait, float size, int act_mode, UnityEngine.Vector3 tag, UnityEngine.Vector3 tag2, int a_tag)
 	{
 		// When the check returns nonzero, the given coordinates are replaced by efe_pos.
-		if (Glb.Wk.game_system.efe_pos_hosei_chk(this.gameLibWork, mode - 1, efe_no) != 0)
+		if (Glb.Wk.game_system.efe_pos_hosei_chk(gameLibWork, mode - 1, efe_no) != 0)
 		{
-			x = this.gameLibWork.efe_pos[0];
-			y = this.gameLibWork.efe_pos[1];
-			z = this.gameLibWork.efe_pos[2];
+			x = gameLibWork.efe_pos[0];
+			y = gameLibWork.efe_pos[1];
+			z = gameLibWork.efe_pos[2];
 		}
 		this.efe_cam_idx = -1;
 		this.efe_cam_time = 2;
@@ -192,7 +192,7 @@ public partial class gameSystem
 		{
 			this.gcam.GetComponent<UnityEngine.Camera>().useOcclusionCulling = true;
 		}
-		this.gameLibWork.efe_req_wait_chk = false;
+		gameLibWork.efe_req_wait_chk = false;
 		for (int i = 0; i < 200; i++)
 		{
 			if (this.shared_data.efe_buff_data_efe_no[i] != -1 && this.efe_buff_data_efe_file_no[i] != -1)
@@ -212,13 +212,13 @@ public partial class gameSystem
 						this.now_act_ply_pos = this.now_act_ply_pos2;
 					}
 					bool size_mk_flg = true;
-					if (this.efe_buff_data_mode[i] > 0 && this.gameLibWork.btl_req_wait_time[(int)this.efe_buff_data_mode[i] - 1] != 0)
+					if (this.efe_buff_data_mode[i] > 0 && gameLibWork.btl_req_wait_time[(int)this.efe_buff_data_mode[i] - 1] != 0)
 					{
 						size_mk_flg = false;
 					}
 					// Targets at mode-1 >= btl_ply_max get rot_y 0 and x_vec -1. Effects listed in
 					// efe_non_hanten_chk keep 180 and 1.
-					if ((int)this.efe_buff_data_mode[i] - 1 >= this.gameLibWork.btl_ply_max && this.efe_buff_data_mode[i] != 0 && this.efe_non_hanten_chk((int)this.shared_data.efe_buff_data_efe_no[i]) == 0)
+					if ((int)this.efe_buff_data_mode[i] - 1 >= gameLibWork.btl_ply_max && this.efe_buff_data_mode[i] != 0 && this.efe_non_hanten_chk((int)this.shared_data.efe_buff_data_efe_no[i]) == 0)
 					{
 						// Slot coordinates are stored in hundredths, and the delay is mk_wait/-100
 						// seconds.
@@ -242,7 +242,7 @@ public partial class gameSystem
 				{
 					this.efe_buff_data_mk_wait[i]--;
 					// Reports that at least one slot is still counting down this frame.
-					this.gameLibWork.efe_req_wait_chk = true;
+					gameLibWork.efe_req_wait_chk = true;
 				}
 			}
 		}
@@ -281,7 +281,7 @@ public partial class gameSystem
 
 	private void one_draw_efe_no_set(int no, int wait)
 	{
-		for (int i = 0; i < this.KEY_DIR_3; i++)
+		for (int i = 0; i < KEY_DIR_3; i++)
 		{
 			// Entries are (number, wait) pairs with -1 marking a free pair. When all pairs are
 			// taken the request is dropped.
@@ -297,7 +297,7 @@ public partial class gameSystem
 	private int one_draw_efe_chk(int no, int wait)
 	{
 		int result = 0;
-		for (int i = 0; i < this.KEY_DIR_3; i++)
+		for (int i = 0; i < KEY_DIR_3; i++)
 		{
 			if ((int)this.shared_data.one_draw_efe_idx[i * 2] == no && (int)this.shared_data.one_draw_efe_idx[i * 2 + 1] == wait)
 			{
@@ -323,9 +323,9 @@ public partial class gameSystem
 				{
 					if (array2[1] == 0)
 					{
-						if (tag >= this.gameLibWork.btl_ply_max)
+						if (tag >= gameLibWork.btl_ply_max)
 						{
-							int num = (int)this.gameLibWork.btl_chr_area[tag] - 6;
+							int num = (int)gameLibWork.btl_chr_area[tag] - 6;
 							// Rule 0 snaps to the first of each group of three monster areas, and
 							// rule 1 takes the position within the group. Example: area 10 gives
 							// 4, so rule 0 gives 3 and rule 1 gives 1.
@@ -337,9 +337,9 @@ public partial class gameSystem
 					}
 					else if (array2[1] == 1)
 					{
-						if (tag >= this.gameLibWork.btl_ply_max)
+						if (tag >= gameLibWork.btl_ply_max)
 						{
-							int num3 = (int)this.gameLibWork.btl_chr_area[tag] - 6;
+							int num3 = (int)gameLibWork.btl_chr_area[tag] - 6;
 							int num4 = num3 % 3;
 							epos[0] = (int)(this.btl_mon_pos_dat[num4, 0] * 100f);
 							epos[1] = (int)(this.btl_mon_pos_dat[num4, 1] * 100f);
@@ -347,9 +347,9 @@ public partial class gameSystem
 						}
 						else
 						{
-							epos[0] = (int)(this.gameLibWork.btl_chr_pos_dat[tag, 0] * 100f);
-							epos[1] = (int)(this.gameLibWork.btl_chr_pos_dat[tag, 1] * 100f);
-							epos[2] = (int)(this.gameLibWork.btl_chr_pos_dat[tag, 2] * 100f);
+							epos[0] = (int)(gameLibWork.btl_chr_pos_dat[tag, 0] * 100f);
+							epos[1] = (int)(gameLibWork.btl_chr_pos_dat[tag, 1] * 100f);
+							epos[2] = (int)(gameLibWork.btl_chr_pos_dat[tag, 2] * 100f);
 						}
 					}
 					else if (array2[1] == 2)
@@ -360,7 +360,7 @@ public partial class gameSystem
 					}
 					else if (array2[1] == 3)
 					{
-						if (tag < this.gameLibWork.btl_ply_max)
+						if (tag < gameLibWork.btl_ply_max)
 						{
 							epos[0] = -190;
 							epos[1] = 0;
@@ -375,7 +375,7 @@ public partial class gameSystem
 					}
 					else if (array2[1] == 4)
 					{
-						if (tag >= this.gameLibWork.btl_ply_max)
+						if (tag >= gameLibWork.btl_ply_max)
 						{
 							epos[0] = -190;
 							epos[1] = 0;
@@ -419,7 +419,7 @@ public partial class gameSystem
 				{
 					this.one_draw_efe_no_set(num4, this.anime_link_tbl[ani_no][i * 2 + 1]);
 					// This indexes by mode-1, so one-shot entries need mode of at least 1.
-					this.gameLibWork.btl_req_wait_time[mode - 1] = 0;
+					gameLibWork.btl_req_wait_time[mode - 1] = 0;
 				}
 				mode = num2;
 				array[0] = x;
@@ -438,7 +438,7 @@ public partial class gameSystem
 				if (this.anime_link_tbl[ani_no][i * 2] >= 8192)
 				{
 					num4 = this.anime_link_tbl[ani_no][i * 2] - 8192;
-					if (mode - 1 != (int)this.gameLibWork.btl_act_que_tbl[0])
+					if (mode - 1 != (int)gameLibWork.btl_act_que_tbl[0])
 					{
 						// Positive table waits become a negative mk_wait, so draw_req_effect
 						// spawns the slot at once and turns the value into a particle delay in
@@ -488,7 +488,7 @@ public partial class gameSystem
 				if (this.anime_link_tbl2[ani_no][i * 2 + 2] < 0)
 				{
 					this.one_draw_efe_no_set(num4, this.anime_link_tbl2[ani_no][i * 2 + 1]);
-					this.gameLibWork.btl_req_wait_time[mode - 1] = 0;
+					gameLibWork.btl_req_wait_time[mode - 1] = 0;
 				}
 				mode = num2;
 				array[0] = x;
@@ -505,7 +505,7 @@ public partial class gameSystem
 				if (this.anime_link_tbl2[ani_no][i * 2 + 2] >= 8192)
 				{
 					num4 = this.anime_link_tbl2[ani_no][i * 2 + 2] - 8192;
-					if (mode - 1 != (int)this.gameLibWork.btl_act_que_tbl[0])
+					if (mode - 1 != (int)gameLibWork.btl_act_que_tbl[0])
 					{
 						// pal 1 sets the slot's act_mode, so draw_req_effect spawns it with the *2
 						// actor fields instead of the captured ones.
@@ -536,7 +536,7 @@ public partial class gameSystem
 	private void efe_particle_set_sub(int no, float x, float y, float z, float rot_y, float x_vec, float size, float wait, UnityEngine.Vector3 tag, UnityEngine.Vector3 tag2, string par_name, int mode, bool mo_flg)
 	{
 		UnityEngine.Vector3 vector = tag2;
-		if (!this.japan)
+		if (!japan)
 		{
 			if (no == 435)
 			{
@@ -560,23 +560,23 @@ public partial class gameSystem
 		this.req_efe_size = 1f * size;
 		if (mode > 0)
 		{
-			Glb.Wk.game_system.efe_pos_set(this.gameLibWork, mode - 1, 0);
-			this.now_tag_pos = new UnityEngine.Vector3((float)this.gameLibWork.efe_pos[0] / 100f, (float)this.gameLibWork.efe_pos[1] / 100f, (float)this.gameLibWork.efe_pos[2] / 100f);
-			if (mode - 1 < this.gameLibWork.btl_ply_max)
+			Glb.Wk.game_system.efe_pos_set(gameLibWork, mode - 1, 0);
+			this.now_tag_pos = new UnityEngine.Vector3((float)gameLibWork.efe_pos[0] / 100f, (float)gameLibWork.efe_pos[1] / 100f, (float)gameLibWork.efe_pos[2] / 100f);
+			if (mode - 1 < gameLibWork.btl_ply_max)
 			{
-				this.now_tag_obj = this.GSYS.cobj_data_obj[(int)this.gameLibWork.scr_hensu[1050 + (int)this.gameLibWork.btl_chr_area[mode - 1]]];
+				this.now_tag_obj = this.GSYS.cobj_data_obj[(int)gameLibWork.scr_hensu[1050 + (int)gameLibWork.btl_chr_area[mode - 1]]];
 			}
 			else
 			{
 				// For monster-side targets the object index is 8 plus the offset past btl_ply_max,
 				// and vector becomes the given x, y, z instead of tag2.
-				this.now_tag_obj = this.GSYS.cobj_data_obj[8 + (mode - 1) - this.gameLibWork.btl_ply_max];
+				this.now_tag_obj = this.GSYS.cobj_data_obj[8 + (mode - 1) - gameLibWork.btl_ply_max];
 				vector.Set(x, y, z);
 			}
 		}
 		ParticleScript2 particleScript = (ParticleScript2)UnityEngine.GameObject.Find("Particle2").GetComponent("ParticleScript2");
 		// Numbers are zero-padded to three digits: 5 gives "efe/ef005", 1234 gives "efe/ef1234".
-		particleScript.make_particle2("efe/ef" + string.Format("{0:D3}", no), x, y, z, 1f * size, 1f * size, 1f * size, rot_y, x_vec, tag, tag2, vector, (float)this.gameLibWork.sys_save[this.KEY_DIR_12] / 100f, par_name, mode, mo_flg);
+		particleScript.make_particle2("efe/ef" + string.Format("{0:D3}", no), x, y, z, 1f * size, 1f * size, 1f * size, rot_y, x_vec, tag, tag2, vector, (float)gameLibWork.sys_save[this.KEY_DIR_12] / 100f, par_name, mode, mo_flg);
 	}
 
 	private void _setColor(int col)
@@ -686,7 +686,7 @@ public partial class gameSystem
 	private int file_read(string fname, sbyte[] data, int sta_idx, int data_size)
 	{
 		int file_size;
-		byte[] src = this.sysFile.fread_buff(fname, out file_size, this.japan);
+		byte[] src = this.sysFile.fread_buff(fname, out file_size, japan);
 		// A missing or empty file returns -1; otherwise the result is the number of bytes copied.
 		if (file_size == 0)
 		{
@@ -794,13 +794,13 @@ public partial class gameSystem
 		{
 			// The top byte becomes 0x80 here and 0xFF in the additive branch below. Any other flg
 			// draws nothing.
-			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | (((color >> 8 & 255) & 255) << 8) | (((color >> this.KEY_DIR_2) & 255 & 255) << this.KEY_DIR_2) | -2147483648), 0, 1);
+			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | (((color >> 8 & 255) & 255) << 8) | (((color >> KEY_DIR_2) & 255 & 255) << KEY_DIR_2) | -2147483648), 0, 1);
 			return;
 		}
 		if (flg == 2)
 		{
 			this.shared_data.alpha_mode = 1;
-			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | (((color >> 8 & 255) & 255) << 8) | (((color >> this.KEY_DIR_2) & 255 & 255) << this.KEY_DIR_2) | -16777216), 0, 1);
+			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | (((color >> 8 & 255) & 255) << 8) | (((color >> KEY_DIR_2) & 255 & 255) << KEY_DIR_2) | -16777216), 0, 1);
 			this.shared_data.alpha_mode = 0;
 		}
 	}
@@ -809,13 +809,13 @@ public partial class gameSystem
 	{
 		if (blend_mode == 1)
 		{
-			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | (((col[0] >> 8 & 255) & 255) << 8) | (((col[0] >> this.KEY_DIR_2) & 255 & 255) << this.KEY_DIR_2) | -2147483648), 0, 1);
+			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | (((col[0] >> 8 & 255) & 255) << 8) | (((col[0] >> KEY_DIR_2) & 255 & 255) << KEY_DIR_2) | -2147483648), 0, 1);
 			return;
 		}
 		if (blend_mode == 2)
 		{
 			this.shared_data.alpha_mode = 1;
-			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | (((col[0] >> 8 & 255) & 255) << 8) | (((col[0] >> this.KEY_DIR_2) & 255 & 255) << this.KEY_DIR_2) | -16777216), 0, 1);
+			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | (((col[0] >> 8 & 255) & 255) << 8) | (((col[0] >> KEY_DIR_2) & 255 & 255) << KEY_DIR_2) | -16777216), 0, 1);
 			this.shared_data.alpha_mode = 0;
 		}
 	}
@@ -834,20 +834,20 @@ public partial class gameSystem
 		}
 		if (blend_mode == 1)
 		{
-			num = this.KEY_DIR_ANA_ALL;
+			num = KEY_DIR_ANA_ALL;
 		}
 		else if (blend_mode == 2)
 		{
 			num2 = Glb.Def.SPR_BLEND_ADD;
 		}
 		// Alpha is a percentage: 100 is opaque, and blend mode 1 uses KEY_DIR_ANA_ALL.
-		UnityEngine.Color color = new UnityEngine.Color((float)(col[0] >> this.KEY_DIR_2 & 255) / 255f, (float)(col[0] >> 8 & 255) / 255f, (float)(col[0] & 255) / 255f, (float)num / 100f);
+		UnityEngine.Color color = new UnityEngine.Color((float)(col[0] >> KEY_DIR_2 & 255) / 255f, (float)(col[0] >> 8 & 255) / 255f, (float)(col[0] & 255) / 255f, (float)num / 100f);
 		this.fillTriangle((float)point[0], (float)point[1], (float)point[2], (float)point[3], (float)point[4], (float)point[5], num2, color, color, color);
 	}
 
 	private void setColor(int r, int g, int b, int a)
 	{
-		this.setColor((r & 255) << this.KEY_DIR_2 | (g & 255) << 8 | (b & 255));
+		this.setColor((r & 255) << KEY_DIR_2 | (g & 255) << 8 | (b & 255));
 	}
 
 	public long currentTimeMillis()
@@ -912,9 +912,9 @@ public partial class gameSystem
 	private void setCheckBaion(int no)
 	{
 		// Only numbers in [KEY_DIR_1, KEY_DIR_28) are recorded; others are never suppressed.
-		if (no >= this.KEY_DIR_1 && no < this.KEY_DIR_28)
+		if (no >= KEY_DIR_1 && no < this.KEY_DIR_28)
 		{
-			int num = no - this.KEY_DIR_1;
+			int num = no - KEY_DIR_1;
 			this.checkBaionTbl[num] = true;
 		}
 	}
@@ -922,9 +922,9 @@ public partial class gameSystem
 	private bool isCheckBaion(int no)
 	{
 		bool result = false;
-		if (no >= this.KEY_DIR_1 && no < this.KEY_DIR_28)
+		if (no >= KEY_DIR_1 && no < this.KEY_DIR_28)
 		{
-			int num = no - this.KEY_DIR_1;
+			int num = no - KEY_DIR_1;
 			result = this.checkBaionTbl[num];
 		}
 		return result;
@@ -937,14 +937,14 @@ public partial class gameSystem
 		if (ch != Slb.AudioTable.CH_BGM)
 		{
 			num = this.KEY_DIR_12;
-			if (no == this.KEY_DIR_9)
+			if (no == KEY_DIR_9)
 			{
 				this.resetAmplitude();
 			}
 		}
 		// A sound plays only once between clearCheckBaion calls, only if its channel's setting is
 		// nonzero, and only while sys_save[KEY_DIR_6] is zero.
-		if ((int)app.sys_save[num] != 0 && (int)app.sys_save[this.KEY_DIR_6] == 0 && !this.isCheckBaion(no))
+		if ((int)app.sys_save[num] != 0 && (int)app.sys_save[KEY_DIR_6] == 0 && !this.isCheckBaion(no))
 		{
 			this.setCheckBaion(no);
 			Slb.SndDrv.se_req(no, ch);
@@ -977,10 +977,10 @@ public partial class gameSystem
 		sy += this.shared_data.sys_2d_ofs_y;
 		if (this.shared_data.alpha_mode == 1)
 		{
-			this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> this.KEY_DIR_10 & 255, Glb.Def.SPR_BLEND_ADD);
+			this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> KEY_DIR_10 & 255, Glb.Def.SPR_BLEND_ADD);
 			return;
 		}
-		this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> this.KEY_DIR_10 & 255, Glb.Def.SPR_BLEND_NORMAL);
+		this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> KEY_DIR_10 & 255, Glb.Def.SPR_BLEND_NORMAL);
 	}
 
 	private void fillRectGradationRGB(int sx, int sy, int szx, int szy, int rgb0, int rgb1, int alpha0, int alpha1, int vec)
@@ -1013,7 +1013,7 @@ public partial class gameSystem
 
 	private void bgm_req(gameSystem.GameLib app, int no)
 	{
-		if ((int)app.sys_save[2] != 0 && (int)app.sys_save[this.KEY_DIR_6] == 0)
+		if ((int)app.sys_save[2] != 0 && (int)app.sys_save[KEY_DIR_6] == 0)
 		{
 			Slb.SndDrv.bgm_req(no);
 		}
@@ -1023,7 +1023,7 @@ public partial class gameSystem
 
 	private void jingle_play_chk()
 	{
-		if (this.gameLibWork.sys_save[this.KEY_DIR_12] != 0 && this.gameLibWork.sys_save[this.KEY_DIR_6] == 0)
+		if (gameLibWork.sys_save[this.KEY_DIR_12] != 0 && gameLibWork.sys_save[KEY_DIR_6] == 0)
 		{
 			Slb.SndDrv.jingle_play_chk();
 		}

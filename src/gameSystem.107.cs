@@ -8,9 +8,7 @@ using UnityEngine;
 public partial class gameSystem
 {
   public static readonly int BASE_FONT_SIZE = 20;    //フォントサイズの基本値
-  public static bool japan = true;
   GameObject[] gcam_tbl;
-  GameObject[] gobj2d_tbl;
 
   public Texture2D[] tex_tbl;
   /// <summary>
@@ -24,16 +22,13 @@ public partial class gameSystem
   int[] req_vcnt;
   int[] req_flg;
 
-  public string[] keep_read_tex_name;    //真偽を持つ場合は、keep_read_tex_name=nullではないものをチェックする。
   Font[] tex_font_res;
   int[][] save_clip;    //クリップ保存
 
   public bool[] cobj_tex_del_flg;
 
   // 所持クラス
-  public GameLib gameLibWork;    //システム
 
-  SHARED_DATA shared_data;    //共有データ構造体
 
 
   /// <summary>

@@ -2,10 +2,6 @@ using UnityEngine;
 //
 public partial class gameSystem{
 //draw_object_wait用単純描画キュー
-Vector3[][] req_vert;
-Color[][] req_col;
-int[] req_vcnt;
-int[] req_flg;
 //同じ画像を2回読みに来た場合の対策
 public string[] keep_read_tex_name = new string[200];
 public short[] cobj_ani_tim;
@@ -13,13 +9,7 @@ public short[] cobj_ani_st;
 public short[] cobj_ani_ed;
 public short[] cobj_ani_stop;
 public bool[] cobj_ani_loop_flg;
-public GameLib gameLibWork;
 //
-public volatile int[] old_mv_x;	//0408
-public volatile int[] old_mv_y;	//0408
-public volatile int[] old_mv_x2;	//0408
-public volatile int[] old_mv_y2;	//0408
-SHARED_DATA shared_data;	//システム間での値の共有用
 public int calac_key_x;
 public int calac_key_y;
 int[] touch_pos_x;

@@ -3,22 +3,12 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public volatile int[] old_mv_x;
-	public volatile int[] old_mv_y;
-	public volatile int[] old_mv_x2;
-	public volatile int[] old_mv_y2;
-	private gameSystem.SHARED_DATA shared_data;
 
-	/// <summary>
-	/// One flag bit per button slot, ORed into the on and off buffers.
-	/// </summary>
-	private static long[] key_idx_flg_tbl;
 
 	public static readonly int E_DIR_4DIR;
 	public static readonly int E_DIR_8DIR;
 
 	public static long[,] touch_posi_work;
-	public static bool japan;
 	public static long old_key;
 	public static gameSystem.GameWork	gameWork;
 	public static gameSystem.KATAMUKI_KEY	_katamuki_key_work;
@@ -35,7 +25,7 @@ public partial class gameSystem
 	/// inclusive; column 0 = -1 marks an empty slot. Columns 4, 6, 8 and 5, 7, 9 give the analog
 	/// pad centre.
 	/// </summary>
-	public static long[,] sys_button_key = new long[KEY_ALL_WORK_IDX, 10];
+	public long[,] sys_button_key = new long[KEY_ALL_WORK_IDX, 10];
 	/// <summary>
 	/// SYS_KEY_BUTTON_ON or SYS_KEY_BUTTON_MOVE while held, -1 once released.
 	/// </summary>

@@ -45,17 +45,9 @@ public partial class gameSystem {
 	
 	private byte back_enable_flg;
 	
-	public GameLib gameLibWork;
 	
-	private SHARED_DATA shared_data;
 	//タッチ配列
 	private int[] flick_time;
-	private int[] touch_pos_x;
-	private int[] touch_pos_y;
-	private int[] last_touch_pos_x;
-	private int[] last_touch_pos_y;
-	private int[] first_touch_pos_x;
-	private int[] first_touch_pos_y;
 	
 	//ドラッグエリア定義ワーク
 	private int[] drag_set_flg;				//ドラッグエリアセットフラグ
@@ -68,7 +60,6 @@ public partial class gameSystem {
 	private int[] drag_area_wh2;				//ドラッグエリア幅
 	private int[] drag_area_ht2;				//ドラッグエリア高さ
 	private int[] drag_start_x;				//最初にタッチされてからの移動量横計算用
-	private int[] drag_start_y;				//最初にタッチされてからの移動量縦計算用
 	private int[] drag_idx;					//フリック移動中のタッチインデックス番号
 	private int[] drag_mode;				//ドラッグ動作モード　０＝通常、１＝ドラッグ開始済み
 	private int[] drag_time;				//ドラッグ開始時間（ドラッグ開始からのフレーム数）
@@ -108,24 +99,18 @@ public partial class gameSystem {
 	private int[] drag_btn_add_posx;		//選択枠移動量計算用横
 	private int[] drag_btn_add_posy;		//選択枠移動量計算用そう
 	
-	public static long old_key;
 
 	
-	public static GameWork gameWork;
 
 	
 	//タッチパネルバッファ
-	public static int[,,] sys_touch_on_buff = new int[2, 3, 3];
-	public static int[] sys_touch_on_cnt = new int[2];
 	public static int[] sys_touch_off_cnt = new int[2];
 	//タッチレバー装置管理用バッファ
-	public static long[] sys_on_key_buff = new long[8];
 	//ボタン検出用キー配列
 	//          ： 判定矩形左上（Ｘ）
 	//          ： 判定矩形左上（Ｙ）
 	//          ： 判定矩形右下（Ｘ）
 	//          ： 判定矩形右下（Ｙ）
-	public static long[,] sys_button_key = new long[50, 8];
 	
 	public static long old_ev_time;
 	public static int key_up_down_flg;

@@ -1,40 +1,7 @@
 public partial class gameSystem {
 
-    public gameSystem.GameLib           gameLibWork;
 
     // ドラッグ表示管理
-    private int[]                       drag_set_flg;
-    private int[]                       drag_start_x;
-    private int[]                       drag_start_y;
-    private int[]                       drag_mode;
-    private int[]                       drag_btn_mode;
-    private int[]                       drag_btn_stat;
-    private int[]                       drag_btn_width;
-    private int[]                       drag_btn_height;
-    private int[]                       drag_btn_list_all_num;
-    private int[]                       drag_btn_retu;
-    private int[]                       drag_btn_gyo;
-    private int[]                       drag_btn_idx;
-    private int[]                       drag_btn_add_idx;
-    /// <summary>
-    /// Fling speed, in units of 65535 per pixel per call.
-    /// </summary>
-    private int[]                       drag_btn_spdx;
-    private int[]                       drag_btn_spdy;
-    private int[]                       drag_btn_addx;
-    private int[]                       drag_btn_addy;
-    /// <summary>
-    /// The snap correction offset still to cover, stepped toward 0.
-    /// </summary>
-    private int[]                       drag_btn_hoseix;
-    private int[]                       drag_btn_hoseiy;
-    private int[]                       drag_btn_hosei_addx;
-    private int[]                       drag_btn_hosei_addy;
-    /// <summary>
-    /// The pixel offset left after whole items are counted, used for drawing.
-    /// </summary>
-    private int[]                       drag_btn_add_posx;
-    private int[]                       drag_btn_add_posy;
     private int[]                       drag_btn_select_idx;
     private int[]                       drag_btn_select_roll_cnt;
 
@@ -50,7 +17,6 @@ public partial class gameSystem {
     /* ==  ドラッグ＆フリック系                                               == */
     /* ==                                                                     == */
     /* ========================================================================= */
-    public static readonly int      DRAG_HOSEI_SPD;
 
     /* ==========================================================================
      * ===

@@ -3,22 +3,12 @@ using UnityEngine;
 //ゲーム本体との共有データ定義
 public partial class gameSystem {
 	/*共有データ（テンプレート）*/
-	public GameLib gameLibWork;		//[in/out] ゲーム処理と共有するワークへの参照
 
 	int[][] check_key_dim_tbl;
 
 	public	static	int [,]sys_key_ana;
-	public	static	long[] sys_on_key_buff;
-	public	static	long[] sys_off_key_buff;
-	public	static	long[] last_sys_key_buff;
-	public	static	long[] up_sys_key_buff;
-	public	static	long sys_key_old_cnt = 0;
 	public	static	long sys_key_old_cnt_w = 0;
-	public	static	long[,] sys_button_key;	//ボタンにキーコードセット用
-	public	static	int[] sys_button_set_idx = null;
-	public	static	int[,,] sys_button_set_move = null;
 	//キー入力順番用
-	public	static	int[] sys_key_proc;
 	public	static	int[] sys_key_draw_proc;
 
 	/*内部用変数*/
@@ -26,43 +16,11 @@ public partial class gameSystem {
 	public volatile int[] old_mv_y = new int[3] {-1,-1,-1};
 	public volatile int[] old_mv_x2 = new int[3] {-1,-1,-1};
 	public volatile int[] old_mv_y2 = new int[3] {-1,-1,-1};
-	SHARED_DATA shared_data;
 	int[] flick_start_x;
 	int[] flick_start_y;
-	int[] flick_time;
-	int[] touch_pos_x;
-	int[] touch_pos_y;
-	int[] last_touch_pos_x;
-	int[] last_touch_pos_y;
 	float[] double_touch_chk_time;
 	byte[] double_touch_stat;
-	int[] drag_set_flg;		//フリック操作用スリープ
-	int[] drag_start_x;		//フリック開始位置xを記録する。
-	int[] drag_start_y;		//フリック開始位置yを記録する。
-	int[] drag_mode;		//ドラッグ方向
-	int[] drag_btn_mode;	//上下左右を行いするかを管理する
-	int[] drag_btn_stat;	//ドラッグ状態
-	int[] drag_btn_width;	//ドラッグ内に入れられるボタンの数横
-	int[] drag_btn_height;	//ドラッグ内に入れられるボタンの数縦
-	int[] drag_btn_list_all_num;			//ドラッグ内に入れられるボタンの数横x縦+表示には関係しないボタン
-	int[] drag_btn_retu;	//横列の幅
-	int[] drag_btn_gyo;		//横列の行
-	int[] drag_btn_idx;		//何列目が表示列の先頭かを入れる。
-	int[] drag_btn_add_idx;	//drag_posx用、何列を足しこんだかの数が入る
-	int[] drag_btn_spdx;	//ドラッグの場所を移動させる。横方向の減少スピード
-	int[] drag_btn_spdy;	//ドラッグの場所を移動させる。縦方向の減少スピード
-	int[] drag_btn_addx;	//横方向移動用
-	int[] drag_btn_addy;	//縦方向移動用
-	int[] drag_btn_hoseix;	//フリック補正幅横方向
-	int[] drag_btn_hoseiy;	//フリック補正幅縦方向
-	int[] drag_btn_hosei_addx;	//横方向の補正用加算値
-	int[] drag_btn_hosei_addy;	//縦方向の補正用加算値
-	int[] drag_btn_add_posx;	//フリックの表示場所、補正値を表示のXに
-	int[] drag_btn_add_posy;		//フリックの表示場所、補正値を表示のYに
 	public static readonly int DRAG_HOSEI_SPD = 2;	//補正が行われるスピードの値
-	int[] drag_btn_select_idx;	//選択中を表す、無い場合は-1ステータスが2になったのと同時に値が入る。
-	int[] drag_btn_select_roll_cnt;	//選択中の場所を移動させるために、前後のステータスをTOUCHまでのばすカウンタ
-	sbyte[] dram_roll_move_flg;		//ロールボタン判定をする場合にはゼロ以外が来る。	
 
 	/// <summary>
 	/// Returns the tapped slot for this frame, or -1. list_start and list_idx are written only when

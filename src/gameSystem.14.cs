@@ -1,13 +1,7 @@
 using UnityEngine;
 
 public partial class gameSystem {
-  public float[] layer_zoom;
-  gameSystem.SHARED_DATA shared_data;
   int[] col_tbl;
-  short[] item_base_tbl;
-  public static bool japan;
-  static string[] item_nam_tbl;
-  static string[] e_item_nam_tbl;
   /// <summary>
   /// Returns 1 when adding cnt would pass the cap: free weapon slots for 100..179, otherwise 99 per
   /// byte count.

@@ -4,21 +4,8 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private int[] soubi_idx_tbl;
-    private int[] soubi_type_tbl;
-    private int[] item_type_tbl;
     private int[] stat_darw_list;
     private short[] stat_darw_icon_tbl;
-    /// <summary>
-    /// Columns used here: 0 type mask, 1 group compared against the equipped item, 2 use type, 3
-    /// per-character equip bits.
-    /// </summary>
-    private int[][] item_dat_tbl;
-    /// <summary>
-    /// Selects full-width label strings when set.
-    /// </summary>
-    public static bool japan;
     /// <summary>
     /// Draws and registers touch areas for the six formation slots in scr_hensu[1050..1055]; a
     /// negative entry is empty. Mode 0 is standard, 1 is menu, anything else draws panels only.

@@ -6,12 +6,9 @@ public partial class gameSystem
     short[][] map_mon_png_tbl, map_monster_group_tbl;
     short[] map_mayose_dat_tbl;
     short[,] world_ptn_enc_tbl;
-    short[] item_base_tbl;
-    int[][] item_dat_tbl;
 
     static int screen_shot_timer;
     static int screen_shot_timer2;
-    public static bool japan;
     static string[] map_str;
     static string[] e_map_str;
 

@@ -5,19 +5,12 @@ using System.Text;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private short[][] skill_data_tbl;
     private int[] zoku_lv_idx;
-    private int[] skl_start_tbl;
-    private int[] skl_max_tbl;
     private int[] skill_start_tbl;
     private sbyte[] otomon_skill_kaihou_lv_tbl;
     private string name_str_tbl;
     private string[] otomon_name;
     private string[] e_otomon_name;
-    private short[] jewel_use_skill;
-    private sbyte[][] map_item_max_tbl;
-    public static bool japan;
 
     /// <summary>
     /// With idx == -1 every id in trr_def_idx is graded, and exec receives trr_do = 1. Otherwise
@@ -637,7 +630,6 @@ public partial class gameSystem
     }
 
     // セーブするとき使う、CHG用の名前セット
-    private static String[] chr_name_tbl;
     private string get_sav_pname_chg(GameLib app, string name, int slot)
     {
         // This has the same rules as get_pname_chg but handles only %P, and it takes names from
@@ -681,7 +673,6 @@ public partial class gameSystem
     }
 
     // キャラで表示名をセットする
-    private static String[] e_chr_name_tbl;
     private string get_chr_name(GameLib app, int chr_no)
     {
         //PC名
@@ -890,8 +881,6 @@ public partial class gameSystem
         }
         return tmp;
     }
-    static int screen_shot_timer;
-    static int screen_shot_timer2;
     // 地図描画
     private void mini_map_draw(GameLib app)
     {

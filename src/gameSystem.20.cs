@@ -842,18 +842,6 @@ public partial class gameSystem {
             }
             return res;
         }
-    private int[] btl_cmd_bup_tbl;
-    private short[][] skill_data_tbl;
-    /// <summary>
-    /// Holds two skill numbers per combination entry.
-    /// </summary>
-    private short[] gattai_magic_ptn_tbl;
-    /// <summary>
-    /// Chooses between the Japanese tables and the e_ tables everywhere on this screen.
-    /// </summary>
-    public static bool japan;
-    private static readonly string[] skill_name_tbl;
     private static readonly string[] skill_setumei_tbl;
-    private static readonly string[] e_skill_name_tbl;
     private static readonly string[] e_skill_setumei_tbl;
 }

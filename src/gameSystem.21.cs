@@ -4,21 +4,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    public  float[] layer_zoom = new float[2];							// 3Dのカメラ倍率
-	SHARED_DATA shared_data;
 	short[][] MyukaTbl;
-	sbyte[][] KyukaTbl;
-	short[] quest_narabi_tbl;
-	int[] soubi_idx_tbl;
 	int[] soubi_type_tbl2;
 	short[] fld_menu_idx_tbl;
-	string[][] menu_sel_str_tbl;
-	string[][] e_menu_sel_str_tbl;
-	string[][] menu_sel_ans_str_tbl;
-	string[][] e_menu_sel_ans_str_tbl;
-	int[][] item_dat_tbl;
-	short[] amr_def_tbl;
-	public static bool japan;
 
 	/// <summary>
 	/// Previews how equipping i_idx changes chr's ATK/STR, DEF/VIT, SPD and INT. It equips the item

@@ -6,7 +6,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 	private short[] msgDrw;
-	private short[] item_base_tbl;
 
 	/*-------------------------------------------------------------------------
 	// メッセージコントロール

@@ -5,15 +5,12 @@ using System.Text;
 using System.Security.Cryptography;
 
 public partial class gameSystem {
-	public GameLib gameLibWork;
-	SHARED_DATA shared_data;
 
 	int[] chr_name_col;
 	string [,]shop_sel_msg_tbl;
 	string [,]e_shop_sel_msg_tbl;
 	short[] hensu_min_max_chk_tbl;
 
-	public static bool japan;
 	bool isEnableEventCanselSelect ()
 	{
 		GameLib app = gameLibWork;

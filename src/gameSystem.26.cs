@@ -4,12 +4,10 @@ using System.Security.Cryptography;
 public partial class gameSystem {
 
     //  共有メモリ
-    private SHARED_DATA shared_data;    //  共有メモリ
 
     //  セーブメモリ
     private int[] tbl_make_base;
     private int[] tbl_make_makFlg;
-    private int[] col_tbl;
     /*********************
      * 戦闘フィールド操作
      */

@@ -1,17 +1,10 @@
 using UnityEngine;
-using wqAR = wolfQestAR;
-using wqG = wolfQestGraphics;
-using wqT = wolfQestTitleDataCtrl;
 using UnityEngine.UI;
 using System.Linq.Expressions;
 
-using fx_args = wolfQestSystem;
 
-using audio_args = wolfQestSoundSystem;
 
 using GLib = gameSystem.GameLib;
-using GData = wolfQestData;
-using GSave = wolfQestSave;
 
 public partial class gameSystem
     {

@@ -4,17 +4,6 @@ using System.Text;
 
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
-	public gameSystem.GameLib gameLibWork;
-	private gameSystem.SHARED_DATA shared_data;
-	private short[] map_mayose_dat_tbl;
-	private string[] num_str_large;
-	private string[] e_num_str_large;
-	private string[][] menu_sel_str_tbl;
-	private string[][] e_menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	private int[][] item_dat_tbl;
 
 	private bool isZokuItem (int num, int zoku)
 	{

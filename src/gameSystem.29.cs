@@ -782,15 +782,15 @@ public partial class gameSystem
 		{
 			// Only skills 69..100 learned by this character (bit i + 1 of its field) and of the
 			// six element types take part.
-			if (sint_bit_get(app, app.scr_hensu, 602 + chr * KEY_DIR_1, KEY_DIR_1, i + 1) != 0 && gameSystem.skill_data_tbl[i][3] >= KEY_DIR_SC_DN && gameSystem.skill_data_tbl[i][3] <= KEY_DIR_4)
+			if (sint_bit_get(app, app.scr_hensu, 602 + chr * KEY_DIR_1, KEY_DIR_1, i + 1) != 0 && skill_data_tbl[i][3] >= KEY_DIR_SC_DN && skill_data_tbl[i][3] <= KEY_DIR_4)
 			{
 				for (j = 0; j < 6; j++)
 				{
 					// For each element the highest value among learned skills is kept, not the
 					// sum.
-					if (zoku_skill_per[j] == gameSystem.skill_data_tbl[i][3] && hit_per[j] < gameSystem.skill_data_tbl[i][8])
+					if (zoku_skill_per[j] == skill_data_tbl[i][3] && hit_per[j] < skill_data_tbl[i][8])
 					{
-						hit_per[j] = gameSystem.skill_data_tbl[i][8];
+						hit_per[j] = skill_data_tbl[i][8];
 						break;
 					}
 				}

@@ -4,15 +4,7 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 
-public float[] layer_zoom = { 1, 1, 1, 1};
-public GameLib gameLibWork;
-SHARED_DATA shared_data;
 
-/// <summary>
-/// Static, so the value is shared by every gameSystem. While it is positive, map_write clears the
-/// screen first.
-/// </summary>
-static int screen_shot_timer;
 
 
 short[] w_kumo02_ptn = { 0x0001, 0x0000, 

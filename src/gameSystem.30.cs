@@ -4,21 +4,13 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
 
-	private gameSystem.SHARED_DATA shared_data;
 
-	private int[] flick_start_x;
 
-	private int[] touch_pos_x;
 
-	private int[] touch_pos_y;
 
-	private int[] last_touch_pos_x;
 
-	private int[] last_touch_pos_y;
 
-	public static bool japan;
 
 	private void ply_next_pos_init(gameSystem.GameLib app)
 	{

@@ -9,19 +9,11 @@ using System;
 #endregion
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-	private byte touch_mode;
 	private short[][][] name_input_btn_tbl;
-	private string[][] menu_sel_str_tbl;
-	private string[][] e_menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	private string name_str_tbl;
 	private string[] name_input_str_tbl;
 	private string[] name_input_str2_tbl;
 	private string[] name_input_str3_tbl;
 	private string[][] name_input_btn_str_tbl;
-    public static bool japan;
 
     private void name_input_ctrl(GameLib app, int input_mode)
 	{

@@ -10,7 +10,6 @@ public partial class gameSystem
 	private int[][]	layoutItemKakinTopMenuIdxTbl;
 	private LayoutItem[][] layoutItemKakinTopMenu;
 	private LayoutItem[][] e_layoutItemKakinTopMenu;
-	public static bool	japan;
 
 	private void drawLayoutKakinMenuTop( GameLib app, int idx )
 	{

@@ -812,7 +812,7 @@ public partial class gameSystem {
 								} else {
 									fillRectRGB(0, 0, 960, 640, 0x7f000000, 0, 1);
 									window_draw(app , 8, 185, 944, 230, KEY_DIR_2, 0, 100);
-                                    Gatya obj = GatyaObject;
+                                    Gatya.Object obj = GatyaObject;
                                     var list = obj.GetList();
                                     // Results are laid out in two rows, and mod is the size of the
                                     // first row, count / 2 rounded up. Example: 11 results give

@@ -1,11 +1,7 @@
 using UnityEngine;
 using Gatya;
 public partial class gameSystem {
-	public gameSystem.GameLib gameLibWork;
 
-	private short[][] top_obj_make_area_tbl = new short[][]{
-	new short[]{1, KEY_DIR_SHARP, 54}, new short[]{4, 37, 40, 41, 42, 43, 44, 45, 46, 47, 48, 49, 50, 51, 52, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63, 64, 65, 66, 67, 68, 72}
-	};
 	/// <summary>
 	/// Single-pull prices are indexed by selOpt, and index 3 is used by seed mode.
 	/// </summary>
@@ -142,7 +138,6 @@ public partial class gameSystem {
 	/// Accessory DEF, indexed by item id minus 180.
 	/// </summary>
 	private short[] amr_def_tbl = {2, 8, 4, 16, 28, 12, 20, 24, 32, 30, 42, KEY_DIR_SHARP};
-	public static bool japan;
 	/// <summary>
 	/// This must stay the same length and order as e_item_nam_tbl, since both are indexed by the
 	/// same item id.

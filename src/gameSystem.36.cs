@@ -4,9 +4,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
 
-	private SHARED_DATA shared_data;
 
 	private short[][] map_zoom_limit_tbl;
 
@@ -24,7 +22,6 @@ public partial class gameSystem
 
 	private string[][] map_ptn_file_tbl;
 
-	private static long[] key_idx_flg_tbl;
 
 	private void map_top_obj_draw(GameLib app)
 	{

@@ -7,14 +7,12 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 	private short[] data_download_tbl;
 	private short[][] map_escape_tbl;
 	private short[,] world_ride_map_flg_idx_tbl;
 	private short[,] world_ride_pos_idx_tbl;
 	private short[][] face_pos_tbl;
 	private short[] face_ptn_ofs_tbl;
-	private short[][] skill_data_tbl;
 	private short[] rwep_icon_tbl;
 	private string[] download_file_ext_tbl;
 	private byte[] wep_tex_chg_tbl;
@@ -26,7 +24,6 @@ public partial class gameSystem
 	/// </summary>
 	private static DateTime photon_www_time_out = new DateTime(0);
 	private static long www_load_size = 0;
-	public static bool japan;
 
 	/// <summary>
 	/// Spends party SP on healing skills until every living member is at max HP. Returns 1 when

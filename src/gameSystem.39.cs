@@ -3,11 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	public float[] layer_zoom;
 
-	gameSystem.SHARED_DATA shared_data;
 	short[] chr_ptn;
-	sbyte[][] shake_pos_tbl;
 
 	string[][] map_atr_file_table;
 	sbyte[] map_pla_cnt_tbl;

@@ -14,10 +14,6 @@ public partial class gameSystem{
     // スクリプト側から見出し移動に
     // 関する情報をもらうためのCSV
     private int[][] defSetIdxSelCtrl;
-    private SHARED_DATA shared_data;
-    private int[][][] world_point_tbl2;
-    private int[][] world_point_tbl_sub;
-    private short[,] world_map_data_tbl;
     private short[][] world_obj_data_tbl;
     private short[] world_obj_parts_tbl;
 

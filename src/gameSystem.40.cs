@@ -1,9 +1,6 @@
 public partial class gameSystem {
-	private int gchr_rinsetu_idx;
 
-	public float[] layer_zoom;
 
-	private gameSystem.SHARED_DATA shared_data;
 
 	private short[][] kakusi_yuka_tbl;
 
@@ -666,7 +663,7 @@ public partial class gameSystem {
 	}
 
 	private void gctrl_gchr_init(gameSystem.GameLib app) {
-		this.gchr_rinsetu_idx = -1;
+		gchr_rinsetu_idx = -1;
 		app.move_masu_flg = 0;
 		app.chr_disp_off_y = 0;
 		app.chr_disp_off_x = 0;

@@ -1,7 +1,5 @@
 public partial class gameSystem {
-	private SHARED_DATA shared_data;
 
-	private short[] chr_ptn;
 
 	private void gctrl_play_pos_set(GameLib app, int num) {
 		if(num<2) {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-    private SHARED_DATA shared_data;
     /// <summary>
     /// Sets a new movement target for character num from direction code and starts the first step.
     /// Bit 16 of code turns the character without moving it. Codes 0 to 7 are four straight and

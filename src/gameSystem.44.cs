@@ -1,5 +1,4 @@
 public partial class gameSystem {
-	SHARED_DATA	 shared_data;
 	sbyte[][]	 move_point_tbl2;
 	sbyte[]		 ply_act_kyori_tbl;
 

@@ -4,7 +4,6 @@ public partial class gameSystem
     private int[][] ply_act_ach_tbl;
                     
     //! キャラ行動.
-	gameSystem.SHARED_DATA shared_data;
 	/// <summary>
 	/// Runs one frame of the scripted action chosen by ply_act_flg for character num. It returns 1
 	/// when the step is skipped and 2 when the landing starts a script event. It returns 0

@@ -7,10 +7,6 @@ public partial class gameSystem
 	/// </summary>
 	private sbyte[][] move_point_tbl;
 	/// <summary>
-	/// All four corner codes for each facing 0-3.
-	/// </summary>
-	private sbyte[][] move_point_tbl2;
-	/// <summary>
 	/// Per direction, the x/y offset added to the object position when probing from the second
 	/// corner.
 	/// </summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem{
-    sbyte[][] move_point_tbl; 
 sbyte[][] map_flo_max_tbl;
 short[][] flo_thk_tbl;
 

@@ -4,8 +4,6 @@ public partial class gameSystem {
 
 	private sbyte[] sikake_wit;
 	private short[] sikake_pos;
-	private sbyte[][] map_flo_max_tbl;
-	private short[][] flo_thk_tbl;
 	private sbyte[][] mst_think_tbl;
 
 	private void sp_chr_save(gameSystem.GameLib app, int map, int pla) {

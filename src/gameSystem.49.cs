@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    public gameSystem.GameLib gameLibWork;
 
     private int gctrl_chr_idx_search_sub(gameSystem.GameLib app, int num, short x, short y, int mode, int sub)
 	{
@@ -434,7 +433,7 @@ public partial class gameSystem
 
 	private bool isEnableChangeFrontCharacter()
 	{
-		gameSystem.GameLib app = this.gameLibWork;
+		gameSystem.GameLib app = gameLibWork;
 		bool result = false;
 		if (app.top_chg_flg == 0 && app.top_chg_x == -1 && (int)app.top_chg_y == -1 && app.joy == 0L && (int)this.player_num_get(app) > 1)
 		{

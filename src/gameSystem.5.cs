@@ -804,20 +804,7 @@ public partial class gameSystem
             this.shared_data.sprite_hanten_flg = 0;
         }
     }
-    public Texture2D[] tex_tbl;
-    private gameSystem.SHARED_DATA shared_data;
     private sbyte[] img_load_type;
-    private short[,] seisoku_point_tbl;
-    private int[][][] world_point_tbl2;
-    private int[][] world_point_tbl_sub;
-    private short[,] world_map_data_tbl;
-    private string[][] menu_sel_str_tbl;
-    private string[][] e_menu_sel_str_tbl;
-    private string[][] menu_sel_ans_str_tbl;
-    private string[][] e_menu_sel_ans_str_tbl;
-    public static bool japan;
-    private static readonly string[] mini_map_str;
-    private static readonly string[] e_mini_map_str;
     private static readonly string[] mini_map_str2;
     private static readonly string[] e_mini_map_str2;
     private static readonly string[] world_map_name;

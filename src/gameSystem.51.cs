@@ -9,9 +9,6 @@ public partial class gameSystem
     private long[][] spc_key_buff;
     private COBWEB_CTRL[] cobweb_ctrl_work;
     private int[][] vect_spd_tbl;
-    public GameLib gameLibWork;
-    private SHARED_DATA shared_data;
-    private short[][] chr_ptn_idx_tbl;
     private short[][] bos_war_item_stat_tbl;
     private short[] cobweb_yure_tbl;
     private short[] mini_map_png_size_tbl;

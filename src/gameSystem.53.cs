@@ -2,19 +2,8 @@ using System;
 
 public partial class gameSystem
 {
-    public static bool japan;
-    private static string[] item_nam_tbl;
-    private gameSystem.SHARED_DATA shared_data;
-    private static string[] e_item_nam_tbl;
-    private short[][] face_pos_tbl;
-    private short[] face_ptn_ofs_tbl;
-    private short[][] otomon_hyoujyou_ofs_tbl;
-    private int[] col_tbl;
-    private short[][][] gatya_rare_tbl;
-    private short[][][][] gatya_seed_item_tbl;
     private int[] col_idx_tbl;
     private int[][] soubi_wep_chk_tbl;
-    private short[] wep_str_tbl;
 
     /// <summary>
     /// chr indexes bupPtnTbl, so it must be 0..6. Nothing is drawn when the base image is not

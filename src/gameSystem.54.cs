@@ -7,11 +7,8 @@ public partial class gameSystem
 {
 	private int[] para_icon_tbl;
 
-	private int[][] soubi_wep_chk_tbl;
 
-	private int[][] item_dat_tbl;
 
-	public static bool japan = false;
 
 	/// <summary>
 	/// Slot types come from parameters 10..13 and values from 2..5. Type 8 ends the row. Type 0

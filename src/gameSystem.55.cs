@@ -5,15 +5,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
 
-	private byte touch_mode;
 
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	public static bool japan = false;
-	private static string[] ask_str;
-	private static string[] e_ask_str;
 
 	/* save load */
 	private void menu_save_ctrl(GameLib app)

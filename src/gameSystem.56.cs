@@ -5,15 +5,9 @@ public partial class gameSystem
 {
 	private bool[] statOptNarabi;
 	private int[] optNarabiTbl;
-	public float[] layer_zoom;
-	public gameSystem.GameLib gameLibWork;
-	private gameSystem.SHARED_DATA shared_data;
 	private short[] sys_sav_tbl;
 	private sbyte[] opt_idx_cnt;
 	private sbyte[] opt_dat_idx;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	public static bool japan;
 	public static readonly int OptDispMax;
 	public static readonly int OptGyo;
 	public static readonly int OptGyoSta3;

@@ -5,15 +5,10 @@ using UnityEngine.Rendering;
 
 public partial class gameSystem
 {
-	public	float[]	layer_zoom;
 
-SHARED_DATA shared_data;
 
 //gameMain内
-byte	touch_mode;//モバイルならマルチタッチ、テンキー
 
-short[] sys_sav_tbl;//オプションデータ
-sbyte[] opt_dat_idx;//オプションデータ項目数テーブル
 public	string[]	opt_idx_str;//オプションの項目名文字	日本語
 public	string[]	e_opt_idx_str;//オプションの項目名文字	英語
 
@@ -21,15 +16,8 @@ public	string[]	e_opt_idx_str;//オプションの項目名文字	英語
 string[] opt_setumei_tbl;
 string[] e_opt_setumei_tbl;
 
-string[][] menu_sel_str_tbl;
-string[][] e_menu_sel_str_tbl;
-string[][] menu_sel_ans_str_tbl;
-string[][] e_menu_sel_ans_str_tbl;
 
-public	static	bool	japan;
 //オプション
-public	static readonly	int		OptDispMax;//オプションの数
-public	static readonly	int		OptGyo;//オプションの１行の大きさ
 public	static readonly	int		OptGyo2;//オプションの１行の大きさ
 public	static readonly	int		OptGyoSta1;//オプション文字　縦位置
 public	static readonly	int		OptGyoSta2;//オプション文字　縦位置

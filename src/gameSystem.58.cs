@@ -7,7 +7,6 @@ public partial class gameSystem
 	int[] drag_start_y=new int[]{ -1, -1, -1, -1, -1, -1 };
 	short[] help_ptn;
 	int[][] help_ptn_tbl;
-	int[] col_tbl;
 
 	void menu_help_ctrl(GameLib app)
 	{
@@ -487,10 +486,6 @@ public partial class gameSystem
 	}
 	
 
-	/// <summary>
-	/// Selects between the Japanese and English tables for every heading and topic text.
-	/// </summary>
-	public static bool japan = true;
 	
 	static string[] help_head   = { "OLD COCK", "HOW TO ESCAPE", "FLAG AND FLIP", "CHOICE AND DECISION", "STRENGTH", "TATTOO", "FLIP AND GIVEN", "NERVE GAUGE AND HEALTH RECOVERY", "COLOUR", "CONFIGURATION" };
 	string[] help_head_setumei = { "ROOSTER FIGHT HISTORY DISPLAY", "MATCH UP SETTINGS","HOW TO GET CHICKEN AND ITEM","DISPLAY INFORMATION", "ANALOG STICK FLAG OPERATION", "TOUCH PANEL FLAG OPERATION", "HOW TO USE FLIP AND ITS EFFECT", "COMMON OPERATION","HANDLE PATTERN","SKILL","PLAY METHOD", "FOR PLAY DATA BUYER","TATTOO LEVEL UP", "CIRCUMSTANCES COMMON TO TATTOO", "WHEN SEVERAL EFFECTS OF SAME KIND OVERLAPS" };

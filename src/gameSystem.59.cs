@@ -1,20 +1,9 @@
 using UnityEngine;
 using System;
 public partial class gameSystem{
-byte touch_mode;
 
 
-short[][] map_escape_tbl;
 int[] item_grp_tbl;
-string[][] menu_sel_str_tbl;
-string[][] e_menu_sel_str_tbl;
-string[][] menu_sel_ans_str_tbl;
-string[][] e_menu_sel_ans_str_tbl;
-int[][] item_dat_tbl;
-int[][] item_effect_no_tbl;
-public static bool japan;
-static string[] item_nam_tbl;
-static string[] e_item_nam_tbl;
 static string[] item_setumei_tbl;
 static string[] e_item_setumei_tbl;
 

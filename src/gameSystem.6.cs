@@ -1,6 +1,5 @@
 public partial class gameSystem {
-    private int gchr_rinsetu_idx = -1;
-    private gameSystem.SHARED_DATA shared_data;
+    private static int gchr_rinsetu_idx = -1;
     private short[] map_bgm_tbl = new short[] { 0, 5, 5, 5 };
     private int[,] num_size_tbl = new int[,] { { 13, 13, 0 }, { 14, 14, 0 }, { 13, 14, 0 }, { 13, 13, 0 }, { 25, 25, 0 }, { 48, 48, 0 }, { 48, 48, 0 }, { 48, 48, 0 }, { 13, 13, 0 } };
     private int[] ptn_col_tbl = unchecked(new int[] { (int)4294967295, (int)4294901888, (int)4278255360, (int)4278190335, (int)4286543103, (int)4294902015, (int)4278255615, (int)4294967040 });
@@ -10,7 +9,6 @@ public partial class gameSystem {
     private int[,] num_size_tbl2 = new int[,] { { 13, 13, 0 }, { 14, 14, 0 }, { 13, 14, 0 }, { 13, 13, 0 }, { 25, 25, 0 }, { 48, 48, 0 }, { 48, 48, 0 }, { 48, 48, 0 }, { 13, 13, 0 } };
     private string[] num_str_large = new string[] { "０", "１", "２", "３", "４", "５", "６", "７", "８", "９" };
     private string[] e_num_str_large = new string[] { "０", "１", "２", "３", "４", "５", "６", "７", "８", "９" };
-    public static bool japan;
     /*********************************************/
     /*  graphic sub functions                    */
     /*********************************************/
@@ -655,7 +653,7 @@ public partial class gameSystem {
     }
 
     private void gchr_init(gameSystem.GameLib app) {
-        this.gchr_rinsetu_idx = -1;
+        gchr_rinsetu_idx = -1;
         app.mag_atk_cnt = 0;
         app.ply_atr_now_eve = -1;
         app.quick_save_flg = 0;

@@ -3,17 +3,12 @@ using System;
 using UnityEngine.Assertions;
 using System.Runtime.CompilerServices;
 public partial class gameSystem{
-    private gameSystem.SHARED_DATA shared_data;
     private short[][] map_jump_pos_tbl;
     private short[][] ship_jump_pos_tbl;
     private short[][] air_ship_jump_pos_tbl;
     private short[][] rikka_jump_pos_tbl;
     private short[][] map_bit_tbl;
     private int[][] mini_map_town_point;
-    private short[][] skill_data_tbl;
-    public static bool japan;
-    private static readonly string[] mini_map_str;
-    private static readonly string[] e_mini_map_str;
     private void menu_item_warp_init(gameSystem.GameLib app, gameSystem.Delegate func_draw){
               int a,
 b,

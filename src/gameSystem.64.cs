@@ -5,10 +5,6 @@ using System;
 */
 public partial class gameSystem
 {
-	/// <summary>
-	/// When true the tactic screen uses the Japanese strings; otherwise it uses the English ones.
-	/// </summary>
-	public static bool japan;
 
 	/** メニュー用データ初期化。
 	* @param   app    クラスオブジェクト

@@ -569,7 +569,7 @@ public partial class gameSystem {
 			drawString_sub( app, "DEF", x + 79 + 300, y + 80, 9, KEY_DIR_6 );
 		}
 		a = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr];
-        if (app.scr_hensu[522 + chr] >= 180) a += (int)gameSystem.amr_def_tbl[app.scr_hensu[522 + chr] - 180];
+        if (app.scr_hensu[522 + chr] >= 180) a += (int)amr_def_tbl[app.scr_hensu[522 + chr] - 180];
 		old_para[7] = a;
 		draw_kazu_str_sub( app, a, 1, x + 298 - 4 - 112 + 300, y + 80, 1, 8, KEY_DIR_2, 0 );
 		for( c = 0; c < 3; ++c ) {
@@ -579,7 +579,7 @@ public partial class gameSystem {
             else
                 draw_ptn_sub(app, gameSystem.job_icon_tbl[c], (x + 114) + 600 + st - 62, 1 + y + 3 + 32 * 2, KEY_DIR_SHARP, KEY_DIR_SHARP, 0);
             // Levels are kept from zero and shown from one.
-            draw_kazu_str_sub(app, app.scr_hensu[gameSystem.zoku_lv_idx[c] + chr] + 1, 1, (x + 158) + 600 + st - 62, y + 3 + 5 + 32 * 2, 1, 8, KEY_DIR_2, 0);
+            draw_kazu_str_sub(app, app.scr_hensu[zoku_lv_idx[c] + chr] + 1, 1, (x + 158) + 600 + st - 62, y + 3 + 5 + 32 * 2, 1, 8, KEY_DIR_2, 0);
 
 		}
 
@@ -665,7 +665,7 @@ public partial class gameSystem {
 				para_num_str_draw( app, a, old_para[6], x + 298 - 8, y + 80, 1, 8, KEY_DIR_2 );
 			}
 			a = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr];
-            if (app.scr_hensu[522 + chr] >= 180) a += (int)gameSystem.amr_def_tbl[app.scr_hensu[522 + chr] - 180];
+            if (app.scr_hensu[522 + chr] >= 180) a += (int)amr_def_tbl[app.scr_hensu[522 + chr] - 180];
 			if( ( a - old_para[7] ) != 0 ) {
 				if( japan ) {
 					if ((a - old_para[7]) > 0)

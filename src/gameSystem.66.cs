@@ -2,16 +2,7 @@ using System;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private int[] soubi_idx_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] soubi_kouka_tbl;
 
-    public static bool japan;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
-    private static string[] item_setumei_tbl;
-    private static string[] e_item_setumei_tbl;
 
     // Menu soubi control
     private void menu_soubi_sub_ctrl(GameLib app)

@@ -3,22 +3,15 @@ using System;
 using System.IO.Compression;
 
 public partial class gameSystem {
-	public float[] layer_zoom;
 
 	private string[] quest_name_tbl;
-	private string[][] quest_setumei_tbl;
 	private string[] e_quest_name_tbl;
-	private string[][] e_quest_setumei_tbl;
 	private short[] takara_sousuu_minus_chk;
-	private short[] quest_narabi_tbl;
 	private short[,] sub_quest_mon_cnt;
 	private int[] mayose_gauge_kijyun;
 	private int[][] gauge_memori_tbl;
 	private int[][] rireki_hen_tbl;
 	private int[] trophy_housyuu_tbl;
-	private sbyte[][] map_item_max_tbl;
-	public static bool japan;
-	private static string[] item_nam_tbl,e_item_nam_tbl;
 
 	private void menu_quest_draw(GameLib app) {
 		int i,j,k,l,px,n,m,x,y;

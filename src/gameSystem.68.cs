@@ -6,23 +6,16 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom;
 
-    int[][] gauge_memori_tbl;
 
-    int[][] rireki_hen_tbl;
 
-    int[] trophy_housyuu_tbl;
 
     string[] rireki_str_tbl;
 
     string[] e_rireki_str_tbl;
 
-    public static bool japan;
 
-    static string[] item_nam_tbl;
 
-    static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Draws one or two pages of five quest rows. While a page slide is in progress (menu_pos_add_x

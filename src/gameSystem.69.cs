@@ -963,10 +963,8 @@ public partial class gameSystem
 			this.menu_tactics_ctrl(app);
 		}
 	}
-	private gameSystem.SHARED_DATA shared_data;
 	private string[] tagenergy_setumei;
 	private string[] e_tagenergy_setumei;
 	private string[] tagenergy_name;
 	private string[] e_tagenergy_name;
-	public static bool japan;
 }

@@ -7,9 +7,6 @@ using UnityEngine.UI;
 	
 public partial class gameSystem
 {
-	public float[] layer_zoom;
-	private gameSystem.SHARED_DATA shared_data;
-	private short[] chr_ptn;
 	private short[][] chr_ptn_tbl;
 
 	private void gchr_Chara( gameSystem.GameLib app, int num, short x, short y, sbyte image_num, sbyte muki, sbyte char_type, sbyte move_type, short char_hp, short char_str, short char_def1, short char_def2, short char_spd, sbyte char_think, sbyte char_dam, sbyte char_alp, short char_eve, sbyte char_ang )

@@ -7,15 +7,9 @@ public partial class gameSystem {
 		private short[] otomon_zukan_narabi_tbl;
 		private float[,] zukan_cam_tbl;
 		private float[,] zukan_mon_cam_tbl;
-		private short[,] seisoku_point_tbl;
 		private float[,] mon_zukan_scale_tbl;
-		private string[] emy_anime_name_tbl;
 		private short[][] otomon_para_tbl;
 		private short[] otomon_get_gcoin_tbl;
-		private string[] otomon_name;
-		private string[] e_otomon_name;
-		public static bool japan;
-		private static readonly string[] monster_name_tbl;
 		private static readonly string[] e_monster_name_tbl;
 		private void menu_zukan_init(GameLib app) {
 			app.itemIdx = 0;

@@ -1,17 +1,4 @@
 public partial class gameSystem {
-    public float[] layer_zoom;
-    private int[] drag_key_area_ofy;
-    private int[] drag_btn_height;
-    private int[] drag_btn_list_all_num;
-    private int[] drag_btn_gyo;
-    private int[] drag_btn_select_idx;
-    private short[][] dram_roll_list;
-    private string[][] dram_roll_str_list;
-    private short[][] dram_roll_icon_list;
-    private int[] dram_roll_width;
-    private int[] dram_roll_height;
-    private sbyte[] dram_roll_move_flg;
-    private short[] mon_zukan_atama_tbl;
     private int[][] win_col_tbl;
     private long[] key_def_tbl;
     private string[] zukan_kasira_str;
@@ -20,7 +7,6 @@ public partial class gameSystem {
     private string[] e_otomon_zukan_kasira_str;
     private string[] title_str_tbl;
     private string[] e_title_str_tbl;
-    public static bool japan;
     private void menu_zukan_ret(gameSystem.GameLib app) {
         // When the catalogue was opened by a jump, returning only frees its images and leaves the
         // menu open.

@@ -311,7 +311,7 @@ public partial class gameSystem {
               // because of wep_str_tbl[item - 100].
               this.wep_name_draw(app, app.shop_item_list[list_idx], cell_x + 60, cell_y + 10, 0, 8);
               this.wep_option_draw(app, cell_x + 58, cell_y + KEY_DIR_24, (short) (app.scr_hensu[1700 + (int) app.shop_item_list[list_idx]] >> 8 & byte.MaxValue), 0);
-              if (this.japan)
+              if (japan)
               {
                 this.drawString_sub(app, "ＡＴＫ", cell_x + 189 - KEY_DIR_2, cell_y + 72, 8);
                 this.draw_kazu_str_sub(app, this.wep_str_tbl[item - 100], 1, cell_x + 366 - 80, cell_y + 72, 1, 8, KEY_DIR_2, 0);
@@ -324,7 +324,7 @@ public partial class gameSystem {
               int atk_add = this.get_have_wep_atk(app, (int) app.shop_item_list[list_idx], 2);
               if (atk_add > 0)
               {
-                if (this.japan)
+                if (japan)
                 {
                   this.drawString_sub(app, "＋", cell_x + 366 + 6 - USER_KEY_BUTTON_MAX, cell_y + 72, 8);
                   this.draw_kazu_str_sub(app, atk_add, 1, cell_x + 366, cell_y + 72, 1, 8, KEY_DIR_2, 0);
@@ -371,7 +371,7 @@ public partial class gameSystem {
               {
                 this.draw_kazu_str_sub(app, have_cnt, 1, cell_x + 357 - KEY_DIR_2, cell_y + 10, 1, 8, KEY_DIR_2, 0);
                 this.drawString_sub(app, draw_str_tbl[item], cell_x + 60, cell_y + 10, 8);
-                if (this.japan)
+                if (japan)
                 {
                   this.drawString_sub(app, "ＤＥＦ", cell_x + 260 - KEY_DIR_18, cell_y + KEY_DIR_28, 8);
                   this.draw_kazu_str_sub(app, this.amr_def_tbl[(int) list[list_idx] - 180], 1, cell_x + 260 + 97 - KEY_DIR_2, cell_y + KEY_DIR_28, 1, 8, KEY_DIR_2, 0);
@@ -393,7 +393,7 @@ public partial class gameSystem {
                 this.drawString_sub(app, draw_str_tbl[item], cell_x + 60, cell_y + KEY_DIR_11, 8);
               }
             }
-            else if (this.japan)
+            else if (japan)
               this.drawString_sub(app, "装備を外す", cell_x + 60, cell_y + KEY_DIR_11, 8);
             else
               this.drawString_sub(app, "Unequip", cell_x + 60, cell_y + KEY_DIR_11, 8);
@@ -405,7 +405,7 @@ public partial class gameSystem {
             if (item >= 999)
             {
               this.draw_ptn_sub2(app, 423, cell_x + 73, cell_y, 100, 100, 0, 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, 0);
-              if (this.japan)
+              if (japan)
               {
                 this.drawString_sub(app, "？？？？？？？？？", cell_x + 60 - 8, cell_y + KEY_DIR_11, 8);
                 this.draw_ptn_sub2(app, this.get_skill_icon(item - 999), cell_x + KEY_DIR_SC_DN, cell_y + KEY_DIR_3, 60, 60, 0, 100, item_alpha, 0, 0, 0, 0, 0, 0);
@@ -416,14 +416,14 @@ public partial class gameSystem {
                 this.draw_ptn_sub2(app, this.get_skill_icon(item - 999), cell_x + KEY_DIR_SC_DN, cell_y + KEY_DIR_3, 60, 60, 0, 100, item_alpha, 0, 0, 0, 0, 0, 0);
               }
             }
-            else if (this.japan)
+            else if (japan)
             {
-              this.drawString_sub(app, this.skill_name_tbl[item], cell_x + 60 - 8, cell_y + KEY_DIR_11, 8);
+              this.drawString_sub(app, skill_name_tbl[item], cell_x + 60 - 8, cell_y + KEY_DIR_11, 8);
               this.draw_ptn_sub2(app, this.get_skill_icon(item), cell_x + KEY_DIR_SC_DN, cell_y + KEY_DIR_3, 60, 60, 0, 100, item_alpha, 0, 0, 0, 0, 0, 0);
             }
             else
             {
-              this.drawString_sub(app, this.e_skill_name_tbl[item], cell_x + 60 - 4, cell_y + KEY_DIR_11, 8);
+              this.drawString_sub(app, e_skill_name_tbl[item], cell_x + 60 - 4, cell_y + KEY_DIR_11, 8);
               this.draw_ptn_sub2(app, this.get_skill_icon(item), cell_x + KEY_DIR_SC_DN, cell_y + KEY_DIR_3, 60, 60, 0, 100, item_alpha, 0, 0, 0, 0, 0, 0);
             }
           }
@@ -437,14 +437,14 @@ public partial class gameSystem {
               // id 3 shows 2 * KEY_DIR_6.
               if (item - 999 >= 69)
               {
-                if (this.japan)
+                if (japan)
                   this.drawString_sub(app, "ＬＶ" + this.get_str_large_num(app, this.skill_data_tbl[item - 999][7], 1) + "で習得", cell_x + 60 - 8, cell_y + KEY_DIR_11, 8);
                 else
                   this.drawString_sub(app, " - Learned at level " + this.get_str_large_num(app, this.skill_data_tbl[item - 999][7], 1) + ".", cell_x + 60 - 4, cell_y + KEY_DIR_11, 8);
               }
               else if (item - 999 < KEY_DIR_31)
               {
-                if (this.japan)
+                if (japan)
                 {
                   if (chr_id >= 6)
                     this.drawString_sub(app, app.ply_name_tbl[app.scr_hensu[1050 + this.btl_tairetu_idx_get(app, chr_id) - 3]] + "がＬＶ" + this.get_str_large_num(app, (item - 999 - 1) * KEY_DIR_6, 1) + "で解放", cell_x + 60 - 8, cell_y + KEY_DIR_11, 8);
@@ -473,7 +473,7 @@ public partial class gameSystem {
             // usual font.
             this.setFont(0, KEY_DIR_18);
             this.drawString_sub(app, draw_str_tbl[item], cell_x + 65, cell_y + KEY_DIR_8, 8);
-            if (this.japan)
+            if (japan)
             {
               this.drawString_sub(app, "ＢＳＧ", cell_x + 291 - 66 + 180 - KEY_DIR_11, cell_y + KEY_DIR_8, 8, KEY_DIR_6);
               this.drawString_sub(app, "％", cell_x + 360 - KEY_DIR_2 + 4 + 180, cell_y + KEY_DIR_8, 8, KEY_DIR_6);
@@ -505,7 +505,7 @@ public partial class gameSystem {
               // + idx - 150] for the option, and are marked with E.
               item = app.scr_hensu[514 + (item - 150)];
               wep_opt = app.scr_hensu[1694 + (wep_idx - 150)];
-              if (this.japan)
+              if (japan)
                 this.drawString_sub(app, "Ｅ", cell_x + 60 - KEY_DIR_16, cell_y + 10, 8);
               else
                 this.drawString_sub(app, "E", cell_x + 60 - KEY_DIR_16, cell_y + 10, 8);
@@ -522,7 +522,7 @@ public partial class gameSystem {
             {
               this.wep_name_draw(app, wep_idx, cell_x + 60, cell_y + 10, 0, 8);
               this.wep_option_draw(app, cell_x + 58, cell_y + KEY_DIR_24, wep_opt, 0);
-              if (this.japan)
+              if (japan)
                 this.drawString_sub(app, "ＡＴＫ", cell_x + 189 - KEY_DIR_2, cell_y + 72, 8);
               else
                 this.drawString_sub(app, "ATK", cell_x + 189 - KEY_DIR_2, cell_y + 72, 8);
@@ -530,7 +530,7 @@ public partial class gameSystem {
               int atk_add = this.get_have_wep_atk(app, wep_idx, 2);
               if (atk_add > 0)
               {
-                if (this.japan)
+                if (japan)
                 {
                   this.drawString_sub(app, "＋", cell_x + 366 - USER_KEY_BUTTON_MAX + 4, cell_y + 72, 8);
                   this.draw_kazu_str_sub(app, atk_add, 1, cell_x + 366, cell_y + 72, 1, 8, KEY_DIR_2, 0);
@@ -623,13 +623,13 @@ public partial class gameSystem {
               // Mode 8 rows with a bundle size above 1 get a count suffix. Example: 3 becomes x3,
               // or ｘ3 in Japanese.
               if (app.shop_mode == 8 && this.kakin_item_para[list_idx, 3] > 1)
-                empty = !this.japan ? "x" + this.get_str_large_num(app, (long) this.kakin_item_para[list_idx, 3], 1) : "ｘ" + this.get_str_large_num(app, (long) this.kakin_item_para[list_idx, 3], 1);
+                empty = !japan ? "x" + this.get_str_large_num(app, (long) this.kakin_item_para[list_idx, 3], 1) : "ｘ" + this.get_str_large_num(app, (long) this.kakin_item_para[list_idx, 3], 1);
               // For draw_type 6, draw_str_tbl is indexed by list position, not by item id.
               this.drawString_sub(app, draw_str_tbl[list_idx] + empty, cell_x + 60, cell_y + KEY_DIR_5, 8);
             }
             if (app.shop_mode == 8 && app.scr_hensu[99] == 0 && list_idx >= this.kakin_item_para.GetLength(0))
             {
-              if (this.japan)
+              if (japan)
                 this.drawString_sub(app, "■付きデータの物語終盤で利用可", cell_x + 60, cell_y + 60, 8);
               else
                 this.drawString_sub(app, "Data marked by a ■ can be used in the epilogue.", cell_x + 60, cell_y + 60, 8);
@@ -639,7 +639,7 @@ public partial class gameSystem {
               if (app.shop_mode == 1 && app.shop_sell_type == 0)
               {
                 this.wep_option_draw(app, cell_x + 58, cell_y + KEY_DIR_24, (short) (app.scr_hensu[1700 + (int) app.have_item_list[list_idx]] >> 8 & byte.MaxValue), 0);
-                if (this.japan)
+                if (japan)
                 {
                   this.drawString_sub(app, "ＡＴＫ", cell_x + 189 - KEY_DIR_2 - 126, cell_y + 72, 8, KEY_DIR_6);
                   this.draw_kazu_str_sub(app, this.wep_str_tbl[item - 100], 1, cell_x + 366 - 80 - 126, cell_y + 72, 1, 8, KEY_DIR_2, 0);
@@ -652,7 +652,7 @@ public partial class gameSystem {
                 int atk_add = this.get_have_wep_atk(app, (int) app.have_item_list[list_idx], 2);
                 if (atk_add > 0)
                 {
-                  if (this.japan)
+                  if (japan)
                   {
                     this.drawString_sub(app, "＋", cell_x + 366 - USER_KEY_BUTTON_MAX - 121, cell_y + 72, 8);
                     this.draw_kazu_str_sub(app, atk_add, 1, cell_x + 366 - 130, cell_y + 72, 1, 8, KEY_DIR_2, 0);
@@ -668,7 +668,7 @@ public partial class gameSystem {
                 else
                   this.minus_draw_str(app, cell_x + 372, cell_y + 71, 5, 1, 8, KEY_DIR_2);
                 this.__setColor(app, 16759296);
-                if (this.japan)
+                if (japan)
                   this.drawString_sub(app, "Ｇ", cell_x + 372 + KEY_DIR_2 + 5, cell_y + 71, 8);
                 else
                   this.drawString_sub(app, "G", cell_x + 372 + KEY_DIR_2 + 5, cell_y + 71, 8);
@@ -700,7 +700,7 @@ public partial class gameSystem {
                     int atk_ofs = 0;
                     if (app.shop_mode == 8)
                       atk_ofs = 8;
-                    if (this.japan)
+                    if (japan)
                     {
                       this.drawString_sub(app, "ＡＴＫ", cell_x + atk_ofs + 270, cell_y + 60, 8, KEY_DIR_6);
                       this.draw_kazu_str_sub(app, this.wep_str_tbl[item - 100], 1, cell_x + atk_ofs + 372, cell_y + 60, 1, 8, KEY_DIR_2, 0);
@@ -723,7 +723,7 @@ public partial class gameSystem {
                 }
                 if (app.shop_mode == 8)
                 {
-                  if (this.japan)
+                  if (japan)
                   {
                     this.drawString_sub(app, "装備中", cell_x + 60, cell_y + 60, 8);
                     // The equipped count is the total held minus the free count.
@@ -739,7 +739,7 @@ public partial class gameSystem {
                     this.draw_kazu_str_sub(app, have_num, 1, cell_x + 178 + 76, cell_y + 60, 1, 8, KEY_DIR_2, 0);
                   }
                 }
-                else if (this.japan)
+                else if (japan)
                 {
                   if ((this.item_dat_tbl[item][0] & 1) != 0)
                   {
@@ -822,7 +822,7 @@ public partial class gameSystem {
               // 260 tests bits 4 and 256 together.
               if (app.shop_mode == 8 && (this.item_dat_tbl[item][0] & 260) != 0)
               {
-                if (this.japan)
+                if (japan)
                 {
                   this.drawString_sub(app, "装備中", cell_x + KEY_SENSOR_INIT, cell_y + 60, 8);
                   this.draw_kazu_str_sub(app, this.get_have_item_num(app, item, 0) - this.get_have_item_num(app, item, 1), 1, cell_x + KEY_SENSOR_INIT + 90, cell_y + 60, 1, 8, KEY_DIR_2, 0);
@@ -842,7 +842,7 @@ public partial class gameSystem {
                 this.draw_kazu_str_sub(app, this.get_have_item_num(app, item, 0), 1, cell_x + 178 + 70, cell_y + 60, 1, 8, KEY_DIR_2, 0);
                 if ((this.item_dat_tbl[item][0] & 260) != 0)
                 {
-                  if (this.japan)
+                  if (japan)
                   {
                     this.drawString_sub(app, "／", cell_x + 178 + 70 - KEY_DIR_18 - 4, cell_y + 60, 8);
                     this.draw_kazu_str_sub(app, this.get_have_item_num(app, item, 1), 1, cell_x + 178 + 70 - KEY_DIR_SHARP - 8, cell_y + 60, 1, 8, KEY_DIR_2, 0);
@@ -853,7 +853,7 @@ public partial class gameSystem {
                     this.draw_kazu_str_sub(app, this.get_have_item_num(app, item, 1), 1, cell_x + 178 + 70 - KEY_DIR_SHARP - 8, cell_y + 60, 1, 8, KEY_DIR_2, 0);
                   }
                 }
-                if (this.japan)
+                if (japan)
                   this.drawString_sub(app, "所持数", cell_x + KEY_SENSOR_INIT, cell_y + 60, 8);
                 else
                   this.drawString_sub(app, "Stock: ", cell_x + KEY_SENSOR_INIT, cell_y + 60, 8);
@@ -921,7 +921,7 @@ public partial class gameSystem {
               else if (app.shop_mode == 4)
               {
                 this.__setColor(app, 16759296);
-                if (this.japan)
+                if (japan)
                   this.drawString_sub(app, "枚", cell_x + 372 + KEY_DIR_2 + 7, cell_y + KEY_DIR_5, 8);
                 else
                   this.drawString_sub(app, " ", cell_x + 372 + KEY_DIR_2 + 7, cell_y + KEY_DIR_5, 8);
@@ -929,7 +929,7 @@ public partial class gameSystem {
               else
               {
                 this.__setColor(app, 16759296);
-                if (this.japan)
+                if (japan)
                   this.drawString_sub(app, "Ｇ", cell_x + 372 + KEY_DIR_2 + 5, cell_y + KEY_DIR_5, 8);
                 else
                   this.drawString_sub(app, "G", cell_x + 372 + KEY_DIR_2 + 5, cell_y + KEY_DIR_5, 8);

@@ -2,21 +2,8 @@ using System;
 
 public partial class gameSystem
 {
-	private int[] touch_pos_x;
-	private int[] touch_pos_y;
-	private int[] last_touch_pos_x;
-	private int[] last_touch_pos_y;
-	private int[] first_touch_pos_x;
-	private int[] first_touch_pos_y;
 	private short[] sys03_ptn;
-	private short[][] skill_data_tbl;
-	private byte[] skl_next_exp_tbl;
-	private int[] zoku_lv_idx;
-	private short[] gattai_magic_ptn_tbl;
-	public static bool japan;
 
-	private static readonly string[] skill_name_tbl;
-	private static readonly string[] e_skill_name_tbl;
 
 	/// <summary>
 	/// Skills 101 to 112 report a cooldown shared by the whole party: the first nonzero value among

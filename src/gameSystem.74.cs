@@ -3,17 +3,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private GameObject[] gobj2d_tbl;
 
-	private byte touch_mode;
 
-	private short[][] otomon_para_tbl;
 
-	private short[] otomon_get_gcoin_tbl;
 
-	private string[] otomon_name;
 
-	private string[] e_otomon_name;
 
 	private string[] set_garden_type_name;
 
@@ -23,11 +17,8 @@ public partial class gameSystem
 
 	private string[] e_otachidai_setumei;
 
-	public static bool japan;
 
-	private static string[] item_nam_tbl;
 
-	private static string[] e_item_nam_tbl;
 
 	/// <summary>
 	/// Drives the garden-room menu. There are six rooms (selCurPos 0–5) on a 3-column grid. Per

@@ -4,19 +4,10 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
     /// <summary>
-    /// Clip index last requested per object slot, compared against clip indices in
-    /// btl_emy_ani_ctrl.
-    /// </summary>
-    public byte[] cobj_ani_type;
-    private string[] emy_anime_name_tbl;
-    /// <summary>
     /// Indexed [character type, flag]: thresholds compared against the current state's length in
     /// seconds.
     /// </summary>
     private float[, ] btl_atk_snd_req_tbl;
-    private byte[] wep_tex_chg_tbl;
-    private byte[] amr_tex_chg_tbl;
-    private string[] ace_fbx_name;
     /// <summary>
     /// Accessory item ids that have a model; ace_fbx_name is indexed by id minus 230.
     /// </summary>

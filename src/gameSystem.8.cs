@@ -450,7 +450,7 @@ public partial class gameSystem {
 				// スクリプトでセットするやつ
 				rc = app.gchr_fuk[chr_num];
 			}
-			if( this.gchr_rinsetu_idx == chr_num ) {
+			if( gchr_rinsetu_idx == chr_num ) {
 				rc = 1;
 			}
 		}
@@ -461,18 +461,13 @@ public partial class gameSystem {
 	// 図形の表示状態のデータ．
 	// --------------------------------------------------
 
-	public float[] layer_zoom;
 
 	// --------------------------------------------------
 	// 共通の作業エリア． 
 	// --------------------------------------------------
 
-	SHARED_DATA shared_data;
 	// -- 描画用に共通化されたワーク．
-	int gchr_rinsetu_idx;			// リンセテル等換算キャラクタ
 
-	short[][] chr_ptn_tbl;
-	short[][] chr_ptn_idx_tbl;
 	int[,] hukidasi_ptn_tbl;
 	int[][] pyon_spd_tbl;
 }

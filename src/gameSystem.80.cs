@@ -7,7 +7,6 @@ using Object=UnityEngine.Object;
 
 public partial class gameSystem{
 
-public static bool japan = false;
 
 //*************************************************
 //連携ダメージテーブル設定

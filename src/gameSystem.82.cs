@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public static bool japan;
 
 	/// <summary>
 	/// Knocks fighter idx out of the battle. Indices below btl_ply_max are players; the rest are

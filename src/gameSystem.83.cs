@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 
 public partial class gameSystem
 {
-    private short[][] skill_data_tbl;
 
 	private void ref_ere_del(gameSystem.GameLib app, int idx)
 	{

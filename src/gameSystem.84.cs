@@ -5,11 +5,6 @@ using UnityEngine;
 /// 說明：有關戰鬥的計算，條件判斷
 /// </summary>
 public partial class gameSystem {
-    /// <summary>
-    /// Each row is one subquest kill target. Column meanings are listed at the counting loop.
-    /// </summary>
-    short[,] sub_quest_mon_cnt;
-    string[] emy_anime_name_tbl;
 
     /// <summary>
     /// Runs a combatant's defeat. mode 3 skips saving and restoring state flags, the stat penalty

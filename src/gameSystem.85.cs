@@ -8,10 +8,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	short[][] skill_data_tbl;		//スキルデータ
-	int[][] item_dat_tbl;
 
-	public static bool japan;
 
 	//--------------------------------------------------------------
 	//行動順ソート

@@ -1,5 +1,4 @@
 public partial class gameSystem{
-	private short[][] skill_data_tbl;
 
 	/// <summary>
 	/// Sign carries meaning: negative is damage and positive is healing. The adjusted value is

@@ -493,9 +493,7 @@ public partial class gameSystem
 		app.takara_kara_flg[idx] = app.takara_kara_flg_kp[idx, num5];
 	}
 
-	public byte[] cobj_ani_type;
 
-	public string[] anime_name_tbl;
 
 	private short[][] takara_tbl;
 
@@ -509,11 +507,9 @@ public partial class gameSystem
 
 	private int[] wep_takara_max;
 
-	private short[] lv_toppa_bonus_taru_tbl;
 
 	public static readonly int ADD_KAKIN_PT_IWA;
 
-	public static bool japan = false;
 
 	private void get_takara_set(gameSystem.GameLib app, int idx, int mode)
 	{
@@ -690,7 +686,5 @@ public partial class gameSystem
 		}
 	}
 
-	private static string[] item_nam_tbl;
 
-	private static string[] e_item_nam_tbl;
 }

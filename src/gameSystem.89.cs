@@ -1,9 +1,4 @@
 public partial class gameSystem {
-	public byte[] cobj_ani_type;
-	short[][] skill_data_tbl;
-	int[] ptn_col_tbl;
-	int[,] num_size_tbl2;
-	public static bool japan = false;
 	/// <summary>
 	/// Handles two cases: a counterattack by idx while it still has HP, and otherwise a follow-up
 	/// attack after idx is down or flagged 131072.

@@ -2,11 +2,6 @@ using System;
 
 public partial class gameSystem
 {
-    /// <summary>
-    /// Each row describes one hop kind: column 0 is the starting upward speed and column 1 is the
-    /// amount taken off it each step. A row is picked by gchr_old_z / 10.
-    /// </summary>
-    private int[][] pyon_spd_tbl;
 
     /// <summary>
     /// Per-frame update for one character. It advances any move, turn, hop, fade or height shift in

@@ -6,15 +6,10 @@ public partial class gameSystem
 
 	public const int KEY_DIR_1 = 0xF;
 
-	public const int KEY_DIR_2 = 0x10;
 
-	public const int KEY_DIR_3 = 0x11;
 
-	public const int KEY_DIR_4 = 0x12;
 
-	public const int KEY_DIR_5 = 0x13;
 
-	public const int KEY_DIR_6 = 0x14;
 
 	public const int KEY_DIR_7 = 0x15;
 
@@ -22,7 +17,6 @@ public partial class gameSystem
 
 	public const int KEY_DIR_11 = 0x19;
 
-	public const int KEY_DIR_14 = 0x1C;
 
 	public const int KEY_DIR_23 = 0x25;
 
@@ -34,9 +28,7 @@ public partial class gameSystem
 
 	public const int SYS_KEY_BUTTON_MOVE_END = 1024;
 
-	public const int USER_KEY_BUTTON_MAX = 64;
 
-	private short[][] skill_data_tbl;
 
 	/// <summary>
 	/// Applies every attack modifier to dam in a fixed order and returns the capped result. Each

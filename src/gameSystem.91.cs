@@ -3,15 +3,10 @@ using  UnityEngine;
 using  UnityEngine.UI;
 using  System;
 public partial class gameSystem {
-	short [][] skill_data_tbl;
 	int [] stat_up_flg_list;
 	int [] stat_down_flg_list;
 	int [] stat_icon_list;
-	int [] stat_darw_list;
-	short [] stat_darw_icon_tbl;
-	int [] stat_taisei_darw_list;
 	short [] stat_taisei_darw_icon_tbl;
-	int [][] item_dat_tbl;
 	/// <summary>
 	/// Draws one fighter's status icons in a grid of w columns (3 for party, 4 for enemies), plus
 	/// the four stat arrows. When both groups are present and don't fit together, they alternate on

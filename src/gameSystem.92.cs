@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem{
-  short[][] skill_data_tbl;
   float[] cpos_tbl;
 
   int get_cool_time( GameLib app, int use_idx, int skl_idx, int mode ){

@@ -10,7 +10,7 @@ public partial class gameSystem
 		int emyDrawY = 0;
 		int work = 0;
 		int ptn = 0;
-		if (!app.result_start_flg && !app.btl_end_flg && app.btl_short_cut_num < KEY_DIR_2 && (app.ply_stat_draw_flg != 0 || app.btl_pha != 2) && gameSystem.shared_data.btl_scr_ofs_x == 0)
+		if (!app.result_start_flg && !app.btl_end_flg && app.btl_short_cut_num < KEY_DIR_2 && (app.ply_stat_draw_flg != 0 || app.btl_pha != 2) && shared_data.btl_scr_ofs_x == 0)
 		{
 			this.que_tbl_move_chk(app);
 		}
@@ -48,12 +48,12 @@ public partial class gameSystem
 			if (chr < app.btl_ply_max)
 			{
 				// While the effect draws the acting ally itself, that ally is skipped here.
-				if (gameSystem.shared_data.efe_chr_draw_flg == 0 || (int)app.btl_act_que_tbl[0] != chr)
+				if (shared_data.efe_chr_draw_flg == 0 || (int)app.btl_act_que_tbl[0] != chr)
 				{
 					int basePtn = (int)app.btl_chr_ptn[chr];
 					int objIdx = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr]];
 					this.btl_chr_2d_pos_set(app, chr, objIdx);
-					drawX = this.pos_x_get(app, chr, (int)app.btl_chr_down_x[chr]) + gameSystem.shared_data.btl_scr_ofs_x;
+					drawX = this.pos_x_get(app, chr, (int)app.btl_chr_down_x[chr]) + shared_data.btl_scr_ofs_x;
 					drawY = this.pos_y_get(app, chr, (int)app.btl_chr_down_y[chr]);
 					int damNow = this.dam_draw_now_chk(app, chr, 1);
 					sbyte damFlash = 0;
@@ -171,7 +171,7 @@ public partial class gameSystem
 				this.btl_chr_2d_pos_set(app, chr, 8 + chr - app.btl_ply_max);
 				// Half the width is scaled by the draw rate in percent. Width 100 at rate 80 gives
 				// 50 * 80 / 100 = 40.
-				drawX = app.btl_chr_down_x[chr] - (int)(app.btl_chr_width[chr] >> 1) * this.emy_draw_rate_get(app, chr) / 100 + gameSystem.shared_data.btl_scr_ofs_x + this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[chr]][0];
+				drawX = app.btl_chr_down_x[chr] - (int)(app.btl_chr_width[chr] >> 1) * this.emy_draw_rate_get(app, chr) / 100 + shared_data.btl_scr_ofs_x + this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[chr]][0];
 				drawY = app.btl_chr_down_y[chr] - (int)app.btl_chr_height[chr] * this.emy_draw_rate_get(app, chr) / 100 + this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[chr]][1] + KEY_DIR_6;
 				int tapW = this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[chr]][2];
 				int tapH = this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[chr]][3];
@@ -313,9 +313,9 @@ public partial class gameSystem
 		// The 3D request list is reset every frame except on the result screen.
 		if (!app.btl_result_flg)
 		{
-			gameSystem.shared_data.draw_3d_flg = 0;
+			shared_data.draw_3d_flg = 0;
 			this.draw_req_effect(3, 500);
-			gameSystem.shared_data.draw_counter = 0;
+			shared_data.draw_counter = 0;
 		}
 		// Second pass in the same order. Effect objects follow their character while flag 4 is set
 		// and are removed from drawing otherwise.
@@ -392,7 +392,7 @@ public partial class gameSystem
 		this.tag_sel_draw(app);
 		// Characters are placed at offset 0; the screen offset is put back for the drawing that
 		// follows.
-		this.set_draw_ofs(gameSystem.screen_ofx, gameSystem.screen_ofy);
+		this.set_draw_ofs(screen_ofx, screen_ofy);
 		if (app.btl_pha == 4)
 		{
 			int btl_effect = app.btl_effect;
@@ -721,7 +721,7 @@ public partial class gameSystem
 				{
 					// Bonus weapon damage rolls only when no effect is playing, the actor is an
 					// ally in slot below 6, skill[3] <= 9 and equipment 217 applies.
-					if ((app.battle_efe_idx == -1 || (int)gameSystem.shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1) && (int)app.btl_act_que_tbl[0] < app.btl_ply_max && (int)app.scr_hensu[1050 + (int)app.btl_chr_area[(int)app.btl_act_que_tbl[0]]] < 6 && (int)this.skill_data_tbl[app.skillIdxSta][3] <= 9 && this.soubi_kouka_chk(app, app.btl_act_que_tbl[0], 217) != 0)
+					if ((app.battle_efe_idx == -1 || (int)shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1) && (int)app.btl_act_que_tbl[0] < app.btl_ply_max && (int)app.scr_hensu[1050 + (int)app.btl_chr_area[(int)app.btl_act_que_tbl[0]]] < 6 && (int)this.skill_data_tbl[app.skillIdxSta][3] <= 9 && this.soubi_kouka_chk(app, app.btl_act_que_tbl[0], 217) != 0)
 					{
 						for (int tagIdx = 0; tagIdx < app.tag_set_idx_max; tagIdx++)
 						{
@@ -798,7 +798,7 @@ public partial class gameSystem
 						}
 					}
 					// No target left and no effect playing moves on to phase KEY_DIR_18.
-					if (tagCount == 0 && (app.battle_efe_idx == -1 || (int)gameSystem.shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1))
+					if (tagCount == 0 && (app.battle_efe_idx == -1 || (int)shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1))
 					{
 						app.btl_pha = KEY_DIR_18;
 					}
@@ -826,7 +826,7 @@ public partial class gameSystem
 				app.btl_pha = KEY_DIR_18;
 			}
 		}
-		else if (gameSystem.shared_data.btl_scr_ofs_x == 0)
+		else if (shared_data.btl_scr_ofs_x == 0)
 		{
 			int iconIdx;
 			for (iconIdx = 0; iconIdx < 4; iconIdx++)
@@ -839,7 +839,7 @@ public partial class gameSystem
 			if (iconIdx != 4)
 			{
 				this.set_draw_ofs(0f, 0f);
-				this.set_draw_ofs(gameSystem.screen_ofx, gameSystem.screen_ofy);
+				this.set_draw_ofs(screen_ofx, screen_ofy);
 			}
 		}
 		if (app.dam_ani_time != 0)

@@ -4,17 +4,10 @@ using UnityEngine.UI;
 
 public partial class gameSystem : System.Object {
 
-    private short[][] skill_data_tbl;
     private int[][] anime_link_tbl;
-    private int[][] item_dat_tbl;
 
-    public static bool japan;
 
-    private static readonly string[] skill_name_tbl;
-    private static readonly string[] e_skill_name_tbl;
     
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
     
     private void draw_2d_req(GameLib app, int efe_no, int x, int y, int wait = 0)
     {

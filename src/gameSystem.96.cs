@@ -6,9 +6,7 @@ public partial class gameSystem {
 	/// </summary>
 	private int[] numItemBtlResult;
 
-	public GameLib gameLibWork;
 
-	private SHARED_DATA shared_data;
 
 	/// <summary>
 	/// モンスタースキルテーブル
@@ -225,11 +223,6 @@ public partial class gameSystem {
 	public static readonly int GET_KAKIN_PT_BTL_NUM = 200;
 	public static readonly int ADD_KAKIN_PT_BTL = 3;
 
-	/// <summary>
-	/// Static, so it selects Japanese or English for every instance: messages, skill names and
-	/// monster names.
-	/// </summary>
-	public static bool japan = false;
 
 	/// <summary>
 	/// Indexed by skill id, and monster_skill_tbl_set replaces ids past the active table's length.
@@ -293,7 +286,6 @@ public partial class gameSystem {
 		"營業部帝國隊００２","營業部帝国隊００３","エル＝マスカラスＡ","エル＝マスカラスＢ","メサイアカリバー",
 		"ゴールデンゴレム","女神像","オーガロス","ガルザーオボス","まんてこ","ヘビロソキラー","೨Գ୭یधव୦ѧ","ຑಐ୭०نѧ୦ض","" };
 
-	private static readonly string[] e_monster_name_tbl;
 
 	/// <summary>
 	/// エスケープ設定.

@@ -4,15 +4,11 @@ public partial class gameSystem
 {
     private short[][] monster_group_tbl;
     private short[][] monster_dat_tbl2;
-    private short[][] skill_data_tbl;
     private float[] fuyuu_pos_ofs;
     private string[] hako_name_tbl;
     private string[] e_hako_name_tbl;
     private string[] btl_msg_tbl;
     private string[] e_btl_msg_tbl;
-    public static bool japan;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Fills the four slots of app.now_monster_group_tbl for encounter row tbl_idx, with -1 marking

@@ -7,9 +7,8 @@ public partial class gameSystem {
 
 	private GameObject[] gobj2d_tbl = new GameObject[64];
 
-	public float[] layer_zoom = new float[6]{1.0f, 1.0f, 1.0f,1.0f,1.0f, 1.0f};
+	public float[] layer_zoom = new float[7]{1.0f, 1.0f, 1.0f,1.0f,1.0f, 1.0f, 1.0f};
 
-	private SHARED_DATA shared_data = new SHARED_DATA();
 
 	/// <summary>
 	/// With 0, tapping another entry only moves the cursor. Otherwise the tap confirms it.
@@ -1458,10 +1457,6 @@ public partial class gameSystem {
 	private string[] e_retry_str2 = {"I'll have anoter try!|I'll have another go!|Return to town|Resurrect with full HP|Use mini medal<16>",@"Æ√ÇÍÇ¢Ç≥ÇÒÇ∑Ç∏ªØÃ₤Â≤ﬁﬂ÷ÉÔºŸ∞œÃ°ÇäºË/Æ√ÇÍÇ¢Ç≥ÇÒÇ∑Ç∏ªØÃ₤Â≤ﬁﬂ÷ÉÔºŸ∞œÃ°ÇäºË/âkö–ÇÕãêíÜﬁ“°/«Ÿˆ©›¿ﬁÉﬂÉçñﬂÇÈ°/≤ÅªÃØÃŒﬁÉﬂÉçÃ∏€±ÉÔÖì@/:∑\ÃˆƒÊ)ÃВﬂÇÈ°¶°¶˘TÉqÉGÉã»πíº!!¶§?§§?§§"};
 
 
-	/// <summary>
-	/// Selects the Japanese strings and messages.
-	/// </summary>
-	public static bool japan = false;
 
 	private void q_select(GameLib app)
 	{

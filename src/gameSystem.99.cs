@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private short[][] map_monster_group_tbl;
 	private short[][] world_ptn_btl_btbg_tbl;
 	private float[][][] btl_chr_pos_dat_sub;
 	private sbyte[][] bt_map_kousei_dat_sub;

@@ -7,22 +7,16 @@ using UnityEngine.SceneManagement;
 public partial class gameSystem{
 
     //----
-    private gameSystem.SHARED_DATA shared_data;
 
 
     // ----
 
     private short[][] ini_ply_data;
     private sbyte[][] ini_zoku_data;
-    private int[] zoku_lv_idx;
 
-    private short[][] otomon_para_tbl;
-    private sbyte[] otomon_next_lv;
 
-    private string name_str_tbl;
     private short[] default_sinraido;
 
-    public static bool japan;
 
     private static string[] chr_name_tbl = { "アレフ", "ミエル", "ユキノ", "マイキー" };
     private static string[] e_chr_name_tbl = { "Aleph", "Miel", "Yukino", "Michael" };

@@ -5,29 +5,15 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 
-	private byte touch_mode;
 
-	private short[][] map_monster_group_tbl;
 
-	/// <summary>
-	/// The table is read at num * 2, so each group has two entries, and the first one holds the
-	/// area index or -1.
-	/// </summary>
-	private short[] map_mayose_dat_tbl;
 
-	private int[,] tougijyou_info_tbl;
 
-	private string[][] menu_sel_str_tbl;
 
-	private string[][] e_menu_sel_str_tbl;
 
-	private string[][] menu_sel_ans_str_tbl;
 
-	private string[][] e_menu_sel_ans_str_tbl;
 
-	public static bool japan;
 
 	private void mayose_init(gameSystem.GameLib app)
 	{

@@ -4,33 +4,21 @@ using UnityEngine.UI;
 
 public partial class gameSystem  {
 	
-	public const  int KEY_DIR_SC_UP = 12;
 	
-	public const  int KEY_DIR_SC_DN = 13;
 	
-	public const  int KEY_DIR_1 = 15;
 	
-	public const  int KEY_DIR_2 = 16;
 	
-	public const  int KEY_DIR_3 = 17;
 	
-	public const  int KEY_DIR_4 = 18;
 	
-	public const  int KEY_DIR_6 = 20;
 	
-	public const  int KEY_DIR_7 = 21;
 	
 	public const  int KEY_DIR_8 = 22;
 	
-	public const  int KEY_DIR_10 = 24;
 	
-	public const  int KEY_DIR_13 = 27;
 	
-	public const  int KEY_DIR_14 = 28;
 	
 	public const  int KEY_DIR_15 = 29;
 	
-	public const  int KEY_DIR_16 = 30;
 	
 	public const  int KEY_DIR_17 = 31;
 	
@@ -61,9 +49,7 @@ public partial class gameSystem  {
 	public string now_ply_motion_name;
 	public Vector3 now_act_ply_scale;
 
-	private SHARED_DATA shared_data;
 	
-	private short[][] skill_data_tbl;
 
 	void btl_data_ini( GameLib app ){
 		

@@ -1,11 +1,6 @@
 public partial class gameSystem
 {
-	public GameLib		gameLibWork;
-	short[][]				skill_data_tbl;
-	int[][]					item_dat_tbl;
-	int[][]					item_effect_no_tbl;
 
-	private SHARED_DATA		shared_data;		// shared_dataアクセス用
 	private short[][]				btl_mon_tap_aera_ofs_tbl;
 	private void rand_ijyou_set( GameLib app, int idx, int mode, int wait )
 	{

@@ -84,7 +84,7 @@ public partial class gameSystem
 				analogOn = 1;
 				// The stick, scaled to ±1000, is shifted so its centre sits at (100,100), matching
 				// the first two arguments. Full right gives (1000+1000)/10 = 200.
-				int deg = gameSystem.search_deg4096(100, 100, (stickX + 1000) / 10, (stickY + 1000) / 10);
+				int deg = search_deg4096(100, 100, (stickX + 1000) / 10, (stickY + 1000) / 10);
 				deg = 4096 - deg;
 				deg += this.SYS_KEY_BUTTON_OFF;
 				// Four axis sectors of 607 and four diagonal sectors of 417 fill the circle
@@ -198,7 +198,7 @@ public partial class gameSystem
 		}
 		else if (this.page_up_down_wait == 0 || this.page_up_down_work != 0)
 		{
-			this.page_up_down_wait = this.KEY_DIR_6;
+			this.page_up_down_wait = KEY_DIR_6;
 			if (this.page_up_down < 0)
 			{
 				this.page_up_down = -1;
@@ -241,10 +241,10 @@ public partial class gameSystem
 			int keyIdx = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
 			if (keyIdx != -1)
 			{
-				int keyType = (int)this.sys_button_key[keyIdx, this.KEY_DIR_SC_DN];
-				if (keyType == this.KEY_DIR_SC_UP)
+				int keyType = (int)this.sys_button_key[keyIdx, KEY_DIR_SC_DN];
+				if (keyType == KEY_DIR_SC_UP)
 				{
-					int optNum = (int)this.sys_button_key[keyIdx, this.KEY_DIR_SC_UP];
+					int optNum = (int)this.sys_button_key[keyIdx, KEY_DIR_SC_UP];
 					this.icade_opt_chg_num = optNum;
 					this.icade_opt_chg_btn = this.icade_btn_num;
 					this.sys_key_flg = 0;
@@ -358,7 +358,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		long holdData = this.icade_joy_data_get(this.KEY_DIR_SC_UP);
+		long holdData = this.icade_joy_data_get(KEY_DIR_SC_UP);
 		holdData |= this.dim_key_tag_dir_btn_get(1920);
 		holdData |= gpadKey;
 		holdData &= this.reset_gpad_key;
@@ -529,18 +529,18 @@ public partial class gameSystem
 			gameSystem.gameLibWork.joyNowTrg |= btnData;
 			this.icade_joy_mem |= btnData;
 		}
-		if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_MOVE_END) != 0 && dir == 3)
+		if ((this.tag_typ_flg & SYS_KEY_BUTTON_MOVE_END) != 0 && dir == 3)
 		{
-			btnData = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_MOVE_END);
+			btnData = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_MOVE_END);
 			gameSystem.gameLibWork.joyTrg |= btnData;
 			gameSystem.gameLibWork.joyAddTrg |= btnData;
 			gameSystem.gameLibWork.joyNowTrg |= btnData;
 			this.icade_joy_mem |= btnData;
 			return;
 		}
-		if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_ON) != 0 && dir == 1)
+		if ((this.tag_typ_flg & SYS_KEY_BUTTON_ON) != 0 && dir == 1)
 		{
-			btnData = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_ON);
+			btnData = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_ON);
 			gameSystem.gameLibWork.joyTrg |= btnData;
 			gameSystem.gameLibWork.joyAddTrg |= btnData;
 			gameSystem.gameLibWork.joyNowTrg |= btnData;
@@ -748,7 +748,7 @@ public partial class gameSystem
 							this.check_key_dim_min_idx = (int)this.check_key_dim_tbl[l][k];
 							if (this.check_key_dim_min_idx != -1)
 							{
-								int keyNum = (int)this.sys_button_key[this.check_key_dim_min_idx, this.KEY_DIR_SC_UP];
+								int keyNum = (int)this.sys_button_key[this.check_key_dim_min_idx, KEY_DIR_SC_UP];
 								if (keyNum == this.check_dim_key_csr_num)
 								{
 									foundX = l;
@@ -798,11 +798,11 @@ public partial class gameSystem
 		{
 			posX = (int)this.sys_button_key[idx, 0] / 4;
 			posY = (int)this.sys_button_key[idx, 1] / 4;
-			idx = posY * this.SYS_KEY_BUTTON_MOVE_END + posX;
+			idx = posY * SYS_KEY_BUTTON_MOVE_END + posX;
 		}
 		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
 		{
-			if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L)
+			if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L)
 			{
 				int keyCode = (int)this.sys_button_key[i, 11];
 				// Only codes 14–44 and 10 take part in grid navigation.
@@ -810,7 +810,7 @@ public partial class gameSystem
 				{
 					posX = (int)this.sys_button_key[i, 0] / 4;
 					posY = (int)this.sys_button_key[i, 1] / 4;
-					int pos = posY * this.SYS_KEY_BUTTON_MOVE_END + posX;
+					int pos = posY * SYS_KEY_BUTTON_MOVE_END + posX;
 					if (pos < minPos && pos > idx)
 					{
 						minPos = pos;
@@ -832,7 +832,7 @@ public partial class gameSystem
 	{
 		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
 		{
-			if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L)
+			if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L)
 			{
 				this.sys_button_key[i, 0] = this.sys_button_key[i, 4];
 				this.sys_button_key[i, 1] = this.sys_button_key[i, 5];
@@ -840,11 +840,11 @@ public partial class gameSystem
 				this.sys_button_key[i, 3] = this.sys_button_key[i, 7];
 			}
 		}
-		for (int j = 0; j < this.KEY_DIR_1; j++)
+		for (int j = 0; j < KEY_DIR_1; j++)
 		{
 			for (int k = 0; k < this.KEY_ALL_WORK_IDX; k++)
 			{
-				if (this.sys_button_key[k, this.KEY_DIR_SC_UP] != -1L)
+				if (this.sys_button_key[k, KEY_DIR_SC_UP] != -1L)
 				{
 					for (int l = 0; l < 4; l++)
 					{
@@ -870,7 +870,7 @@ public partial class gameSystem
 						}
 						for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
 						{
-							if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L && k != i && this.sys_button_key[i, this.KEY_DIR_SC_DN] != 5L)
+							if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L && k != i && this.sys_button_key[i, KEY_DIR_SC_DN] != 5L)
 							{
 								int otherLeft = (int)this.sys_button_key[i, 0];
 								int otherTop = (int)this.sys_button_key[i, 1];
@@ -913,13 +913,13 @@ public partial class gameSystem
 		this.sys_key_resize();
 		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
 		{
-			int keyNum = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+			int keyNum = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
 			if (keyNum != -1 && x >= this.sys_button_key[i, 0] && x < this.sys_button_key[i, 0] + this.sys_button_key[i, 2] && y >= this.sys_button_key[i, 1] && y < this.sys_button_key[i, 1] + this.sys_button_key[i, 3])
 			{
 				if (action == 1 || action == 3)
 				{
 					bool hit = false;
-					int keyType = (int)this.sys_button_key[i, this.KEY_DIR_SC_DN];
+					int keyType = (int)this.sys_button_key[i, KEY_DIR_SC_DN];
 					if (keyType == 1)
 					{
 						gameSystem.gameLibWork.selNum = (this.shared_data._selNum = keyNum);
@@ -930,7 +930,7 @@ public partial class gameSystem
 						hit = true;
 					}
 					// A type-5 button yields to any button already counted in this call.
-					if (hitCount > 0 && this.sys_button_key[i, this.KEY_DIR_SC_DN] == 5L)
+					if (hitCount > 0 && this.sys_button_key[i, KEY_DIR_SC_DN] == 5L)
 					{
 						return;
 					}
@@ -968,13 +968,13 @@ public partial class gameSystem
 	{
 		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
 		{
-			int keyNum = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+			int keyNum = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
 			if (keyNum != -1)
 			{
 				this.sys_button_key[i, 14] -= 1L;
 				if (this.sys_button_key[i, 14] <= 0L)
 				{
-					this.sys_button_key[i, this.KEY_DIR_SC_UP] = -1L;
+					this.sys_button_key[i, KEY_DIR_SC_UP] = -1L;
 				}
 			}
 		}
@@ -1057,7 +1057,7 @@ public partial class gameSystem
 
 	private void icase_joy_act_clr()
 	{
-		for (int i = 0; i < this.KEY_DIR_SC_UP; i++)
+		for (int i = 0; i < KEY_DIR_SC_UP; i++)
 		{
 			this.icade_joy_act[i] = 0;
 		}
@@ -1088,7 +1088,7 @@ public partial class gameSystem
 	/// </summary>
 	private void icase_joy_act_req_set(int idx, int type)
 	{
-		if (idx >= 4 && idx < this.KEY_DIR_SC_UP && this.icade_joy_act_chk[idx] != 0)
+		if (idx >= 4 && idx < KEY_DIR_SC_UP && this.icade_joy_act_chk[idx] != 0)
 		{
 			this.icade_joy_act[idx] = (sbyte)(type + 1);
 		}
@@ -1143,7 +1143,7 @@ public partial class gameSystem
 		this.icade_joy_act_chk[1] = 0;
 		this.icade_joy_act_chk[2] = 0;
 		this.icade_joy_act_chk[3] = 0;
-		for (int i = 4; i < this.KEY_DIR_SC_UP; i++)
+		for (int i = 4; i < KEY_DIR_SC_UP; i++)
 		{
 			int saveIdx = -1;
 			for (int j = 102; j <= 108; j++)
@@ -1175,7 +1175,7 @@ public partial class gameSystem
 			return 0L;
 		}
 		int mask;
-		if (btnNum >= this.KEY_DIR_SC_UP)
+		if (btnNum >= KEY_DIR_SC_UP)
 		{
 			// An index at or past KEY_DIR_SC_UP selects every button: 4095 sets bits 0–11.
 			mask = 4095;
@@ -1184,7 +1184,7 @@ public partial class gameSystem
 		{
 			mask = 1 << btnNum;
 		}
-		for (int i = 0; i < this.KEY_DIR_SC_UP; i++)
+		for (int i = 0; i < KEY_DIR_SC_UP; i++)
 		{
 			if ((mask & 1 << i) != 0 && this.icade_button_selected[i])
 			{
@@ -1215,7 +1215,7 @@ public partial class gameSystem
 		int result = -1;
 		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
 		{
-			if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L && this.sys_button_key[i, typ] == (long)dat)
+			if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L && this.sys_button_key[i, typ] == (long)dat)
 			{
 				result = i;
 				break;

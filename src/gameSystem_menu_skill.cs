@@ -864,9 +864,7 @@ public partial class gameSystem
 		app.selSubPos = app.scr_hensu[538 + (int)app.scr_hensu[1050 + (int)app.selPos]];
 	}
 
-	private short[][] skill_data_tbl;
 
 	private short[] jewel_use_skill;
 
-	public static bool japan;
 }

@@ -2,10 +2,7 @@ public partial class gameSystem
 {
     private sbyte[][] KyukaTbl;
     private sbyte[] chr_soubi_wep_tbl;
-    private short[][] skill_data_tbl;
-    private short[] amr_def_tbl;
 
-    public static bool japan;
 
     /// <summary>
     /// Returns 1 when either tracked character stands on the ice tile of the current map, and 0

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private gameSystem.SHARED_DATA	shared_data;
 	private string[][]		quest_setumei_tbl;
 	private string[][]		e_quest_setumei_tbl;
 	private int[]			world_map_img_tbl;
@@ -17,8 +16,6 @@ public partial class gameSystem {
 	private string[][]		e_menu_sel_str_tbl;
 	private string[][]		menu_sel_ans_str_tbl;
 	private string[][]		e_menu_sel_ans_str_tbl;
-	private int[][]			item_dat_tbl;
-	public static bool		japan;
 	private static readonly string[]	mini_map_str;
 	private static readonly string[]	e_mini_map_str;
 

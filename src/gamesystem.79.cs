@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem
 {
-	private short[][] skill_data_tbl;
 	private int[] ijyou_tbl;
 	private int[] heel_item_tbl;
 	private int[] heel_skill_tbl;

@@ -3,8 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private int[] drag_start_y;
     private int[,] tougijyou_info_tbl;
     private int[] tougijyou_syouhin_icon_tbl;
     private int[] tougijyou_souki_icon_tbl;
@@ -23,7 +21,6 @@ public partial class gameSystem
     private string[] tougijyou_jyouken_list;
     private string[] e_tougijyou_jyouken_list;
 
-    public static bool japan;
     private static string[] ask_str;
     private static string[] e_ask_str;
 

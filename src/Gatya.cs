@@ -1,0 +1,10 @@
+namespace Gatya
+{
+	public class Object
+	{
+	}
+
+	public class Item
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Glb
+{
+	public static class Wk
+	{
+	}
+
+	public static class Def
+	{
+	}
+}

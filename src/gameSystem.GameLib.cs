@@ -1,0 +1,6 @@
+public partial class gameSystem
+{
+	public class GameLib
+	{
+	}
+}
