@@ -781,12 +781,12 @@ public partial class gameSystem
 		app.scr_flg[gameSystem.KEY_DIR_14] = gameSystem.KEY_DIR_2;
 	}
 
-	private void worp_pos_para_set(gameSystem.GameLib app)
+	private void worp_pos_para_set(gameSystem.GameLib app, int num)
 	{
 		app.makParCnt = 3;
-		app.makParDat[0] = app.gchr_make_x[app.plyIdx];
-		app.makParDat[1] = app.gchr_make_y[app.plyIdx];
-		app.makParDat[2] = app.gchr_make_muki[app.plyIdx];
+		app.makParDat[0] = app.gchr_make_x[num];
+		app.makParDat[1] = app.gchr_make_y[num];
+		app.makParDat[2] = app.gchr_make_muki[num];
 	}
 
 	private bool chk_scr_area(gameSystem.GameLib app, int num, int x, int y, int ofs)

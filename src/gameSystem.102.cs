@@ -106,9 +106,9 @@ public partial class gameSystem
           else if (member >= 6)
             faceOfs = -4;
           if (this.btl_chr_hp_get(app, chr) <= 0)
-            this.menu_bup_draw_sub(app, baseX + 6 + faceOfs, baseY + 5, member, 2, 2, 1, false, -2, 0, 0);
+            this.menu_bup_draw_sub(app, baseX + 6 + faceOfs, baseY + 5, member, 2, 2, 1, 0, -2, 0, 0);
           else
-            this.menu_bup_draw_sub(app, baseX + 6 + faceOfs, baseY + 5, member, 2, 3, 0, false, -2, 0, 0);
+            this.menu_bup_draw_sub(app, baseX + 6 + faceOfs, baseY + 5, member, 2, 3, 0, 0, -2, 0, 0);
         }
         else
         {
@@ -117,9 +117,9 @@ public partial class gameSystem
           // moved by KEY_DIR_10 and KEY_DIR_24.
           int ptn = 709 + (member - 6) * 9;
           if (this.btl_chr_hp_get(app, chr) <= 0)
-            this.draw_ptn_sub2(app, ptn, (float) (baseX + 110 + faceOfs - this.get_ptn_width(app, ptn) / 2 - KEY_DIR_10), (float) (baseY + 114 - this.get_ptn_height(app, ptn) / 2 - KEY_DIR_24), KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, (float) 0, (float) 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, (object) 0);
+            this.draw_ptn_sub2(app, ptn, (baseX + 110 + faceOfs - this.get_ptn_width(app, ptn) / 2 - KEY_DIR_10), (baseY + 114 - this.get_ptn_height(app, ptn) / 2 - KEY_DIR_24), KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, 0, 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, 0);
           else
-            this.draw_ptn_sub2(app, ptn, (float) (baseX + 110 + faceOfs - this.get_ptn_width(app, ptn) / 2 - KEY_DIR_10), (float) (baseY + 114 - this.get_ptn_height(app, ptn) / 2 - KEY_DIR_24), KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
+            this.draw_ptn_sub2(app, ptn, (baseX + 110 + faceOfs - this.get_ptn_width(app, ptn) / 2 - KEY_DIR_10), (baseY + 114 - this.get_ptn_height(app, ptn) / 2 - KEY_DIR_24), KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, 0, 100, 100, 0, 0, 0, 0, 0, 0);
         }
         this.__setColor(app, 16777215);
         // 9737364 is 0x949494, the grey used on this screen for anyone at 0 HP or below.
@@ -328,7 +328,7 @@ public partial class gameSystem
         {
           str = !japan ? e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1] + " learned!" : string.Format("{0}を習得！", (object) skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1]);
           this.window_draw(app, baseX + msgOfsX, baseY + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
-          this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1), (float) (baseX + KEY_DIR_20 + msgOfsX), (float) (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
+          this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1), (baseX + KEY_DIR_20 + msgOfsX), (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
           this.__setColor(app, 16776960);
           if (japan)
           {
@@ -349,7 +349,7 @@ public partial class gameSystem
         {
           str = !japan ? e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1] + " learned!" : string.Format("{0}を習得！", (object) skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1]);
           this.window_draw(app, baseX + msgOfsX, baseY + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
-          this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1), (float) (baseX + KEY_DIR_20 + msgOfsX), (float) (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
+          this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr] - 1] - 1), (baseX + KEY_DIR_20 + msgOfsX), (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
           this.__setColor(app, 16776960);
           if (japan)
           {
@@ -442,7 +442,7 @@ public partial class gameSystem
         {
           string str = !japan ? e_skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1] + " learned!" : string.Format("{0}を習得！", (object) skill_name_tbl[(int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1]);
           this.window_draw(app, baseX + slideX, baseY + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
-          this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1), (float) (baseX + KEY_DIR_20 + slideX), (float) (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, (float) 0, (float) 100, 100, 0, 0, 0, 0, 0, (object) 0);
+          this.draw_ptn_sub2(app, this.get_skill_icon((int) app.btl_get_skill[chr][(int) app.get_skill_tbl_idx[chr]] - 1), (baseX + KEY_DIR_20 + slideX), (baseY + 116 + 6), KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
           this.__setColor(app, 16776960);
           if (japan)
           {
@@ -510,8 +510,8 @@ public partial class gameSystem
             {
               int pet = (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] + 3] - 6;
               this.otomon_hp_mp_reset(app, pet);
-              this.sint_set2(app, app.scr_hensu, 400 + pet, 1121 + pet, (long) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr]]));
-              this.sint_set2(app, app.scr_hensu, 408 + pet, 1129 + pet, (long) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr]]));
+              this.sint_set2(app, app.scr_hensu, 400 + pet, 1121 + pet, this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr]]));
+              this.sint_set2(app, app.scr_hensu, 408 + pet, 1129 + pet, this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr]]));
               app.scr_hensu[424 + pet] = (short) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 2, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr]]);
               app.scr_hensu[416 + pet] = (short) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 2, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr]]);
             }
@@ -525,8 +525,8 @@ public partial class gameSystem
             int pet = member - 6;
             app.scr_hensu[3629 + (int) app.scr_hensu[248 + pet]]++;
             this.otomon_hp_mp_reset(app, pet);
-            this.sint_set2(app, app.scr_hensu, 394 + member, 1115 + member, (long) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] - 3]));
-            this.sint_set2(app, app.scr_hensu, 402 + member, 1123 + member, (long) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] - 3]));
+            this.sint_set2(app, app.scr_hensu, 394 + member, 1115 + member, this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] - 3]));
+            this.sint_set2(app, app.scr_hensu, 402 + member, 1123 + member, this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 1, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] - 3]));
             app.scr_hensu[418 + member] = (short) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 2, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] - 3]);
             app.scr_hensu[410 + member] = (short) this.otomon_para_get(app, (int) app.scr_hensu[248 + pet], 2, (int) app.scr_hensu[1050 + (int) app.btl_chr_area[chr] - 3]);
           }

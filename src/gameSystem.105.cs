@@ -107,7 +107,7 @@ public partial class gameSystem
 					// Otherwise each live slot is freed.
 					if (this.req_efe_idx2 > 0)
 					{
-						Glb.Wk.game_system.gameLibWork.battle_efe_idx = -1;
+						gameLibWork.battle_efe_idx = -1;
 					}
 					else
 					{
@@ -128,8 +128,8 @@ public partial class gameSystem
 		int num4 = pos[1] - cy;
 		// Each product is divided by _KEY_DIR_2 separately, so truncation happens per term. pos is
 		// rotated in place about (cx, cy).
-		pos[0] = num3 * num2 / this._KEY_DIR_2 - num4 * num / this._KEY_DIR_2 + cx;
-		pos[1] = num3 * num / this._KEY_DIR_2 + num4 * num2 / this._KEY_DIR_2 + cy;
+		pos[0] = num3 * num2 / _KEY_DIR_2 - num4 * num / _KEY_DIR_2 + cx;
+		pos[1] = num3 * num / _KEY_DIR_2 + num4 * num2 / _KEY_DIR_2 + cy;
 	}
 
 	private int effect_request2(int efe_no, int x, int y, int z, int mode, int wait, float size, UnityEngine.Vector3 tag, UnityEngine.Vector3 tag2)
@@ -564,19 +564,19 @@ public partial class gameSystem
 			this.now_tag_pos = new UnityEngine.Vector3((float)gameLibWork.efe_pos[0] / 100f, (float)gameLibWork.efe_pos[1] / 100f, (float)gameLibWork.efe_pos[2] / 100f);
 			if (mode - 1 < gameLibWork.btl_ply_max)
 			{
-				this.now_tag_obj = this.GSYS.cobj_data_obj[(int)gameLibWork.scr_hensu[1050 + (int)gameLibWork.btl_chr_area[mode - 1]]];
+				this.now_tag_obj = GSYS.cobj_data_obj[(int)gameLibWork.scr_hensu[1050 + (int)gameLibWork.btl_chr_area[mode - 1]]];
 			}
 			else
 			{
 				// For monster-side targets the object index is 8 plus the offset past btl_ply_max,
 				// and vector becomes the given x, y, z instead of tag2.
-				this.now_tag_obj = this.GSYS.cobj_data_obj[8 + (mode - 1) - gameLibWork.btl_ply_max];
+				this.now_tag_obj = GSYS.cobj_data_obj[8 + (mode - 1) - gameLibWork.btl_ply_max];
 				vector.Set(x, y, z);
 			}
 		}
 		ParticleScript2 particleScript = (ParticleScript2)UnityEngine.GameObject.Find("Particle2").GetComponent("ParticleScript2");
 		// Numbers are zero-padded to three digits: 5 gives "efe/ef005", 1234 gives "efe/ef1234".
-		particleScript.make_particle2("efe/ef" + string.Format("{0:D3}", no), x, y, z, 1f * size, 1f * size, 1f * size, rot_y, x_vec, tag, tag2, vector, (float)gameLibWork.sys_save[this.KEY_DIR_12] / 100f, par_name, mode, mo_flg);
+		particleScript.make_particle2("efe/ef" + string.Format("{0:D3}", no), x, y, z, 1f * size, 1f * size, 1f * size, rot_y, x_vec, tag, tag2, vector, (float)gameLibWork.sys_save[KEY_DIR_12] / 100f, par_name, mode, mo_flg);
 	}
 
 	private void _setColor(int col)
@@ -879,7 +879,7 @@ public partial class gameSystem
 		if (mode == 0)
 		{
 			app.soft_label[0] = msg;
-			for (int num = 0; num < this.KEY_DIR_28; num++)
+			for (int num = 0; num < KEY_DIR_28; num++)
 			{
 				// When no table entry matches, c_menu_return is left unchanged.
 				if (msg == this.sftKeyTbl[num])
@@ -891,7 +891,7 @@ public partial class gameSystem
 			return;
 		}
 		app.soft_label[1] = msg;
-		for (int num2 = 0; num2 < this.KEY_DIR_28; num2++)
+		for (int num2 = 0; num2 < KEY_DIR_28; num2++)
 		{
 			if (msg == this.sftKeyTbl[num2])
 			{
@@ -912,7 +912,7 @@ public partial class gameSystem
 	private void setCheckBaion(int no)
 	{
 		// Only numbers in [KEY_DIR_1, KEY_DIR_28) are recorded; others are never suppressed.
-		if (no >= KEY_DIR_1 && no < this.KEY_DIR_28)
+		if (no >= KEY_DIR_1 && no < KEY_DIR_28)
 		{
 			int num = no - KEY_DIR_1;
 			this.checkBaionTbl[num] = true;
@@ -922,7 +922,7 @@ public partial class gameSystem
 	private bool isCheckBaion(int no)
 	{
 		bool result = false;
-		if (no >= KEY_DIR_1 && no < this.KEY_DIR_28)
+		if (no >= KEY_DIR_1 && no < KEY_DIR_28)
 		{
 			int num = no - KEY_DIR_1;
 			result = this.checkBaionTbl[num];
@@ -936,7 +936,7 @@ public partial class gameSystem
 		int num = 2;
 		if (ch != Slb.AudioTable.CH_BGM)
 		{
-			num = this.KEY_DIR_12;
+			num = KEY_DIR_12;
 			if (no == KEY_DIR_9)
 			{
 				this.resetAmplitude();
@@ -1023,7 +1023,7 @@ public partial class gameSystem
 
 	private void jingle_play_chk()
 	{
-		if (gameLibWork.sys_save[this.KEY_DIR_12] != 0 && gameLibWork.sys_save[KEY_DIR_6] == 0)
+		if (gameLibWork.sys_save[KEY_DIR_12] != 0 && gameLibWork.sys_save[KEY_DIR_6] == 0)
 		{
 			Slb.SndDrv.jingle_play_chk();
 		}

@@ -18,7 +18,7 @@ public partial class gameSystem {
 		if (tag != 0) {
 			int idx = sys_button_key_idx_get(KEY_DIR_SC_DN, tag);
 			if (idx != -1) {
-				int dim_data = sys_button_key[idx, 11];
+				int dim_data = (int)sys_button_key[idx, 11];
 				if (dim_data != 0) joy = (1 << dim_data);
 			}
 		}
@@ -59,7 +59,7 @@ public partial class gameSystem {
 		// A -1 cell in check_key_dim_tbl has no choice, so -1 is returned.
 		int num = -1;
 		if (flg != -1) {
-			num = sys_button_key[flg, KEY_DIR_SC_UP];
+			num = (int)sys_button_key[flg, KEY_DIR_SC_UP];
 		}
 
 		return num;

@@ -617,7 +617,7 @@ public partial class gameSystem
 		/// fraction is 0.25, sin(90°) is 1 and the alpha is 100.
 		/// </summary>
 		public static int GetBlinkAlpha( int aFrameCnt, int aOffset = 0 ) {
-			gameSystem.GameLib gameLib = Glb.Wk.game_system.gameLibWork;
+			gameSystem.GameLib gameLib = gameLibWork;
 			float radian = (float)( ( gameLib.sysTim + aOffset ) % aFrameCnt ) / (float)aFrameCnt;
 			int alpha = 60 + (int)( Math.Sin( radian * 360.0f * Math.PI / 180.0 ) * 40 );
 			return alpha;

@@ -638,7 +638,7 @@ bool bak_not_clr;
 							}else{
 								app.sftKeyChg = 3;
 							}
-							l = _KEY_DIR_SOFT1;
+							l = (int)_KEY_DIR_SOFT1;
 							j = (int)( app.joyTrg & l );
 
 							if ((j != 0)||(this.IsButtonDownSoftKey(this.isEnableBackButton() ,3))){

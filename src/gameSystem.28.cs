@@ -449,10 +449,10 @@ public partial class gameSystem
 		return bOK;
 	}
 
-	private static long[] key_idx_flg_tbl = new long[]{ 
-		PAD_FULL_LEFT, PAD_FULL_UP, PAD_FULL_RIGHT, PAD_FULL_DOWN,
-		PAD_FULL_LEFT | KEY_TRG_START, PAD_FULL_UP | KEY_TRG_START, PAD_FULL_RIGHT | KEY_TRG_START,
-		PAD_FULL_DOWN | KEY_TRG_START };
+	/// <summary>
+	/// One flag bit per button slot, ORed into the touch key buffers (slot i gives bit i).
+	/// </summary>
+	private static long[] key_idx_flg_tbl = key_idx_flg_tbl_make();
 
 	/// <summary>
 	/// The static initializer reads LogWin.japan once, so later changes to it are not seen here.

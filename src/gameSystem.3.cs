@@ -1270,8 +1270,8 @@ int land_hit_chk4_sub(GameLib app, int idx, int x, int y)
 	{
 		// The tile lookup goes through the global Glb.Wk.game_system and its gameLibWork, not
 		// through the app argument.
-		data = Glb.Wk.game_system.map_data_get(Glb.Wk.game_system.gameLibWork, mapx, mapy);
-		data = Glb.Wk.game_system.map_hit_grp_chk(Glb.Wk.game_system.gameLibWork, data);
+		data = Glb.Wk.game_system.map_data_get(gameLibWork, mapx, mapy);
+		data = Glb.Wk.game_system.map_hit_grp_chk(gameLibWork, data);
 		// A group of -1 blocks the whole cell. Any other group picks a 2x2 pattern in which '#'
 		// marks a blocked quarter.
 		if (data == -1)

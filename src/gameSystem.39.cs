@@ -320,7 +320,7 @@ public partial class gameSystem{
 		short chgWlkstart;
 
 		//クモの糸は有効にする 
-		this.GSYS.route_ctrl_init(1);
+		GSYS.route_ctrl_init(1);
 
 		this.game_q_save_wait = 3;
 
@@ -336,7 +336,7 @@ public partial class gameSystem{
 		this.shared_data.sys_flag_3gs = 0;
 		this.shared_data.sys_spc_col_flg = 2;
 
-		this.mini_map_wait = 0;
+		app.mini_map_wait = 0;
 		this.kumo_stop = 0;
 
 		idx = map_file_tbl_idx_get(app, map_no, pla_no);

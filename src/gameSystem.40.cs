@@ -629,7 +629,7 @@ public partial class gameSystem {
 	}
 
 	private void gctrl_char_view_change(gameSystem.GameLib app, int num) {
-		gctrl_map_stop_set(app, (int)app.gchr_x[num], (int)app.gchr_y[num]);
+		gctrl_map_stop_set(app, app.gchr_x[num], app.gchr_y[num]);
 		if (app.scr_hensu[290] == 0) {
 			gctrl_scroll_base_pos_get(app, (int)app.gchr_x[num], (int)app.gchr_y[num]);
 			app.v2_scr_x[0] = app.scr_now_x;
@@ -792,9 +792,9 @@ public partial class gameSystem {
 		app.yuka_dam_ptn = -1;
 		// This is a one-shot request and is cleared once it is copied.
 		if ((int)app.scr_hensu[1082] > 0) {
-			app.yuka_dam_posx = (int)app.scr_hensu[1083];
-			app.yuka_dam_posy = (int)app.scr_hensu[1084];
-			app.yuka_dam_ptn = (int)app.scr_hensu[1082];
+			app.yuka_dam_posx = app.scr_hensu[1083];
+			app.yuka_dam_posy = app.scr_hensu[1084];
+			app.yuka_dam_ptn = app.scr_hensu[1082];
 			app.scr_hensu[1082] = (short)0;
 		}
 		if ((int)app.gchr_talk_id != -1) {

@@ -184,7 +184,7 @@ public partial class gameSystem
 		app.plyIdx = (sbyte)app.scr_hensu[4001];
 		// Pixels per frame to cross a 60-unit cell. For example, cel_move_cnt 10 gives 6.
 		// cel_move_cnt must not be 0.
-		int cellStep = 60 / this.cel_move_cnt;
+		int cellStep = 60 / cel_move_cnt;
 		int inTown = (int)app.town_in_flg;
 		if (this.chk_ply_spc(app, (int)app.plyIdx, 0) != 0 || this.chk_ply_spc(app, (int)app.plyIdx, 4) != 0)
 		{
@@ -210,11 +210,11 @@ public partial class gameSystem
 		// it until the player steps off.
 		if (app.ply_atr_now_eve_set_flg)
 		{
-			int foundIdx = this.gctrl_chr_idx_search(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], 4);
+			int foundIdx = this.gctrl_chr_idx_search(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], 4);
 			if (foundIdx == app.worp_chr_idx)
 			{
 				app.now_hit_worp_idx = (short)app.worp_hit_idx;
-				foundIdx = this.gctrl_chr_idx_search_sub(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], 4, 1);
+				foundIdx = this.gctrl_chr_idx_search_sub(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], 4, 1);
 			}
 			if (foundIdx >= 0)
 			{
@@ -234,7 +234,7 @@ public partial class gameSystem
 			{
 				int diffX = app.air_ship_obj_x - (int)app.gchr_x[(int)app.plyIdx];
 				int dist = diffX;
-				int step = 60 / this.cel_move_cnt;
+				int step = 60 / cel_move_cnt;
 				if (dist < 0)
 				{
 					dist *= -1;
@@ -246,7 +246,7 @@ public partial class gameSystem
 					app.gchr_muki[(int)app.plyIdx] = 0;
 				}
 				int newX;
-				if (dist <= 60 / this.cel_move_cnt)
+				if (dist <= 60 / cel_move_cnt)
 				{
 					newX = app.air_ship_obj_x;
 					app.air_ship_obj_x = 0;
@@ -264,7 +264,7 @@ public partial class gameSystem
 			{
 				int diffY = app.air_ship_obj_y - (int)app.gchr_y[(int)app.plyIdx];
 				int dist = diffY;
-				int step = 60 / this.cel_move_cnt;
+				int step = 60 / cel_move_cnt;
 				if (dist < 0)
 				{
 					dist *= -1;
@@ -276,7 +276,7 @@ public partial class gameSystem
 					app.gchr_muki[(int)app.plyIdx] = 3;
 				}
 				int newY;
-				if (dist <= 60 / this.cel_move_cnt)
+				if (dist <= 60 / cel_move_cnt)
 				{
 					newY = app.air_ship_obj_y;
 					app.air_ship_obj_y = 0;
@@ -307,9 +307,9 @@ public partial class gameSystem
 							app.scr_hensu[3] = KEY_DIR_26;
 							app.scr_hensu[0] = 1;
 							app.gchr_x[3] = app.gchr_x[(int)app.plyIdx];
-							app.scr_hensu[245] = (int)app.gchr_x[3];
+							app.scr_hensu[245] = app.gchr_x[3];
 							app.gchr_y[3] = app.gchr_y[(int)app.plyIdx];
-							app.scr_hensu[246] = (int)app.gchr_y[3];
+							app.scr_hensu[246] = app.gchr_y[3];
 							this.world_ride_pos_set(app, 2, 0, app.scr_hensu[245]);
 							this.world_ride_pos_set(app, 2, 1, app.scr_hensu[246]);
 						}
@@ -318,9 +318,9 @@ public partial class gameSystem
 							app.scr_hensu[3] = KEY_DIR_15;
 							app.scr_hensu[0] = 1;
 							app.gchr_x[2] = app.gchr_x[(int)app.plyIdx];
-							app.scr_hensu[243] = (int)app.gchr_x[2];
+							app.scr_hensu[243] = app.gchr_x[2];
 							app.gchr_y[2] = app.gchr_y[(int)app.plyIdx];
-							app.scr_hensu[244] = (int)app.gchr_y[2];
+							app.scr_hensu[244] = app.gchr_y[2];
 							this.world_ride_pos_set(app, 1, 0, app.scr_hensu[243]);
 							this.world_ride_pos_set(app, 1, 1, app.scr_hensu[244]);
 							this.map_bgm_req_set(app);
@@ -400,7 +400,7 @@ public partial class gameSystem
 		// -202 clears only 1, 8, 64 and 128, the four direction bits tested below. So any other
 		// key cancels the route, if route_ctrl_init(3) allows it. The trigger is kept and replayed
 		// once thinking succeeds.
-		if (((app.joy | app.joyTrg) & -202L) != 0L && this.GSYS.route_ctrl_init(3) != 0)
+		if (((app.joy | app.joyTrg) & -202L) != 0L && GSYS.route_ctrl_init(3) != 0)
 		{
 			app.next_key_trg = app.joyTrg;
 			this.ply_next_pos_init(app);
@@ -418,8 +418,8 @@ public partial class gameSystem
 			app.next_key_trg = -1L;
 			if (app.scr_hensu[299] <= 0)
 			{
-				app.scr_hensu[251] = (int)app.gchr_x[(int)app.plyIdx];
-				app.scr_hensu[252] = (int)app.gchr_y[(int)app.plyIdx];
+				app.scr_hensu[251] = app.gchr_x[(int)app.plyIdx];
+				app.scr_hensu[252] = app.gchr_y[(int)app.plyIdx];
 			}
 			if (app.ply_efe_cnt < 0)
 			{
@@ -473,8 +473,8 @@ public partial class gameSystem
 			{
 				// Snap onto the step grid by dropping the remainder. For example, with step 10, x
 				// 127 becomes 120.
-				int offsetX = (int)app.gchr_x[(int)app.plyIdx] % (60 / this.cel_move_cnt);
-				int offsetY = (int)app.gchr_y[(int)app.plyIdx] % (60 / this.cel_move_cnt);
+				int offsetX = (int)app.gchr_x[(int)app.plyIdx] % (60 / cel_move_cnt);
+				int offsetY = (int)app.gchr_y[(int)app.plyIdx] % (60 / cel_move_cnt);
 				if (offsetX != 0)
 				{
 					app.gchr_x[(int)app.plyIdx] = (app.gchr_object_x[(int)app.plyIdx] = (short)(app.gchr_object_x[(int)app.plyIdx] - (short)offsetX));
@@ -515,7 +515,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					talkIdx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], 0);
+					talkIdx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 0);
 					// Characters of type 11 answer only in vehicle modes 2 and 5, and other types
 					// only outside them. Move type KEY_DIR_3 never answers touch.
 					if (talkIdx > 0)
@@ -594,7 +594,7 @@ public partial class gameSystem
 						app.scr_hensu[11] = app.plyIdx;
 						if ((int)app.gchr_move_type[talkIdx] == KEY_DIR_2)
 						{
-							app.scr_hensu[10] = (int)((short)talkIdx);
+							app.scr_hensu[10] = (short)talkIdx;
 							app.scr_hensu[3] = 58;
 							app.scr_hensu[0] = 1;
 						}
@@ -625,7 +625,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_muki[(int)app.plyIdx], 3);
+					this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 3);
 					app.gchr_flg[(int)app.plyIdx] &= -32769;
 					if ((int)app.ply_act_flg == -1)
 					{
@@ -653,8 +653,8 @@ public partial class gameSystem
 			}
 			else if (actPending != 0)
 			{
-				app.chr_eve_pos_x = (int)app.gchr_x[(int)app.plyIdx];
-				app.chr_eve_pos_y = (int)app.gchr_y[(int)app.plyIdx];
+				app.chr_eve_pos_x = app.gchr_x[(int)app.plyIdx];
+				app.chr_eve_pos_y = app.gchr_y[(int)app.plyIdx];
 				this.ply_act_init(app, (int)app.plyIdx, 11);
 			}
 			else if (talkIdx == -1 && app.map_effect_mode == 0)
@@ -666,7 +666,7 @@ public partial class gameSystem
 				}
 				if (gameSystem.gchr_rinsetu_idx == -1)
 				{
-					talkIdx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], 1);
+					talkIdx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 1);
 				}
 				else
 				{
@@ -674,11 +674,11 @@ public partial class gameSystem
 				}
 				if (app.ply_srp_cnt == 0 && talkIdx == -1)
 				{
-					talkIdx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_muki[(int)app.plyIdx], 1);
+					talkIdx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 1);
 				}
 				if (talkIdx == -1)
 				{
-					this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
+					this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
 				}
 				else
 				{
@@ -943,9 +943,9 @@ public partial class gameSystem
 									this.draw_2d_req_init(app);
 									this.syuukaku_time_err_chk(app);
 									this.sel_ctrl_sub_init(app, 2, (int)app.selMnu, 10, 5, 1);
-									app.scr_hensu[294] = (int)app.gchr_object_x[(int)app.plyIdx];
-									app.scr_hensu[295] = (int)app.gchr_object_y[(int)app.plyIdx];
-									app.scr_hensu[1110] = (int)app.gchr_muki[(int)app.plyIdx];
+									app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
+									app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
+									app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
 									app.cur_col = 0;
 									app.show_stat_sel = 0;
 									app.show_chr = 0;
@@ -989,9 +989,9 @@ public partial class gameSystem
 									app.mnuFlg = KEY_DIR_SHARP;
 									app.sftKeyChg2 = 0;
 									app.scr_hensu[7] = 1;
-									app.scr_hensu[294] = (int)app.gchr_object_x[(int)app.plyIdx];
-									app.scr_hensu[295] = (int)app.gchr_object_y[(int)app.plyIdx];
-									app.scr_hensu[1110] = (int)app.gchr_muki[(int)app.plyIdx];
+									app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
+									app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
+									app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
 									app.selMnu = 10;
 									app.selSys = 0;
 									app.player_max = (sbyte)this.player_num_get(app);
@@ -1227,7 +1227,7 @@ public partial class gameSystem
 											{
 												if ((int)app.scr_flg[KEY_DIR_23] == 0)
 												{
-													talkIdx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON);
+													talkIdx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON);
 													// Hits 2 and 3 are the boardable vehicles, taken
 													// only when world_flg_ride_map_get allows.
 													if (talkIdx == 2 && this.world_flg_ride_map_get(app, 2) != 0)
@@ -1254,9 +1254,9 @@ public partial class gameSystem
 														app.scr_hensu[3] = KEY_DIR_13;
 														app.scr_hensu[0] = 1;
 														app.gchr_x[1] = app.gchr_x[(int)app.plyIdx];
-														app.scr_hensu[253] = (int)app.gchr_x[1];
+														app.scr_hensu[253] = app.gchr_x[1];
 														app.gchr_y[1] = app.gchr_y[(int)app.plyIdx];
-														app.scr_hensu[254] = (int)app.gchr_y[1];
+														app.scr_hensu[254] = app.gchr_y[1];
 														this.world_ride_pos_set(app, 0, 0, app.scr_hensu[253]);
 														this.world_ride_pos_set(app, 0, 1, app.scr_hensu[254]);
 														app.jidou_muki = -1;
@@ -1605,7 +1605,7 @@ public partial class gameSystem
 								slipDecrement = 1;
 								if ((int)sliding != 0)
 								{
-									moveSpeed = 60 / this.cel_move_cnt;
+									moveSpeed = 60 / cel_move_cnt;
 									moveDir = (int)app.gchr_move_muki[(int)app.plyIdx];
 									moveSpeed *= 2;
 									if ((int)app.gchr_move_muki[(int)app.plyIdx] <= 3)
@@ -1620,7 +1620,7 @@ public partial class gameSystem
 								else
 								{
 									moveDir = (int)app.gchr_muki[(int)app.plyIdx];
-									moveSpeed = 60 / this.cel_move_cnt;
+									moveSpeed = 60 / cel_move_cnt;
 								}
 								cellStep = this.mov_srp_chk(app, (int)app.plyIdx, moveSpeed, ((int)sliding != 0) ? 0 : 1);
 								moveSpeed = cellStep;
@@ -1628,7 +1628,7 @@ public partial class gameSystem
 							app.gchr_stp_cnt[(int)app.plyIdx] = 0;
 							app.ply_jmp_cnt = 0;
 						}
-						app.scr_hensu[242] = (int)app.gchr_muki[(int)app.plyIdx];
+						app.scr_hensu[242] = app.gchr_muki[(int)app.plyIdx];
 						if (moveDir >= 0)
 						{
 							if (this.cobweb_ctrl_cnt > 0 && this.cobweb_speed_down_chk(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]) != -1)
@@ -1709,20 +1709,20 @@ public partial class gameSystem
 										switch (app.move_add_muki)
 										{
 										case 3:
-											stepSpd = (int)(app.gchr_spd[(int)app.plyIdx] = (short)(60 / this.cel_move_cnt * 2));
+											stepSpd = (int)(app.gchr_spd[(int)app.plyIdx] = (short)(60 / cel_move_cnt * 2));
 											break;
 										case 6:
 										case 7:
-											stepSpd = (int)(app.gchr_spd[(int)app.plyIdx] = (short)(60 / this.cel_move_cnt * 3));
+											stepSpd = (int)(app.gchr_spd[(int)app.plyIdx] = (short)(60 / cel_move_cnt * 3));
 											break;
 										default:
-											stepSpd = (int)(app.gchr_spd[(int)app.plyIdx] = (short)(60 / this.cel_move_cnt * 2));
+											stepSpd = (int)(app.gchr_spd[(int)app.plyIdx] = (short)(60 / cel_move_cnt * 2));
 											break;
 										}
 										// hitAttr below zero means nothing blocks the step. The
 										// drawn position is restored, and the mini map is asked to
 										// wait.
-										int hitAttr = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_object_x[(int)app.plyIdx], (int)app.gchr_object_y[(int)app.plyIdx], (int)((sbyte)moveDir), 99);
+										int hitAttr = this.talk_chk(app, (int)app.plyIdx, app.gchr_object_x[(int)app.plyIdx], app.gchr_object_y[(int)app.plyIdx], (sbyte)moveDir, 99);
 										app.gchr_spd[(int)app.plyIdx] = (short)savedSpd;
 										if (hitAttr >= 0)
 										{
@@ -1808,7 +1808,7 @@ public partial class gameSystem
 													// then restarts.
 													int savedMasu = (int)app.move_masu_flg;
 													app.move_masu_flg = 1;
-													moveRet = this.gctrl_gchr_move(app, (int)app.plyIdx, (sbyte)moveDir, (short)(stepSpd * 2), 0, 60 / this.cel_move_cnt, 1);
+													moveRet = this.gctrl_gchr_move(app, (int)app.plyIdx, (sbyte)moveDir, (short)(stepSpd * 2), 0, 60 / cel_move_cnt, 1);
 													app.move_masu_flg = (sbyte)savedMasu;
 													app.ply_hit_mv_cnt = 0;
 												}
@@ -1821,7 +1821,7 @@ public partial class gameSystem
 												// already on or spike_chk holds.
 												if (app.spc_key_on == 0 && !this.spike_chk(app))
 												{
-													this.spc_key_set(app, app.joy & gameSystem.DEF_KEY_MOVE, KEY_ALL_WORK_IDX / (60 / this.cel_move_cnt), 1);
+													this.spc_key_set(app, app.joy & gameSystem.DEF_KEY_MOVE, KEY_ALL_WORK_IDX / (60 / cel_move_cnt), 1);
 												}
 												app.ply_hit_mv_cnt = 0;
 												app.gchr_x[(int)app.plyIdx] = (short)prevX;
@@ -1918,7 +1918,7 @@ public partial class gameSystem
 			}
 			if (app.scr_flg[KEY_DIR_23] != 0)
 			{
-				this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
+				this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
 			}
 		}
 		// Slide frames are used up only on frames that actually slid or pushed.

@@ -290,7 +290,7 @@ public partial class gameSystem
             int width = get_str_width(text) + KEY_DIR_18;
             int height = KEY_DIR_26;
             int x = (screen_width - width) / 2;
-            int y = cock_draw_alpha - 100;
+            int y = app.cock_draw_alpha - 100;
 
             // Stores the banner's bottom edge for use elsewhere.
             map_name_pos_y = y + height;
@@ -387,7 +387,7 @@ public partial class gameSystem
     private int file_cash_set(string fname)
     {
         int ret;
-        sbyte[] sbyte_buff = Glb.Wk.game_system.gameLibWork.any_buff;
+        sbyte[] sbyte_buff = gameLibWork.any_buff;
         // Reads up to 524288 bytes into the shared any_buff. The cache keeps a reference to that
         // same array rather than a copy, so any later use of any_buff changes the cached contents.
         ret = file_read(fname, sbyte_buff, 0, 524288);

@@ -118,7 +118,7 @@ if(app.menu_pos_add_x==0)
 	}
 }
 
-string	bgm_wk=app.bk_bgm;
+int	bgm_wk=app.bk_bgm;
 bgm_req(app, bgm_wk);
 
 //ドラック領域と画面を動かすコードは最後に設定することで、フリック編コードから影響をなくす。

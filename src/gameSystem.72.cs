@@ -623,7 +623,7 @@ public partial class gameSystem {
               // Mode 8 rows with a bundle size above 1 get a count suffix. Example: 3 becomes x3,
               // or ｘ3 in Japanese.
               if (app.shop_mode == 8 && this.kakin_item_para[list_idx, 3] > 1)
-                empty = !japan ? "x" + this.get_str_large_num(app, (long) this.kakin_item_para[list_idx, 3], 1) : "ｘ" + this.get_str_large_num(app, (long) this.kakin_item_para[list_idx, 3], 1);
+                empty = !japan ? "x" + this.get_str_large_numL(app, (long) this.kakin_item_para[list_idx, 3], 1) : "ｘ" + this.get_str_large_numL(app, (long) this.kakin_item_para[list_idx, 3], 1);
               // For draw_type 6, draw_str_tbl is indexed by list position, not by item id.
               this.drawString_sub(app, draw_str_tbl[list_idx] + empty, cell_x + 60, cell_y + KEY_DIR_5, 8);
             }

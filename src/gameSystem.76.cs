@@ -147,7 +147,7 @@ public partial class gameSystem
 					{
 						app.btl_chr_color_req[i, 6]++;
 					}
-					g3d_col_set_chr(app, app.btl_chr_area[idx], now_color.r, now_color.g, now_color.b, app.btl_chr_alpha[idx] / 100.0f);
+					g3d_col_set_chr(app, app.btl_chr_area[idx], now_color.r, now_color.g, now_color.b, app.btl_chr_alpha[idx] / 100.0f, 0);
 				}
 				else
 				{
@@ -221,7 +221,7 @@ public partial class gameSystem
 					{
 						app.btl_chr_alpha_req[i, 4]++;
 					}
-					g3d_col_set_chr(app, app.btl_chr_area[idx], app.btl_chr_col[idx, 0], app.btl_chr_col[idx, 1], app.btl_chr_col[idx, 2], alpha);
+					g3d_col_set_chr(app, app.btl_chr_area[idx], app.btl_chr_col[idx, 0], app.btl_chr_col[idx, 1], app.btl_chr_col[idx, 2], alpha, 0);
 				}
 				else
 				{

@@ -225,7 +225,7 @@ public partial class gameSystem
                 // A pushed object that lands where another character is found starts an event. The
                 // script receives the push kind (3, or 5 plus the image offset from 88 for special
                 // kinds 5 and 6) and the pushed character's index.
-                int eventChrIdx = chr_idx_search(app, (int) num, (int) app.gchr_object_x[num], (int) app.gchr_object_y[num], 0);
+                int eventChrIdx = chr_idx_search(app, (int) num, app.gchr_object_x[num], app.gchr_object_y[num], 0);
                 if (eventChrIdx != -1) {
                     app.scr_flg[10] = 2;
                     if (app.gchr_spc[num] == 5 || app.gchr_spc[num] == 6) {
@@ -270,7 +270,7 @@ public partial class gameSystem
                         tmpChrIdx = v2_chr_view_chk(app, num);
                         if (tmpChrIdx != -1) {
                             if (app.v2_scr_min_x[tmpChrIdx] > app.gchr_x[num] || app.v2_scr_max_x[tmpChrIdx] < app.gchr_x[num] || app.v2_scr_min_y[tmpChrIdx] > app.gchr_y[num] || app.v2_scr_max_y[tmpChrIdx] < app.gchr_y[num]) {
-                                app.scr_flg[KEY_DIR_SC_DN] = (short)0;
+                                app.scr_flg[KEY_DIR_SC_DN] = (sbyte)0;
                             }
                             char_view_change(app, num);
                             movedCount = 1;
@@ -640,7 +640,7 @@ public partial class gameSystem
 				if (num == app.plyIdx) {
 					if (app.scr_flg[KEY_DIR_23] != 0 || app.scr_flg[82] != 0) {
 						if (app.scr_flg[KEY_DIR_23] == 1 || app.scr_flg[82] != 0) {
-							int tgtIdx = chr_idx_search(app, app.plyIdx, (int) nextX, (int) nextY, 0);
+							int tgtIdx = chr_idx_search(app, app.plyIdx, (short) nextX, (short) nextY, 0);
 							if (tgtIdx == -1 || app.gchr_char_type[tgtIdx] == 2 || app.gchr_char_type[tgtIdx] == 11 || app.gchr_char_type[tgtIdx] == KEY_DIR_SC_UP) {
 								int hitAtr = hit_chk2(app, nextX, nextY, 0, 0);
 								if (hitAtr >= KEY_DIR_ASTER && hitAtr <= 136) {
@@ -665,7 +665,7 @@ public partial class gameSystem
 
 				// Characters of type 1 also stop against characters of type 2 or KEY_DIR_SC_UP.
 				if (app.gchr_char_type[num] == 1 && (atr & 170) == 0) {
-					int hitIdx = chr_idx_search(app, num, (int) nextX, (int) nextY, 0);
+					int hitIdx = chr_idx_search(app, num, (short) nextX, (short) nextY, 0);
 					if (hitIdx == SYS_KEY_BUTTON_ON || hitIdx != -1 && (app.gchr_char_type[hitIdx] == 2 || app.gchr_char_type[hitIdx] == KEY_DIR_SC_UP)) {
 						atr |= 170;
 					}

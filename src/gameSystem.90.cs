@@ -76,7 +76,7 @@ public partial class gameSystem
 				}
 				if (app.btl_com_dat == 9 && use_idx < (int)app.btl_ply_max)
 				{
-					num6 = this.soubi_kouka_chk_sub(app, use_idx, 165, 1L);
+					num6 = this.soubi_kouka_chk_sub(app, use_idx, 165, 1);
 					if (num6 != 0L && app.main_koudou_data[0, 1] == 2 && app.main_koudou_data[1, 1] == 2L && this.btl_com_dat_get(app, (int)app.main_koudou_data[0, 3]) == 9 && this.btl_com_dat_get(app, (int)app.main_koudou_data[1, 3]) == 9)
 					{
 						num2 += num2 * num6 / 100L;
@@ -112,12 +112,12 @@ public partial class gameSystem
 				{
 					num2 -= num2 * num6 / 100L;
 				}
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 75, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 75, 1);
 				if (num6 != 0L)
 				{
 					num2 -= num2 * num6 / 100L;
 				}
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 113, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 113, 1);
 				if (num6 != 0L)
 				{
 					num2 -= num2 * num6 / 100L;
@@ -127,7 +127,7 @@ public partial class gameSystem
 				{
 					num2 += num2 * num6 / 100L;
 				}
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 66, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 66, 1);
 				if (num6 != 0L)
 				{
 					num2 += num2 * num6 / 100L;
@@ -137,7 +137,7 @@ public partial class gameSystem
 					// Integer division truncates: 100 becomes 33.
 					num2 /= 3L;
 				}
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 146, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 146, 1);
 				if (num6 != 0L)
 				{
 					num2 -= num2 * num6 / 100L;
@@ -225,7 +225,7 @@ public partial class gameSystem
 						// Covers skill indexes 45 to 68 inclusive.
 						if (app.skillIdxSta >= 45 && app.skillIdxSta < 69)
 						{
-							num6 = this.soubi_kouka_chk_sub(app, use_idx, 160, 1L);
+							num6 = this.soubi_kouka_chk_sub(app, use_idx, 160, 1);
 							// The +50 is added even when the item value is zero, so this branch
 							// raises damage without any item.
 							if (this.btl_tag_energy_chk(app, use_idx, 0) == 18)
@@ -236,7 +236,7 @@ public partial class gameSystem
 						}
 						else
 						{
-							num6 = this.soubi_kouka_chk_sub(app, use_idx, 164, 1L);
+							num6 = this.soubi_kouka_chk_sub(app, use_idx, 164, 1);
 							if (num6 != 0L && app.main_koudou_data[0, 1] == 2 && app.main_koudou_data[1, 1] == 2L && this.skill_data_tbl[(int)app.main_koudou_data[0, 3]][2] == this.skill_data_tbl[(int)app.main_koudou_data[1, 3]][2])
 							{
 								num2 += num2 * num6 / 100L;
@@ -266,12 +266,12 @@ public partial class gameSystem
 				{
 					num2 -= num2 * num6 / 100L;
 				}
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 145, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 145, 1);
 				if (num6 != 0L)
 				{
 					num2 -= num2 * num6 / 100L;
 				}
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 192, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 192, 1);
 				if (num6 != 0L)
 				{
 					num2 -= num2 * num6 / 100L;
@@ -469,7 +469,7 @@ public partial class gameSystem
 			{
 				if (app.btl_mst_zoku[use_idx - app.btl_ply_max] == 3)
 				{
-					num6 = this.soubi_kouka_chk_sub(app, target_idx, 190, 1L);
+					num6 = this.soubi_kouka_chk_sub(app, target_idx, 190, 1);
 					if (num6 != 0L)
 					{
 						num2 -= num2 * num6 / 100L;
@@ -477,7 +477,7 @@ public partial class gameSystem
 				}
 				else if (app.btl_mst_zoku[use_idx - app.btl_ply_max] == 0)
 				{
-					num6 = this.soubi_kouka_chk_sub(app, target_idx, 191, 1L);
+					num6 = this.soubi_kouka_chk_sub(app, target_idx, 191, 1);
 					if (num6 != 0L)
 					{
 						num2 -= num2 * num6 / 100L;
@@ -529,17 +529,17 @@ public partial class gameSystem
 				}
 				if (app.skillIdxSta >= 113 && app.skillIdxSta < 155)
 				{
-					num6 = this.soubi_kouka_chk_sub(app, use_idx, 138, 1L);
+					num6 = this.soubi_kouka_chk_sub(app, use_idx, 138, 1);
 					if (num6 != 0L)
 					{
 						num2 += num2 * num6 / 100L;
 					}
-					num6 = this.soubi_kouka_chk_sub(app, use_idx, 161, 1L);
+					num6 = this.soubi_kouka_chk_sub(app, use_idx, 161, 1);
 					num2 += num2 * num6 / 100L;
 				}
 				if (app.scr_hensu[1050 + (int)app.btl_chr_area[use_idx] % 3] >= 6 || app.scr_hensu[1050 + (int)app.btl_chr_area[use_idx] % 3 + 3] >= 6)
 				{
-					num6 = this.soubi_kouka_chk_sub(app, use_idx, 156, 1L);
+					num6 = this.soubi_kouka_chk_sub(app, use_idx, 156, 1);
 					if (num6 != 0L)
 					{
 						num2 += num2 * num6 / 100L;
@@ -569,7 +569,7 @@ public partial class gameSystem
 						}
 						if ((app.scr_hensu[1050 + (int)app.btl_chr_area[use_idx] % 3] >= 6 && (long)num10 == (long)this.skill_data_tbl[app.skillIdxSta][2]) || (app.scr_hensu[1050 + (int)app.btl_chr_area[use_idx] % 3 + 3] >= 6 && (long)num11 == (long)this.skill_data_tbl[app.skillIdxSta][2]))
 						{
-							num6 = this.soubi_kouka_chk_sub(app, use_idx, 157, 1L);
+							num6 = this.soubi_kouka_chk_sub(app, use_idx, 157, 1);
 							if (num6 != 0L)
 							{
 								num2 += num2 * num6 / 100L;
@@ -651,7 +651,7 @@ public partial class gameSystem
 			if ((app.btl_chr_stat[target_idx] & 4096) != 0)
 			{
 				num2 += num2 / 2L;
-				num6 = this.soubi_kouka_chk_sub(app, target_idx, 182, 1L);
+				num6 = this.soubi_kouka_chk_sub(app, target_idx, 182, 1);
 				if (num6 != 0L)
 				{
 					num2 -= num2 * num6 / 100L;
@@ -746,11 +746,11 @@ public partial class gameSystem
 			{
 				num2 += num2;
 			}
-			if (this.btl_flg_chk(app, use_idx, 33554432L, 2) != 0L)
+			if (this.btl_flg_chk(app, use_idx, 33554432, 2) != 0L)
 			{
 				num2 /= 2L;
 			}
-			if (this.btl_flg_chk(app, target_idx, 33554432L, 2) != 0L)
+			if (this.btl_flg_chk(app, target_idx, 33554432, 2) != 0L)
 			{
 				num2 *= 2L;
 			}
@@ -782,12 +782,12 @@ public partial class gameSystem
 			{
 				num2 += num2 * num6 / 100L;
 			}
-			num6 = this.soubi_kouka_chk_sub(app, target_idx, 115, 1L);
+			num6 = this.soubi_kouka_chk_sub(app, target_idx, 115, 1);
 			if (num6 != 0L)
 			{
 				num2 -= num2 * num6 / 100L;
 			}
-			num6 = this.soubi_kouka_chk_sub(app, target_idx, 162, 1L);
+			num6 = this.soubi_kouka_chk_sub(app, target_idx, 162, 1);
 			// The item value is a threshold here, not a percent. At 2 or more, damage drops by a
 			// flat 25%.
 			if (num6 >= 2L)

@@ -135,7 +135,7 @@ public partial class gameSystem
 							gameSystem.GSYS.cobj_data_obj[118 + objIdx].transform.localPosition = new Vector3(0f, -0.1f - fuyuuOfs, 0f);
 							app.kp_add_fuyuu_ofs_y[chr] = fuyuuOfs;
 						}
-						if (this.btl_flg_chk(app, (uint)chr, 33554432u, 2) != 0)
+						if (this.btl_flg_chk(app, (int)chr, 33554432, 2) != 0)
 						{
 							// Same undo-then-apply pattern. After the first frame the stored -0.2
 							// is taken back off, so the x shift stays at -0.2 and does not drift.
@@ -182,9 +182,9 @@ public partial class gameSystem
 					// In target selection (phase 7), targeted enemies skip this draw and are drawn
 					// once at the end of this block with the highlight. This keeps them from being
 					// drawn twice.
-					if (app.btl_pha != 7 || this.target_set_chk(app, (uint)chr) != 1)
+					if (app.btl_pha != 7 || this.target_set_chk(app, (int)chr) != 1)
 					{
-						this.emy_draw_ptn_sub(app, (uint)chr, (uint)ptn, app.btl_chr_img_idx[chr], (uint)drawX, (uint)emyDrawY, 0, 0);
+						this.emy_draw_ptn_sub(app, (int)chr, (int)ptn, app.btl_chr_img_idx[chr], (int)drawX, (int)emyDrawY, 0, 0);
 					}
 					// Tap areas are set only while choosing a command in phase 2 or a target in
 					// phase 7.
@@ -237,13 +237,13 @@ public partial class gameSystem
 							}
 						}
 					}
-					if (app.btl_pha == 7 && this.target_set_chk(app, (uint)chr) == 1)
+					if (app.btl_pha == 7 && this.target_set_chk(app, (int)chr) == 1)
 					{
 						// % binds before >>, so the index is (sysTim % KEY_DIR_2) >> 2 and changes
 						// every 4 frames. The add count is reset to 0 right after, so other enemy
 						// draws are not tinted.
 						app.emy_draw_add_cnt = (short)(this.tag_ani[app.sysTim % KEY_DIR_2 >> 2] + 1);
-						this.emy_draw_ptn_sub(app, (uint)chr, (uint)ptn, app.btl_chr_img_idx[chr], (uint)drawX, (uint)emyDrawY, 0, 1);
+						this.emy_draw_ptn_sub(app, (int)chr, (int)ptn, app.btl_chr_img_idx[chr], (int)drawX, (int)emyDrawY, 0, 1);
 						app.emy_draw_add_cnt = 0;
 					}
 				}
@@ -257,14 +257,14 @@ public partial class gameSystem
 						app.btldeathTime = (sbyte)app.double_atk_death_time;
 					}
 					this.emy_draw_rate_get(app, chr);
-					this.emy_draw_ptn_sub(app, (uint)chr, (uint)ptn, app.btl_chr_img_idx[chr], (uint)drawX, (uint)emyDrawY, 0, 0);
+					this.emy_draw_ptn_sub(app, (int)chr, (int)ptn, app.btl_chr_img_idx[chr], (int)drawX, (int)emyDrawY, 0, 0);
 					app.trans_mode = 0;
 					if (app.btldeathTime <= 0)
 					{
 						// &= -33 clears only the bit of value 32 and keeps every other flag bit.
 						app.btl_chr_flg[chr] &= -33;
 						app.btl_chr_flg3[chr] &= -33;
-						if (this.non_jaaku_mon_chk(app, (uint)chr) == 0 && gameSystem.GSYS.cobj_data_obj[8 + chr - app.btl_ply_max] != null)
+						if (this.non_jaaku_mon_chk(app, (int)chr) == 0 && gameSystem.GSYS.cobj_data_obj[8 + chr - app.btl_ply_max] != null)
 						{
 							Transform[] componentsInChildren = gameSystem.GSYS.cobj_data_obj[8 + chr - app.btl_ply_max].GetComponentsInChildren<Transform>();
 							for (int childIdx = 0; childIdx < componentsInChildren.Length; childIdx++)
@@ -286,7 +286,7 @@ public partial class gameSystem
 							{
 								app.btl_chr_flg[chr] &= -33;
 								app.btl_chr_flg3[chr] &= -33;
-								if (this.non_jaaku_mon_chk(app, (uint)chr) == 0 && gameSystem.GSYS.cobj_data_obj[8 + chr - app.btl_ply_max] != null)
+								if (this.non_jaaku_mon_chk(app, (int)chr) == 0 && gameSystem.GSYS.cobj_data_obj[8 + chr - app.btl_ply_max] != null)
 								{
 									Transform[] componentsInChildren2 = gameSystem.GSYS.cobj_data_obj[8 + chr - app.btl_ply_max].GetComponentsInChildren<Transform>();
 									for (int childIdx = 0; childIdx < componentsInChildren2.Length; childIdx++)
@@ -420,7 +420,7 @@ public partial class gameSystem
 							{
 								continue;
 							}
-							if (((int)app.other_flg & 8) != 0 && this.atk_hani_chg_soubi_chk(app, (uint)app.Attack_Target, 1) != 0)
+							if (((int)app.other_flg & 8) != 0 && this.atk_hani_chg_soubi_chk(app, (int)app.Attack_Target, 1) != 0)
 							{
 								// For area-changing equipment, the effect is drawn once from every
 								// enemy that passes zen_tag_chk, each playing the actor in turn.
@@ -429,39 +429,39 @@ public partial class gameSystem
 								int savedQue = (int)app.btl_act_que_tbl[0];
 								for (int scan = app.btl_ply_max; scan < app.btl_chr_max; scan++)
 								{
-									if (this.zen_tag_chk(app, (uint)scan) != 0)
+									if (this.zen_tag_chk(app, (int)scan) != 0)
 									{
 										app.btl_act_que_tbl[0] = (short)scan;
-										this.btl_efe_draw(app, (uint)target);
+										this.btl_efe_draw(app, (int)target);
 										app.Attack_Target = (short)savedTarget;
 									}
 								}
 								app.btl_act_que_tbl[0] = (short)savedQue;
 							}
-							else if (((int)app.other_flg & 8) != 0 && this.atk_hani_chg_soubi_chk(app, (uint)app.Attack_Target, 0) != 0)
+							else if (((int)app.other_flg & 8) != 0 && this.atk_hani_chg_soubi_chk(app, (int)app.Attack_Target, 0) != 0)
 							{
 								int savedQue = (int)app.btl_act_que_tbl[0];
 								for (int scan = app.btl_ply_max; scan < app.btl_chr_max; scan++)
 								{
 									// Same column test. Areas 7 and 11 both give (area-6)%4 == 1.
-									if (((int)app.btl_chr_area[savedQue] - 6) % 4 == ((int)app.btl_chr_area[scan] - 6) % 4 && this.zen_tag_chk(app, (uint)scan) != 0)
+									if (((int)app.btl_chr_area[savedQue] - 6) % 4 == ((int)app.btl_chr_area[scan] - 6) % 4 && this.zen_tag_chk(app, (int)scan) != 0)
 									{
 										app.btl_act_que_tbl[0] = (short)scan;
-										this.btl_efe_draw(app, (uint)target);
+										this.btl_efe_draw(app, (int)target);
 										app.Attack_Target = (short)savedTarget;
 									}
 								}
 								app.btl_act_que_tbl[0] = (short)savedQue;
 							}
-							else if (((int)app.other_flg & 8) != 0 && this.atk_hani_chg_soubi_chk(app, (uint)app.Attack_Target, 2) != 0)
+							else if (((int)app.other_flg & 8) != 0 && this.atk_hani_chg_soubi_chk(app, (int)app.Attack_Target, 2) != 0)
 							{
 								int savedQue = (int)app.btl_act_que_tbl[0];
 								for (int scan = app.btl_ply_max; scan < app.btl_chr_max; scan++)
 								{
-									if ((int)app.btl_chr_pos[scan] == (int)app.btl_chr_pos[savedQue] && this.zen_tag_chk(app, (uint)scan) != 0)
+									if ((int)app.btl_chr_pos[scan] == (int)app.btl_chr_pos[savedQue] && this.zen_tag_chk(app, (int)scan) != 0)
 									{
 										app.btl_act_que_tbl[0] = (short)scan;
-										this.btl_efe_draw(app, (uint)target);
+										this.btl_efe_draw(app, (int)target);
 										app.Attack_Target = (short)savedTarget;
 									}
 								}
@@ -469,7 +469,7 @@ public partial class gameSystem
 							}
 							else
 							{
-								this.btl_efe_draw(app, (uint)target);
+								this.btl_efe_draw(app, (int)target);
 							}
 							if (((int)app.other_flg & 8) == 0 || app.btl_counter_use_idx == (int)app.btl_tag_set_tbl[tagIdx])
 							{
@@ -612,7 +612,7 @@ public partial class gameSystem
 									gameSystem.GSYS.res_unload_req_flg = 1;
 								}
 								app.btl_chr_flg2[delIdx] &= -131073;
-								this.area_data_del(app, (uint)delIdx);
+								this.area_data_del(app, (int)delIdx);
 								app.btl_chr_hp[delIdx] = 0;
 								app.btl_chr_hp_write[delIdx] = 0;
 								app.btl_chr_flg[delIdx] = 0;
@@ -623,7 +623,7 @@ public partial class gameSystem
 								app.btl_chr_alpha[delIdx] = 0;
 								this.g3d_col_set_chr(app, (int)app.btl_chr_area[delIdx], (int)app.btl_chr_col[delIdx, 0], (int)app.btl_chr_col[delIdx, 1], (int)app.btl_chr_col[delIdx, 2], 0f, 0);
 								this.btl_emy_pos_chg_chk(app);
-								this.btl_que_chr_del(app, (uint)delIdx);
+								this.btl_que_chr_del(app, (int)delIdx);
 								app.btl_mst_max -= 1;
 								app.btl_chr_death += 1;
 							}
@@ -663,14 +663,14 @@ public partial class gameSystem
 									app.btl_efe_obj_id_ijou[delIdx] = null;
 									gameSystem.GSYS.res_unload_req_flg = 1;
 								}
-								this.area_data_del(app, (uint)delIdx);
+								this.area_data_del(app, (int)delIdx);
 								app.btl_chr_hp[delIdx] = 0;
 								app.btl_chr_hp_write[delIdx] = 0;
 								app.btl_chr_flg[delIdx] = 0;
 								app.btl_chr_flg2[delIdx] &= 222299136;
 								app.btl_chr_stat[delIdx] = 0;
 								this.btl_emy_pos_chg_chk(app);
-								this.btl_que_chr_del(app, (uint)delIdx);
+								this.btl_que_chr_del(app, (int)delIdx);
 								app.btl_mst_max -= 1;
 								app.btl_chr_death += 1;
 								app.btl_chr_alpha[delIdx] = 0;
@@ -739,8 +739,8 @@ public partial class gameSystem
 								{
 									if (!app.btl_auto_flg_chg_chk_flg && (int)app.sys_save[KEY_DIR_8] >= 1 && !app.btl_auto_flg)
 									{
-										this.efe_pos_set(app, (uint)app.btl_tag_set_tbl[tagIdx], 0);
-										app.battle_efe_idx = (short)this.effect_request(KEY_DIR_9, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], (int)app.btl_tag_set_tbl[tagIdx] + 1, KEY_DIR_16, this.btl_efe_size_get(app, (uint)app.btl_tag_set_tbl[tagIdx]), this.tag_pos_vec_get(app, (uint)app.btl_act_que_tbl[0]), this.tag_pos_vec_get(app, (uint)app.btl_tag_set_tbl[tagIdx]), 0);
+										this.efe_pos_set(app, (int)app.btl_tag_set_tbl[tagIdx], 0);
+										app.battle_efe_idx = (short)this.effect_request(KEY_DIR_9, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], (int)app.btl_tag_set_tbl[tagIdx] + 1, KEY_DIR_16, this.btl_efe_size_get(app, (int)app.btl_tag_set_tbl[tagIdx]), this.tag_pos_vec_get(app, (int)app.btl_act_que_tbl[0]), this.tag_pos_vec_get(app, (int)app.btl_tag_set_tbl[tagIdx]), 0);
 									}
 									// The damage flag is set even when the effect is not shown,
 									// for example in auto battle.
@@ -755,8 +755,8 @@ public partial class gameSystem
 								{
 									if (!app.btl_auto_flg_chg_chk_flg && (int)app.sys_save[KEY_DIR_8] >= 1 && !app.btl_auto_flg)
 									{
-										this.efe_pos_set(app, (uint)app.btl_tag_set_tbl[tagIdx], 0);
-										app.battle_efe_idx = (short)this.effect_request(KEY_DIR_25, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], (int)app.btl_tag_set_tbl[tagIdx] + 1, KEY_DIR_16 + efeDelay, this.btl_efe_size_get(app, (uint)app.btl_tag_set_tbl[tagIdx]), this.tag_pos_vec_get(app, (uint)app.btl_act_que_tbl[0]), this.tag_pos_vec_get(app, (uint)app.btl_tag_set_tbl[tagIdx]), 0);
+										this.efe_pos_set(app, (int)app.btl_tag_set_tbl[tagIdx], 0);
+										app.battle_efe_idx = (short)this.effect_request(KEY_DIR_25, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], (int)app.btl_tag_set_tbl[tagIdx] + 1, KEY_DIR_16 + efeDelay, this.btl_efe_size_get(app, (int)app.btl_tag_set_tbl[tagIdx]), this.tag_pos_vec_get(app, (int)app.btl_act_que_tbl[0]), this.tag_pos_vec_get(app, (int)app.btl_tag_set_tbl[tagIdx]), 0);
 									}
 									app.fa_tuika_dam_flg2[(int)app.btl_tag_set_tbl[tagIdx] - app.btl_ply_max, 1] = true;
 									extraDamage = true;
@@ -767,8 +767,8 @@ public partial class gameSystem
 								{
 									if (!app.btl_auto_flg_chg_chk_flg && (int)app.sys_save[KEY_DIR_8] >= 1 && !app.btl_auto_flg)
 									{
-										this.efe_pos_set(app, (uint)app.btl_tag_set_tbl[tagIdx], 0);
-										app.battle_efe_idx = (short)this.effect_request(KEY_DIR_ANA_ALL2, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], (int)app.btl_tag_set_tbl[tagIdx] + 1, KEY_DIR_16 + efeDelay, this.btl_efe_size_get(app, (uint)app.btl_tag_set_tbl[tagIdx]), this.tag_pos_vec_get(app, (uint)app.btl_act_que_tbl[0]), this.tag_pos_vec_get(app, (uint)app.btl_tag_set_tbl[tagIdx]), 0);
+										this.efe_pos_set(app, (int)app.btl_tag_set_tbl[tagIdx], 0);
+										app.battle_efe_idx = (short)this.effect_request(KEY_DIR_ANA_ALL2, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], (int)app.btl_tag_set_tbl[tagIdx] + 1, KEY_DIR_16 + efeDelay, this.btl_efe_size_get(app, (int)app.btl_tag_set_tbl[tagIdx]), this.tag_pos_vec_get(app, (int)app.btl_act_que_tbl[0]), this.tag_pos_vec_get(app, (int)app.btl_tag_set_tbl[tagIdx]), 0);
 									}
 									app.fa_tuika_dam_flg2[(int)app.btl_tag_set_tbl[tagIdx] - app.btl_ply_max, 2] = true;
 									extraDamage = true;
@@ -793,7 +793,7 @@ public partial class gameSystem
 						if ((int)app.btl_tag_set_tbl[tagIdx] != -1)
 						{
 							app.Attack_Target = (short)app.btl_tag_set_tbl[tagIdx];
-							this.skill_kouka_set(app, (uint)app.Attack_Target);
+							this.skill_kouka_set(app, (int)app.Attack_Target);
 							tagCount++;
 						}
 					}
@@ -817,7 +817,7 @@ public partial class gameSystem
 				{
 					// Status changes are staggered by 10 per shown target; targets that pass
 					// ace_shade_chk are skipped.
-					this.stat_chg_draw(app, (uint)app.btl_tag_set_tbl[tagIdx], (uint)app.btl_chr_drain_damage[(int)app.btl_tag_set_tbl[tagIdx]], work * 10);
+					this.stat_chg_draw(app, (int)app.btl_tag_set_tbl[tagIdx], (int)app.btl_chr_drain_damage[(int)app.btl_tag_set_tbl[tagIdx]], work * 10);
 					work++;
 				}
 			}

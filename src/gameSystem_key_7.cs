@@ -86,7 +86,7 @@ public partial class gameSystem
 				// the first two arguments. Full right gives (1000+1000)/10 = 200.
 				int deg = search_deg4096(100, 100, (stickX + 1000) / 10, (stickY + 1000) / 10);
 				deg = 4096 - deg;
-				deg += this.SYS_KEY_BUTTON_OFF;
+				deg += SYS_KEY_BUTTON_OFF;
 				// Four axis sectors of 607 and four diagonal sectors of 417 fill the circle
 				// exactly: 4*607 + 4*417 = 4096. The final else is the last 417-wide diagonal.
 				int diagRange = 417;
@@ -521,9 +521,9 @@ public partial class gameSystem
 			gameSystem.gameLibWork.joyNowTrg |= btnData;
 			this.icade_joy_mem |= btnData;
 		}
-		else if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_OFF) != 0 && dir == 2)
+		else if ((this.tag_typ_flg & SYS_KEY_BUTTON_OFF) != 0 && dir == 2)
 		{
-			btnData = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_OFF);
+			btnData = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_OFF);
 			gameSystem.gameLibWork.joyTrg |= btnData;
 			gameSystem.gameLibWork.joyAddTrg |= btnData;
 			gameSystem.gameLibWork.joyNowTrg |= btnData;
@@ -800,7 +800,7 @@ public partial class gameSystem
 			posY = (int)this.sys_button_key[idx, 1] / 4;
 			idx = posY * SYS_KEY_BUTTON_MOVE_END + posX;
 		}
-		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+		for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
 		{
 			if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L)
 			{
@@ -830,7 +830,7 @@ public partial class gameSystem
 	/// </summary>
 	private void sys_key_resize()
 	{
-		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+		for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
 		{
 			if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L)
 			{
@@ -842,7 +842,7 @@ public partial class gameSystem
 		}
 		for (int j = 0; j < KEY_DIR_1; j++)
 		{
-			for (int k = 0; k < this.KEY_ALL_WORK_IDX; k++)
+			for (int k = 0; k < KEY_ALL_WORK_IDX; k++)
 			{
 				if (this.sys_button_key[k, KEY_DIR_SC_UP] != -1L)
 				{
@@ -868,7 +868,7 @@ public partial class gameSystem
 							bottom++;
 							break;
 						}
-						for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+						for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
 						{
 							if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L && k != i && this.sys_button_key[i, KEY_DIR_SC_DN] != 5L)
 							{
@@ -911,7 +911,7 @@ public partial class gameSystem
 			return;
 		}
 		this.sys_key_resize();
-		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+		for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
 		{
 			int keyNum = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
 			if (keyNum != -1 && x >= this.sys_button_key[i, 0] && x < this.sys_button_key[i, 0] + this.sys_button_key[i, 2] && y >= this.sys_button_key[i, 1] && y < this.sys_button_key[i, 1] + this.sys_button_key[i, 3])
@@ -966,7 +966,7 @@ public partial class gameSystem
 	/// </summary>
 	private void sys_key_time_chk()
 	{
-		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+		for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
 		{
 			int keyNum = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
 			if (keyNum != -1)
@@ -1213,7 +1213,7 @@ public partial class gameSystem
 	private int sys_button_key_idx_get(int typ, int dat)
 	{
 		int result = -1;
-		for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+		for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
 		{
 			if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L && this.sys_button_key[i, typ] == (long)dat)
 			{

@@ -655,37 +655,37 @@ public partial class gameSystem
                             {
                                 sel_str[0] = menu_sel_str_tbl[9][0];
                                 sel_str[1] = string.Format(menu_sel_str_tbl[9][1], otomon_name[app.scr_hensu[3536 + app.selCurPos] - 1]);
-                                sel_window_draw(app, 8, 205, sel_str, menu_sel_ans_str_tbl[9], 2, app.selOdr, 7);
+                                sel_window_draw(app, 8, 205, sel_str, menu_sel_ans_str_tbl[9], 2, app.selOdr, KEY_DIR_7);
                             }
                             else
                             {
                                 sel_str[0] = e_menu_sel_str_tbl[9][0];
                                 sel_str[1] = string.Format(e_menu_sel_str_tbl[9][1], e_otomon_name[app.scr_hensu[3536 + app.selCurPos] - 1]);
-                                sel_window_draw(app, 8, 205, sel_str, e_menu_sel_ans_str_tbl[9], 2, app.selOdr, 7);
+                                sel_window_draw(app, 8, 205, sel_str, e_menu_sel_ans_str_tbl[9], 2, app.selOdr, KEY_DIR_7);
                             }
 
                         }
 						else
                         {
                             if (japan)
-                                sel_window_draw(app, 8, 205, menu_sel_str_tbl[31], menu_sel_ans_str_tbl[31], 2, app.selOdr, 7);
+                                sel_window_draw(app, 8, 205, menu_sel_str_tbl[31], menu_sel_ans_str_tbl[31], 2, app.selOdr, KEY_DIR_7);
                             else
-                                sel_window_draw(app, 8, 205, e_menu_sel_str_tbl[31], e_menu_sel_ans_str_tbl[31], 2, app.selOdr, 7);
+                                sel_window_draw(app, 8, 205, e_menu_sel_str_tbl[31], e_menu_sel_ans_str_tbl[31], 2, app.selOdr, KEY_DIR_7);
                         }
                     }
 					else if( !app.otomon_haken_flg)
 					{
                         if (japan)
-                            sel_window_draw_sub(app, 0, 205, menu_sel_str_tbl[12], menu_sel_ans_str_tbl[12], null, 2, app.selOdr, 7, 0, 0, 0, 2, 0);
+                            sel_window_draw_sub(app, 0, 205, menu_sel_str_tbl[12], menu_sel_ans_str_tbl[12], null, 2, app.selOdr, KEY_DIR_7, 0, 0, 0, 2, 0);
                         else
-                            sel_window_draw_sub(app, 0, 205, e_menu_sel_str_tbl[12], e_menu_sel_ans_str_tbl[12], null, 2, app.selOdr, 7, 0, 0, 0, 2, 0);
+                            sel_window_draw_sub(app, 0, 205, e_menu_sel_str_tbl[12], e_menu_sel_ans_str_tbl[12], null, 2, app.selOdr, KEY_DIR_7, 0, 0, 0, 2, 0);
                     }
 					else
                     {
                         if (japan)
-                            sel_window_draw(app, 8, 205, menu_sel_str_tbl[58], menu_sel_ans_str_tbl[58], 2, app.selOdr, 7);
+                            sel_window_draw(app, 8, 205, menu_sel_str_tbl[58], menu_sel_ans_str_tbl[58], 2, app.selOdr, KEY_DIR_7);
                         else
-                            sel_window_draw(app, 8, 205, e_menu_sel_str_tbl[58], e_menu_sel_ans_str_tbl[58], 2, app.selOdr, 7);
+                            sel_window_draw(app, 8, 205, e_menu_sel_str_tbl[58], e_menu_sel_ans_str_tbl[58], 2, app.selOdr, KEY_DIR_7);
                     }
 				}
 			}

@@ -277,8 +277,8 @@ public partial class gameSystem
         {
             if ((app.mov_yuka_x[midx] != 0) || (app.mov_yuka_y[midx] != 0))
             {
-                app.gchr_object_x[cidx] += app.mov_yuka_x[midx];
-                app.gchr_object_y[cidx] += app.mov_yuka_y[midx];
+                app.gchr_object_x[cidx] += (short)app.mov_yuka_x[midx];
+                app.gchr_object_y[cidx] += (short)app.mov_yuka_y[midx];
 
                 //グリッド位置に補正させる
                 if (app.gchr_move_muki[cidx] == 0 ||

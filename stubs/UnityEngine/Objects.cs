@@ -24,6 +24,14 @@ namespace UnityEngine
 		}
 		public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
+		/// <summary>Copies a GameObject with its components and children, named "name(Clone)".</summary>
+		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static Object Instantiate(Object original)
+		{
+			if (original is GameObject go) return GameObject.Copy(go, go.name + "(Clone)", null);
+			return (Object)original.MemberwiseClone();
+		}
+
 		// A destroyed object compares equal to null, as in Unity.
 		public static bool operator ==(Object a, Object b)
 		{
@@ -43,6 +51,7 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
+		internal object Clone() { return MemberwiseClone(); }
 	}
 
 	public class Behaviour : Component
@@ -116,7 +125,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool activeSelf { get; private set; } = true;
+		public bool activeSelf { get; internal set; } = true;
 		public bool active { get { return activeSelf; } set { activeSelf = value; } }
 		public void SetActive(bool value) { activeSelf = value; }
 		public void SetActiveRecursively(bool value)
@@ -151,6 +160,20 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.components) if (c is T t) list.Add(t);
 			foreach (Transform ch in go.transform.children) Collect(ch.gameObject, list);
+		}
+
+		internal static GameObject Copy(GameObject src, string name, Transform parent)
+		{
+			GameObject dst = new GameObject(name) { layer = src.layer, tag = src.tag, activeSelf = src.activeSelf };
+			Transform t = dst.transform;
+			t.localPosition = src.transform.localPosition;
+			t.localRotation = src.transform.localRotation;
+			t.localScale = src.transform.localScale;
+			t.parent = parent;
+			foreach (Component c in src.components)
+				if (!(c is Transform)) { Component k = (Component)c.Clone(); k.gameObject = dst; dst.components.Add(k); }
+			foreach (Transform ch in src.transform.children.ToArray()) Copy(ch.gameObject, ch.gameObject.name, t);
+			return dst;
 		}
 
 		public static GameObject Find(string name)
@@ -201,7 +224,7 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = FromTo(Vector3.up, value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
@@ -225,5 +248,16 @@ namespace UnityEngine
 		}
 
 		static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+
+		// The shortest rotation that turns direction a into direction b.
+		static Quaternion FromTo(Vector3 a, Vector3 b)
+		{
+			a = a.normalized; b = b.normalized;
+			Vector3 c = Vector3.Cross(a, b);
+			float w = 1 + Vector3.Dot(a, b);
+			if (w < 1e-6f) return new Quaternion(1, 0, 0, 0);
+			float m = (float)Math.Sqrt(c.x * c.x + c.y * c.y + c.z * c.z + w * w);
+			return new Quaternion(c.x / m, c.y / m, c.z / m, w / m);
+		}
 	}
 }

@@ -172,3 +172,13 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>The device's vibrator; there is none here, so a host or a test can only count the requests.</summary>
+	public static class Handheld
+	{
+		public static int vibrations;
+		public static void Vibrate() { vibrations++; }
+	}
+}

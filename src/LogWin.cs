@@ -1,0 +1,10 @@
+/// <summary>
+/// The log window's settings. japan is the build's language: true shows the Japanese texts and
+/// reads the Japanese data files (mstr/moji_hash), false the English ones (emstr/emoji_hash).
+/// gameSystem copies it into its own japan at start-up (28.cs) and whenever Steam does not give a
+/// language (game_language_set).
+/// </summary>
+public static class LogWin
+{
+	public static bool japan = true;
+}

@@ -1,0 +1,186 @@
+using UnityEngine;
+
+// Data tables and work arrays the files use and nobody declares. Each is declared once with the
+// type its uses need; the contents are left to the data (unfilled) except where noted.
+public partial class gameSystem
+{
+	//----------------------------------------------------------------------------------------
+	// Boot / title
+	//----------------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Loader rows, one per get_res_mode (1 boot, 2 map), walked one step per frame and ended by
+	/// 4 (gameSystemSrc.cs:156-247). Plainest working rows: row 1 enters at step 1, whose blocks
+	/// 1, 2, 3 (font and system images) and 7 consume the next entries, then ends; row 2 starts
+	/// the map load at 11 and holds on 8 while the coroutine is in phase 1.
+	/// </summary>
+	private int[][] get_res_mode_tbl = new int[][] {
+		new int[] { 1, 2, 3, 7, 4 },
+		new int[] { 11, 8, 4 },
+	};
+
+	/// <summary>
+	/// Soft key labels by number (sftKeyChg / sftKeyChg2); _setSoftLabel searches the first
+	/// KEY_DIR_28 entries (105.cs:882). Read every frame once a label changes, title included.
+	/// The labels themselves are data: entries left null (no label) until they are known.
+	/// </summary>
+	private string[] sftKeyTbl = new string[KEY_DIR_28];
+
+	// Phase 4 (logo) is never entered, so these are read nowhere at run time.
+	private short[] logo_pha_chg;		// next gamPha per logo step
+	private int[] logo_cnt_tim;			// logo_cnt at which the models load
+
+	// Pattern tables (image_ptn_set_name_png ptnTbl).
+	private short[] title_new_ptn;		// set_000, slot 1, patterns from 554
+	private short[] kumo03_ptn;			// set_007, slot 9, patterns from 559
+	private short[] sys08_ptn;			// set_011, slot KEY_DIR_19, patterns from 515
+	private short[] st_bup00_ptn;		// set1_012, patterns from 560
+	private short[] st_bup01_ptn;		// set1_013, patterns from 584
+	private short[] st_bup02_ptn;		// set1_014, patterns from 608
+	private short[] st_bup03_ptn;		// set1_015, patterns from 632
+	private short[] st_bup05_ptn;		// set1_017, patterns from 680
+	// Companion busts set1_(80 + n), patterns from 705 + 9 * slot (29.cs:391-548).
+	private short[] st_mbup00_ptn;
+	private short[] st_mbup01_ptn;
+	private short[] st_mbup02_ptn;
+	private short[] st_mbup03_ptn;
+	private short[] st_mbup04_ptn;
+	private short[] st_mbup05_ptn;
+	private short[] st_mbup06_ptn;
+	private short[] st_mbup07_ptn;
+	private short[] st_mbup08_ptn;
+	private short[] st_mbup09_ptn;
+	private short[] st_mbup10_ptn;
+	private short[] st_mbup11_ptn;
+	private short[] st_mbup12_ptn;
+	private short[] st_mbup13_ptn;
+	private short[] st_mbup14_ptn;
+	private short[] st_mbup15_ptn;
+	private short[] st_mbup16_ptn;
+	private short[] st_mbup17_ptn;
+	private short[] st_mbup18_ptn;
+	private short[] st_mbup19_ptn;
+	private short[] st_mbup20_ptn;
+	private short[] st_mbup21_ptn;
+	private short[] st_mbup22_ptn;
+	private short[] st_mbup23_ptn;
+	private short[] st_mbup24_ptn;
+	private short[] st_mbup25_ptn;
+	private short[] st_mbup26_ptn;
+	private short[] st_mbup27_ptn;
+	private short[] st_mbup28_ptn;
+	private short[] st_mbup29_ptn;
+	private short[] st_mbup30_ptn;
+	private short[] st_mbup31_ptn;
+	private short[] st_mbup32_ptn;
+	private short[] st_mbup33_ptn;
+	private short[] st_mbup34_ptn;
+	private short[] st_mbup35_ptn;
+	private short[] st_mbup36_ptn;
+	private short[] st_mbup37_ptn;
+	// Battle backgrounds set_050..set_068 (btl_map_png_set, 76.cs:781).
+	private short[] btbg00_ptn;
+	private short[] btbg01_ptn;
+	private short[] btbg02_ptn;
+	private short[] btbg03_ptn;
+	private short[] btbg04_ptn;
+	private short[] btbg05_ptn;
+	private short[] btbg06_ptn;
+	private short[] btbg07_ptn;
+	private short[] btbg08_ptn;
+	private short[] btbg09_ptn;
+	private short[] btbg10_ptn;
+	private short[] btbg11_ptn;
+	private short[] btbg12_ptn;
+	private short[] btbg13_ptn;
+	private short[] btbg14_ptn;
+	private short[] btbg15_ptn;
+	private short[] btbg16_ptn;
+	private short[] btbg17_ptn;
+	private short[] btbg18_ptn;
+
+	//----------------------------------------------------------------------------------------
+	// Text (Japanese / English twins)
+	//----------------------------------------------------------------------------------------
+
+	private string[] shokai_msg_str;			// lines, gameSystemSrc.cs:450
+	private string[] e_shokai_msg_str;
+	private string[][] prologue2_str;			// { colour index, text } per line, Src:1260
+	private string[][] pre_response_tbl;		// [genFlg - 1][choice], 11.cs:259
+	private string[][] e_pre_response_tbl;
+	private string[] add_para_name;				// parameter names, 34.cs:521
+	private string[] e_add_para_name;
+	private string[] gatya_help;
+	private string[] e_gatya_help;
+	private string[] gatya_ace_help;
+	private string[] e_gatya_ace_help;
+	private string[] gatya_rare_str_tbl;
+	private string[] e_gatya_rare_str_tbl;
+	private string[] fukidasiShopMessageTable;	// _code_drawString text, 3-01.cs:770
+	private string[] e_fukidasiShopMessageTable;
+	private string[] shopPointInMessageTable;	// 3-01.cs:842
+	private string[] e_shopPointInMessageTable;
+	private string[] otomon_memo;				// two lines per companion, zukan_draw.cs:546
+	private string[] e_otomon_memo;
+	private string[,] personal_data;			// [chr, field], 63.cs:811
+	private string[,] e_personal_data;
+	private string[] personal_data_idx;			// field captions, 63.cs:827
+	private string[] e_personal_data_idx;
+	private string[] trust_skl_name_str;		// per chr, 63.cs:848
+	private string[] e_trust_skl_name_str;
+	private string[] trust_skl_str;				// six lines per chr, 63.cs:862
+	private string[] e_trust_skl_str;
+	private string[] zoku_name_tbl;				// 102.cs:398
+	private string[] e_zoku_name_tbl;
+	private string[] zukan_zoku_name_tbl;		// by monster_dat_tbl[0][8], zukan_draw.cs:257
+	private string[] e_zukan_zoku_name_tbl;
+	private string[] zukan_zoku_name_tbl2;		// zukan_draw.cs:141
+	private string[] e_zukan_zoku_name_tbl2;
+	private string[] icade_opt_str;				// key config rows, 38.cs:610
+	private string[] eng_icade_opt_str;
+	private string[] icade_opt_btn_str;			// button names from 4, 38.cs:668
+	private string[] eng_icade_opt_btn_str;
+	private LayoutItem[][] e_layoutItemButtonKakinPointShop;	// by mode, 3-01.cs:629
+
+	//----------------------------------------------------------------------------------------
+	// Game data
+	//----------------------------------------------------------------------------------------
+
+	private int[] item_price_tbl;				// by item, negative = not sold (27.cs:442)
+	private int[,] kakin_item_para;				// [row, column 3 step / 4 count], 11.cs:788
+	private int[,] gatya_category_tbl;			// [item, set] 0 weapon, 1 amulet, 2 ring (32.cs:415)
+	private int[] item_heal_hp_add_tbl;			// by eff_no - 1, 13.cs:323
+	private short[] item_heal_mp_add_tbl;		// by eff_no - 9, into a short (13.cs:415)
+	private int[][] item_heal_hmp_add_tbl;		// [0 HP / 1 MP][eff_no - 14], 13.cs:469-507
+	private short[] item_skill_gage_add_tbl;	// by eff_no - 66, into a short (13.cs:1224)
+	private int[,] pre_item_para_chg_tbl;		// { item, value per target }, 13.cs:1355
+	private int[][] rnd_sel_tbl;				// [rnd_idx][line], 23.cs:196
+	private short[][] map_escape_ex_tbl;		// { map, x, y, next }, 25.cs:2586
+	private short[] map_escape_ex_idx_tbl;		// 25.cs:2578
+	private int[,] map_dmg_ptn_tbl;				// { first, last, layer }, -1 ends, 50.cs:1937
+	private short[][] btl_btbg_chg_tbl;			// per map: background, stop indices, -1 ... (76.cs:871)
+	private short[][] btl_mon_thk_tbl;			// [think type][0] -> btl_mon_tag_thk_tbl row
+	private short[][] btl_mon_tag_thk_tbl;		// (threshold, target) pairs, 100.cs:688
+	private int[][] anime_link_tbl2;			// [ani_no - 5100]: wait, effect pairs from 1, -1 ends
+	private int[][] mov_efe_tbl;				// { effect, rule, ... }, 105.cs:318
+	private static int[] job_icon_tbl;			// pattern per job, 63.cs:710 (gameSystem.job_icon_tbl)
+	private static int[] pri_tbl;				// enemy areas in draw order, 93.cs:29 (gameSystem.pri_tbl)
+	// sin 0..90 degrees in 16.16 (sin_get, 105.cs:623; 14.cs:531; divided by _KEY_DIR_2 at
+	// 105.cs:131). Left unfilled: whether 90 degrees is 65535 or 65536 and how entries round are
+	// not given by the code.
+	private int[] sin90_tbl;
+	private short[][][] nuru_chk_tbl_base;		// [dir][step] { dx, dy, next dir }, 44.cs:37
+
+	//----------------------------------------------------------------------------------------
+	// Work arrays (filled by the code)
+	//----------------------------------------------------------------------------------------
+
+	private short[][][] nuru_chk_tbl;			// set to nuru_chk_tbl_base at field start (Src:1536)
+	private short[][][] eve_field_map_tbl;		// [map][row][entry], built at 15.cs:25
+	private short[] mon_zukan_narabi_tbl_w;		// 70.cs:24
+	private int mon_zukan_narabi_tbl_w_len;
+	private short[] mon_zukan_atama_tbl_w;		// 70.cs:49
+	private int mon_zukan_atama_tbl_w_len;
+	private short[] otomon_zukan_narabi_tbl_w;	// 70.cs:108
+	private int otomon_zukan_narabi_tbl_w_len;
+}
