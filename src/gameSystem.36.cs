@@ -8,9 +8,9 @@ public partial class gameSystem
 
 	private short[][] map_zoom_limit_tbl;
 
-	private short[] title_bg_y_tbl;
+	private short[] title_bg_y_tbl = { 160, 220, 280, 340 };
 
-	private int[] title_bg_spd_tbl;
+	private int[] title_bg_spd_tbl = { 32767, 65535, 98302 };
 
 	private int[][] top_half_area_tbl;
 

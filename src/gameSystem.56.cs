@@ -11,7 +11,7 @@ public partial class gameSystem
 	public static readonly int OptDispMax;
 	public static readonly int OptGyo;
 	public static readonly int OptGyoSta3;
-	private static int[] opt_narabi_tbl;
+	private static int[] opt_narabi_tbl = { 0 };
 	
 	private void menu_load_draw(gameSystem.GameLib app)
 	{

@@ -1,5 +1,11 @@
 public partial class gameSystem {
-    private int[][] win_col_tbl;
+    // Window background colours (0xRRGGBB in column 0) by the col argument of the window calls
+    // (0 plain windows, 1 title buttons, 4 scroll lists...); one navy for all.
+    private int[][] win_col_tbl = {
+        new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 },
+        new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 },
+        new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 },
+    };
     private long[] key_def_tbl;
     private string[] zukan_kasira_str;
     private string[] e_zukan_kasira_str;

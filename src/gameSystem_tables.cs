@@ -31,9 +31,22 @@ public partial class gameSystem
 	private int[] logo_cnt_tim;			// logo_cnt at which the models load
 
 	// Pattern tables (image_ptn_set_name_png ptnTbl).
-	private short[] title_new_ptn;		// set_000, slot 1, patterns from 554
-	private short[] kumo03_ptn;			// set_007, slot 9, patterns from 559
-	private short[] sys08_ptn;			// set_011, slot KEY_DIR_19, patterns from 515
+	// Cut tables: u, v, w, h and an unused attribute per pattern. The art is blank placeholders,
+	// so the rectangles only have to be the sizes the code lays out with.
+	// set_000, slot 1, pattern 554: the title logo, revealed in 10-dot slices (draw_title).
+	private short[] title_new_ptn = { 0, 0, 400, 120, 0 };
+	// set_007, slot 9, pattern 559: the cloud drifting over the title.
+	private short[] kumo03_ptn = { 0, 0, 200, 80, 0 };
+	// set_025, slot KEY_DIR_19, patterns 515-532: the window frame pieces as window_draw3 lays them
+	// out: set 2 (515-522) and set 1 (524-531) are top-left, top, top-right, left, right,
+	// bottom-left, bottom, bottom-right (28-dot corners, 4-dot edges), 523 and 532 the 52-dot
+	// backgrounds.
+	private short[] sys08_ptn = {
+		0, 0, 28, 28, 0,  28, 0, 4, 28, 0,  32, 0, 28, 28, 0,  0, 28, 28, 4, 0,  32, 28, 28, 4, 0,
+		0, 32, 28, 28, 0,  28, 32, 4, 28, 0,  32, 32, 28, 28, 0,  64, 0, 52, 52, 0,
+		0, 64, 28, 28, 0,  28, 64, 4, 28, 0,  32, 64, 28, 28, 0,  0, 92, 28, 4, 0,  32, 92, 28, 4, 0,
+		0, 96, 28, 28, 0,  28, 96, 4, 28, 0,  32, 96, 28, 28, 0,  64, 64, 52, 52, 0,
+	};
 	private short[] st_bup00_ptn;		// set1_012, patterns from 560
 	private short[] st_bup01_ptn;		// set1_013, patterns from 584
 	private short[] st_bup02_ptn;		// set1_014, patterns from 608

@@ -183,7 +183,8 @@ namespace UnityEngine
 	/// <summary>
 	/// A fixed-width font: half-width characters advance half the size, the rest the whole size.
 	/// Each character gets its own UV cell (code % 256, code / 256 on a 256×256 grid), so what is
-	/// drawn with it can be read back from a mesh's UVs.
+	/// drawn with it can be read back from a mesh's UVs. Its atlas is named "Font Texture", as
+	/// Unity names a dynamic font's texture.
 	/// </summary>
 	public class Font : Object
 	{
@@ -263,7 +264,7 @@ namespace UnityEngine
 					if (kv[0].Trim() == "size") f.fontSize = int.Parse(kv[1]);
 					if (kv[0].Trim() == "ascent") f.ascent = int.Parse(kv[1]);
 				}
-				f.material = new Material(Shader.Find("Font")) { mainTexture = new Texture2D(256, 256) { name = f.name } };
+				f.material = new Material(Shader.Find("Font")) { mainTexture = new Texture2D(256, 256) { name = "Font Texture" } };
 				return f;
 			}
 			foreach (string e in new[] { ".bytes", ".txt", "" })

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's scene objects (UnityEngine): Object, GameObject, Component,
 // Transform, Behaviour and MonoBehaviour with its coroutines. Called members only. The scene is a
-// list of live GameObjects that Find searches; components are plain objects held by their
-// GameObject. Nothing is rendered.
+// list of live GameObjects that Find and FindObjectsOfType search; components are plain objects
+// held by their GameObject. Nothing is rendered.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +23,19 @@ namespace UnityEngine
 			if (obj is Component c && c.gameObject != null) c.gameObject.components.Remove(c);
 		}
 		public static void DestroyImmediate(Object obj) { Destroy(obj); }
+
+		/// <summary>Every GameObject of type T, or component of type T on one, that is active in the scene.</summary>
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> list = new List<T>();
+			foreach (GameObject g in GameObject.scene.ToArray())
+			{
+				if (!g.activeInHierarchy) continue;
+				if (g is T tg) list.Add(tg);
+				foreach (Component c in g.components) if (c is T t) list.Add(t);
+			}
+			return list.ToArray();
+		}
 
 		/// <summary>Copies a GameObject with its components and children, named "name(Clone)".</summary>
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
@@ -127,6 +140,7 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public bool activeSelf { get; internal set; } = true;
 		public bool active { get { return activeSelf; } set { activeSelf = value; } }
+		public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public void SetActive(bool value) { activeSelf = value; }
 		public void SetActiveRecursively(bool value)
 		{
