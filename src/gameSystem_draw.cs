@@ -876,6 +876,10 @@ public partial class gameSystem
 	/// sys_save[KEY_DIR_17] is set), and str centred in it, outlined, in the current colour (grey
 	/// when dis != 0). The label is drawn at font size sel_size on the cursor entry and at size
 	/// on the others; both go through setFont, which takes two off in English.
+	/// The tap key is registered with number idx and tag 1, as the end dialog registers its
+	/// buttons (gameSystem.106.cs:271): the keyboard/pad cursor grid then moves selNum to idx
+	/// (icade_csr_move_num_set), icade_key_csr_get(selNum) finds the entry, and a key confirm
+	/// sets selNum to idx and raises the tap key (sys_key_chk).
 	/// </summary>
 	private void draw_ptn_key_sub(GameLib app, string str, int x, int y, int w, int h, int key, int idx, int sel, int dis,
 		int sel_size, int size)
@@ -895,6 +899,7 @@ public partial class gameSystem
 			alpha = KEY_DIR_ANA_ALL;
 			__setColor(app, 0x949494);
 		}
+		sys_key_req_num_tag(idx, 1);
 		draw_win_cur_area(app, x, y, w, h, mode, 1, alpha, key);
 		int old = setFont(0, font);
 		drawString_sub(app, str, x + w / 2, y + (h - font_size) / 2, 5);

@@ -4,12 +4,20 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 public class Play
 {
 	public readonly string Save;
 	public string Output { get; private set; }
 	public int ExitCode { get; private set; }
+
+	// The game's data folder beside this source file (src/Resources), wherever the build went.
+	static readonly string Data = DataDir();
+	static string DataDir([CallerFilePath] string self = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "src", "Resources"));
+	}
 
 	public Play(string saveDir = null)
 	{
@@ -21,7 +29,7 @@ public class Play
 	{
 		ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
 		psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
-		foreach (string a in new[] { "--save", Save, "--lang", lang, "--script", script }) psi.ArgumentList.Add(a);
+		foreach (string a in new[] { "--data", Data, "--save", Save, "--lang", lang, "--script", script }) psi.ArgumentList.Add(a);
 		using (Process p = Process.Start(psi)) {
 			var err = p.StandardError.ReadToEndAsync();
 			Output = p.StandardOutput.ReadToEnd();

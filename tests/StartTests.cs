@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 public class StartTests
@@ -33,5 +34,24 @@ public class StartTests
 		string en = new Play().Run("until New Game 600; print; click 480 439; until Expert 60; print", "en");
 		Assert.Contains("[Continue] New Game [Load Game]", en);
 		Assert.Contains("Easy Normal Hard Expert", en);
+	}
+
+	[Fact]
+	public void ArrowKeysMoveTheTitleCursorAndReturnOpensTheEntry()
+	{
+		// The key cursor starts on the top-left button (Continue); Down takes it to Help.
+		string ja = new Play().Run("until ＮＥＷ ＧＡＭＥ 600; press DownArrow; wait 5; press Return; wait 30; print");
+		Assert.Contains("phase 18", ja);
+
+		// With the cursor display option (sys_save[31]) on, the cursor entry is drawn larger.
+		Play play = new Play();
+		play.Run("until New Game 600", "en");
+		byte[] sys = play.Record(0);
+		sys[31] = 1;
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), sys);
+		string en = play.Run("until New Game 600; press RightArrow; wait 5; press RightArrow; wait 5; print; "
+			+ "press LeftArrow; wait 5; press Return; until Expert 30; print", "en");
+		Assert.Contains("[Continue] New Game <[Load Game]>", en);
+		Assert.Contains("Easy <Normal> Hard Expert", en);
 	}
 }
