@@ -4,7 +4,10 @@ public partial class gameSystem
 
 	private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();
 
-	private short[] sys00_ptn = new short[5] { 2, 3, 4, 3, 2 };
+	// set_005 (slot KEY_DIR_17), patterns 0-399: u, v, w, h and an unused attribute each. The art is
+	// blank, so besides pattern 0 only the patterns whose size the code lays out with have one:
+	// 195, the page tab that page_window_draw scales to the width its callers ask for (28).
+	private short[] sys00_ptn = cut_tbl_make(400, new short[] { 0, 2, 3, 4, 3, 2 }, new short[] { 195, 0, 0, 28, 28, 0 });
 
 	private short[] sys01_ptn = new short[6] { 2, 2, 3, 3, 4, 4 };
 

@@ -5,13 +5,19 @@ public partial class gameSystem
 {
 	private bool[] statOptNarabi;
 	private int[] optNarabiTbl;
-	private short[] sys_sav_tbl;
-	private sbyte[] opt_idx_cnt;
-	private sbyte[] opt_dat_idx;
-	public static readonly int OptDispMax;
-	public static readonly int OptGyo;
-	public static readonly int OptGyoSta3;
-	private static int[] opt_narabi_tbl = { 0 };
+	// Per option entry (opt_dat_idx[option]): the sys_save slot it writes (-1: none, value 0 shown)
+	// and how many values it cycles through. Volumes 1/2 are the sliders (0..100).
+	private short[] sys_sav_tbl = { -1, 2, 26, 20, 6, 31, 46, 63, 28, 65, 55, 25, 22, -1, -1, 3 };
+	private sbyte[] opt_idx_cnt = { 1, 101, 101, 2, 3, 2, 2, 2, 4, 3, 2, 4, 2, 1, 1, 2 };
+	// Option number -> entry; -1 for numbers no row uses.
+	private sbyte[] opt_dat_idx = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, -1, -1, -1, -1, -1, -1, -1, 13, 14, -1, 15 };
+	// Five rows a page; the sound page (options 0..3, set half a row lower) shows four.
+	public static readonly int OptDispMax = 5;
+	public static readonly int OptGyo = 84;
+	public static readonly int OptGyoSta3 = 184;
+	// Option numbers in display order. Index 4 is never shown (the first page shows one row
+	// fewer), so it holds no option.
+	private static int[] opt_narabi_tbl = { 1, 2, 3, 0, -1, 4, 5, 8, 20, 6, 9, 10, 7, 12, 23, 11, 21 };
 	
 	private void menu_load_draw(gameSystem.GameLib app)
 	{

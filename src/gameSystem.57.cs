@@ -9,22 +9,77 @@ public partial class gameSystem
 
 //gameMain内
 
-public	string[]	opt_idx_str;//オプションの項目名文字	日本語
-public	string[]	e_opt_idx_str;//オプションの項目名文字	英語
+public	string[]	opt_idx_str = {//オプションの項目名文字	日本語
+	"音量を初期値に戻す", "ＢＧＭ音量", "効果音量", "サウンド", "メッセージ速度", "カーソル表示", "タッチエフェクト", "ウィンドウ",
+	"移動操作", "ミニマップ", "メニューボタン", "難易度", "戦闘エフェクト", "操作パッド設定", "初期設定に戻す", "振動",
+};
+public	string[]	e_opt_idx_str = {//オプションの項目名文字	英語
+	"Reset Volume", "BGM Volume", "SE Volume", "Sound", "Text Speed", "Cursor", "Touch Effect", "Windows",
+	"Movement", "Mini-map", "Menu Button", "Difficulty", "Battle Effects", "Pad Settings", "Restore Defaults", "Vibration",
+};
 
 //オプションの項目説明テーブルの日本語と英語
-string[] opt_setumei_tbl;
-string[] e_opt_setumei_tbl;
+// Three lines per entry.
+string[] opt_setumei_tbl = {
+	"ＢＧＭと効果音の音量を初期値に戻します。", "", "",
+	"ＢＧＭの音量を調整します。", "", "",
+	"効果音の音量を調整します。", "", "",
+	"ＯＦＦにすると音を鳴らしません。", "", "",
+	"メッセージの表示速度を変更します。", "", "",
+	"ＯＮにすると選択中の項目を強調し、", "画面の操作パッドを隠します。", "",
+	"タッチした位置にエフェクトを表示します。", "", "",
+	"ウィンドウの背景の透明度を変更します。", "", "",
+	"フィールドでの移動方法を変更します。", "タッチ：タッチした場所へ移動します。", "パッド：画面の操作パッドで移動します。",
+	"ミニマップの表示を変更します。", "", "",
+	"フィールドにメニューボタンを表示します。", "", "",
+	"ゲームの難易度を変更します。", "", "",
+	"戦闘中の技のエフェクトを表示します。", "", "",
+	"操作パッドの位置と透明度を設定します。", "", "",
+	"すべての設定を初期値に戻します。", "", "",
+	"振動のＯＮ／ＯＦＦを切り替えます。", "", "",
+};
+string[] e_opt_setumei_tbl = {
+	"Returns the BGM and sound effect volumes to their defaults.", "", "",
+	"Adjusts the music volume.", "", "",
+	"Adjusts the sound effect volume.", "", "",
+	"OFF plays no music or sound effects.", "", "",
+	"Changes how fast messages are shown.", "", "",
+	"ON highlights the selected entry", "and hides the on-screen pad.", "",
+	"Shows an effect where the screen is touched.", "", "",
+	"Changes the opacity of window backgrounds.", "", "",
+	"Changes how you move on the field.", "Tap: walk to the place you tap.", "Pad: move with the on-screen pad.",
+	"Changes the mini-map display.", "", "",
+	"Shows the menu button on the field.", "", "",
+	"Changes the difficulty of the game.", "", "",
+	"Shows the effects of attacks and skills in battle.", "", "",
+	"Sets the position and transparency of the on-screen pad.", "", "",
+	"Returns all settings to their defaults.", "", "",
+	"Turns vibration on or off.", "", "",
+};
 
 
 //オプション
-public	static readonly	int		OptGyo2;//オプションの１行の大きさ
-public	static readonly	int		OptGyoSta1;//オプション文字　縦位置
-public	static readonly	int		OptGyoSta2;//オプション文字　縦位置
-public	static readonly	int		OptGyoSta4;//オプション黒い部分の縦位置の補正
+// Rows start at y 170 (OptGyoSta4) every 84 dots, 70 high, their texts 23 dots down; a volume
+// gauge (42 high) sits 14 dots down its row (OptGyoSta3, 56.cs).
+public	static readonly	int		OptGyo2 = 84;//オプションの１行の大きさ
+public	static readonly	int		OptGyoSta1 = 193;//オプション文字　縦位置
+public	static readonly	int		OptGyoSta2 = 193;//オプション文字　縦位置
+public	static readonly	int		OptGyoSta4 = 170;//オプション黒い部分の縦位置の補正
 
-public	static string[][]		opt_dat_str;//オプション[日]el値の文字配列ポインタ
-public	static string[][]		e_opt_dat_str;//オプション[英]el値の文字配列ポインタ
+public	static string[][]		opt_dat_str = {//オプション[日]el値の文字配列ポインタ
+	new string[] { "実行" }, null, null, new string[] { "ＯＮ", "ＯＦＦ" }, new string[] { "遅い", "普通", "瞬間" },
+	new string[] { "ＯＦＦ", "ＯＮ" }, new string[] { "ＯＦＦ", "ＯＮ" }, new string[] { "半透明", "不透明" },
+	new string[] { "タッチ（経路）", "タッチ（直進）", "パッド", "パッド（大）" }, new string[] { "なし", "周辺", "全体" },
+	new string[] { "非表示", "表示" }, new string[] { "ＥＡＳＹ", "ＮＯＲＭＡＬ", "ＨＡＲＤ", "ＫＩＬＬ" }, new string[] { "ＯＦＦ", "ＯＮ" },
+	new string[] { "設定" }, new string[] { "実行" }, new string[] { "ＯＦＦ", "ＯＮ" },
+};
+public	static string[][]		e_opt_dat_str = {//オプション[英]el値の文字配列ポインタ
+	new string[] { "Run" }, null, null, new string[] { "ON", "OFF" }, new string[] { "Slow", "Normal", "Instant" },
+	new string[] { "OFF", "ON" }, new string[] { "OFF", "ON" }, new string[] { "Translucent", "Opaque" },
+	new string[] { "Tap (route)", "Tap (direct)", "Pad", "Large pad" }, new string[] { "Off", "Nearby", "Whole map" },
+	new string[] { "Hide", "Show" }, new string[] { "Easy", "Normal", "Hard", "Expert" }, new string[] { "OFF", "ON" },
+	new string[] { "Set" }, new string[] { "Run" }, new string[] { "OFF", "ON" },
+};
 
 //------------------------
 // オプション

@@ -78,7 +78,10 @@ public partial class gameSystem
 	private float field_of_view;
 
 	// データ表（中身はこの断片にない）
-	private int[] image_file_size;		// get_sys_image_size: width, height per image
+	// get_sys_image_size: width, height per system image (shared_data.sys_tex_font[n]). Only the
+	// on-screen pad (2) is laid out by size (the pad settings screen and the large pad option keep
+	// it inside x 16..470, y 170..610 from its base 44, 340); the art is blank, so 200 square.
+	private int[] image_file_size = { 0, 0, 0, 0, 200, 200 };
 	private int[] monster_image_size;	// get_mon_image_size: frame width, height per map monster image
 	private sbyte[] file_cash_buff;
 

@@ -248,6 +248,16 @@ public partial class gameSystem
 		deltaAmplitude();
 		clearCheckBaion();
 		clearSeVol();
-		paint_sub(gameLibWork);
+		// The quit dialog (draw_end_dialog, 106.cs) is modal, as dialogFlg is in paint_sub: once
+		// asked for (game_end_flg 1: the title's END, the back key) it alone takes the keys and the
+		// screen and keeps its own clock, until it is closed (4).
+		if (gameLibWork.game_end_flg == 4) gameLibWork.game_end_flg = 0;
+		if (gameLibWork.game_end_flg == 0) {
+			paint_sub(gameLibWork);
+			return;
+		}
+		if (gameLibWork.game_end_flg == 1) gameLibWork.game_end_flg = 2;
+		key_proc(gameLibWork);
+		draw_end_dialog(gameLibWork);
 	}
 }

@@ -12,10 +12,29 @@ public partial class gameSystem {
 	private sbyte[][]		encount_hosuu_tbl;
 	private string[]		seisoku_point_name;
 	private string[]		e_seisoku_point_name;
-	private string[][]		menu_sel_str_tbl;
-	private string[][]		e_menu_sel_str_tbl;
-	private string[][]		menu_sel_ans_str_tbl;
-	private string[][]		e_menu_sel_ans_str_tbl;
+	// The questions of the menus' choice windows and their answers, by row (sel_window_draw).
+	// Rows 8 and 9 are the option screen's resets (57.cs menu_option_draw): answer 1 (the right
+	// button) is yes.
+	private string[][]		menu_sel_str_tbl = {
+		null, null, null, null, null, null, null, null,
+		new string[] { "ＢＧＭと効果音の音量を", "初期値に戻しますか？" },
+		new string[] { "すべての設定を", "初期値に戻しますか？" },
+	};
+	private string[][]		e_menu_sel_str_tbl = {
+		null, null, null, null, null, null, null, null,
+		new string[] { "Return the BGM and sound effect volumes", "to their defaults?" },
+		new string[] { "Return all settings", "to their defaults?" },
+	};
+	private string[][]		menu_sel_ans_str_tbl = {
+		null, null, null, null, null, null, null, null,
+		new string[] { "いいえ", "はい" },
+		new string[] { "いいえ", "はい" },
+	};
+	private string[][]		e_menu_sel_ans_str_tbl = {
+		null, null, null, null, null, null, null, null,
+		new string[] { "No", "Yes" },
+		new string[] { "No", "Yes" },
+	};
 	private static readonly string[]	mini_map_str;
 	private static readonly string[]	e_mini_map_str;
 

@@ -6,7 +6,8 @@ public partial class gameSystem
     private int[,] tougijyou_info_tbl;
     private int[] tougijyou_syouhin_icon_tbl;
     private int[] tougijyou_souki_icon_tbl;
-    private short[,] sel_btn_pos_tbl;
+    // Choice buttons in a 944-wide window, by button count - 1: x offset, width, pitch.
+    private short[,] sel_btn_pos_tbl = { { 317, 310, 0 }, { 141, 310, 352 }, { 32, 280, 300 } };
     private string[] tougijyou_cup_tbl;
     private string[] tougijyou_level_tbl;
     private string[] e_tougijyou_cup_tbl;
@@ -21,8 +22,10 @@ public partial class gameSystem
     private string[] tougijyou_jyouken_list;
     private string[] e_tougijyou_jyouken_list;
 
-    private static string[] ask_str;
-    private static string[] e_ask_str;
+    // Answer 0 is no, answer 1 yes (the arena's selAsk 0 backs out; the quit dialog quits on its
+    // button 0, labelled ask_str[1 - a]).
+    private static string[] ask_str = { "いいえ", "はい" };
+    private static string[] e_ask_str = { "No", "Yes" };
 
     private void tougijyou_draw(GameLib app)
     {
