@@ -1,6 +1,6 @@
 // The host's command line: reads the settings and the key script, then drives a Runner.
 //
-//   dotnet run --project host -- [--data DIR] [--save DIR] [--lang ja|en] [--trace]
+//   dotnet run --project host -- [--data DIR] [--save DIR] [--lang ja|en] [--server URL] [--trace]
 //                                 (--script "CMD; CMD..." | --keys FILE)
 //
 // --data   the game's data folder (Resources.Root); else $GAME_DATA, else src/Resources of the
@@ -8,6 +8,10 @@
 // --save   the save folder (Application.persistentDataPath, made if missing); else $GAME_SAVE,
 //          else ./save.
 // --lang   the language (LogWin.japan); else $GAME_LANG, else ja.
+// --server where the game's download server (GameServer, named in gameSystem.37.cs) is reached,
+//          e.g. the stand-in stubs/DownloadServer at http://127.0.0.1:PORT/; else $GAME_SERVER,
+//          else nowhere (a port of this machine nothing listens on: the downloads fail as
+//          offline). No run reaches the address the game names.
 // --trace  prints every frame whose screen text changed.
 // Script commands, separated by newlines or ';':
 //   wait N          run N frames
@@ -27,6 +31,7 @@ static class Program
 		string data = Environment.GetEnvironmentVariable("GAME_DATA");
 		string save = Environment.GetEnvironmentVariable("GAME_SAVE") ?? "save";
 		string lang = Environment.GetEnvironmentVariable("GAME_LANG") ?? "ja";
+		string server = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "http://127.0.0.1:0/";
 		string script = null;
 		bool trace = false;
 		for (int i = 0; i < args.Length; i++) {
@@ -34,6 +39,7 @@ static class Program
 			case "--data": data = args[++i]; break;
 			case "--save": save = args[++i]; break;
 			case "--lang": lang = args[++i]; break;
+			case "--server": server = args[++i]; break;
 			case "--script": script = args[++i]; break;
 			case "--keys": script = File.ReadAllText(args[++i]); break;
 			case "--trace": trace = true; break;
@@ -44,6 +50,7 @@ static class Program
 		if (lang != "ja" && lang != "en") return Usage("--lang must be ja or en");
 		data = data ?? FindData(Directory.GetCurrentDirectory()) ?? FindData(AppContext.BaseDirectory) ?? Path.Combine("src", "Resources");
 
+		UnityEngine.WWW.Redirects[GameServer] = server.TrimEnd('/') + "/";
 		Runner run = null;
 		try {
 			run = new Runner(data, save, lang == "ja") { Trace = trace };
@@ -62,6 +69,9 @@ static class Program
 		}
 	}
 
+	// The game's download server (gameSystem.37.cs coroutine_*_download).
+	const string GameServer = "https://downloads.example/";
+
 	// The repository's src/Resources, in dir or a folder above it.
 	static string FindData(string dir)
 	{
@@ -75,7 +85,7 @@ static class Program
 	static int Usage(string error)
 	{
 		Console.Error.WriteLine("host: " + error);
-		Console.Error.WriteLine("usage: host [--data DIR] [--save DIR] [--lang ja|en] [--trace] (--script \"CMD; ...\" | --keys FILE)");
+		Console.Error.WriteLine("usage: host [--data DIR] [--save DIR] [--lang ja|en] [--server URL] [--trace] (--script \"CMD; ...\" | --keys FILE)");
 		return 1;
 	}
 }

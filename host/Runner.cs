@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 public class Runner
@@ -45,6 +46,7 @@ public class Runner
 	public void Step()
 	{
 		int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
+		DateTime start = DateTime.UtcNow;
 		UnityEngine.Time.Advance(1f / fps);
 		Input.NextFrame();
 		foreach (Action a in pending) a();
@@ -57,6 +59,13 @@ public class Runner
 		foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>()) if (a.enabled) a.Tick(UnityEngine.Time.deltaTime);
 		foreach (Animation a in UnityEngine.Object.FindObjectsOfType<Animation>()) if (a.enabled) a.Tick(UnityEngine.Time.deltaTime);
 		Frame++;
+		// Frames run as fast as they can, except while a coroutine runs: it may be waiting on the
+		// world outside (a download, gameSystem.37.cs), which keeps real time, so such a frame
+		// lasts its real length, as in Unity.
+		if (Main.RunningCoroutines > 0) {
+			TimeSpan rest = start.AddSeconds(1.0 / fps) - DateTime.UtcNow;
+			if (rest > TimeSpan.Zero) Thread.Sleep(rest);
+		}
 		if (Trace && !ScreenLines().SequenceEqual(traced)) Print();
 	}
 
@@ -131,7 +140,11 @@ public class Runner
 
 	public void Print()
 	{
-		Out.WriteLine("== frame {0}  phase {1}", Frame, gameSystem.gameLibWork.gamPha);
+		// The map (scr_hensu[299], 0 the world map) and the leader's position in pixels, so that
+		// walking can be seen.
+		gameSystem.GameLib app = gameSystem.gameLibWork;
+		Out.WriteLine("== frame {0}  phase {1}  map {2}  {3},{4}", Frame, app.gamPha, app.scr_hensu[299],
+			app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]);
 		foreach (string l in ScreenLines()) Out.WriteLine(l);
 		traced = ScreenLines();
 	}

@@ -508,6 +508,7 @@ public partial class gameSystem
 				app.fade_read_flg = true;
 				app.logoTime = UnityEngine.Time.realtimeSinceStartup;
 				this.file_down_init(app);
+				this.file_down_set(app, "ver.txt");	// the version text's name on the server: the code names none
 				if (app.sys_save[143] == 0)
 				{
 					this.version_data_clear();
@@ -694,6 +695,9 @@ public partial class gameSystem
 				app.world_jump_flg = 0;
 				this.kakin_dat_read(app);
 				this.SetTicket(app);
+				// The ticket gift of the version text read in phase 9 adds to the count SetTicket
+				// has just loaded.
+				this.CheckGatyaTicket(app);
 				this.gobj2d_tbl[1].transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
 				this.gobj2d_tbl[3].transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
 				shared_data.sys_window_flg = 4;
@@ -862,6 +866,12 @@ public partial class gameSystem
 				app.itemIdx = 0;
 				this.dram_roll_init(0, 1, 300, 262, app.have_item_list, null, null, 300, 60, app.have_item_list_max, 5, rollOffset - 2, 2);
 				this.daily_bonus_flg = 0;
+				// Tickets given by CheckGatyaTicket are shown first (phase 8, GatyaTicketPhase), which
+				// comes back here through phase 6.
+				if (app.ticket_num > 0)
+				{
+					app.gamPha = 8;
+				}
 			}
 			if (gameSystem.CSteamBridge.CheckCrack() != 0)
 			{
@@ -1062,6 +1072,9 @@ public partial class gameSystem
 			}
 			break;
 		}
+		case 8:
+			this.GatyaTicketPhase(app);
+			break;
 		case 57:
 			this.bgm_req(app, 0);
 			app.selNum = this.icade_key_csr_get(app.selNum);

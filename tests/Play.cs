@@ -9,6 +9,18 @@ using System.Runtime.CompilerServices;
 public class Play
 {
 	public readonly string Save;
+	/// <summary>
+	/// The host's --server: where the game's download server is reached. By default a stand-in
+	/// server shared by the tests, whose version text names no versions: one fetch at boot, no
+	/// gift, and no wait for the retries an unreachable server costs.
+	/// </summary>
+	public string Server = Quiet.Value.Url;
+	static readonly Lazy<DownloadServer> Quiet = new Lazy<DownloadServer>(() => {
+		string dir = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(dir, "apk_files", "AD01210000"));
+		File.WriteAllText(Path.Combine(dir, "apk_files", "AD01210000", "ver.txt"), "[START]\n[END]\n");
+		return new DownloadServer(dir);
+	});
 	public string Output { get; private set; }
 	public int ExitCode { get; private set; }
 
@@ -30,6 +42,7 @@ public class Play
 		ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
 		psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 		foreach (string a in new[] { "--data", Data, "--save", Save, "--lang", lang, "--script", script }) psi.ArgumentList.Add(a);
+		if (Server != null) { psi.ArgumentList.Add("--server"); psi.ArgumentList.Add(Server); }
 		using (Process p = Process.Start(psi)) {
 			var err = p.StandardError.ReadToEndAsync();
 			Output = p.StandardOutput.ReadToEnd();
