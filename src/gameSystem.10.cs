@@ -26,7 +26,12 @@ public partial class gameSystem
 
 	private short[] kumo02_ptn = new short[6] { 0, 1, 2, 3, 4, 5 };
 
-	private short[][] chr_ptn_idx_tbl = new short[20][]
+	// Per character image number: pattern set (image_ptn), image slot, and two values no code
+	// reads. The code draws image numbers up to 87 (8.cs gchr_disp: 61-64 map monsters, 65 and
+	// up objects such as the chests 65-68), but only rows 0-19 are given; rows 20-68 are added
+	// for the images the maps use: pattern set 0 on slot 0 (set_002, loaded with every map,
+	// 37.cs).
+	private short[][] chr_ptn_idx_tbl = new short[69][]
 	{
 		new short[4] { 0, 1, 0, 2 },
 		new short[4] { 3, 4, 0, 2 },
@@ -47,7 +52,56 @@ public partial class gameSystem
 		new short[4] { 39, 40, 0, 2 },
 		new short[4] { 41, 42, 0, 2 },
 		new short[4] { 43, 44, 0, 2 },
-		new short[4] { 45, 46, 0, 2 }
+		new short[4] { 45, 46, 0, 2 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 },
+		new short[4] { 0, 0, 0, 0 }
 	};
 
 	/// <summary>

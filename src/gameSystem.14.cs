@@ -1,7 +1,11 @@
 using UnityEngine;
 
 public partial class gameSystem {
-  int[] col_tbl;
+  // Text colours (RGB) by colour number: %C0-%C9 in messages, 10 + item category for a found
+  // item (25.cs:799), 15 a voiced line (26.cs). The code names no colours, so all are the plain
+  // white of message text.
+  int[] col_tbl = { 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff,
+    0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff };
   /// <summary>
   /// Returns 1 when adding cnt would pass the cap: free weapon slots for 100..179, otherwise 99 per
   /// byte count.

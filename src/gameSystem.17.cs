@@ -3,14 +3,25 @@ using UnityEngine;
 public partial class gameSystem
 {
     // マップキャラデータ
-    short[][] map_mon_png_tbl, map_monster_group_tbl;
-    short[] map_mayose_dat_tbl;
-    short[,] world_ptn_enc_tbl;
+    // map_mon_png_tbl: per map, the monster images shown on the map (image, place, colour
+    // triples, -1 ends); none on the three maps.
+    // map_monster_group_tbl: per encounter zone (the zone bytes of a map's type 5 file), the
+    // monster groups (monster_group_tbl rows) one of which a random encounter picks. Zone 1 is
+    // the field's.
+    short[][] map_mon_png_tbl = { new short[] { -1 }, new short[] { -1 }, new short[] { -1 } },
+        map_monster_group_tbl = { new short[] { 0 }, new short[] { 0 } };
+    // Per zone, two entries: the lure state slot (scr_hensu[1235 + n], -1 none) and a second
+    // value no code here reads.
+    short[] map_mayose_dat_tbl = { -1, -1, -1, -1 };
+    // World map tiles that make encounters rarer: {first tile, last tile, steps added}; none.
+    short[,] world_ptn_enc_tbl = new short[0, 3];
 
     static int screen_shot_timer;
     static int screen_shot_timer2;
-    static string[] map_str;
-    static string[] e_map_str;
+    // Place names by place number (scr_hensu[260]): the sign shown on entering a place and the
+    // save slots' place.
+    static string[] map_str = { "ワールドマップ", "はじまりの村", "しずかな野原" };
+    static string[] e_map_str = { "World Map", "Starting Village", "Quiet Field" };
 
 	void encounter_chk(GameLib app)
 	{

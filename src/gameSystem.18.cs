@@ -5,10 +5,20 @@ using System.Text;
 
 public partial class gameSystem
 {
-    private int[] zoku_lv_idx;
+    // Level of attribute n for character chr at scr_hensu[zoku_lv_idx[n] + chr], 8 characters each
+    // (896.., 98.cs:2043 reads 896 + chr + attr * 8).
+    private int[] zoku_lv_idx = { 896, 904, 912, 920, 928 };
     private int[] skill_start_tbl;
     private sbyte[] otomon_skill_kaihou_lv_tbl;
-    private string name_str_tbl;
+    // Characters a name is stored with (two scr_flg bytes per character, the index here): codes
+    // 0-66 are narrow and take one of the ten cells, 67 and up are full-width and take two
+    // (name_data_set, 31.cs). Letters, digits and a few signs, then hiragana and katakana.
+    private string name_str_tbl =
+        "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789 !?.-" +
+        "あいうえおかきくけこさしすせそたちつてとなにぬねのはひふへほまみむめもやゆよらりるれろわをん" +
+        "がぎぐげござじずぜぞだぢづでどばびぶべぼぱぴぷぺぽぁぃぅぇぉっゃゅょ" +
+        "アイウエオカキクケコサシスセソタチツテトナニヌネノハヒフヘホマミムメモヤユヨラリルレロワヲン" +
+        "ガギグゲゴザジズゼゾダヂヅデドバビブベボパピプペポァィゥェォッャュョヴー";
     private string[] otomon_name;
     private string[] e_otomon_name;
 

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	short[][] MyukaTbl;
+	// Conveyor floor per map image group: {first tile (-1 none), last tile, layer}.
+	short[][] MyukaTbl = { new short[] { -1, -1, 0 } };
 	int[] soubi_type_tbl2;
 	short[] fld_menu_idx_tbl;
 

@@ -5,7 +5,9 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
-	private short[] msgDrw;
+	// cptDrw layers of a message by scr_hensu[7]: 0 the field (window 8 and text 1024), 1 over a
+	// menu, which draws its own window (text only).
+	private short[] msgDrw = { 8 | 1024, 1024 };
 
 	/*-------------------------------------------------------------------------
 	// メッセージコントロール

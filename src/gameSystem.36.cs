@@ -6,13 +6,15 @@ public partial class gameSystem
 {
 
 
-	private short[][] map_zoom_limit_tbl;
+	// Per map from map 1, (scroll stop area, zoom limit) pairs; none (limit 10 everywhere).
+	private short[][] map_zoom_limit_tbl = { new short[0], new short[0] };
 
 	private short[] title_bg_y_tbl = { 160, 220, 280, 340 };
 
 	private int[] title_bg_spd_tbl = { 32767, 65535, 98302 };
 
-	private int[][] top_half_area_tbl;
+	// Tinted areas drawn over the map: {flag, map, RGB, alpha, alpha mode, area...}; none.
+	private int[][] top_half_area_tbl = new int[0][];
 
 	private int[,] top_obj_make_tbl;
 
@@ -20,7 +22,17 @@ public partial class gameSystem
 
 	private int[,,] kumo2_ctrl_tbl;
 
-	private string[][] map_ptn_file_tbl;
+	// Map files of each area (map_dat_tbl[map] + place, which gctrl_map_idx_get counts the same
+	// way): type 0 tiles, 1 and 2 the overlay layers, 3 scroll stops, 4 map warps, 5 encounter
+	// zones ("" for an area without encounters), 6 unused, 7 heights (map_data_read).
+	// Area 0 is the world map, 6 the village (map 1), 12 the field (map 2).
+	private string[][] map_ptn_file_tbl = {
+		new string[] { "map_000_0", "map_000_1", "map_000_2", "map_000_3", "map_000_4", "", "", "map_000_7" },
+		null, null, null, null, null,
+		new string[] { "map_006_0", "map_006_1", "map_006_2", "map_006_3", "map_006_4", "", "", "map_006_7" },
+		null, null, null, null, null,
+		new string[] { "map_012_0", "map_012_1", "map_012_2", "map_012_3", "map_012_4", "map_012_5", "", "map_012_7" },
+	};
 
 
 	private void map_top_obj_draw(GameLib app)

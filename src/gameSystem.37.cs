@@ -8,7 +8,13 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	private short[] data_download_tbl;
-	private short[][] map_escape_tbl;
+	// Escape target per place (scr_hensu[260]): map, x, y, the place after (-1 unchanged); a
+	// negative map forbids escaping. 0 world map, 1 village, 2 field (back to the village).
+	private short[][] map_escape_tbl = {
+		new short[] { -1, 0, 0, -1 },
+		new short[] { -1, 0, 0, -1 },
+		new short[] { 1, 17, 11, 1 },
+	};
 	private short[,] world_ride_map_flg_idx_tbl;
 	private short[,] world_ride_pos_idx_tbl;
 	private short[][] face_pos_tbl;

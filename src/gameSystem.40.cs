@@ -2,17 +2,27 @@ public partial class gameSystem {
 
 
 
-	private short[][] kakusi_yuka_tbl;
+	// Hidden floor per image group: {tile, tile shown while scr_hensu[1096] runs}; none.
+	private short[][] kakusi_yuka_tbl = { new short[] { -1, -1 } };
 
-	private short[][][][] map_ani_ofs_tbl;
+	// Tile animations per image group and layer (0 ground, 1 and 2 overlays): rows {tile, wait,
+	// frame...}, a first row of -1 for none. The one group has none.
+	private short[][][][] map_ani_ofs_tbl = {
+		new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
+	};
 
-	private short[][] map_over_ptn_tbl;
+	// Per map, (scroll stop area, tile) pairs for what is drawn beyond the map's edge; none, so
+	// nothing is drawn there.
+	private short[][] map_over_ptn_tbl = { new short[0], new short[0], new short[0] };
 
-	private int[] mark_alpha_tbl;
+	// Fade (percent taken off) of the walk target marker over 10 steps of 4 frames: a pulse.
+	private int[] mark_alpha_tbl = { 0, 10, 20, 30, 40, 50, 40, 30, 20, 10 };
 
-	private short[] map_null_parts_idx_tbl;
+	// Per map, the tile drawn for an empty ground cell; -1 draws nothing.
+	private short[] map_null_parts_idx_tbl = { -1, -1, -1 };
 
-	private sbyte[] map_kabuse_start_tbl;
+	// Per map, the tile sheet row from which overlay tiles are drawn over the characters.
+	private sbyte[] map_kabuse_start_tbl = { 0, 0, 0 };
 
 	private void gctrl_map_write(gameSystem.GameLib app, int mode, int wx, int wy, int sx, int sy, int sizex, int sizey, int put_mode) {
 		int drawX;

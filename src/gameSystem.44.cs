@@ -1,5 +1,9 @@
 public partial class gameSystem {
-	sbyte[][]	 move_point_tbl2;
+	// All four corners per facing (0 right, 1 up, 2 left, 3 down), the leading edge first as in
+	// move_point_tbl.
+	sbyte[][]	 move_point_tbl2 = {
+		new sbyte[] { 1, 3, 0, 2 }, new sbyte[] { 0, 1, 2, 3 }, new sbyte[] { 0, 2, 1, 3 }, new sbyte[] { 2, 3, 0, 1 },
+	};
 	sbyte[]		 ply_act_kyori_tbl;
 
 	//	壁衝突チェック

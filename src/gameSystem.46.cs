@@ -4,8 +4,15 @@ public partial class gameSystem
 	/// <summary>
 	/// Corner codes probed per direction: 0 is the body's top-left, 1 adds the width, 2 adds the
 	/// height, 3 adds both. The codes also index gchr_height, so each corner keeps its own level.
+	/// Directions: 0 right, 1 up, 2 left, 3 down, 4 up-right, 5 up-left, 6 down-left, 7
+	/// down-right (48.cs blocks 2, 5, 6 against a warp facing right). A straight move probes the
+	/// two corners of its leading edge, a diagonal the three around its leading corner, that one
+	/// first.
 	/// </summary>
-	private sbyte[][] move_point_tbl;
+	private sbyte[][] move_point_tbl = {
+		new sbyte[] { 1, 3 }, new sbyte[] { 0, 1 }, new sbyte[] { 0, 2 }, new sbyte[] { 2, 3 },
+		new sbyte[] { 1, 0, 3 }, new sbyte[] { 0, 1, 2 }, new sbyte[] { 2, 0, 3 }, new sbyte[] { 3, 1, 2 },
+	};
 	/// <summary>
 	/// Per direction, the x/y offset added to the object position when probing from the second
 	/// corner.

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 public partial class gameSystem{
-sbyte[][] map_flo_max_tbl;
+// Moving floors kept in the save, per map and place; the maps have none.
+sbyte[][] map_flo_max_tbl = { new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 } };
 short[][] flo_thk_tbl;
 
     /// <summary>

@@ -8,7 +8,10 @@ public partial class gameSystem
     private int[] stat_hyoujyou_start_tbl;
     private short[,] stat_hyoujyou_ofs_tbl;
     private short[][] otomon_hyoujyou_ofs_tbl;
-    private string[][] map_png_name_tbl;
+    // Groups of map images (map_atr_file_table column 1); the group indexes the per-sheet
+    // tables map_ani_ofs_tbl, KyukaTbl, MyukaTbl, kakusi_yuka_tbl and map_dmg_ptn_tbl. One group,
+    // the maps' one image.
+    private string[][] map_png_name_tbl = { new string[] { "map_img" } };
     private short[][] map_floor_num_tbl;
     private short[][] map_floor_num_sp_tbl;
     private short[][][] map_floor_num_sp_data;

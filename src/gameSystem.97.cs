@@ -2,8 +2,12 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private short[][] monster_group_tbl;
-    private short[][] monster_dat_tbl2;
+    // Battle groups (scr_hensu[317]): rows below 150 are four candidate monsters, the least and
+    // most count, a monster with a cap and the cap (-1 none). One group: one monster 0.
+    private short[][] monster_group_tbl = { new short[] { 0, -1, -1, -1, 1, 1, -1, -1 } };
+    // Monsters, columns 0-5 (the rest comes from set1_022): image, size class, size percent,
+    // level (0-based, monster_set), a value no field code reads, habitat point (-1 none).
+    private short[][] monster_dat_tbl2 = { new short[] { 0, 1, 100, 0, 0, -1 } };
     private float[] fuyuu_pos_ofs;
     private string[] hako_name_tbl;
     private string[] e_hako_name_tbl;

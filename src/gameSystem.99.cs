@@ -8,8 +8,11 @@ public partial class gameSystem
 	private short[][] world_ptn_btl_btbg_tbl;
 	private float[][][] btl_chr_pos_dat_sub;
 	private sbyte[][] bt_map_kousei_dat_sub;
-	private sbyte[][] bt_map_kousei_dat_sub2;
-	private sbyte[] btl_btbg_tbl;
+	// Per map from map 1: the battle layouts (bt_map_kousei_dat rows) one of which a battle on
+	// that map's own background takes; layout 0 on the village and the field.
+	private sbyte[][] bt_map_kousei_dat_sub2 = { new sbyte[] { 0 }, new sbyte[] { 0 } };
+	// Per map from map 1: the battle background; background 0 on the village and the field.
+	private sbyte[] btl_btbg_tbl = { 0, 0 };
 
 	private void pha_btl_retry_ini(gameSystem.GameLib app)
 	{

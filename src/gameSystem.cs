@@ -11,11 +11,42 @@ public partial class gameSystem{
 
     // ----
 
-    private short[][] ini_ply_data;
-    private sbyte[][] ini_zoku_data;
+    // New-game party (rows 0-3) and the rows 8-11 a script's party change reads (25.cs:1603):
+    // stored level (0 = level 1), the three attribute slots (scr_hensu[864..866]: attribute 0-4 or
+    // -1), equipment for item_soubi modes 0-3 (-1 none), skills learned at start (-1 none).
+    private short[][] ini_ply_data = {
+        new short[] { 0, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 3, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 3, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 3, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+    };
+    // Starting level of attributes 0-2 per row of ini_ply_data.
+    private sbyte[][] ini_zoku_data = {
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+        new sbyte[] { 0, 0, 0 },
+    };
 
 
-    private short[] default_sinraido;
+    // Initial trust values scr_hensu[39 + n], a percentage (100 = plain, gamesystem.79.cs:720).
+    private short[] default_sinraido = { 100, 100, 100, 100, 100, 100, 100, 100 };
 
 
     private static string[] chr_name_tbl = { "アレフ", "ミエル", "ユキノ", "マイキー" };

@@ -308,7 +308,7 @@ public partial class gameSystem
 			return -1;
 		}
 		int grp = app.map_emy_data[cx][cy];
-		if (grp <= 0 || map_monster_group_tbl == null || grp >= map_monster_group_tbl.Length) {
+		if (grp <= 0 || grp >= map_monster_group_tbl.Length) {
 			return -1;
 		}
 		return grp;
@@ -350,7 +350,7 @@ public partial class gameSystem
 	int monster_group_lv_get(int grp)
 	{
 		int lv = 0;
-		if (grp < 0 || map_monster_group_tbl == null || grp >= map_monster_group_tbl.Length) {
+		if (grp < 0 || grp >= map_monster_group_tbl.Length) {
 			return 0;
 		}
 		for (int i = 0; i < map_monster_group_tbl[grp].Length; i++) {

@@ -84,11 +84,14 @@ public partial class gameSystem
 	-------------------------------------------------------------------------*/
 
 	/// <summary>
-	/// Draws the layers requested in cptDrw (message window, menus, shop, portraits and the rest)
-	/// through cock_wrt.
+	/// Draws the overlays of the screen: the place name sign of a newly entered place
+	/// (map_name_ctrl moves it on each frame; messages wait while it shows, 23.cs), then the
+	/// layers requested in cptDrw (message window, menus, shop, portraits and the rest) through
+	/// cock_wrt.
 	/// </summary>
 	private void cock_disp(GameLib app)
 	{
+		map_name_ctrl(app);
 		cock_wrt(app, app.cptDrw);
 	}
 

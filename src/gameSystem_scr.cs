@@ -1,6 +1,7 @@
 public partial class gameSystem
 {
-    private sbyte[][] KyukaTbl;
+    // Ice floor per map image group: {tile (-1 none), layer}.
+    private sbyte[][] KyukaTbl = { new sbyte[] { -1, 0 } };
     private sbyte[] chr_soubi_wep_tbl;
 
 

@@ -170,8 +170,8 @@ public partial class gameSystem
 	private int[][] rnd_sel_tbl;				// [rnd_idx][line], 23.cs:196
 	private short[][] map_escape_ex_tbl;		// { map, x, y, next }, 25.cs:2586
 	private short[] map_escape_ex_idx_tbl;		// 25.cs:2578
-	private int[,] map_dmg_ptn_tbl;				// { first, last, layer }, -1 ends, 50.cs:1937
-	private short[][] btl_btbg_chg_tbl;			// per map: background, stop indices, -1 ... (76.cs:871)
+	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 } };	// by map image group: { first, last, layer } of the damage floor, -1 none (50.cs:1937)
+	private short[][] btl_btbg_chg_tbl = { new short[] { -1 }, new short[] { -1 } };	// per map from map 1: background, stop indices, -1 ... (76.cs:871); -1 first: no change (village, field)
 	private short[][] btl_mon_thk_tbl;			// [think type][0] -> btl_mon_tag_thk_tbl row
 	private short[][] btl_mon_tag_thk_tbl;		// (threshold, target) pairs, 100.cs:688
 	private int[][] anime_link_tbl2;			// [ani_no - 5100]: wait, effect pairs from 1, -1 ends
@@ -182,7 +182,22 @@ public partial class gameSystem
 	// 105.cs:131). Left unfilled: whether 90 degrees is 65535 or 65536 and how entries round are
 	// not given by the code.
 	private int[] sin90_tbl;
-	private short[][][] nuru_chk_tbl_base;		// [dir][step] { dx, dy, next dir }, 44.cs:37
+	// Sliding past a corner, per direction (0 right, 1 up, 2 left, 3 down, 4-7 the diagonals):
+	// rows { dx, dy, slide direction } from the walker's position. Entries 0 and 1 are the extra
+	// point of a fast walker (43.cs), at the walker itself. Then one candidate per group, each
+	// followed by { -1, 0 } (next group) or { -1, -1 } (the last): a straight walk slides up to
+	// three steps sideways where the way ahead is open, a diagonal one along either axis
+	// (chr_nuru_move_chk, 44.cs).
+	private short[][][] nuru_chk_tbl_base = {
+		new short[][] { new short[] { 0, 0, 0 }, new short[] { 0, 0, 0 }, new short[] { 0, -15, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 15, 3 }, new short[] { -1, 0, 0 }, new short[] { 0, -30, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 30, 3 }, new short[] { -1, 0, 0 }, new short[] { 0, -45, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 45, 3 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 1 }, new short[] { 0, 0, 1 }, new short[] { -15, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 15, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { -30, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 30, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { -45, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 45, 0, 0 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 2 }, new short[] { 0, 0, 2 }, new short[] { 0, -15, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 15, 3 }, new short[] { -1, 0, 0 }, new short[] { 0, -30, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 30, 3 }, new short[] { -1, 0, 0 }, new short[] { 0, -45, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 45, 3 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 3 }, new short[] { 0, 0, 3 }, new short[] { -15, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 15, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { -30, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 30, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { -45, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 45, 0, 0 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 4 }, new short[] { 0, 0, 4 }, new short[] { 15, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { 0, -15, 1 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 5 }, new short[] { 0, 0, 5 }, new short[] { -15, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 0, -15, 1 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 6 }, new short[] { 0, 0, 6 }, new short[] { -15, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 0, 15, 3 }, new short[] { -1, -1, 0 } },
+		new short[][] { new short[] { 0, 0, 7 }, new short[] { 0, 0, 7 }, new short[] { 15, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { 0, 15, 3 }, new short[] { -1, -1, 0 } },
+	};
 
 	//----------------------------------------------------------------------------------------
 	// Work arrays (filled by the code)

@@ -9,7 +9,9 @@ public partial class gameSystem {
 	private int[]			point_col_tb;
 	private short[,]		world_point_str_pos_tbl;
 	private short[][]		map_pos_tbl;
-	private sbyte[][]		encount_hosuu_tbl;
+	// Encounter steps per map from map 1 up ({base, least}, the base above the least;
+	// encounter_init): row 0 is the world map's place, which encounter_init does not read.
+	private sbyte[][]		encount_hosuu_tbl = { new sbyte[] { 25, 19 }, new sbyte[] { 25, 19 }, new sbyte[] { 20, 10 } };
 	private string[]		seisoku_point_name;
 	private string[]		e_seisoku_point_name;
 	// The questions of the menus' choice windows and their answers, by row (sel_window_draw).
