@@ -28,6 +28,7 @@ public class Runner
 	List<string> lines;
 	int linesFrame = -1;
 	List<string> traced = new List<string>();
+	int urlsShown, billingShown;
 
 	public Runner(string dataDir, string saveDir, bool japan)
 	{
@@ -59,6 +60,12 @@ public class Runner
 		foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>()) if (a.enabled) a.Tick(UnityEngine.Time.deltaTime);
 		foreach (Animation a in UnityEngine.Object.FindObjectsOfType<Animation>()) if (a.enabled) a.Tick(UnityEngine.Time.deltaTime);
 		Frame++;
+		// What the game hands to the world outside: each URL it opens (Application.OpenURL) and
+		// each request to the billing service (stubs/Billing), one line each as it happens.
+		for (; urlsShown < Application.openedUrls.Count; urlsShown++)
+			Out.WriteLine("== url {0}", Application.openedUrls[urlsShown]);
+		for (; billingShown < Billing.Store.Requests.Count; billingShown++)
+			Out.WriteLine("== billing {0}", Billing.Store.Requests[billingShown]);
 		// Frames run as fast as they can, except while a coroutine runs: it may be waiting on the
 		// world outside (a download, gameSystem.37.cs), which keeps real time, so such a frame
 		// lasts its real length, as in Unity.

@@ -5,7 +5,8 @@ using UnityStandardAssets.ImageEffects;
 /// Start-up and per-frame calls of the start MonoBehaviour. Awake makes the scene objects the game
 /// finds by name and the gameSystem; Start runs its one-time initialisation; Update runs one frame
 /// in the order the game's code implies, then serves what the game leaves to the Unity side:
-/// unloading unused assets, the deferred deletions, and the coroutines it asks for.
+/// unloading unused assets, the deferred deletions, the coroutines it asks for and its billing
+/// requests.
 /// </summary>
 public partial class GameMain
 {
@@ -81,5 +82,11 @@ public partial class GameMain
 			break;
 		}
 		game.coroutine_make_flg = 0;
+		// kakin_req_flg asks the billing service (goKakinPointThread, 3-01.cs:553): 6 buy gems, 7
+		// restore purchases not yet reflected. Its answer, the gems paid for, goes back through
+		// kakin_buy_end.
+		if (game.kakin_req_flg != 0) {
+			game.kakin_buy_end(Billing.Store.Ask(game.kakin_req_flg == 7 ? Billing.Request.Restore : Billing.Request.Buy));
+		}
 	}
 }

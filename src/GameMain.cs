@@ -28,8 +28,6 @@ public partial class GameMain : MonoBehaviour
 	// The next enemy model read reloads its texture even when one of that name is loaded (78.cs).
 	public bool btl_release_tex_flg2;
 
-	const float STAND_IN_CLIP_TIME = 1f;	// length of the stand-in model's clips, in seconds
-
 	/// <summary>
 	/// Puts a copy of the model prefab Resources/path into slot, in place of the one there (which
 	/// takes its attached accessories and shadow with it). The models are not among the game's
@@ -51,11 +49,8 @@ public partial class GameMain : MonoBehaviour
 			obj = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			obj.AddComponent<Animator>();
 			Animation anim = obj.AddComponent<Animation>();
-			foreach (string clip_name in Glb.Wk.game_system.emy_anime_names()) {
-				AnimationClip clip = new AnimationClip();
-				clip.name = clip_name;
-				clip.length = STAND_IN_CLIP_TIME;
-				anim.AddClip(clip, clip_name);
+			foreach (AnimationClip clip in Glb.Wk.game_system.btl_stand_in_clips()) {
+				anim.AddClip(clip, clip.name);
 			}
 		}
 		cobj_data_obj[slot] = obj;
@@ -63,7 +58,9 @@ public partial class GameMain : MonoBehaviour
 
 	public RuntimeAnimatorController loadResourceRuntimeAnimatorController(string path)
 	{
-		return Resources.Load(path) as RuntimeAnimatorController;
+		// The controllers are not among the game's files either: a missing one is stood in for
+		// by one holding the party motions.
+		return (Resources.Load(path) as RuntimeAnimatorController) ?? Glb.Wk.game_system.btl_stand_in_controller();
 	}
 
 	/// <summary>

@@ -1,11 +1,17 @@
 using UnityEngine;
 public partial class gameSystem
 {
-  short[] btl_mon_atk_efe_dat;
-  sbyte[] dam_move2;
+  // Per monster image (0-2), three entries: the effect of its attack, the frames it adds to the
+  // attack, and nonzero when it flinches when hit.
+  short[] btl_mon_atk_efe_dat = { 7, 0, 1, 7, 0, 1, 7, 0, 1 };
+  // Rise of each digit of a long damage number over its 29 frames (btl_kazu_ani_draw).
+  sbyte[] dam_move2 = { 0, 6, 11, 15, 18, 20, 21, 21, 20, 18, 15, 11, 6, 0, 3, 5, 6, 6, 5, 3, 0, 1, 2, 2, 1, 0, 0, 0, 0 };
   int[] tag_idx;
-  short[] nor_atk_efe_no_tbl;
-  int[] mov_efe_no;
+  // Hit effect of a normal attack by weapon type (get_btl_atk_efe_no); none listed: every type
+  // takes the plain hit 7.
+  short[] nor_atk_efe_no_tbl = { };
+  // Effect that flies from the attacker by weapon type (-1 none); type 0 has none.
+  int[] mov_efe_no = { -1 };
   void btl_kazu_ani_draw(GameLib app, int idx, int psX, int psY, int keta, int col, int img_no)
   {
     int anime_idx = 0;

@@ -6,8 +6,16 @@ public partial class gameSystem
 
 	// set_005 (slot KEY_DIR_17), patterns 0-399: u, v, w, h and an unused attribute each. The art is
 	// blank, so besides pattern 0 only the patterns whose size the code lays out with have one:
-	// 195, the page tab that page_window_draw scales to the width its callers ask for (28).
-	private short[] sys00_ptn = cut_tbl_make(400, new short[] { 0, 2, 3, 4, 3, 2 }, new short[] { 195, 0, 0, 28, 28, 0 });
+	// 195, the page tab that page_window_draw scales to the width its callers ask for (28);
+	// KEY_DIR_25, the button of the gem shop's dialogs, which drawPointIn centres on the screen and
+	// stacks 90 apart, as wide as the shop's other buttons (684 x 80, 34.cs); the battle command
+	// panel's buttons, whose touch areas btl_cock_draw sizes by them (95.cs): the four main
+	// buttons 66, 61, 65, 63 in a column at x 870 stacked 112 apart (90 x 104), the side buttons
+	// 67 (escape), 74 (auto) and 73 at x 10 and the auto-battle button 64, which is given a
+	// 68 x 68 touch area (68 x 68).
+	private short[] sys00_ptn = cut_tbl_make(400, new short[] { 0, 2, 3, 4, 3, 2 }, new short[] { 195, 0, 0, 28, 28, 0 }, new short[] { KEY_DIR_25, 0, 0, 684, 80, 0 },
+		new short[] { 61, 0, 0, 90, 104, 0 }, new short[] { 63, 0, 0, 90, 104, 0 }, new short[] { 65, 0, 0, 90, 104, 0 }, new short[] { 66, 0, 0, 90, 104, 0 },
+		new short[] { 64, 0, 0, 68, 68, 0 }, new short[] { 67, 0, 0, 68, 68, 0 }, new short[] { 73, 0, 0, 68, 68, 0 }, new short[] { 74, 0, 0, 68, 68, 0 });
 
 	private short[] sys01_ptn = new short[6] { 2, 2, 3, 3, 4, 4 };
 

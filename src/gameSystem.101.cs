@@ -14,8 +14,12 @@ public partial class gameSystem
 	public byte[] cam_flush_num;    //
 	public byte[] cam_flush_tim;    //
 	public Color[] cam_flush_col;    //
-	short[,] btl_bgm_bos_tbl;
-	string[] emy_anime_name_tbl;    //
+	// Battle groups with a music of their own: {scr_hensu[317], track}; none, so every battle plays
+	// track 1.
+	short[,] btl_bgm_bos_tbl = new short[0, 2];
+	// Enemy model clips (legacy Animation, slots 8+): 0 the standing loop, 1 its variant, 2 the cry
+	// (monsters with bit 14 or 8 of monster_dat_tbl column 21 stand in it), 3 its variant, 4 hit.
+	string[] emy_anime_name_tbl = { "wait", "wait2", "cry", "cry2", "damage" };
 
 
 	static string[] ask_str2 = {

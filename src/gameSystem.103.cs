@@ -1,13 +1,31 @@
 using System;
 
 public partial class gameSystem {
-	private short[][] bt_map_kousei_dat;
+	// Battle background layouts (btbg_kousei_tbl_idx): layer count, then per layer {frames (a negative
+	// count draws over the fighters), pattern, start x, y, end x, y, copies, pictures, frames per
+	// picture, screen flag}. Layout 0: the picture of background 0 standing still. Layout 2 is the
+	// farm's backdrop (menu_farm_init loads background 1 and draws layout 2): its picture standing
+	// still. Layout 1 is used by nothing shipped; it is layout 0.
+	private short[][] bt_map_kousei_dat = { new short[] { 1, 1, ACT_NAME_STANDBY, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, ACT_NAME_STANDBY, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, ACT_NAME_STANDBY, 0, 0, 0, 0, 1, 1, 0, 0 } };
 	private short[] lv_toppa_bonus_taru_tbl;
-	private short[] hanten_emy_model_tbl;
-	private short[] hanten_otomo_model_tbl;
-	private short[][] puchi_trust_data_tbl;
+	// Monster and companion models that face the other way (mirrored in battle); none.
+	private short[] hanten_emy_model_tbl = new short[0];
+	private short[] hanten_otomo_model_tbl = new short[0];
+	// The KEY_DIR_12 pairs that make a tag combination ({ front, back }; tag_energy_get): none is
+	// shipped, so every row holds 4, which matches no member.
+	private short[][] puchi_trust_data_tbl = {
+		new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 },
+		new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 },
+		new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 },
+		new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 },
+		new short[] { 4, 4 }, new short[] { 4, 4 },
+	};
 	private short[] gattai_magic_ptn_tbl;
-	private int[][] soubi_kouka_tbl;
+	// Effects of equipment 100-379 ([item - 100]): { effect, second effect, value, second value };
+	// effect -1 is none. The shipped weapons have none.
+	private int[][] soubi_kouka_tbl = soubi_kouka_tbl_make();
 
 	//戦闘マップの描画処理
 	void btl_map_draw( gameSystem.GameLib app, int ofs_x, int ab_col, int mode )

@@ -30,15 +30,23 @@ public partial class gameSystem
         opeType_22,
     }
 
-    string[] saveMessageTable;
-    string[] saveMessageTableUS;
+    // The notice drawn over the screen (drawNotifySaveNow): 0 while the game saves, 1 while it
+    // talks to the server.
+    string[] saveMessageTable = { "セーブ中です…", "通信中です…" };
+    string[] saveMessageTableUS = { "Saving...", "Connecting..." };
     int[] itemNumTbxTbl;
     ImgCtrl[] imgCtrl;
     VersionData[] ver_data;
     public int search_fixpi = 12868;
     public static GameLib gameLibWork = new GameLib();
-    short[][] btl_com_tbl;
-    public string[] anime_name_tbl;
+    // The commands of the battle panel's buttons in order (btl_cock_draw spr_pos rows 0, 2, 3):
+    // 0 defend, 1 item, 2 skill, 3 attack, 7 support of the leader. Row 0 the one-input panel,
+    // rows 1 and 2 the leader's and the partner's input of the two-input mode.
+    short[][] btl_com_tbl = { new short[] { 0, 1, 2, 3 }, new short[] { 0, 2, 3 }, new short[] { 1, 2, 7 } };
+    // Party model states (Animator triggers and bools, anime_type_tbl): 0 standing, 1 hit,
+    // 2 guard, 3 down, 4 weak, 5 attack, 6 threat, 19 auto battle; 7-18 are named by no code here.
+    public string[] anime_name_tbl = { "wait", "damage", "guard", "down", "pinch", "attack", "threat",
+        "", "", "", "", "", "", "", "", "", "", "", "", "auto" };
     short[] otachidai_kouka_tbl;
     // First item number of each item group: 0 items, 100 weapons, 180 armour, 230 items that
     // cannot be thrown away, 320 key items (scr_flg[600 + n]); the last entry ends group 4

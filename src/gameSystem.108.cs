@@ -18,7 +18,8 @@ int[] last_touch_pos_x;
 int[] last_touch_pos_y;
 int[] first_touch_pos_x;
 int[] first_touch_pos_y;
-float[][] btl_chr_amb_light_col_tbl;
+// Per battle background (keep_btl_field), the light on the fighters: r, g, b, a.
+float[][] btl_chr_amb_light_col_tbl = { new float[] { 1f, 1f, 1f, 1f } };
 
 //ここから下はAndroid版のみで本来は不必要な変数定義
 public static int SYS_TOUCH_MAX = 128;	//1フレームの処理で最大処理できるタッチパネルeventの数

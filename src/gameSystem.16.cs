@@ -4,8 +4,10 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
-    private int[] stat_darw_list;
-    private short[] stat_darw_icon_tbl;
+    // Status bits drawn as icons on a member's panel (stat_darw_list) and the icon of each
+    // (stat_darw_icon_tbl, same index). No shipped status has an icon yet: none is drawn.
+    private int[] stat_darw_list = { };
+    private short[] stat_darw_icon_tbl = { };
     /// <summary>
     /// Draws and registers touch areas for the six formation slots in scr_hensu[1050..1055]; a
     /// negative entry is empty. Mode 0 is standard, 1 is menu, anything else draws panels only.

@@ -6,22 +6,32 @@ public partial class gameSystem
     // map_mon_png_tbl: per map, the monster images shown on the map (image, place, colour
     // triples, -1 ends); none on the three maps.
     // map_monster_group_tbl: per encounter zone (the zone bytes of a map's type 5 file), the
-    // monster groups (monster_group_tbl rows) one of which a random encounter picks. Zone 1 is
-    // the field's.
+    // monster groups (monster_group_tbl rows) one of which a random encounter picks. Zones 1
+    // (the weak monsters) and 2 (the strong one) are the field's.
     short[][] map_mon_png_tbl = { new short[] { -1 }, new short[] { -1 }, new short[] { -1 } },
-        map_monster_group_tbl = { new short[] { 0 }, new short[] { 0 } };
+        map_monster_group_tbl = { new short[] { 0 }, new short[] { 0 }, new short[] { 1 } };
     // Per zone, two entries: the lure state slot (scr_hensu[1235 + n], -1 none) and a second
-    // value no code here reads.
-    short[] map_mayose_dat_tbl = { -1, -1, -1, -1 };
+    // value no code here reads. Zone 1, the field, has slot 0: the lure and the map escape button
+    // (28.cs) work there.
+    short[] map_mayose_dat_tbl = { -1, -1, 0, 0, -1, -1 };
     // World map tiles that make encounters rarer: {first tile, last tile, steps added}; none.
     short[,] world_ptn_enc_tbl = new short[0, 3];
 
     static int screen_shot_timer;
     static int screen_shot_timer2;
     // Place names by place number (scr_hensu[260]): the sign shown on entering a place and the
-    // save slots' place.
-    static string[] map_str = { "ワールドマップ", "はじまりの村", "しずかな野原" };
-    static string[] e_map_str = { "World Map", "Starting Village", "Quiet Field" };
+    // save slots' place. Place 39 is what an empty save slot shows (save_item_make); the places
+    // between are not shipped.
+    static string[] map_str = { "ワールドマップ", "はじまりの村", "しずかな野原",
+        "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "",
+        "データなし" };
+    static string[] e_map_str = { "World Map", "Starting Village", "Quiet Field",
+        "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "",
+        "No Data" };
 
 	void encounter_chk(GameLib app)
 	{

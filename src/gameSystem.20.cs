@@ -842,6 +842,7 @@ public partial class gameSystem {
             }
             return res;
         }
-    private static readonly string[] skill_setumei_tbl;
-    private static readonly string[] e_skill_setumei_tbl;
+    // Two description lines per skill (skill number * 2); only the shipped skill 36 has any.
+    private static readonly string[] skill_setumei_tbl = skill_setumei_make(36, "敵全体に攻撃する。", "");
+    private static readonly string[] e_skill_setumei_tbl = skill_setumei_make(36, "Attacks every enemy.", "");
 }

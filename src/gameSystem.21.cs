@@ -6,8 +6,11 @@ public partial class gameSystem
 {
 	// Conveyor floor per map image group: {first tile (-1 none), last tile, layer}.
 	short[][] MyukaTbl = { new short[] { -1, -1, 0 } };
-	int[] soubi_type_tbl2;
-	short[] fld_menu_idx_tbl;
+	// item_soubi mode of the slots saikyou_soubi_set fills: 0 weapon, 1 armour.
+	int[] soubi_type_tbl2 = { 0, 1 };
+	// Icon patterns (set_005, patterns 0-399) of the field menu's ten entries (menu_main_draw), then
+	// the system menu's seven (menu_sys_draw reads [10 + x]). The art is blank: any free patterns.
+	short[] fld_menu_idx_tbl = { 240, 241, 242, 243, 244, 245, 246, 247, 248, 249, 250, 251, 252, 253, 254, 255, 256 };
 
 	/// <summary>
 	/// Previews how equipping i_idx changes chr's ATK/STR, DEF/VIT, SPD and INT. It equips the item

@@ -123,59 +123,17 @@ short[] map_ex_ptn =
   unchecked((short)(285+(4+9*15) *SYS_KEY_BUTTON_ON)),
 };
 
+// World points, per world: x, y (screen), condition kind, variable, minimum, hide variable (-1
+// none), hide range, map id (row of world_map_data_tbl). World 0 holds the village and the field.
 int[][][] world_point_tbl2 =
 {
 new int[][]
 {
-  new int[]{ 32*60, 2*60, KEY_ALL_WORK_IDX },
-  new int[]{ 2*60, 17*60, 0 },
-  new int[]{ 18*60, 21*60, 0 },
-  new int[]{ 26*60, 26*60, KEY_ALL_WORK_IDX },
-  new int[]{ 39*60, 29*60, KEY_ALL_WORK_IDX },
-  new int[]{ 54*60, 30*60, 0 },
-  new int[]{ 31*60, 55*60, 0 },
-  new int[]{ 50*60, 50*60, 0 },
-  new int[]{ 21*60, 43*60+30, 0 },
-  new int[]{ 4*60, 4*60, 3},
-  new int[]{ 49*60, 7*60 ,4},
-  new int[]{ 25*60, 49*60 ,5},
-  new int[]{ 35*60+30, 34*60+30  ,6},
-  new int[]{ 44*60+30, 19*60+30  ,7},
+  new int[]{ 300, 300, 0, 20, 0, -1, 0, 0, 0 },
+  new int[]{ 600, 300, 0, 20, 0, -1, 0, 0, 1 },
 },
-new int[][]
-{
-  new int[]{ 30*60, 4*60, 0 },
-  new int[]{ 4*60, 13*60, KEY_ALL_WORK_IDX },
-  new int[]{ 17*60, 17*60, 0 },
-  new int[]{ 22*60, 8*60, KEY_ALL_WORK_IDX },
-  new int[]{ 30*60, 11*60, KEY_ALL_WORK_IDX },
-  new int[]{ 14*60, 20*60, 0 },
-  new int[]{ 12*60, 27*60, 0 },
-  new int[]{ 47*60, 14*60, 0 },
-  new int[]{ 21*60, 43*60+30, 0 },
-  new int[]{ 37*60, 44*60, 0 },
-  new int[]{ 49*60, 44*60, KEY_ALL_WORK_IDX },
-  new int[]{ 55*60, 44*60, KEY_ALL_WORK_IDX },
-  new int[]{ 31*60, 36*60, KEY_ALL_WORK_IDX },
-  new int[]{ 13*60, 50*60, KEY_ALL_WORK_IDX },
-},
-new int[][]
-{
-  new int[]{ 25*60, 25*60, KEY_ALL_WORK_IDX },
-  new int[]{ 1*60, 31*60, KEY_ALL_WORK_IDX },
-  new int[]{ 24*60, 14*60, 0 },
-  new int[]{ 16*60, 43*60, KEY_ALL_WORK_IDX },
-  new int[]{ 22*60, 7*60, 0 },
-  new int[]{ 10*60, 22*60, 0 },
-  new int[]{ 18*60, 32*60, 0 },
-  new int[]{ 26*60, 38*60, KEY_ALL_WORK_IDX },
-  new int[]{ 29*60, 54*60, 0 },
-  new int[]{ 44*60, 43*60, 0 },
-  new int[]{ 43*60, 50*60, 0 },
-  new int[]{ 50*60, 51*60, 0 },
-  new int[]{ 33*60, 14*60, 0 },
-  new int[]{ 16*60, 28*60, 0 },
-},
+new int[0][],
+new int[0][],
 };
 
 int[][] world_point_tbl_sub =
@@ -187,74 +145,15 @@ int[][] world_point_tbl_sub =
   new int[]{ 49*60, 31*60 },
 };
 
+// Per map id: the map (also the place number), arrival x, y (cells), facing, its point row.
 short[,] world_map_data_tbl =
 {
-{0x0004,0x0000},
-{0x0003,0x0000},
-{0x0002,0x0000},
-{0x0001,0x0000},
-{0x000f,0x0000},
-{0x0007,0x0000},
-{0x000e,0x0001},
-{0x00ff,0x0001},
-{0x000a,0x0003},
-{0x0005,0x0003},
-{0x0000,0x0004},
-{0x000c,0x0004},
-{0x0006,0x0005},
-{0x000d,0x0005},
-{0x0011,0x0006},
-{0x0013,0x0006},
-{0x0018,0x0007},
-{0x0010,0x0007},
-{0x0008,0x0008},
-{0x0009,0x0008},
-{0x0019,0x0009},
-{0x0016,0x0009},
-{0x0015,0x000a},
-{0x0014,0x000a},
-{0x0017,0x000b},
-{0x0012,0x000b},
-{0x0022,0x000f},
-{0x0020,0x000f},
-{0x000b,0x0010},
-{0x0066,0x0010},
-{0x0030,0x0010},
-{0x0021,0x0010},
-{0x0070,0x0012},
-{0x001c,0x0012},
-{0x001b,0x0013},
-{0x0027,0x0013},
-{0x001a,0x0014},
-{0x0026,0x0014},
-{0x001d,0x0015},
-{0x001e,0x0015},
-{0x002b,0x0016},
-{0x001f,0x0016},
-{0x002a,0x0017},
-{0x0029,0x0017},
-{0x0024,0x0018},
-{0x0028,0x0018},
-{0x0023,0x0019},
-{0x0025,0x0019},
-{0x002c,0x0021},
-{0x002d,0x0021},
-{0x002e,0x0021},
-{0x0060,0x0021},
-{0x0081,0x0024},
-{0x00fe,0x0024},
-{0x0040,0x0024},
-{0x0002,0x0004},
+{1, 17, 11, 2, 0},
+{2, 17, 12, 2, 1},
 };
 
-short[] world_map_data_tbl2 =
-{
- 0x0008,
-0x000f,
-0x0014,
-0x001e,
-0x0022,
-};
+// Point row of world 0 per place number - 1 (scr_hensu[1087], scr_flg[133]).
+short[] world_map_data_tbl2 = { 0, 1 };
 
 /// <summary>
 /// Reads two numbered files back to back into app.scr_data. For example, num1 = 7 gives
@@ -1396,8 +1295,8 @@ void world_data_init(GameLib app)
 
 	if (app.scr_flg[133] != 99 && app.zukan_jump_flg == 0)
 	{
-		// world_map_data_tbl2 has 5 entries, so scr_hensu[1087] must be 1..5 here and scr_flg[133]
-		// must be 0..4.
+		// scr_flg[133] names the place the party is led to (place number - 1): it walks there from
+		// the point of place scr_hensu[1087], both rows of world_map_data_tbl2.
 		app.world_mov_x = (short)world_point_get(app, world, world_map_data_tbl2[app.scr_hensu[1087] - 1], 0);
 		app.world_mov_y = (short)world_point_get(app, world, world_map_data_tbl2[app.scr_hensu[1087] - 1], 1);
 		app.world_mov_x2 = (short)world_point_get(app, world, world_map_data_tbl2[app.scr_flg[133]], 0);

@@ -7,9 +7,27 @@ using UnityEditor;
 
 public partial class gameSystem
 {
-	private int[][]	layoutItemKakinTopMenuIdxTbl;
-	private LayoutItem[][] layoutItemKakinTopMenu;
-	private LayoutItem[][] e_layoutItemKakinTopMenu;
+	// The shop top's buttons by selGrp, picked by row 1 (no advertising, isActiveKoukoku) or row 0
+	// of the index table: 0 item exchange, 1 the gacha, 2 buy gems, 3 restore purchases, 4 the
+	// legal notice (Japanese only: kakin_sel_ctrl_init gives 5 entries in Japanese and 4 in
+	// English, so the English entry 4 is empty). Each is a button (KEY_DIR_25) with tap key
+	// 14 + selGrp, read back as joyTrg & 507904 (32.cs), and its label centred on it; the shop
+	// help sits above them (y 15-79) and the gem count below (y 581).
+	private int[][]	layoutItemKakinTopMenuIdxTbl = { new int[] { 0, 1, 2, 3, 4 }, new int[] { 0, 1, 2, 3, 4 } };
+	private LayoutItem[][] layoutItemKakinTopMenu = {
+		kakin_top_button(0, "アイテム交換"),
+		kakin_top_button(1, "練成"),
+		kakin_top_button(2, "ジェム購入"),
+		kakin_top_button(3, "未反映ジェムの取得"),
+		kakin_top_button(4, "特定商取引法に基づく表記"),
+	};
+	private LayoutItem[][] e_layoutItemKakinTopMenu = {
+		kakin_top_button(0, "Item Exchange"),
+		kakin_top_button(1, "Jar Breakers"),
+		kakin_top_button(2, "Buy Gems"),
+		kakin_top_button(3, "Restore Purchases"),
+		new LayoutItem[0],
+	};
 
 	private void drawLayoutKakinMenuTop( GameLib app, int idx )
 	{

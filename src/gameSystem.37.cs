@@ -21,9 +21,12 @@ public partial class gameSystem
 	private short[] face_ptn_ofs_tbl;
 	private short[] rwep_icon_tbl;
 	private string[] download_file_ext_tbl;
-	private byte[] wep_tex_chg_tbl;
-	private byte[] amr_tex_chg_tbl;
-	private string[] ace_fbx_name;
+	// Texture variant (p0, p1..) of the party models by weapon (items 100-179) and armour (180-229),
+	// and the accessory models by item 230-319: every item keeps the plain texture and has no
+	// model of its own.
+	private byte[] wep_tex_chg_tbl = new byte[80];
+	private byte[] amr_tex_chg_tbl = new byte[50];
+	private string[] ace_fbx_name = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 90));
 	/// <summary>
 	/// Static, so all download coroutines share one deadline and one byte count. Each request that
 	/// uses them resets both before it starts.

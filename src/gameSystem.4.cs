@@ -13,8 +13,11 @@ public partial class gameSystem{
 
     // スクリプト側から見出し移動に
     // 関する情報をもらうためのCSV
-    private int[][] defSetIdxSelCtrl;
-    private short[][] world_obj_data_tbl;
+    // Rows {from num, from typ, direction, to num, to typ} (getDefSetIdxSelCtrl): none, the world
+    // map cursor goes by position alone.
+    private int[][] defSetIdxSelCtrl = new int[0][];
+    // Moving objects drawn over each world map page (ten shorts each): none.
+    private short[][] world_obj_data_tbl = { new short[0], new short[0], new short[0] };
     private short[] world_obj_parts_tbl;
 
     // 冒険マップ表示用

@@ -1,8 +1,10 @@
 using UnityEngine;
 
 public partial class gameSystem{
-// Moving floors kept in the save, per map and place; the maps have none.
-sbyte[][] map_flo_max_tbl = { new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 } };
+// Moving floors kept in the save, per map and place; the maps have none. Rows go up to map 19:
+// the clear-data save puts the party on map 17, or 19 (clear_save_make, GameSystem.2.cs), and
+// saving reads the row of the party's map (sp_chr_save).
+sbyte[][] map_flo_max_tbl = { new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 } };
 short[][] flo_thk_tbl;
 
     /// <summary>

@@ -807,6 +807,6 @@ public partial class gameSystem
     private sbyte[] img_load_type;
     private static readonly string[] mini_map_str2;
     private static readonly string[] e_mini_map_str2;
-    private static readonly string[] world_map_name;
-    private static readonly string[] e_world_map_name;
+    private static readonly string[] world_map_name = { "ワールドマップ" };
+    private static readonly string[] e_world_map_name = { "World Map" };
 }

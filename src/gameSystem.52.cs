@@ -5,8 +5,13 @@ public partial class gameSystem
 {
     public int[] file_cash_buff_size;
     private Delegate[][] menu_func_tbl;
-    private int[] stat_hyoujyou_start_tbl;
-    private short[,] stat_hyoujyou_ofs_tbl;
+    // Portrait expressions (menu_bup_draw_sub) by chr: the first of the chr's expression
+    // patterns (expression k draws start + k - 1 and start + 7 + k - 1), here the start of its
+    // bust set (st_bup00_ptn ... st_bup05_ptn, 24 patterns each from 560; chr 5 is the gem shop's
+    // clerk, 3-01.cs drawShopChar), and where the two overlays sit on the bust (x, y of the
+    // first, x, y of the second). The art is blank, so the overlays sit at the bust's corner.
+    private int[] stat_hyoujyou_start_tbl = { 560, 584, 608, 632, 656, 680 };
+    private short[,] stat_hyoujyou_ofs_tbl = new short[6, 4];
     private short[][] otomon_hyoujyou_ofs_tbl;
     // Groups of map images (map_atr_file_table column 1); the group indexes the per-sheet
     // tables map_ani_ofs_tbl, KyukaTbl, MyukaTbl, kakusi_yuka_tbl and map_dmg_ptn_tbl. One group,

@@ -2,8 +2,12 @@ using System;
 
 public partial class gameSystem
 {
-    private int[] col_idx_tbl;
-    private int[][] soubi_wep_chk_tbl;
+    // Colour number (col_tbl, %Cn) of a weapon's name by its filled slot count, 0-4.
+    private int[] col_idx_tbl = { 0, 1, 2, 3, 4 };
+    // A character's own weapon, by character (and by weapon kind, item_dat_tbl column 1): { the
+    // scr_hensu slot that must reach column 1 before it counts as held (0: none), the value, the
+    // item }. No such weapon is shipped.
+    private int[][] soubi_wep_chk_tbl = { new int[] { 0, 0, -1 }, new int[] { 0, 0, -1 }, new int[] { 0, 0, -1 }, new int[] { 0, 0, -1 } };
 
     /// <summary>
     /// chr indexes bupPtnTbl, so it must be 0..6. Nothing is drawn when the base image is not

@@ -3,9 +3,24 @@ using System;
 public partial class gameSystem{
 
 
-int[] item_grp_tbl;
-static string[] item_setumei_tbl;
-static string[] e_item_setumei_tbl;
+// item_list_make group of each tab of the item menu: items, weapons, armour, items that cannot
+// be thrown away, key items.
+int[] item_grp_tbl = { 0, 1, 2, 3, 4 };
+// Two lines of description per item ([item * 2 + line]), for the items the game deals in.
+static string[] item_setumei_tbl = item_setumei_make(
+	0, "ＨＰを３０回復する。", "",
+	1, "ＨＰを８０回復する。", "",
+	2, "毒を治す。", "",
+	3, "行ったことのある町へ飛んで行ける。", "ワールドマップで使う。",
+	104, "攻撃力１５の剣。", "",
+	106, "攻撃力８の杖。", "");
+static string[] e_item_setumei_tbl = item_setumei_make(
+	0, "Restores 30 HP.", "",
+	1, "Restores 80 HP.", "",
+	2, "Cures poison.", "",
+	3, "Flies you to a town you have visited.", "Use it on the world map.",
+	104, "A sword with an attack of 15.", "",
+	106, "A wand with an attack of 8.", "");
 
 
 

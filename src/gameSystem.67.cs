@@ -4,14 +4,76 @@ using System.IO.Compression;
 
 public partial class gameSystem {
 
-	private string[] quest_name_tbl;
-	private string[] e_quest_name_tbl;
-	private short[] takara_sousuu_minus_chk;
-	private short[,] sub_quest_mon_cnt;
+	// Names of quests 0-95 (flag scr_flg[400 + n]); one quest is shipped: 0, the way to the field.
+	private string[] quest_name_tbl = quest_tbl_make("野原へ行こう");
+	private string[] e_quest_name_tbl = quest_tbl_make("To the Field");
+	// Chests left out of the total chest count until a variable (kind 0, scr_hensu) or flag
+	// (kind 1, scr_flg) is set: { index, chests, kind } triples. Every shipped chest counts.
+	private short[] takara_sousuu_minus_chk = { };
+	// Sub-quests that count beaten monsters: {quest, flag of the quest taken, count wanted, flag
+	// that counts, monster}; none shipped.
+	private short[,] sub_quest_mon_cnt = new short[0, 5];
 	private int[] mayose_gauge_kijyun;
-	private int[][] gauge_memori_tbl;
-	private int[][] rireki_hen_tbl;
-	private int[] trophy_housyuu_tbl;
+	// Gauge rows of the records screen, row 3 + record (rows 0-2 are read by no code): the reward
+	// icon's scale in percent and its y offset from the gauge, then { threshold, icon pattern }
+	// for the three reward stages (the icon of the stage's reward item, get_item_icon).
+	private int[][] gauge_memori_tbl = {
+		null, null, null,
+		new int[] { 50, -24, 100, 61, 1000, 61, 10000, 61 },		// steps walked
+		new int[] { 50, -24, 1, 61, 5, 61, 10, 61 },				// chests opened
+		new int[] { 50, -24, 1, 61, 5, 61, 10, 61 },				// quests cleared
+		new int[] { 50, -24, 1, 61, 3, 61, 5, 61 },					// subquests cleared
+		new int[] { 50, -24, 10, 61, 100, 61, 1000, 61 },			// monsters defeated
+		new int[] { 50, -24, 5, 61, 10, 61, 20, 61 },				// longest combo
+		new int[] { 50, -24, 1, 61, 3, 61, 5, 61 },					// longest overkill chain
+		new int[] { 50, -24, 100, 61, 1000, 61, 10000, 61 },		// highest damage
+		new int[] { 50, -24, 500, 61, 5000, 61, 50000, 61 },		// highest damage in a battle
+		new int[] { 50, -24, 10, 61, 50, 61, 100, 61 },				// field skills cast
+		new int[] { 50, -24, 1000, 61, 10000, 61, 100000, 61 },	// gold spent
+		new int[] { 50, -24, 10, 61, 50, 61, 100, 61 },				// medals spent
+		new int[] { 50, -24, 5, 61, 10, 61, 20, 61 },				// highest customise level
+		new int[] { 50, -24, 1, 61, 10, 61, 100, 61 },				// harvests
+		new int[] { 50, -24, 1, 61, 10, 61, 100, 61 },				// items harvested
+		new int[] { 50, -24, 1, 61, 10, 61, 100, 61 },				// dispatches
+		new int[] { 50, -24, 1, 61, 5, 61, 10, 61 },				// buddies released
+		new int[] { 50, -24, 1, 61, 10, 61, 100, 61 },				// pot draws
+		new int[] { 50, -24, 1, 61, 10, 61, 50, 61 },				// monsters let go
+		new int[] { 50, -24, 1, 61, 5, 61, 12, 61 },				// special skills learned
+	};
+	// The counter of each record (4 pages of 5): { index, kind, unused, total }. Index 120/121
+	// are the cleared main/sub quests, otherwise a scr_hensu slot read as a short (kind 0), an
+	// int of two (1) or three shorts (2) (the forms Update_Counter and trophy_data_chk keep them
+	// in). total is shown after the last stage (0: the bare count; the chests show genCnt).
+	private int[][] rireki_hen_tbl = {
+		new int[] { 1097, 1, 0, 0 },
+		new int[] { 1106, 0, 0, 0 },
+		new int[] { gameSystem.KEY_ALL_WORK_IDX, 0, 0, 0 },
+		new int[] { 121, 0, 0, 0 },
+		new int[] { 1099, 1, 0, 0 },
+		new int[] { 1012, 0, 0, 0 },
+		new int[] { 1009, 0, 0, 0 },
+		new int[] { 1103, 2, 0, 0 },
+		new int[] { 1079, 2, 0, 0 },
+		new int[] { 1101, 1, 0, 0 },
+		new int[] { 1005, 1, 0, 0 },
+		new int[] { 1007, 1, 0, 0 },
+		new int[] { 1078, 0, 0, 0 },
+		new int[] { 1049, 0, 0, 0 },
+		new int[] { 1037, 0, 0, 0 },
+		new int[] { 1048, 0, 0, 0 },
+		new int[] { 1039, 0, 0, 0 },
+		new int[] { 1073, 1, 0, 0 },
+		new int[] { 763, 0, 0, 0 },
+		new int[] { 767, 0, 0, 12 },
+	};
+	// Reward item of each record's three stages, [record * 3 + stage]: herb, holy water and
+	// antidote herb.
+	private int[] trophy_housyuu_tbl = {
+		0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,
+		0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,
+		0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,
+		0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,  0, 1, 2,
+	};
 
 	private void menu_quest_draw(GameLib app) {
 		int i,j,k,l,px,n,m,x,y;

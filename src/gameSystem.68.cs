@@ -10,9 +10,20 @@ public partial class gameSystem
 
 
 
-    string[] rireki_str_tbl;
+    // The records' names, in the order of rireki_hen_tbl.
+    string[] rireki_str_tbl = {
+        "歩いた歩数", "開けた宝箱", "クリアしたクエスト", "クリアしたサブクエスト", "倒したモンスター",
+        "最大コンボ数", "最大オーバーキル", "最大ダメージ", "１回の戦闘の最大ダメージ", "フィールドで使ったスキル",
+        "使ったゴールド", "使ったメダル", "最高カスタマイズレベル", "収穫の回数", "収穫したアイテム",
+        "派遣の回数", "解放した仲間", "練成の回数", "見逃したモンスター", "覚えた特技",
+    };
 
-    string[] e_rireki_str_tbl;
+    string[] e_rireki_str_tbl = {
+        "Steps walked", "Chests opened", "Quests cleared", "Subquests cleared", "Monsters defeated",
+        "Longest combo", "Longest overkill chain", "Highest damage", "Highest damage in a battle", "Field skills used",
+        "Gold spent", "Medals spent", "Highest customise level", "Harvests", "Items harvested",
+        "Dispatches", "Buddies released", "Pot draws", "Monsters let go", "Special skills learned",
+    };
 
 
 

@@ -2,15 +2,30 @@ using UnityEngine;
 public partial class gameSystem {
 		private short[] bup12_ptn;
 		private short[] bup13_ptn;
-		private short[] mon_zukan_narabi_tbl;
-		private short[] mon_zukan_atama_tbl;
-		private short[] otomon_zukan_narabi_tbl;
-		private float[,] zukan_cam_tbl;
-		private float[,] zukan_mon_cam_tbl;
-		private float[,] mon_zukan_scale_tbl;
+		// The monster book's order (Japanese): a heading marker -2 - n (zukan_kasira_str[n]) before
+		// each kana row that has monsters, then the monsters in kana order; the shipped ones are
+		// the archer (19), the undead knight (20) and the snowman (24). The English book sorts the
+		// monsters by initial and inserts its own headings (menu_zukan_init).
+		private short[] mon_zukan_narabi_tbl = { -2, 19, 20, -4, 24 };
+		// Positions of the Japanese headings in mon_zukan_narabi_tbl.
+		private short[] mon_zukan_atama_tbl = { 0, 3 };
+		// The buddy book's order: buddy numbers (otomon_name), the one shipped buddy.
+		private short[] otomon_zukan_narabi_tbl = { 0 };
+		// The book's camera: x, y, z, rotation x, y, z, field of view (row 0; 75.cs takes z, the
+		// rotation and the field of view from it for the model view).
+		private float[,] zukan_cam_tbl = { { 0f, 1f, -6f, 5f, 0f, 0f, 30f } };
+		// The camera's x, y by monster model number (monster_dat_tbl column 0, low byte): the
+		// shipped models 0-2.
+		private float[,] zukan_mon_cam_tbl = { { 0f, 1f }, { 0f, 1f }, { 0f, 1f } };
+		// A monster model's x, y scale in the book, by model number.
+		private float[,] mon_zukan_scale_tbl = { { 1.5f, 1.5f }, { 1.5f, 1.5f }, { 1.5f, 1.5f } };
 		private short[][] otomon_para_tbl;
 		private short[] otomon_get_gcoin_tbl;
-		private static readonly string[] e_monster_name_tbl;
+		// English monster names beside monster_name_tbl; only the monsters the battles meet
+		// (monster_group_tbl) have one.
+		private static readonly string[] e_monster_name_tbl = {
+			"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+			"Archer", "Undead Knight", "", "", "", "Snowman" };
 		private void menu_zukan_init(GameLib app) {
 			app.itemIdx = 0;
 			app.itemIdxSta = 0;

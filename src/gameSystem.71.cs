@@ -6,9 +6,14 @@ public partial class gameSystem {
         new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 },
         new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 }, new int[] { 0x000040 },
     };
-    private long[] key_def_tbl;
-    private string[] zukan_kasira_str;
-    private string[] e_zukan_kasira_str;
+    // The tap key bits of list rows by key index (item_list_ctrl_sub): index n is the tap key 14 + n,
+    // which get_sc_key_idx turns back into n.
+    private long[] key_def_tbl = sc_key_tbl;
+    // The monster book's headings: the kana rows (Japanese, markers -2 - n) and the initials
+    // (English, found by chk_name_idx).
+    private string[] zukan_kasira_str = { "ア行", "カ行", "サ行", "タ行", "ナ行", "ハ行", "マ行", "ヤ行", "ラ行", "ワ行" };
+    private string[] e_zukan_kasira_str = { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M",
+        "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z" };
     private string[] otomon_zukan_kasira_str;
     private string[] e_otomon_zukan_kasira_str;
     private string[] title_str_tbl;

@@ -7,11 +7,13 @@ public partial class gameSystem
     /// Indexed [character type, flag]: thresholds compared against the current state's length in
     /// seconds.
     /// </summary>
-    private float[, ] btl_atk_snd_req_tbl;
+    private float[, ] btl_atk_snd_req_tbl = {
+        { 0.5f, -1f }, { 0.5f, -1f }, { 0.5f, -1f }, { 0.5f, -1f },
+        { 0.5f, -1f }, { 0.5f, -1f }, { 0.5f, -1f }, { 0.5f, -1f } };
     /// <summary>
     /// Accessory item ids that have a model; ace_fbx_name is indexed by id minus 230.
     /// </summary>
-    private short[] ace_fbx_chg_tbl;
+    private short[] ace_fbx_chg_tbl = new short[0];
     private void btl_chr_fbx_road(GameLib app, int mode)
     {
         int i;

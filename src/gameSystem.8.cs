@@ -469,5 +469,7 @@ public partial class gameSystem {
 	// -- 描画用に共通化されたワーク．
 
 	int[,] hukidasi_ptn_tbl;
-	int[][] pyon_spd_tbl;
+	// Hops {upward speed, speed lost per frame} by kind (gchr_old_z / 10; row 5 is the leader
+	// swap hop of 50.cs, which must still be in the air on its 7th frame): one plain hop for all.
+	int[][] pyon_spd_tbl = { new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 } };
 }

@@ -4,7 +4,21 @@ using UnityEngine.UI;
 
 public partial class gameSystem : System.Object {
 
-    private int[][] anime_link_tbl;
+    // Effect chains by effect number - 5100 (draw_2d_req): (effect, wait) pairs ended by -1. Only
+    // the gacha's reveals are asked for: 5182 + n shows a weapon pull, 5187 + n a ring pull, n the
+    // rolled tier (one higher outside the ticket pull, gatya_play 35.cs); each puts up the two
+    // effects its skip deletes again (efe_name_tbl, 32.cs).
+    private int[][] anime_link_tbl = {
+        null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+        null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+        null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+        null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+        null, null,
+        new int[] { 411, 0, 412, 0, -1 }, new int[] { 413, 0, 417, 0, -1 }, new int[] { 414, 0, 422, 0, -1 },
+        new int[] { 415, 0, 427, 0, -1 }, new int[] { 416, 0, 432, 0, -1 },
+        new int[] { 406, 0, 412, 0, -1 }, new int[] { 407, 0, 417, 0, -1 }, new int[] { 408, 0, 422, 0, -1 },
+        new int[] { 409, 0, 427, 0, -1 }, new int[] { 410, 0, 432, 0, -1 },
+    };
 
 
     

@@ -16,25 +16,29 @@ public partial class gameSystem
     private int[] btl_cmd_bup_tbl = new int[] { 397, 398, 399, 400, 401, 402, 397, 403, 404, 405 };
     /// <summary>
     /// Key codes that match spr_pos by index: row 0 for the main buttons and row 1 for the side
-    /// buttons.
+    /// buttons (escape, auto, and a third with no key), rows 2 and 3 the three buttons of the
+    /// two-input mode at the places of main buttons 1-3. Row 0 has four buttons, and the side
+    /// buttons show with them, so each needs a code of its own.
     /// </summary>
-    private int[][] b_key_tbl = new int[][]{new int[]{12, 13, 15}, new int[]{13, 15, 0}};
+    private int[][] b_key_tbl = new int[][]{new int[]{12, 13, 14, 15}, new int[]{16, 17, 0}, new int[]{13, 14, 15}, new int[]{13, 14, 15}};
     /// <summary>
-    /// The four enemy areas shown in the target picker, in grid order.
+    /// The four enemy areas shown in the target picker, in grid order: column by column (left,
+    /// then middle of the field), the far row above the near one.
     /// </summary>
-    private int[] b_chk_area;    /* 狙われる場所チェック用 */
-    // item_dat_tbl[アイテム番号][0] : アイテム名
-    // item_dat_tbl[アイテム番号][1] : 売却価格
-    // item_dat_tbl[アイテム番号][2] : 効果対象
-    // item_dat_tbl[アイテム番号][3] : 効果種類
-    // item_dat_tbl[アイテム番号][4] : 効果確率
-    // item_dat_tbl[アイテム番号][5] : とどき範囲
-    // item_dat_tbl[アイテム番号][6] : 回復・攻撃力
-    // item_dat_tbl[アイテム番号][7] : 回復バリエーション
-    private int[][] item_dat_tbl = { new int[] { 447,   20, 12,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,   1,   0 }, 
-		new int[] { 448,   50, KEY_DIR_ANA_ALL,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,   2,   0 }, 
-		new int[] { 449,  350, KEY_DIR_SC_DN,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,  10,   0 }, 
-		new int[] { 450, 80000, KEY_DIR_SC_DN,  0, 1000, KEY_DIR_CHK_ALLOW_BROTH, 30,   0 }, 
+    private int[] b_chk_area = { 9, 6, 10, 7 };    /* 狙われる場所チェック用 */
+    // The columns the code reads (columns 4-7 are read nowhere):
+    // item_dat_tbl[アイテム番号][0] : kind bits: 1 weapon, 2 armour, 4 accessory (anyone may
+    //   wear it), 16 usable from the item menu (exactly 20: a buddy item), 64 cannot be thrown
+    //   away (item_type_tbl, 13.cs, 16.cs, 59.cs, 27.cs)
+    // item_dat_tbl[アイテム番号][1] : grade of a boost item; the kind of a weapon or armour
+    // item_dat_tbl[アイテム番号][2] : effect number (13.cs menu_ctrl; 1-8 HP, 21 cure bit 512
+    //   of the status, 43 warp to a town)
+    // item_dat_tbl[アイテム番号][3] : bit n: character n may equip it
+    // Items 0-3: herb, holy water (a bigger heal), antidote herb, chimaera wing (the warp item).
+    private int[][] item_dat_tbl = { new int[] { 16,   0, 1,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,   1,   0 }, 
+		new int[] { 16,   0, 2,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,   2,   0 }, 
+		new int[] { 16,  0, KEY_DIR_7,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,  10,   0 }, 
+		new int[] { 16, 0, KEY_DIR_29,  0, 1000, KEY_DIR_CHK_ALLOW_BROTH, 30,   0 }, 
 		new int[] { 451, KEY_DIR_ANA_ALL, KEY_DIR_SC_DN,  3, 100, KEY_DIR_CHK_ALLOW_BROTH,  0,   0 }, 
 		new int[] { 452, KEY_DIR_ANA_ALL, KEY_DIR_SC_DN,  9, KEY_DIR_30, KEY_DIR_CHK_ALLOW_BROTH,  0,   0 }, 
 		new int[] { 453, KEY_DIR_ANA_ALL, 13,  4, 100, KEY_DIR_CHK_ALLOW_BROTH,  0,   0 }, 
@@ -79,11 +83,58 @@ public partial class gameSystem
 		new int[] { 685,  350, 12,  0,  50, KEY_DIR_CHK_ALLOW_BROTH,  50,   0 }, 
 		new int[] { 686, 1000, KEY_DIR_SC_DN,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,   80,   0 }, 
 		new int[] { 686, 1000, KEY_DIR_SC_DN,  0, 100, KEY_DIR_CHK_ALLOW_BROTH,   80,   0 }, 
+		// Items 48-379 (item numbers reach 379: scr_flg[600 + n - 320] up to 659) are not shipped:
+		// no type bits, so get_have_item_num (349 at every save, 371, 374) counts the bag only.
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[] { 1, 0, 0, 63, 0, 0, 0, 0 }, new int[8], new int[] { 1, 0, 0, 63, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8],	// 104 sword, 106 wand (weapons any character may equip)
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+		new int[8], new int[8], new int[8], new int[8],
 	};
     /// <summary>
     /// Column 1 selects the target name for an item. Rows are indexed by the held item's value.
+    /// Column 2 holds the battle effect bits (81.cs btl_efe_draw; 0x02 restores MP): the herb (row
+    /// 0) has none of the MP, gauge, full-recovery or rock bits, so in battle it restores HP as on
+    /// the field (item_dat_tbl effect 1).
     /// </summary>
-    private int[][] item_effect_no_tbl = new int[][]{new int[]{0, 0, 6, 1, 386, 0}, new int[]{1, 4, 8, 7, 389, 0}, new int[]{2, 6, 0, 9, 391, 0}, new int[]{3, 6, 7, 10, 392, 0}, new int[]{KEY_DIR_ANA_ALL, 7, 3, 11, 393, 0}, new int[]{5, 7, 2, 13, 395, 0}, new int[]{6, 7, 4, 14, 396, 0}, new int[]{11, 12, SCMAX_SPD, CHK_ALLOW_KEIZ, 401, 0}, new int[]{12, 12, 3, 17, 402, 0}, new int[]{13, 12, 3, 17, 402, 0}, new int[]{KEY_DIR_10, 12, 3, 17, 402, 0}, new int[]{15, 12, 2, 17, 402, 0}, new int[]{16, 12, 2, 17, 402, 0}, new int[]{KEY_DIR_21, 12, 2, 17, 402, 0}, new int[]{18, KEY_DIR_9, 30, 20, 405, 0}, new int[]{19, KEY_DIR_9, 30, 20, 405, 0}, new int[]{KEY_DIR_25, KEY_DIR_9, 30, 20, 405, 0}, new int[]{KEY_DIR_26, 18, 15, 22, 416, 0}, new int[]{KEY_DIR_30, 13, 13, 25, 425, 0}, new int[]{31, SCMAX_SPD, 3, 21, 402, 0}, new int[]{32, 12, 3, 17, 402, 0}, new int[]{33, KEY_DIR_10, 30, 26, 419, 0}, new int[]{KEY_DIR_MENU, 17, KEY_DIR_10, 29, 422, 0}, new int[]{KEY_DIR_SHARP, 18, 15, 32, 416, 0}, new int[]{KEY_DIR_MOVE, 19, 14, 33, 424, 0}, new int[]{KEY_DIR_SC_UP, 16, 2, 31, 404, 0}, new int[]{KEY_DIR_SC_DN, 7, 9, 36, 461, 0}, new int[]{KEY_DIR_3, 7, 8, 37, 461, 0}, new int[]{23, 7, 0, 38, 463, 0}, new int[]{KEY_DIR_5, 7, 3, 39, 464, 0}, new int[]{25, 6, 7, 42, 463, 0}, new int[]{KEY_DIR_7, 10, 12, 41, 448, 0}, new int[]{KEY_DIR_8, 7, 4, 40, 464, 0}, new int[]{KEY_DIR_9, KEY_DIR_15, 30, 44, 512, 0}, new int[]{KEY_DIR_10, 16, 2, 46, 404, 0}, new int[]{KEY_DIR_21, 16, 2, 47, 404, 0}, new int[]{KEY_DIR_26, 16, 2, 48, 404, 0}, new int[]{KEY_DIR_30, 7, 7, 49, 462, 0}, new int[]{46, 7, 9, 36, 461, 0}, new int[]{47, 7, 8, 37, 461, 0}, new int[]{48, 7, 6, 42, 461, 0}, new int[]{49, 6, 7, 42, 462, 0}, new int[]{50, 16, KEY_DIR_25, 63, 417, 0}, new int[]{51, KEY_DIR_6, 41, 62, 432, 0}, new int[]{KEY_DIR_CHK_ALLOW_BROTH, 7, KEY_DIR_MENU, 43, 409, 0}, new int[]{53, 7, 9, 36, 461, 0}, new int[]{54, 7, 8, 42, 461, 0}, new int[]{55, 7, 0, 38, 463, 0}, new int[]{56, 7, 3, 39, 464, 0}, new int[]{57, 6, 7, 42, 463, 0}, new int[]{58, 7, 7, 49, 512, 0}, new int[]{KEY_DIR_SCMAX_STEP, 20, 22, 65, 445, 0}, new int[]{60, SCMAX_SPD, 8, 18, 440, 0}, new int[]{KEY_DIR_SCMAX_REC, 17, 8, 30, 428, 0}, new int[]{62, 7, KEY_DIR_SHARP, 55, 431, 0}, new int[]{63, 7, KEY_DIR_MOVE, 55, 430, 0}, new int[]{64, 16, 15, 58, 412, 0}, new int[]{65, 6, 41, 59, 432, 0}, new int[]{66, 9, 41, 62, 447, 0}, new int[]{67, 6, 41, KEY_DIR_SCMAX_STEP, 432, 0}, new int[]{68, 16, KEY_DIR_CHK_ALLOW_BROTH, 63, 418, 0} };
+    private int[][] item_effect_no_tbl = new int[][]{new int[]{0, 0, 4, 1, 386, 0}, new int[]{1, 4, 8, 7, 389, 0}, new int[]{2, 6, 0, 9, 391, 0}, new int[]{3, 6, 7, 10, 392, 0}, new int[]{KEY_DIR_ANA_ALL, 7, 3, 11, 393, 0}, new int[]{5, 7, 2, 13, 395, 0}, new int[]{6, 7, 4, 14, 396, 0}, new int[]{11, 12, SCMAX_SPD, CHK_ALLOW_KEIZ, 401, 0}, new int[]{12, 12, 3, 17, 402, 0}, new int[]{13, 12, 3, 17, 402, 0}, new int[]{KEY_DIR_10, 12, 3, 17, 402, 0}, new int[]{15, 12, 2, 17, 402, 0}, new int[]{16, 12, 2, 17, 402, 0}, new int[]{KEY_DIR_21, 12, 2, 17, 402, 0}, new int[]{18, KEY_DIR_9, 30, 20, 405, 0}, new int[]{19, KEY_DIR_9, 30, 20, 405, 0}, new int[]{KEY_DIR_25, KEY_DIR_9, 30, 20, 405, 0}, new int[]{KEY_DIR_26, 18, 15, 22, 416, 0}, new int[]{KEY_DIR_30, 13, 13, 25, 425, 0}, new int[]{31, SCMAX_SPD, 3, 21, 402, 0}, new int[]{32, 12, 3, 17, 402, 0}, new int[]{33, KEY_DIR_10, 30, 26, 419, 0}, new int[]{KEY_DIR_MENU, 17, KEY_DIR_10, 29, 422, 0}, new int[]{KEY_DIR_SHARP, 18, 15, 32, 416, 0}, new int[]{KEY_DIR_MOVE, 19, 14, 33, 424, 0}, new int[]{KEY_DIR_SC_UP, 16, 2, 31, 404, 0}, new int[]{KEY_DIR_SC_DN, 7, 9, 36, 461, 0}, new int[]{KEY_DIR_3, 7, 8, 37, 461, 0}, new int[]{23, 7, 0, 38, 463, 0}, new int[]{KEY_DIR_5, 7, 3, 39, 464, 0}, new int[]{25, 6, 7, 42, 463, 0}, new int[]{KEY_DIR_7, 10, 12, 41, 448, 0}, new int[]{KEY_DIR_8, 7, 4, 40, 464, 0}, new int[]{KEY_DIR_9, KEY_DIR_15, 30, 44, 512, 0}, new int[]{KEY_DIR_10, 16, 2, 46, 404, 0}, new int[]{KEY_DIR_21, 16, 2, 47, 404, 0}, new int[]{KEY_DIR_26, 16, 2, 48, 404, 0}, new int[]{KEY_DIR_30, 7, 7, 49, 462, 0}, new int[]{46, 7, 9, 36, 461, 0}, new int[]{47, 7, 8, 37, 461, 0}, new int[]{48, 7, 6, 42, 461, 0}, new int[]{49, 6, 7, 42, 462, 0}, new int[]{50, 16, KEY_DIR_25, 63, 417, 0}, new int[]{51, KEY_DIR_6, 41, 62, 432, 0}, new int[]{KEY_DIR_CHK_ALLOW_BROTH, 7, KEY_DIR_MENU, 43, 409, 0}, new int[]{53, 7, 9, 36, 461, 0}, new int[]{54, 7, 8, 42, 461, 0}, new int[]{55, 7, 0, 38, 463, 0}, new int[]{56, 7, 3, 39, 464, 0}, new int[]{57, 6, 7, 42, 463, 0}, new int[]{58, 7, 7, 49, 512, 0}, new int[]{KEY_DIR_SCMAX_STEP, 20, 22, 65, 445, 0}, new int[]{60, SCMAX_SPD, 8, 18, 440, 0}, new int[]{KEY_DIR_SCMAX_REC, 17, 8, 30, 428, 0}, new int[]{62, 7, KEY_DIR_SHARP, 55, 431, 0}, new int[]{63, 7, KEY_DIR_MOVE, 55, 430, 0}, new int[]{64, 16, 15, 58, 412, 0}, new int[]{65, 6, 41, 59, 432, 0}, new int[]{66, 9, 41, 62, 447, 0}, new int[]{67, 6, 41, KEY_DIR_SCMAX_STEP, 432, 0}, new int[]{68, 16, KEY_DIR_CHK_ALLOW_BROTH, 63, 418, 0} };
     /// <summary>
     /// Yes comes first, matching the order of the selection window. It must line up with
     /// e_esc_ask_str.
@@ -614,7 +665,7 @@ public partial class gameSystem
                 if (app.btl_auto_flg_keep)
                 {
                     SprReqSub(shared_data.all_img[(int)app.all_idx[64]], 10 - screen_ofx + sub_x, 387 + screen_ofy, app.all_ptn[64 * 4], app.all_ptn[64 * 4 + 1], app.all_ptn[64 * 4 + 2], app.all_ptn[64 * 4 + 3], 0, 0, 100, 100, 0, -1, 0, 100, b_icade_col_par_get());
-                    // This shares key code b_key_tbl[1][1] (15) with the side button in the same
+                    // This shares key code b_key_tbl[1][1] with the auto side button in the same
                     // column, with a fixed 68 x 68 area.
                     sys_key_req(b_key_tbl[1][1], 10 - screen_ofx + sub_x, 387 + screen_ofy, 68, 68, 1, 2);
                     isDrawAutoButton = true;

@@ -3,12 +3,23 @@ using UnityEngine;
 public partial class gameSystem
 {
     // Battle groups (scr_hensu[317]): rows below 150 are four candidate monsters, the least and
-    // most count, a monster with a cap and the cap (-1 none). One group: one monster 0.
-    private short[][] monster_group_tbl = { new short[] { 0, -1, -1, -1, 1, 1, -1, -1 } };
-    // Monsters, columns 0-5 (the rest comes from set1_022): image, size class, size percent,
-    // level (0-based, monster_set), a value no field code reads, habitat point (-1 none).
-    private short[][] monster_dat_tbl2 = { new short[] { 0, 1, 100, 0, 0, -1 } };
-    private float[] fuyuu_pos_ofs;
+    // most count, a monster with a cap and the cap (-1 none). Group 0: one or two of the snowman
+    // (24) and the archer (19); group 1: the undead knight (20) alone.
+    private short[][] monster_group_tbl = {
+        new short[] { 24, 19, -1, -1, 1, 2, -1, -1 },
+        new short[] { 20, -1, -1, -1, 1, 1, -1, -1 } };
+    // Monsters, columns 0-5 (the rest comes from set1_022): image (model number, colour in the
+    // high byte), size class (1 one area), size percent, level (0-based, monster_set), a value no
+    // field code reads, habitat point (-1 none). Only the monsters of monster_group_tbl have rows.
+    private short[][] monster_dat_tbl2 = {
+        null, null, null, null, null, null, null, null, null, null,
+        null, null, null, null, null, null, null, null, null,
+        new short[] { 1, 1, 100, 0, 0, -1 },     // 19 archer
+        new short[] { 2, 1, 120, 9, 0, -1 },     // 20 undead knight
+        null, null, null,
+        new short[] { 0, 1, 100, 0, 0, -1 } };   // 24 snowman
+    // Height of a floating monster over the frames of its bobbing (btl_char_disp, sysTim % 40).
+    private float[] fuyuu_pos_ofs = fuyuu_pos_ofs_make();
     private string[] hako_name_tbl;
     private string[] e_hako_name_tbl;
     private string[] btl_msg_tbl;

@@ -574,12 +574,14 @@ public partial class gameSystem {
 	},
 	new short[]{
 	/*	37 */
-		1000,2500,
-		181,20000,
-		1,1,100,
-		35,
+		// The shipped skill (skill_name_tbl 36): 3 MP, no cooldown, no element, an attack
+		// (type 0) on every enemy (range 12), learned from level 0 of attribute 0, one hit.
+		3,0,
+		0,0,
+		12,0,0,
+		0,
 		0,0,0,0,
-		0,1,
+		1,0,
 		0,0,
 		0,0,0,
 		0, 0,
@@ -1384,6 +1386,13 @@ public partial class gameSystem {
 		0,0,0,
 		0, 0,
 	},
+	// Skills 105-155 (rows 104-154, up to the brave skills pha_btl_ini3 scans): none shipped.
+	new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21],
+	new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21],
+	new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21],
+	new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21],
+	new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21], new short[21],
+	new short[21],
 	};
 
 	/// <summary>
@@ -1451,10 +1460,15 @@ public partial class gameSystem {
 		 9, 5, 6, 3,	6, 0
 	};
 
-	private string[] retry_str = {"I'll have another go!/Give up&and return&to town","â“ÇÊÇ±ÇºÇµóÑÇ∑/&à≥ûûÇ∏/&∏≤≥∺Âû"};
-	private string[] e_retry_str = {"I'll have another go!/Give up&and return&to town/Use mini medal<16>","Æ√ÇÍÇ¢Ç≥ÇÒÇ∑Ç∏ªØÃ₤Â≤ﬁﬂ÷ÉÔºŸ∞œÃ°ÇäºË/&ñÇΩÔ–«◊ﬁ°«ÅÑÉùÉÊÃ∞&‡Æ›–Ç÷ñﬂÇÈ°««ÃÅÓÃß∞ÇÒ˚Æ›Ã∏€±Ë≈√˛ºÆﬁﬁﬂ"};
-	private string[] retry_str2 = {"I'll have an another try!/I'll have another go!/Return to town/Resurrect with full HP/Use mini medal<16>","â“ÇÊÇ±ÇºÇµóÑÇ∑/â“ÇÊÇ±ÇºÇµóÑÇ∑/âXÇ±ÇÃ÷Èì¶Ç…ñﬂÇÍÇŒ/ëSâÒïúÇ≈ïúäàÅÈ/ÉîÉäÉÅÉ_ÉãÇ∆à√ª∂Ç…ñﬂÇÍÇŒ"};
-	private string[] e_retry_str2 = {"I'll have anoter try!|I'll have another go!|Return to town|Resurrect with full HP|Use mini medal<16>",@"Æ√ÇÍÇ¢Ç≥ÇÒÇ∑Ç∏ªØÃ₤Â≤ﬁﬂ÷ÉÔºŸ∞œÃ°ÇäºË/Æ√ÇÍÇ¢Ç≥ÇÒÇ∑Ç∏ªØÃ₤Â≤ﬁﬂ÷ÉÔºŸ∞œÃ°ÇäºË/âkö–ÇÕãêíÜﬁ“°/«Ÿˆ©›¿ﬁÉﬂÉçñﬂÇÈ°/≤ÅªÃØÃŒﬁÉﬂÉçÃ∏€±ÉÔÖì@/:∑\ÃˆƒÊ)ÃВﬂÇÈ°¶°¶˘TÉqÉGÉã»πíº!!¶§?§§?§§"};
+	// The game-over choices (q_select): 0 revive with full HP for gems, 1 retry the battle from its
+	// start, 2 give up (to the title after a battle one may flee, else the battle just ends), and in
+	// place of 0 when item 374 is held, 3 revive with it. The first set is for battles one may flee.
+	// They name what the confirmations of pha_btl_game_over say; the first tables' text was
+	// unreadable.
+	private string[] retry_str = { "全回復で復活する", "この戦闘の始めから再挑戦する", "あきらめてタイトルに戻る", "「全快復活の宝玉」で復活する" };
+	private string[] e_retry_str = { "Resurrect with full HP", "I'll have another go!", "Give up and return to title", "Resurrect with Phoenix Heart" };
+	private string[] retry_str2 = { "全回復で復活する", "この戦闘の始めから再挑戦する", "戦闘を終了する", "「全快復活の宝玉」で復活する" };
+	private string[] e_retry_str2 = { "Resurrect with full HP", "I'll have another go!", "Quit battle", "Resurrect with Phoenix Heart" };
 
 
 

@@ -5,9 +5,12 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private short[][] world_ptn_btl_btbg_tbl;
-	private float[][][] btl_chr_pos_dat_sub;
-	private sbyte[][] bt_map_kousei_dat_sub;
+	// World map tiles that take another background: {first tile, last tile, background}; none.
+	private short[][] world_ptn_btl_btbg_tbl = new short[0][];
+	// Party placement by party size (gameSystem_btl_data.cs).
+	private float[][][] btl_chr_pos_dat_sub = btl_chr_pos_dat_sub_make();
+	// Per background, the layouts (bt_map_kousei_dat rows) a battle on it takes one of.
+	private sbyte[][] bt_map_kousei_dat_sub = { new sbyte[] { 0 } };
 	// Per map from map 1: the battle layouts (bt_map_kousei_dat rows) one of which a battle on
 	// that map's own background takes; layout 0 on the village and the field.
 	private sbyte[][] bt_map_kousei_dat_sub2 = { new sbyte[] { 0 }, new sbyte[] { 0 } };

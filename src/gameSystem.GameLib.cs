@@ -172,7 +172,7 @@ public partial class gameSystem
 		public int dialog_disp_flg;
 		public int dialogFlg;
 		public string diaStr;
-		public string diaSubStr;
+		public string diaSubStr = string.Empty;
 		public int diaTim;
 		public int eat_keep_max;
 		public int encount_off_mode;
@@ -358,7 +358,7 @@ public partial class gameSystem
 		public short[] bupPosY = new short[3];
 		public int[] code_put_work = new int[11];
 		public string[] code_put_work_str = new string[11];
-		public string[] dia_sub_str = new string[2];
+		public string[] dia_sub_str = { string.Empty, string.Empty };
 		public int[,] eat_keep_data = new int[16, 2];	// queued item/skill names; set_eat_data drops entries past its length
 		public sbyte[] face_sub_type = new sbyte[3];
 		public sbyte[] face_type = new sbyte[3];
@@ -1230,7 +1230,7 @@ public partial class gameSystem
 		public sbyte shpFlg;
 
 		public string[] any_str = new string[4];
-		public short[] generate_data = new short[24];	// count in [0] (at most 11), then pairs from [2]
+		public short[] generate_data = new short[25];	// count in [0] (at most 11), then pairs from [2]; a weapon roll fills (option, level) pairs from [3] to the end, so the length is odd (gatya_item_generate)
 		public short[] getItem = new short[24];
 		public short[] getItemEmyLv = new short[24];
 		public int[] getItemRareLv = new int[24];
@@ -1384,10 +1384,12 @@ public partial class gameSystem
 		public float gcam_angle;
 		public float gcam_angle_add;
 		public int get_bskill_num;
-		public int get_exp_late;
-		public int get_exp_late2;
-		public int get_gold_late;
-		public int get_gold_late2;
+		// Board-game rates of the battle's experience and gold (96.cs: late + late2 - 1); 1 leaves
+		// them as they are.
+		public int get_exp_late = 1;
+		public int get_exp_late2 = 1;
+		public int get_gold_late = 1;
+		public int get_gold_late2 = 1;
 		public int get_item_cnt;
 		public bool gold_up_item_use;
 		public bool gold_up_item_use2;

@@ -13,9 +13,10 @@ public partial class gameSystem{
 
     // New-game party (rows 0-3) and the rows 8-11 a script's party change reads (25.cs:1603):
     // stored level (0 = level 1), the three attribute slots (scr_hensu[864..866]: attribute 0-4 or
-    // -1), equipment for item_soubi modes 0-3 (-1 none), skills learned at start (-1 none).
+    // -1), equipment for item_soubi modes 0-3 (-1 none), skills learned at start (-1 none): the
+    // hero knows skill 36 (the attack on every enemy, skill_data_tbl).
     private short[][] ini_ply_data = {
-        new short[] { 0, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, 0, -1, -1, -1, -1, -1, -1, 36, -1, -1, -1, -1, -1, -1, -1, -1 },
         new short[] { 0, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
         new short[] { 0, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
         new short[] { 0, 3, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },

@@ -1,7 +1,9 @@
 public partial class gameSystem
 {
 
-	private short[][]				btl_mon_tap_aera_ofs_tbl;
+	// Per monster image (0-2): the touch area's x and y offset, width and height added, and the y
+	// offset of a giant one.
+	private short[][]				btl_mon_tap_aera_ofs_tbl = { new short[5], new short[5], new short[5] };
 	private void rand_ijyou_set( GameLib app, int idx, int mode, int wait )
 	{
 		int		i;

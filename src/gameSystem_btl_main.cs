@@ -89,14 +89,13 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// The auto button (drawn with key code b_key_tbl[1][1]) switches auto battle. The change is
-	/// kept in btl_auto_flg_keep, which btl_data_ini copies at every turn.
+	/// The auto button (drawn with key code b_key_tbl[1][1]: on the command panel, and while auto
+	/// battle runs) switches auto battle. The change is kept in btl_auto_flg_keep, which
+	/// btl_data_ini copies at every turn.
 	/// </summary>
 	private void btlm_auto_key_chk(GameLib app)
 	{
-		// On the command panel the auto button shares its key code with a main button
-		// (b_key_tbl), and the main button is taken there.
-		if (!isDrawAutoButton || app.scr_hensu[317] == 150 || app.btl_pha == 2) {
+		if (!isDrawAutoButton || app.scr_hensu[317] == 150) {
 			return;
 		}
 		if (!btlm_key_on(app, b_key_tbl[1][1])) {
@@ -104,8 +103,10 @@ public partial class gameSystem
 		}
 		bool bak = app.btl_auto_flg;
 		app.btl_auto_flg_keep = !app.btl_auto_flg_keep;
-		if (app.btl_pha == 5 || !app.btl_auto_flg_keep) {
-			// Switching off acts at once; switching on waits for the next command input.
+		if (app.btl_pha == 2 || app.btl_pha == 5 || !app.btl_auto_flg_keep) {
+			// Switching off acts at once, and so does switching on between turns or on the
+			// command panel (the fighter there then acts by itself); during an action the switch
+			// on waits for the next turn.
 			app.btl_auto_flg = app.btl_auto_flg_keep;
 		}
 		if (bak != app.btl_auto_flg) {
@@ -264,11 +265,9 @@ public partial class gameSystem
 				app.btl_com_pha = 0;
 				app.btl_menu_move_time = 6;
 				app.command_ini_wait_time = 0;
-				if (chart_chk_tbl != null) {
-					for (int i = 0; i < chart_chk_tbl.Length; i++) {
-						if (btl_chart_draw_chk(app, i) != 0) {
-							break;
-						}
+				for (int i = 0; i < chart_chk_tbl.Length; i++) {
+					if (btl_chart_draw_chk(app, i) != 0) {
+						break;
 					}
 				}
 			}
@@ -562,6 +561,8 @@ public partial class gameSystem
 				btlm_two_input_end(app);
 				return;
 			}
+			// The command is remembered for the panel's label (semi_auto_msg_get).
+			semi_auto_dat_set(app, idx, 0, 0);
 			def_action_set(app);
 			app.btl_pha = 5;
 			break;
@@ -677,6 +678,7 @@ public partial class gameSystem
 		}
 		if (ans == 0) {
 			snd_req_sub(app, KEY_DIR_10, 1);
+			semi_auto_dat_set(app, app.btl_act_que_tbl[0], 4, 0);
 			app.btl_pha = 15;	// KEY_DIR_1
 			app.btl_com_pha = 0;
 		} else if (ans == 1) {
@@ -736,8 +738,8 @@ public partial class gameSystem
 				app.selSys = (app.have_item_list_max > 0) ? 1 : 0;
 			} else {
 				// The list opens on the group of the skill this character used last
-				// (skl_pos_dat_get).
-				use_zoku_set(app, chr, 1);
+				// (skl_pos_dat_get), among the character's own attributes.
+				use_zoku_set(app, chr, 0);
 				app.selSys = 1;
 				skl_pos_dat_get(app, idx, 0);
 			}
@@ -1068,6 +1070,14 @@ public partial class gameSystem
 		app.btl_end_flg = true;
 		app.battle_end_flg = true;
 		app.genCnt = 0;
+		// The action that ended the battle is closed as btl_data_ini closes one before the next
+		// turn: a party member's total goes into the best one-action damage the result screen
+		// shows, and the total and combo counters are cleared.
+		if (app.btl_act_que_tbl[0] < app.btl_ply_max && app.btl_high_total_dam2 < app.btl_total_dam2) {
+			app.btl_high_total_dam2 = app.btl_total_dam2;
+		}
+		app.btl_total_dam2 = 0;
+		app.skl_combo_draw_num_sub = app.skl_combo_draw_num = app.skl_combo_num = 0;
 		btl_msg_log_clear(app);
 	}
 
@@ -1112,7 +1122,8 @@ public partial class gameSystem
 			if (!push) {
 				return;
 			}
-			// Skill points go to every category the character uses; the rank-ups then play.
+			// Skill points go to every category the character uses that is below its rank cap
+			// (a capped one keeps no points, as magic_lv_up_chk does); the rank-ups then play.
 			int sp = app.btl_get_skill_point + app.btl_get_skill_point_bonus;
 			for (i = 0; i < app.btl_ply_max; i++) {
 				int chr = app.scr_hensu[1050 + app.btl_chr_area[i]];
@@ -1121,7 +1132,7 @@ public partial class gameSystem
 				}
 				for (int z = 0; z < 4; z++) {
 					int zoku = app.scr_hensu[864 + z + chr * 4];
-					if (zoku >= 0) {
+					if (zoku >= 0 && lv_up_cap_chk(app, chr, app.scr_hensu[896 + chr + zoku * 8] + 1, z) == 0) {
 						int pt = app.scr_hensu[426 + chr + zoku * 8] + sp;
 						if (pt > 30000) {
 							pt = 30000;
@@ -1265,6 +1276,7 @@ public partial class gameSystem
 		string s;
 		if (idx < app.btl_ply_max) {
 			int chr = app.scr_hensu[1050 + app.btl_chr_area[idx]];
+			semi_auto_dat_set(app, idx, 3, 0);
 			app.btl_chr_flg[idx] |= 2;
 			app.btl_effect = KEY_DIR_SC_DN;
 			app.btl_keep_sp = app.btl_chr_sp_write[idx];
@@ -1516,10 +1528,10 @@ public partial class gameSystem
 			if (dam < 0) {
 				dam = 0;
 			}
+			// The number counts into the action's total damage when dam_draw shows it.
 			dam = dam_draw_req_sub(app, target, -dam, wait + h * 10, 0) * -1;
 			if (dam != 0) {
 				skl_combo_num_add(app, use);
-				app.btl_total_dam2 += dam;
 			}
 		}
 		app.attack_hit_flg = true;
@@ -1569,6 +1581,7 @@ public partial class gameSystem
 		app.btl_com_dat = 3;
 		app.use_item_num = item;
 		app.btl_item_use_cnt = (mode == 1) ? 1 : 0;
+		semi_auto_dat_set(app, idx, 1, item);
 		app.btl_act_chr_idx = (short)idx;
 		app.act_chr_idx = (short)idx;
 		app.act_chr_flg = true;

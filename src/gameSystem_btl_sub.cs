@@ -408,8 +408,15 @@ public partial class gameSystem
 	}
 
 	/// <summary>
+	/// Tier of the treasure chests and rocks that can join a battle, per encounter zone (the zone
+	/// byte of map_emy_data): 0-5, or -1 where none are placed. None on the shipped maps (zones
+	/// 0-2), which have no chest or rock monsters.
+	/// </summary>
+	sbyte[] haichi_tier_tbl = { -1, -1, -1 };
+
+	/// <summary>
 	/// Tier of the treasure chests that can join the current battle (191 + tier, 197 + tier for
-	/// the rare ones), from the level of the monsters at the player's cell: 0-5, or -1 where no
+	/// the rare ones), from the zone at the player's cell: 0-5, or -1 where none are placed or no
 	/// monsters live. It also sets emy_takara_num, the number of chest rolls now_monster_set
 	/// makes.
 	/// </summary>
@@ -434,14 +441,10 @@ public partial class gameSystem
 	int haichi_tier_get(GameLib app)
 	{
 		int grp = monster_group_get(app, app.gchr_x[app.plyIdx] / app.map_cel_size, app.gchr_y[app.plyIdx] / app.map_cel_size, 1);
-		if (grp < 0) {
+		if (grp < 0 || grp >= haichi_tier_tbl.Length) {
 			return -1;
 		}
-		int tier = monster_group_lv_get(grp) / 20;
-		if (tier > 5) {
-			tier = 5;
-		}
-		return tier;
+		return haichi_tier_tbl[grp];
 	}
 
 	//--------------------------------------------------------------

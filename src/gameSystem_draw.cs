@@ -831,6 +831,12 @@ public partial class gameSystem
 		__setColor(app, 0xFFFFFF);
 		for (i = 0; i < msg.Length; i++)
 		{
+			// A line the caller leaves null is blank (the gem shop's save question fills only
+			// line 0, 55.cs).
+			if (msg[i] == null)
+			{
+				continue;
+			}
 			drawString_sub(app, get_pname_chg(app, msg[i]), x + w / 2, y + 22 + i * 32, 9);
 		}
 		by = y + 123;

@@ -87,139 +87,26 @@ public partial class gameSystem
 	/// Draws the overlays of the screen: the place name sign of a newly entered place
 	/// (map_name_ctrl moves it on each frame; messages wait while it shows, 23.cs), then the
 	/// layers requested in cptDrw (message window, menus, shop, portraits and the rest) through
-	/// cock_wrt.
+	/// cock_wrt. On top: the message log while it is open (rireki_draw runs it and draws the
+	/// cockpit over it), else in the field the cockpit itself (cock_waku_draw: the field's buttons,
+	/// the escape dialog). The battle, the lure screen and the world map viewer draw their cockpit
+	/// after their own layers.
+	/// The layers drawn (cock_wrt's result) are taken out of cptDrw: their controls request them
+	/// again each frame (menu_ctrl mirrors mnuFlg, the message, shop and name entry set theirs),
+	/// while the portraits (512, which cock_wrt never reports) stay until bup clears them.
 	/// </summary>
 	private void cock_disp(GameLib app)
 	{
 		map_name_ctrl(app);
-		cock_wrt(app, app.cptDrw);
-	}
-
-	/*-------------------------------------------------------------------------
-	// ショップ
-	-------------------------------------------------------------------------*/
-
-	/// <summary>
-	/// Builds the list select_shop_item works on. shop_no is the shop kind: shop_mode is
-	/// shop_no - 1, so 9 is the gem shop (mode 8), 1 buying, 2 selling and 5 the coin exchange;
-	/// 0 (scr_hensu[301] set back to 0) opens nothing. Selling lists the inventory, with par as
-	/// shop_sell_type (0 weapons, otherwise items), built the same way select_shop_item rebuilds it
-	/// after a sale. The gem shop lists the rows of kakin_item_para (column 0 item, column 1
-	/// price). Other shops list the items given as parameters of the event (makParDat).
-	/// </summary>
-	private void shop_menu_make(GameLib app, int shop_no, int par)
-	{
-		int i;
-		int id;
-
-		if (shop_no <= 0)
+		app.cptDrw &= ~cock_wrt(app, app.cptDrw);
+		if (app.rireki_disp_flg != 0)
 		{
-			return;
+			rireki_draw(app);
 		}
-		app.shop_mode = shop_no - 1;
-		app.shop_sell_type = 0;
-		app.mnuMax = 0;
-
-		if (app.shop_mode == 1)
+		else if (app.gamPha == KEY_DIR_SC_DN)
 		{
-			app.shop_sell_type = par;
-			have_item_list_reset(app);
-			if (app.shop_sell_type == 0)
-			{
-				// have_item_list holds weapon slot indices; the price is half the base price plus
-				// 5% of that per option slot.
-				for (i = 0; i < get_now_wep_have_max(app); i++)
-				{
-					if (app.scr_hensu[1700 + i] != -1)
-					{
-						app.have_item_list[app.mnuMax++] = (short)i;
-					}
-				}
-				wep_sort_list(app, app.have_item_list, 0, app.mnuMax);
-				for (i = 0; i < app.mnuMax; i++)
-				{
-					id = (short)(app.scr_hensu[1700 + app.have_item_list[i]] & 255) + 100;
-					app.shop_item_list[i] = (short)id;
-					if (item_price_tbl[id] >= 0)
-					{
-						app.shop_price_list[i] = item_price_tbl[id] / 2;
-						app.shop_price_list[i] += (app.shop_price_list[i] * (get_wep_slot_num(app, (short)((app.scr_hensu[1700 + app.have_item_list[i]] >> 8) & 255)) * 5)) / 100;
-					}
-					else
-					{
-						app.shop_price_list[i] = -1;
-					}
-					app.shop_buy_num_list[i] = 0;
-				}
-			}
-			else
-			{
-				for (i = 0; i < 320; i++)
-				{
-					if (app.scr_flg[660 + i] != 0 && (item_dat_tbl[i][0] & 1) == 0)
-					{
-						shop_menu_item_add(app, i, item_price_tbl[i] / 2);
-					}
-				}
-				for (i = 0; i < KEY_DIR_ALL; i++)
-				{
-					if (app.scr_flg[600 + i] != 0)
-					{
-						shop_menu_item_add(app, i + 320, item_price_tbl[i + 320] / 2);
-					}
-				}
-			}
+			cock_waku_draw(app, 0);
 		}
-		else if (app.shop_mode == 8)
-		{
-			for (i = 0; i < kakin_item_para.GetLength(0); i++)
-			{
-				shop_menu_item_add(app, kakin_item_para[i, 0], kakin_item_para[i, 1]);
-			}
-		}
-		else
-		{
-			for (i = 0; i < app.makParCnt; i++)
-			{
-				id = app.makParDat[i] & 255;
-				shop_menu_item_add(app, id, item_price_tbl[id]);
-			}
-		}
-
-		app.shop_sel_flg = 0;
-		app.shop_all_price = 0;
-		app.shop_buy_all_wepon = 0;
-		app.menu_csr = 0;
-		app.menu_idx_start = 0;
-		app.selOdr = 0;
-		app.selGrp = 0;
-		app.selMnu = 0;
-		app.selAsk = 0;
-		menu_flick_init(app);
-		page_window_touch_init(app);
-	}
-
-	/// <summary>
-	/// Adds one line to the shop list. A negative price leaves the item out, as in the sell list.
-	/// </summary>
-	private void shop_menu_item_add(GameLib app, int item, int price)
-	{
-		if (price < 0)
-		{
-			return;
-		}
-		app.shop_item_list[app.mnuMax] = (short)item;
-		if (japan)
-		{
-			app.menu_one_page_data[app.mnuMax] = item_nam_tbl[item];
-		}
-		else
-		{
-			app.menu_one_page_data[app.mnuMax] = e_item_nam_tbl[item];
-		}
-		app.shop_price_list[app.mnuMax] = price;
-		app.shop_buy_num_list[app.mnuMax] = 0;
-		app.mnuMax++;
 	}
 
 	/*-------------------------------------------------------------------------

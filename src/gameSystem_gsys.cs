@@ -26,13 +26,4 @@ public partial class gameSystem
 			req_efe_idx2--;
 		}
 	}
-
-	/// <summary>
-	/// The clip names the battle plays on an enemy's legacy Animation (77.cs, 78.cs), for
-	/// GSYS.fbx_data_read's stand-in model.
-	/// </summary>
-	public string[] emy_anime_names()
-	{
-		return emy_anime_name_tbl;
-	}
 }

@@ -174,7 +174,7 @@ public partial class gameSystem
 		// The lines of the version text (ver_text_chk; version_data_init fills them). The code
 		// reads "EVENT" and "DATE"; 16 leaves room for more.
 		ver_data = new VersionData[16];
-		// The world map's cursor stops: one per row of world_point_tbl2[world] (14 a world).
+		// The world map's cursor stops: one per row of world_point_tbl2[world].
 		posIdxSelCtrl = new Pos2Int[32];
 		disIdxSelCtrl = new Pos2Int[32];
 		numIdxSelCtrl = new int[32];

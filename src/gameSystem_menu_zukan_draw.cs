@@ -254,9 +254,9 @@ public partial class gameSystem
 					if( j > 99999999)
 						j = 99999999;
                     if (japan)
-                        ss = string.Format("属性：{0}", zukan_zoku_name_tbl[app.monster_dat_tbl[0][8]]);
+                        ss = string.Format("属性：{0}", zukan_zoku_name_tbl[app.monster_dat_tbl[0][13]]);
                     else
-                        ss = string.Format("ELM: {0}", e_zukan_zoku_name_tbl[app.monster_dat_tbl[0][8]]);
+                        ss = string.Format("ELM: {0}", e_zukan_zoku_name_tbl[app.monster_dat_tbl[0][13]]);
 
                     drawString_sub(app, ss, 153, 6, 8);
                     if (japan)
@@ -272,14 +272,14 @@ public partial class gameSystem
 
 					int f,g;
 					f = g = 0;
-					// Bit 0x0800 of column 7 multiplies EXP (column 14) and gold (column 13) by
-					// 10. The *100/100 leaves the value unchanged.
+					// Bit 0x0800 of column 7 multiplies EXP (column 14) and gold (column
+					// KEY_DIR_1, 15, as the battle pays it, 84.cs) by 10. The *100/100 leaves the value unchanged.
 					if( (app.monster_dat_tbl[0][7] & 0x0800) != 0 ){
 						f = app.monster_dat_tbl[0][14] * 100 / 100 * 10;
-						g += app.monster_dat_tbl[0][13] * 100 / 100 * 10;
+						g += app.monster_dat_tbl[0][KEY_DIR_1] * 100 / 100 * 10;
 					}else{
 						f = app.monster_dat_tbl[0][14] * 100 / 100;
-						g += app.monster_dat_tbl[0][13] * 100 / 100;
+						g += app.monster_dat_tbl[0][KEY_DIR_1] * 100 / 100;
 					}
 					// scr_flg[140] of 2 scales both by 1.5, and 3 doubles them. Example: 30
 					// becomes 45 or 60. Unlike HP, these values are not capped.
@@ -314,38 +314,39 @@ public partial class gameSystem
                     {
                         drawString_sub(app, "ドロップアイテム", 10, 31, 8);
                         drawString_sub(app, "：", 295, 31, 8);
-                        // Columns 2, 3 and 4 are the normal, rare and ultra rare drops, and -1
-                        // means none. Column 5 is the location index, and -1 means unknown.
-                        if (app.monster_dat_tbl[0][2] == -1)
+                        // Columns KEY_DIR_2-4 (16-18) are the normal, rare and ultra rare drops,
+                        // as the battle drops them (84.cs), and -1 means none. Column 5 is the
+                        // location index, and -1 means unknown.
+                        if (app.monster_dat_tbl[0][KEY_DIR_2] == -1)
                         {
                             drawString_sub(app, "なし", 343, 31, 8);
                         }
                         else
                         {
-                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][2]), 309, 28, 31, 31, 0);
-                            drawString_sub(app, item_nam_tbl[app.monster_dat_tbl[0][2]], 343, 31, 8);
+                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][KEY_DIR_2]), 309, 28, 31, 31, 0);
+                            drawString_sub(app, item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_2]], 343, 31, 8);
                         }
                         drawString_sub(app, "レアドロップアイテム", 10, 81, 8);
                         drawString_sub(app, "：", 295, 81, 8);
-                        if (app.monster_dat_tbl[0][3] == -1)
+                        if (app.monster_dat_tbl[0][KEY_DIR_3] == -1)
                         {
                             drawString_sub(app, "なし", 343, 81, 8);
                         }
                         else
                         {
-                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][3]), 309, 78, 31, 31, 0);
-                            drawString_sub(app, item_nam_tbl[app.monster_dat_tbl[0][3]], 343, 81, 8);
+                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][KEY_DIR_3]), 309, 78, 31, 31, 0);
+                            drawString_sub(app, item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_3]], 343, 81, 8);
                         }
                         drawString_sub(app, "激レアドロップアイテム", 10, 113, 8);
                         drawString_sub(app, "：", 295, 113, 8);
-                        if (app.monster_dat_tbl[0][4] == -1)
+                        if (app.monster_dat_tbl[0][KEY_DIR_4] == -1)
                         {
                             drawString_sub(app, "なし", 343, 113, 8);
                         }
                         else
                         {
-                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][4]), 309, 110, 31, 31, 0);
-                            drawString_sub(app, item_nam_tbl[app.monster_dat_tbl[0][4]], 343, 113, 8);
+                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][KEY_DIR_4]), 309, 110, 31, 31, 0);
+                            drawString_sub(app, item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_4]], 343, 113, 8);
                         }
                         drawString_sub(app, "おおよその出現エリア", 140, 601, 9);
 
@@ -358,36 +359,36 @@ public partial class gameSystem
                     {
                         drawString_sub(app, "Drop item: ", 10, 31, 8);
                         drawString_sub(app, " ", 295, 31, 8);
-                        if (app.monster_dat_tbl[0][2] == -1)
+                        if (app.monster_dat_tbl[0][KEY_DIR_2] == -1)
                         {
                             drawString_sub(app, "None", 343, 31, 8);
                         }
                         else
                         {
-                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][2]), 309, 28, 31, 31, 0);
-                            drawString_sub(app, e_item_nam_tbl[app.monster_dat_tbl[0][2]], 343, 31, 8);
+                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][KEY_DIR_2]), 309, 28, 31, 31, 0);
+                            drawString_sub(app, e_item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_2]], 343, 31, 8);
                         }
                         drawString_sub(app, "Rare drop item: ", 10, 81, 8);
                         drawString_sub(app, " ", 295, 81, 8);
-                        if (app.monster_dat_tbl[0][3] == -1)
+                        if (app.monster_dat_tbl[0][KEY_DIR_3] == -1)
                         {
                             drawString_sub(app, "None", 343, 81, 8);
                         }
                         else
                         {
-                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][3]), 309, 78, 31, 31, 0);
-                            drawString_sub(app, e_item_nam_tbl[app.monster_dat_tbl[0][3]], 343, 81, 8);
+                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][KEY_DIR_3]), 309, 78, 31, 31, 0);
+                            drawString_sub(app, e_item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_3]], 343, 81, 8);
                         }
                         drawString_sub(app, "Ultra rare drop item: ", 10, 113, 8);
                         drawString_sub(app, " ", 295, 113, 8);
-                        if (app.monster_dat_tbl[0][4] == -1)
+                        if (app.monster_dat_tbl[0][KEY_DIR_4] == -1)
                         {
                             drawString_sub(app, "None", 343, 113, 8);
                         }
                         else
                         {
-                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][4]), 309, 110, 31, 31, 0);
-                            drawString_sub(app, e_item_nam_tbl[app.monster_dat_tbl[0][4]], 343, 113, 8);
+                            draw_ptn_sub(app, get_item_icon(app.monster_dat_tbl[0][KEY_DIR_4]), 309, 110, 31, 31, 0);
+                            drawString_sub(app, e_item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_4]], 343, 113, 8);
                         }
                         drawString_sub(app, "General location: ", 140, 601, 9);
                         if (app.monster_dat_tbl[0][5] != -1)

@@ -2,7 +2,8 @@ public partial class gameSystem
 {
     // Ice floor per map image group: {tile (-1 none), layer}.
     private sbyte[][] KyukaTbl = { new sbyte[] { -1, 0 } };
-    private sbyte[] chr_soubi_wep_tbl;
+    // Weapon type of each character (get_wep_type; party 0-5, companions 6-7): type 0 for all.
+    private sbyte[] chr_soubi_wep_tbl = { 0, 0, 0, 0, 0, 0, 0, 0 };
 
 
     /// <summary>

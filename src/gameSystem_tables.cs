@@ -23,8 +23,20 @@ public partial class gameSystem
 	/// Soft key labels by number (sftKeyChg / sftKeyChg2); _setSoftLabel searches the first
 	/// KEY_DIR_28 entries (105.cs:882). Read every frame once a label changes, title included.
 	/// The labels themselves are data: entries left null (no label) until they are known.
+	/// Entry 3 is the label every sub-menu sets (menu_save_init, menu_load_init...): "戻る", the
+	/// label key_ctrl (110.cs) reads as back, so the back key returns from the sub-menu.
+	/// Entry 5 is the map escape key's label (sftKeyChg2 5 while scr_hensu[20] >= 90 and [184] >= 10):
+	/// the field draws the escape button for it (28.cs c_menu_return[1] == 5). Entry 41
+	/// (KEY_DIR_27) is the message log key's label while a message shows (23.cs): its button.
 	/// </summary>
-	private string[] sftKeyTbl = new string[KEY_DIR_28];
+	private string[] sftKeyTbl = {
+		null, null, null, "戻る", null, "脱出", null,		// 0-6
+		null, null, null, null, null, null, null,		// 7-13
+		null, null, null, null, null, null, null,		// 14-20
+		null, null, null, null, null, null, null,		// 21-27
+		null, null, null, null, null, null, null,		// 28-34
+		null, null, null, null, null, null, "履歴",		// 35-41
+	};
 
 	// Phase 4 (logo) is never entered, so these are read nowhere at run time.
 	private short[] logo_pha_chg;		// next gamPha per logo step
@@ -92,7 +104,7 @@ public partial class gameSystem
 	private short[] st_mbup36_ptn;
 	private short[] st_mbup37_ptn;
 	// Battle backgrounds set_050..set_068 (btl_map_png_set, 76.cs:781).
-	private short[] btbg00_ptn;
+	private short[] btbg00_ptn = { 0, 0, 960, 640, 0 };	// background 0 (village, field): one picture
 	private short[] btbg01_ptn;
 	private short[] btbg02_ptn;
 	private short[] btbg03_ptn;
@@ -118,21 +130,105 @@ public partial class gameSystem
 
 	private string[] shokai_msg_str;			// lines, gameSystemSrc.cs:450
 	private string[] e_shokai_msg_str;
-	private string[][] prologue2_str;			// { colour index, text } per line, Src:1260
+	// The ending's scrolling text, { colour index into col_tbl, text } per line (Src:1260). The
+	// code reads one table in both languages, so it follows japan.
+	private string[][] prologue2_str { get { return japan ? prologue2_str_ja : prologue2_str_en; } }
+	private static readonly string[][] prologue2_str_ja = {
+		new string[] { "0", "長い旅が終わった。" },
+		new string[] { "0", "" },
+		new string[] { "0", "仲間たちと力を合わせ、" },
+		new string[] { "0", "世界にふたたび平和が戻った。" },
+		new string[] { "0", "" },
+		new string[] { "0", "人々は笑顔を取り戻し、" },
+		new string[] { "0", "村には穏やかな日々が訪れた。" },
+		new string[] { "0", "" },
+		new string[] { "0", "けれど、旅の空はまだ続いている。" },
+		new string[] { "0", "新たな冒険が、どこかで待っている。" },
+		new string[] { "0", "" },
+		new string[] { "0", "ＴＨＥ　ＥＮＤ" },
+	};
+	private static readonly string[][] prologue2_str_en = {
+		new string[] { "0", "The long journey is over." },
+		new string[] { "0", "" },
+		new string[] { "0", "Side by side with their friends," },
+		new string[] { "0", "the heroes brought peace back to the world." },
+		new string[] { "0", "" },
+		new string[] { "0", "Smiles returned to the people's faces," },
+		new string[] { "0", "and quiet days came to the village." },
+		new string[] { "0", "" },
+		new string[] { "0", "Yet the road goes on under the open sky." },
+		new string[] { "0", "A new adventure is waiting somewhere." },
+		new string[] { "0", "" },
+		new string[] { "0", "THE END" },
+	};
 	private string[][] pre_response_tbl;		// [genFlg - 1][choice], 11.cs:259
 	private string[][] e_pre_response_tbl;
 	private string[] add_para_name;				// parameter names, 34.cs:521
 	private string[] e_add_para_name;
-	private string[] gatya_help;
-	private string[] e_gatya_help;
-	private string[] gatya_ace_help;
-	private string[] e_gatya_ace_help;
-	private string[] gatya_rare_str_tbl;
-	private string[] e_gatya_rare_str_tbl;
-	private string[] fukidasiShopMessageTable;	// _code_drawString text, 3-01.cs:770
-	private string[] e_fukidasiShopMessageTable;
-	private string[] shopPointInMessageTable;	// 3-01.cs:842
-	private string[] e_shopPointInMessageTable;
+	// The gacha's rules page (34.cs, selItm 3), one line each 30 dots from y 76: gatya_help for the
+	// weapon and ticket pages, gatya_ace_help for the page of category 1 (the ring pull).
+	private string[] gatya_help = {
+		"【武具練成のルール】",
+		"ツボチケットかジェムを使って、武具を練成できます。",
+		"１回の練成で、武具がひとつ手に入ります。",
+		"まとめて練成すると、一度に何回も練成できます。",
+		"プレミアムチケットを持っているときは、",
+		"１回の練成にジェムの代わりにチケットを使います。",
+		"練成の結果は、すぐにセーブされます。",
+	};
+	private string[] e_gatya_help = {
+		"[Jar Breakers: Weapons]",
+		"Use Tickets or Gems to win weapons.",
+		"Each play gives one weapon.",
+		"Several plays can be made at once.",
+		"While you hold a Premium Ticket,",
+		"a single play uses it instead of Gems.",
+		"The results are saved at once.",
+	};
+	private string[] gatya_ace_help = {
+		"【リング練成のルール】",
+		"ジェムを使って、アイテムを練成できます。",
+		"１回の練成で、アイテムがいくつか手に入ります。",
+		"まとめて練成すると、一度に１１回練成できます。",
+		"プレミアムチケットを持っているときは、",
+		"１回の練成にジェムの代わりにチケットを使います。",
+		"練成の結果は、すぐにセーブされます。",
+	};
+	private string[] e_gatya_ace_help = {
+		"[Jar Breakers: Rings]",
+		"Use Gems to win items.",
+		"Each play gives a few items.",
+		"Eleven plays can be made at once.",
+		"While you hold a Premium Ticket,",
+		"a single play uses it instead of Gems.",
+		"The results are saved at once.",
+	};
+	// Rarity names by tier (the result label and the list pages, 34.cs). Tiers 0-2 are rolled
+	// (gatya_rare_tbl), one higher outside the ticket pull; the strength page reads 1-4.
+	private string[] gatya_rare_str_tbl = { "★", "★★", "★★★", "★★★★", "★★★★★" };
+	private string[] e_gatya_rare_str_tbl = { "★", "★★", "★★★", "★★★★", "★★★★★" };
+	// What the shop keeper says on the shop's save screen (drawSaveChar, 3-01.cs:770); a tap on
+	// the balloon shows the next line.
+	private string[] fukidasiShopMessageTable = {
+		"お買い物の結果は\nセーブで確定します。",
+		"セーブする場所を\n選んでください。",
+	};
+	private string[] e_fukidasiShopMessageTable = {
+		"Purchases are confirmed\nwhen you save.",
+		"Choose where\nto save.",
+	};
+	// The notice before the billing service is asked (drawPointIn, 3-01.cs:842): 0 and 1 buy gems
+	// (with and without advertising), 2 restores purchases not yet reflected. Yes asks it.
+	private string[] shopPointInMessageTable = {
+		"ジェムの購入ページへ移動します。\nジェムの購入は有料です。\nよろしいですか？",
+		"ジェムの購入ページへ移動します。\nジェムの購入は有料です。\nよろしいですか？",
+		"購入済みで未反映のジェムを\n確認するため、通信を行います。\nよろしいですか？",
+	};
+	private string[] e_shopPointInMessageTable = {
+		"You will go to the Gem purchase page.\nGems are paid content.\nProceed?",
+		"You will go to the Gem purchase page.\nGems are paid content.\nProceed?",
+		"The store will be asked for Gems\nbought but not yet received.\nProceed?",
+	};
 	private string[] otomon_memo;				// two lines per companion, zukan_draw.cs:546
 	private string[] e_otomon_memo;
 	private string[,] personal_data;			// [chr, field], 63.cs:811
@@ -143,12 +239,17 @@ public partial class gameSystem
 	private string[] e_trust_skl_name_str;
 	private string[] trust_skl_str;				// six lines per chr, 63.cs:862
 	private string[] e_trust_skl_str;
-	private string[] zoku_name_tbl;				// 102.cs:398
-	private string[] e_zoku_name_tbl;
-	private string[] zukan_zoku_name_tbl;		// by monster_dat_tbl[0][8], zukan_draw.cs:257
-	private string[] e_zukan_zoku_name_tbl;
-	private string[] zukan_zoku_name_tbl2;		// zukan_draw.cs:141
-	private string[] e_zukan_zoku_name_tbl2;
+	// The heroes' five attributes (zoku_lv_idx; a skill is learned at a level of one, 72.cs; the
+	// battle's rank-up, 102.cs:398). The code names none of them: numbered.
+	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５" };
+	private string[] e_zoku_name_tbl = { "Attribute 1", "Attribute 2", "Attribute 3", "Attribute 4", "Attribute 5" };
+	// A monster's element (monster_dat_tbl column 13, the battle's btl_mst_zoku: 0 none, 1-4 as
+	// zoku_hosei_chk pairs them; named as the skill names list the element kinds), for the book
+	// (zukan_draw.cs:257); a buddy's element (otomon_para_tbl column 0, -1 none) starts at 1.
+	private string[] zukan_zoku_name_tbl = { "なし", "炎", "氷", "風", "地" };
+	private string[] e_zukan_zoku_name_tbl = { "None", "Fire", "Ice", "Wind", "Earth" };
+	private string[] zukan_zoku_name_tbl2 = { "炎", "氷", "風", "地" };		// zukan_draw.cs:141
+	private string[] e_zukan_zoku_name_tbl2 = { "Fire", "Ice", "Wind", "Earth" };
 	private string[] icade_opt_str;				// key config rows, 38.cs:610
 	private string[] eng_icade_opt_str;
 	private string[] icade_opt_btn_str;			// button names from 4, 38.cs:668
@@ -159,10 +260,17 @@ public partial class gameSystem
 	// Game data
 	//----------------------------------------------------------------------------------------
 
-	private int[] item_price_tbl;				// by item, negative = not sold (27.cs:442)
-	private int[,] kakin_item_para;				// [row, column 3 step / 4 count], 11.cs:788
-	private int[,] gatya_category_tbl;			// [item, set] 0 weapon, 1 amulet, 2 ring (32.cs:415)
-	private int[] item_heal_hp_add_tbl;			// by eff_no - 1, 13.cs:323
+	private int[] item_price_tbl = item_price_tbl_make();	// by item, negative = not sold (gameSystem_shop.cs)
+	// The gem shop's goods (shop_menu_make, select_shop_item mode 8): item, price in gems per
+	// bundle, (unused), items per bundle, most held.
+	private int[,] kakin_item_para = {
+		{ 3, 10, 0, 1, 99 },		// キメラのつばさ
+		{ 0, 5, 0, 5, 99 },			// 薬草, five at a time
+	};
+	// The gacha's pages (32.cs, 34.cs read row 1; row 0 is the same): 0 weapons for gems, 1 rings
+	// for gems (kakin_gatya_mode 1), 2 weapons for pot tickets (item 360).
+	private int[,] gatya_category_tbl = { { 0, 1, 2 }, { 0, 1, 2 } };
+	private int[] item_heal_hp_add_tbl = { 30, 80 };	// by eff_no - 1, 13.cs:323: the herb (1) and the holy water (2)
 	private short[] item_heal_mp_add_tbl;		// by eff_no - 9, into a short (13.cs:415)
 	private int[][] item_heal_hmp_add_tbl;		// [0 HP / 1 MP][eff_no - 14], 13.cs:469-507
 	private short[] item_skill_gage_add_tbl;	// by eff_no - 66, into a short (13.cs:1224)
@@ -172,12 +280,12 @@ public partial class gameSystem
 	private short[] map_escape_ex_idx_tbl;		// 25.cs:2578
 	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 } };	// by map image group: { first, last, layer } of the damage floor, -1 none (50.cs:1937)
 	private short[][] btl_btbg_chg_tbl = { new short[] { -1 }, new short[] { -1 } };	// per map from map 1: background, stop indices, -1 ... (76.cs:871); -1 first: no change (village, field)
-	private short[][] btl_mon_thk_tbl;			// [think type][0] -> btl_mon_tag_thk_tbl row
-	private short[][] btl_mon_tag_thk_tbl;		// (threshold, target) pairs, 100.cs:688
+	private short[][] btl_mon_thk_tbl = { new short[] { 0 } };			// [think type][0] -> btl_mon_tag_thk_tbl row; think 0
+	private short[][] btl_mon_tag_thk_tbl = { new short[] { 100, 0 } };		// (threshold, target) pairs, 100.cs:688; row 0: target kind 0
 	private int[][] anime_link_tbl2;			// [ani_no - 5100]: wait, effect pairs from 1, -1 ends
 	private int[][] mov_efe_tbl;				// { effect, rule, ... }, 105.cs:318
-	private static int[] job_icon_tbl;			// pattern per job, 63.cs:710 (gameSystem.job_icon_tbl)
-	private static int[] pri_tbl;				// enemy areas in draw order, 93.cs:29 (gameSystem.pri_tbl)
+	private static int[] job_icon_tbl = { 100, 101, 102 };	// icon pattern of attributes 0-2 (63.cs:710, 65.cs:578 show their levels); blank art, free patterns
+	private static int[] pri_tbl = { 9, 10, 11, 6, 7, 8 };	// enemy areas in draw order, 93.cs:29 (gameSystem.pri_tbl): the middle row (where monsters stand, 100.cs), then the front row
 	// sin 0..90 degrees in 16.16 (sin_get, 105.cs:623; 14.cs:531; divided by _KEY_DIR_2 at
 	// 105.cs:131). Left unfilled: whether 90 degrees is 65535 or 65536 and how entries round are
 	// not given by the code.

@@ -1,8 +1,10 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private string[][]		quest_setumei_tbl;
-	private string[][]		e_quest_setumei_tbl;
+	// The lines describing quests 0-95 (the quest log, the world map's current quest); a
+	// subquest's lines 5 and 6 are its reward when it has eight or more (67.cs).
+	private string[][]		quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "村の南東の道から野原へ出られる。", "野原にはモンスターがすんでいる。" } });
+	private string[][]		e_quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "The road south-east of the village", "leads to the field, where monsters live." } });
 	private int[]			world_map_img_tbl;
 	private short[,]		seisoku_point_tbl;
 	private int[][]			world_point_tbl;
@@ -21,24 +23,123 @@ public partial class gameSystem {
 		null, null, null, null, null, null, null, null,
 		new string[] { "ＢＧＭと効果音の音量を", "初期値に戻しますか？" },
 		new string[] { "すべての設定を", "初期値に戻しますか？" },
+		new string[] { "誰に使いますか？" },		// 10 item menu: use on whom? (11.cs; the answers are the party)
+		new string[] { "使いますか？" },		// 11 item menu: an item for the whole party (11.cs): answer 1 uses it
+		null, null, null,
+		new string[] { "この場所から", "脱出しますか？" },		// 15 map escape (28.cs, 50.cs riremito)
+		null, null, null, null, null, null, null, null,
+		new string[] { "選んだ武器を捨てますか？" },		// 24 item menu: discard the marked weapons? (59.cs)
+		null, null, null, null, null, null, null, null,
+		new string[] { "誰の武器を強化しますか？" },		// 33 customise: upgrade (62.cs; the answers are the party)
+		new string[] { "誰の武器に効果を移植しますか？" },		// 34 customise: transfer an effect
+		new string[] { "この素材で強化しますか？" },		// 35 customise: confirm the upgrade; answer 1 upgrades (61.cs)
+		new string[] { "効果を移植しますか？" },		// 36 customise: confirm the transfer
+		new string[] { "この効果を削除しますか？" },		// 37 customise: confirm deleting an effect
+		null, null,
+		new string[0],		// 40 the gacha's "play again?" (34.cs): the code writes the question itself
+		new string[] { "", "に移動しますか？" },		// 41 world map: [1] follows the place name (5.cs)
+		null, null, null, null,
+		new string[] { "どの効果を削除しますか？" },		// 46 customise: pick one of the weapon's (up to four) effects
+		new string[0],		// 47 the gacha's ticket confirm (34.cs)
+		new string[0],		// 48 the gacha's confirm (34.cs)
+		new string[] { "誰のお気に入り武器を設定しますか？" },		// 49 customise: favourites, by the four heroes (61.cs wep_list_set(show_chr))
+		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		new string[] { "交換しますか？" },		// 63 the gem shop's exchange (11.cs); the code writes the total below
 	};
 	private string[][]		e_menu_sel_str_tbl = {
 		null, null, null, null, null, null, null, null,
 		new string[] { "Return the BGM and sound effect volumes", "to their defaults?" },
 		new string[] { "Return all settings", "to their defaults?" },
+		new string[] { "Use on whom?" },		// 10 item menu: use on whom?
+		new string[] { "Use it?" },		// 11 item menu: an item for the whole party
+		null, null, null,
+		new string[] { "Escape from", "this place?" },		// 15 map escape
+		null, null, null, null, null, null, null, null,
+		new string[] { "Discard the selected weapons?" },		// 24 item menu: discard the marked weapons?
+		null, null, null, null, null, null, null, null,
+		new string[] { "Whose weapon will you upgrade?" },		// 33
+		new string[] { "Whose weapon will take the effect?" },		// 34
+		new string[] { "Upgrade with these materials?" },		// 35
+		new string[] { "Transfer the effect?" },		// 36
+		new string[] { "Delete this effect?" },		// 37
+		null, null,
+		new string[0],		// 40 the gacha's "play again?"
+		new string[] { "", "Travel here?" },		// 41 world map
+		null, null, null, null,
+		new string[] { "Which effect will you delete?" },		// 46
+		new string[0],		// 47 the gacha's ticket confirm
+		new string[0],		// 48 the gacha's confirm
+		new string[] { "Whose favorite weapons will you set?" },		// 49
+		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		new string[] { "Exchange?" },		// 63 the gem shop's exchange
 	};
 	private string[][]		menu_sel_ans_str_tbl = {
+		null, null, null, null, null, null,
+		new string[] { "いいえ", "はい" },		// 6 save to a slot? (55.cs menu_save_draw)
+		new string[] { "いいえ", "はい" },		// 7 load a slot? (56.cs menu_load_draw)
+		new string[] { "いいえ", "はい" },
+		new string[] { "いいえ", "はい" },
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members in order (get_pname_chg %In)
+		new string[] { "いいえ", "はい" },		// 11 answer 1 uses the item
+		null, null, null,
+		new string[] { "いいえ", "はい" },		// 15 map escape: answer 1 is yes
+		null, null, null, null, null,
+		new string[] { "隊列", "作戦", "エイユウ図鑑" },		// 21 the strategy page tabs (3-01.cs menu_senryaku_draw)
+		null, null,
+		new string[] { "いいえ", "はい" },		// 24 answer 1 discards
 		null, null, null, null, null, null, null, null,
-		new string[] { "いいえ", "はい" },
-		new string[] { "いいえ", "はい" },
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 33 the party members
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 34 the party members
+		new string[] { "いいえ", "はい" },		// 35 answer 1 is yes
+		new string[] { "いいえ", "はい" },		// 36 answer 1 is yes
+		new string[] { "いいえ", "はい" },		// 37 answer 1 is yes
+		null, null,
+		new string[] { "やめる", "挑戦する" },		// 40 the gacha's "play again?": answer 1 plays
+		new string[] { "はい" },		// 41 world map: the one answer goes
+		null, null, null, null,
+		new string[] { "効果１", "効果２", "効果３", "効果４" },		// 46 the weapon slots in order
+		new string[] { "やめる", "挑戦する" },		// 47 the gacha's ticket confirm: answer 1 plays
+		new string[] { "やめる", "挑戦する" },		// 48 the gacha's confirm: answer 1 plays
+		new string[] { "%P0", "%P1", "%P2", "%P3" },		// 49 the four heroes
+		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		new string[] { "いいえ", "はい" },		// 63 the gem shop's exchange: answer 1 buys
+		new string[] { "いいえ", "ここにセーブする" },		// 64 the gem shop's save: "use slot n?" (55.cs); [1] is also the save button (save_item_draw)
 	};
 	private string[][]		e_menu_sel_ans_str_tbl = {
+		null, null, null, null, null, null,
+		new string[] { "No", "Yes" },		// 6 save to a slot? (55.cs menu_save_draw)
+		new string[] { "No", "Yes" },		// 7 load a slot? (56.cs menu_load_draw)
+		new string[] { "No", "Yes" },
+		new string[] { "No", "Yes" },
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members
+		new string[] { "No", "Yes" },		// 11 answer 1 uses the item
+		null, null, null,
+		new string[] { "No", "Yes" },		// 15 map escape
+		null, null, null, null, null,
+		new string[] { "Formation", "Tactics", "Buddy Book" },		// 21
+		null, null,
+		new string[] { "No", "Yes" },		// 24 answer 1 discards
 		null, null, null, null, null, null, null, null,
-		new string[] { "No", "Yes" },
-		new string[] { "No", "Yes" },
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 33
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 34
+		new string[] { "No", "Yes" },		// 35
+		new string[] { "No", "Yes" },		// 36
+		new string[] { "No", "Yes" },		// 37
+		null, null,
+		new string[] { "Quit", "Play" },		// 40 the gacha's "play again?"
+		new string[] { "Yes" },		// 41 world map
+		null, null, null, null,
+		new string[] { "Effect 1", "Effect 2", "Effect 3", "Effect 4" },		// 46
+		new string[] { "Quit", "Play" },		// 47 the gacha's ticket confirm
+		new string[] { "Quit", "Play" },		// 48 the gacha's confirm
+		new string[] { "%P0", "%P1", "%P2", "%P3" },		// 49
+		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		new string[] { "No", "Yes" },		// 63 the gem shop's exchange
+		new string[] { "No", "Save here" },		// 64 the gem shop's save
 	};
-	private static readonly string[]	mini_map_str;
-	private static readonly string[]	e_mini_map_str;
+	// Place names by map id (world_point_tbl2 column 8).
+	private static readonly string[]	mini_map_str = { "はじまりの村", "しずかな野原" };
+	private static readonly string[]	e_mini_map_str = { "Starting Village", "Quiet Field" };
 
 
 	//====================================== 属性 ====================================
