@@ -9,9 +9,10 @@ public partial class gameSystem
 
 
 
-	private string[] set_garden_type_name;
+	// The kinds a room can be set to (type 1 + n): a planter, a stand, a dispatch room.
+	private string[] set_garden_type_name = { "プランター", "お立ち台", "派遣部屋" };
 
-	private string[] e_set_garden_type_name;
+	private string[] e_set_garden_type_name = { "Planter", "Stand", "Dispatch Room" };
 
 	private string[] otachidai_setumei;
 

@@ -28,10 +28,13 @@ public partial class gameSystem
 	/// Entry 5 is the map escape key's label (sftKeyChg2 5 while scr_hensu[20] >= 90 and [184] >= 10):
 	/// the field draws the escape button for it (28.cs c_menu_return[1] == 5). Entry 41
 	/// (KEY_DIR_27) is the message log key's label while a message shows (23.cs): its button.
+	/// Entries 4 and 9 are the other two labels key_ctrl knows on the first key, "やめる" (back,
+	/// as 戻る) and "終了" (end): the screens that set them (the gem shop's waits, the save and
+	/// load screens) draw the back key for them too (28.cs c_menu_return[0] 4 and 9).
 	/// </summary>
 	private string[] sftKeyTbl = {
-		null, null, null, "戻る", null, "脱出", null,		// 0-6
-		null, null, null, null, null, null, null,		// 7-13
+		null, null, null, "戻る", "やめる", "脱出", null,		// 0-6
+		null, null, "終了", null, null, null, null,		// 7-13
 		null, null, null, null, null, null, null,		// 14-20
 		null, null, null, null, null, null, null,		// 21-27
 		null, null, null, null, null, null, null,		// 28-34

@@ -27,9 +27,19 @@ public partial class gameSystem {
 		new string[] { "使いますか？" },		// 11 item menu: an item for the whole party (11.cs): answer 1 uses it
 		null, null, null,
 		new string[] { "この場所から", "脱出しますか？" },		// 15 map escape (28.cs, 50.cs riremito)
-		null, null, null, null, null, null, null, null,
+		null, null,
+		new string[] { "購入しますか？" },		// 18 shop: buy? (11.cs, the code writes the total below; 19 sells)
+		new string[] { "", "よろしいですか？" },		// 19 a plain confirmation, shared (KEY_DIR_5 / KEY_DIR_MAX): the shop's sale (11.cs) and the farm's setting of an empty room (75.cs formats [0] with the kind)
+		new string[] { "交換しますか？" },		// 20 shop: exchange for medals?
+		null, null, null,
 		new string[] { "選んだ武器を捨てますか？" },		// 24 item menu: discard the marked weapons? (59.cs)
-		null, null, null, null, null, null, null, null,
+		new string[] { "壺ボーナス敵を", "呼び寄せますか？" },		// 25 monster lure (gameSystem2.cs mayose_draw): the jars
+		new string[] { "戦闘を開始しますか？" },		// 26 monster lure: fight now
+		new string[] { "岩ボーナス敵を", "呼び寄せますか？" },		// 27 monster lure: the blocks
+		null, null,
+		new string[] { "誰の名前を変えますか？" },		// 30 name entry (31.cs): whose name? (the answers are the party)
+		new string[] { "この名前でよろしいですか？" },		// 31 name entry: take the name
+		new string[] { "名前の入力をやめますか？" },		// 32 name entry: stop
 		new string[] { "誰の武器を強化しますか？" },		// 33 customise: upgrade (62.cs; the answers are the party)
 		new string[] { "誰の武器に効果を移植しますか？" },		// 34 customise: transfer an effect
 		new string[] { "この素材で強化しますか？" },		// 35 customise: confirm the upgrade; answer 1 upgrades (61.cs)
@@ -38,12 +48,22 @@ public partial class gameSystem {
 		null, null,
 		new string[0],		// 40 the gacha's "play again?" (34.cs): the code writes the question itself
 		new string[] { "", "に移動しますか？" },		// 41 world map: [1] follows the place name (5.cs)
-		null, null, null, null,
+		null, null,
+		new string[] { "お立ち台をどうしますか？" },		// 44 farm: a stand with a buddy (75.cs): 1 its effects, 2 change the buddy (74.cs)
+		null,
 		new string[] { "どの効果を削除しますか？" },		// 46 customise: pick one of the weapon's (up to four) effects
 		new string[0],		// 47 the gacha's ticket confirm (34.cs)
 		new string[0],		// 48 the gacha's confirm (34.cs)
 		new string[] { "誰のお気に入り武器を設定しますか？" },		// 49 customise: favourites, by the four heroes (61.cs wep_list_set(show_chr))
-		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		null,
+		new string[] { "このお種を", "植えますか？" },		// 51 farm: plant the chosen seed (75.cs)
+		new string[] { "加速器Σを{0}個使って", "すぐに収穫しますか？" },		// 52 farm: a planter's accelerator ({0} the count)
+		new string[] { "ジェムを１００個使って", "この部屋を解放しますか？" },		// 53 farm: unlock a room (74.cs takes 100 gems)
+		null, null, null,
+		new string[] { "{0}に", "入れ替えますか？" },		// 57 farm: put another kind ({0}) into a room
+		null,
+		new string[] { "加速器Σを{0}個使って", "すぐに帰還させますか？" },		// 59 farm: a dispatch's accelerator
+		null, null, null,
 		new string[] { "交換しますか？" },		// 63 the gem shop's exchange (11.cs); the code writes the total below
 	};
 	private string[][]		e_menu_sel_str_tbl = {
@@ -54,9 +74,19 @@ public partial class gameSystem {
 		new string[] { "Use it?" },		// 11 item menu: an item for the whole party
 		null, null, null,
 		new string[] { "Escape from", "this place?" },		// 15 map escape
-		null, null, null, null, null, null, null, null,
+		null, null,
+		new string[] { "Buy?" },		// 18 shop: buy
+		new string[] { "", "Are you sure?" },		// 19
+		new string[] { "Exchange?" },		// 20 shop: exchange
+		null, null, null,
 		new string[] { "Discard the selected weapons?" },		// 24 item menu: discard the marked weapons?
-		null, null, null, null, null, null, null, null,
+		new string[] { "Summon the bonus jars?" },		// 25 monster lure: the jars
+		new string[] { "Start the battles?" },		// 26 monster lure: fight now
+		new string[] { "Summon the bonus blocks?" },		// 27 monster lure: the blocks
+		null, null,
+		new string[] { "Whose name will you change?" },		// 30 name entry: whose name?
+		new string[] { "Is this name all right?" },		// 31 name entry: take the name
+		new string[] { "Stop entering the name?" },		// 32 name entry: stop
 		new string[] { "Whose weapon will you upgrade?" },		// 33
 		new string[] { "Whose weapon will take the effect?" },		// 34
 		new string[] { "Upgrade with these materials?" },		// 35
@@ -65,12 +95,22 @@ public partial class gameSystem {
 		null, null,
 		new string[0],		// 40 the gacha's "play again?"
 		new string[] { "", "Travel here?" },		// 41 world map
-		null, null, null, null,
+		null, null,
+		new string[] { "What will you do with the stand?" },		// 44
+		null,
 		new string[] { "Which effect will you delete?" },		// 46
 		new string[0],		// 47 the gacha's ticket confirm
 		new string[0],		// 48 the gacha's confirm
 		new string[] { "Whose favorite weapons will you set?" },		// 49
-		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		null,
+		new string[] { "Plant", "this seed?" },		// 51
+		new string[] { "Use {0} Accelerator(s)", "to harvest now?" },		// 52
+		new string[] { "Use 100 Gems", "to unlock this room?" },		// 53
+		null, null, null,
+		new string[] { "Replace it with {0}?", "" },		// 57
+		null,
+		new string[] { "Use {0} Accelerator(s)", "to return now?" },		// 59
+		null, null, null,
 		new string[] { "Exchange?" },		// 63 the gem shop's exchange
 	};
 	private string[][]		menu_sel_ans_str_tbl = {
@@ -83,11 +123,20 @@ public partial class gameSystem {
 		new string[] { "いいえ", "はい" },		// 11 answer 1 uses the item
 		null, null, null,
 		new string[] { "いいえ", "はい" },		// 15 map escape: answer 1 is yes
-		null, null, null, null, null,
+		null, null,
+		new string[] { "いいえ", "はい" },		// 18 shop: answer 1 buys
+		new string[] { "いいえ", "はい" },		// 19 answer 1 is yes
+		new string[] { "いいえ", "はい" },		// 20 shop: answer 1 exchanges
 		new string[] { "隊列", "作戦", "エイユウ図鑑" },		// 21 the strategy page tabs (3-01.cs menu_senryaku_draw)
 		null, null,
 		new string[] { "いいえ", "はい" },		// 24 answer 1 discards
-		null, null, null, null, null, null, null, null,
+		new string[] { "いいえ", "はい" },		// 25 monster lure: answer 1 calls them
+		new string[] { "いいえ", "はい" },		// 26 answer 1 fights
+		new string[] { "いいえ", "はい" },		// 27 answer 1 calls them
+		null, null,
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 30 name entry: the party members
+		new string[] { "いいえ", "はい" },		// 31 answer 1 takes the name
+		new string[] { "いいえ", "はい" },		// 32 answer 1 stops
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 33 the party members
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 34 the party members
 		new string[] { "いいえ", "はい" },		// 35 answer 1 is yes
@@ -96,12 +145,22 @@ public partial class gameSystem {
 		null, null,
 		new string[] { "やめる", "挑戦する" },		// 40 the gacha's "play again?": answer 1 plays
 		new string[] { "はい" },		// 41 world map: the one answer goes
-		null, null, null, null,
+		null, null,
+		new string[] { "やめる", "効果を見る", "入れ替える" },		// 44
+		null,
 		new string[] { "効果１", "効果２", "効果３", "効果４" },		// 46 the weapon slots in order
 		new string[] { "やめる", "挑戦する" },		// 47 the gacha's ticket confirm: answer 1 plays
 		new string[] { "やめる", "挑戦する" },		// 48 the gacha's confirm: answer 1 plays
 		new string[] { "%P0", "%P1", "%P2", "%P3" },		// 49 the four heroes
-		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		null,
+		new string[] { "いいえ", "はい" },		// 51 answer 1 plants
+		new string[] { "いいえ", "はい" },		// 52
+		new string[] { "いいえ", "はい" },		// 53
+		null, null, null,
+		new string[] { "いいえ", "はい" },		// 57
+		null,
+		new string[] { "いいえ", "はい" },		// 59
+		null, null, null,
 		new string[] { "いいえ", "はい" },		// 63 the gem shop's exchange: answer 1 buys
 		new string[] { "いいえ", "ここにセーブする" },		// 64 the gem shop's save: "use slot n?" (55.cs); [1] is also the save button (save_item_draw)
 	};
@@ -115,11 +174,20 @@ public partial class gameSystem {
 		new string[] { "No", "Yes" },		// 11 answer 1 uses the item
 		null, null, null,
 		new string[] { "No", "Yes" },		// 15 map escape
-		null, null, null, null, null,
+		null, null,
+		new string[] { "No", "Yes" },		// 18 shop: answer 1 buys
+		new string[] { "No", "Yes" },		// 19
+		new string[] { "No", "Yes" },		// 20 shop: answer 1 exchanges
 		new string[] { "Formation", "Tactics", "Buddy Book" },		// 21
 		null, null,
 		new string[] { "No", "Yes" },		// 24 answer 1 discards
-		null, null, null, null, null, null, null, null,
+		new string[] { "No", "Yes" },		// 25 monster lure: answer 1 calls them
+		new string[] { "No", "Yes" },		// 26 answer 1 fights
+		new string[] { "No", "Yes" },		// 27 answer 1 calls them
+		null, null,
+		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 30 name entry: the party members
+		new string[] { "No", "Yes" },		// 31 answer 1 takes the name
+		new string[] { "No", "Yes" },		// 32 answer 1 stops
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 33
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 34
 		new string[] { "No", "Yes" },		// 35
@@ -128,12 +196,22 @@ public partial class gameSystem {
 		null, null,
 		new string[] { "Quit", "Play" },		// 40 the gacha's "play again?"
 		new string[] { "Yes" },		// 41 world map
-		null, null, null, null,
+		null, null,
+		new string[] { "Cancel", "Effects", "Change" },		// 44
+		null,
 		new string[] { "Effect 1", "Effect 2", "Effect 3", "Effect 4" },		// 46
 		new string[] { "Quit", "Play" },		// 47 the gacha's ticket confirm
 		new string[] { "Quit", "Play" },		// 48 the gacha's confirm
 		new string[] { "%P0", "%P1", "%P2", "%P3" },		// 49
-		null, null, null, null, null, null, null, null, null, null, null, null, null,
+		null,
+		new string[] { "No", "Yes" },		// 51
+		new string[] { "No", "Yes" },		// 52
+		new string[] { "No", "Yes" },		// 53
+		null, null, null,
+		new string[] { "No", "Yes" },		// 57
+		null,
+		new string[] { "No", "Yes" },		// 59
+		null, null, null,
 		new string[] { "No", "Yes" },		// 63 the gem shop's exchange
 		new string[] { "No", "Save here" },		// 64 the gem shop's save
 	};

@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The battle jobs, played from a quick save on the field (map 2) whose encounter is due on the
+// next step. The field's weak monsters (zone 1) are a snowman and an archer, one or two of them;
+// its bottom row (zone 2) holds an undead knight that beats a level-1 party. The command panel's
+// buttons are pictures: on screen it shows the hero's last command (防御 / Guard at first) and
+// the HP; Up and Down move between defend, item, skill and attack (attack first), Left and Right
+// to the side column (escape), Return takes the entry.
+public class BattleTests
+{
+	// A quick save made in the field one step after arriving (at 195,360), and the system record
+	// beside it; made once for all the tests.
+	static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave = new Lazy<(byte[], byte[])>(() => {
+		Play play = new Play();
+		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
+			+ Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
+		return (play.Record(0), play.Record(4));
+	});
+
+	static string Walk(string key, int tiles) { return string.Format("hold {0} {1}; wait 5; ", key, tiles * 4 + 1); }
+
+	static string Continue(string lang)
+	{
+		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
+	}
+
+	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
+	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
+
+	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
+
+	static int Gold(byte[] rec) { return Hensu(rec, 308) & 0xffff | Hensu(rec, 309) << 16; }
+
+	/// <summary>
+	/// A play whose quick save is the field save with the encounter countdown (scr_hensu[1107])
+	/// run out, so the next step meets monsters, changed further by edit.
+	/// </summary>
+	static Play Prepared(Action<byte[]> edit = null)
+	{
+		Play play = new Play();
+		Directory.CreateDirectory(play.Save);
+		byte[] rec = (byte[])FieldSave.Value.quick.Clone();
+		SetHensu(rec, 1107, 0);
+		SetHensu(rec, 310, 0);
+		edit?.Invoke(rec);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), FieldSave.Value.sys);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
+		return play;
+	}
+
+	// The printed frames' headers: phase, map and the leader's position.
+	static (int phase, int map, int x, int y)[] Frames(string output)
+	{
+		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
+			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
+			.ToArray();
+	}
+
+	// The printed frames, each with its header.
+	static string[] Screens(string output)
+	{
+		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
+	}
+
+	[Theory]
+	[InlineData("ja", "防御", "ＨＰ ４０")]
+	[InlineData("en", "Guard", "HP ４０")]
+	public void AnEncounterSetsUpTheBattleWithThePanelAndTheMonsters(string lang, string panel, string hp)
+	{
+		// Attack opens the enemy picker, which names the enemy under the cursor.
+		string shown = Prepared().Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + panel + " 400; wait 20; print; press Return; wait 20; print", lang);
+		string[] s = Screens(shown);
+		Assert.All(Frames(shown), f => Assert.Equal((34, 2), (f.phase, f.map)));
+		Assert.Contains(panel, s[0]);
+		Assert.Contains(hp, s[0]);
+		string[] monsters = lang == "ja" ? new[] { "スノーマン", "アーチャー" } : new[] { "Snowman", "Archer" };
+		Assert.Contains(monsters, m => s[1].Contains(m));
+	}
+
+	[Theory]
+	[InlineData("ja", "防御", "アイテム", "ＨＰ ２０", "ＨＰ ４０", "敵全体", "アレフの全撃！", "アレフの攻撃！", "通常攻撃", "敵全体に攻撃する。")]
+	[InlineData("en", "Guard", "Item", "HP ２０", "HP ４０", "Enemy All", "Aleph: Splash attack!", "Aleph attacks!", "Attack", "Attacks every enemy.")]
+	public void TheHerbHealsTheSkillSpendsMpAndAutoActsForATurn(string lang, string panel, string itemPanel, string hurt, string healed,
+		string allEnemies, string skill, string attack, string attackPanel, string skillText)
+	{
+		// The hero starts hurt, with the herb and 3 MP (the skill costs 3); it hits for 1 (STR 1,
+		// INT 2) and takes 1 (VIT 40), so the monsters outlast the turns.
+		Play play = Prepared(rec => {
+			rec[660] = 1;
+			SetHensu(rec, 394, 20);
+			SetHensu(rec, 410, 3);
+			SetHensu(rec, 474, 1);
+			SetHensu(rec, 498, 2);
+			SetHensu(rec, 490, 40);
+		});
+		string shown = play.Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + panel + " 400; wait 20; print; "
+			// item: up twice, the herb, the hero
+			+ "press UpArrow; wait 5; press UpArrow; wait 5; press Return; wait 20; press Return; wait 20; press Return; wait 30; print; "
+			// skill: up once, the skill, every enemy
+			+ "until " + itemPanel + " 600; wait 20; press UpArrow; wait 5; press Return; wait 20; press Return; wait 20; print; press Return; wait 30; print; "
+			// auto on (the side button), the hero attacks by itself; auto off (the auto-battle button)
+			+ "wait 400; click 40 400; until " + attack + " 300; print; wait 40; click 40 410; until " + attackPanel + " 600; wait 20; print; "
+			// the skill again: no MP left, the list stays open
+			+ "press UpArrow; wait 5; press Return; wait 20; press Return; wait 20; print", lang);
+		string[] s = Screens(shown);
+		Assert.Contains(hurt, s[0]);
+		Assert.Contains(healed, s[1]);
+		Assert.Contains(allEnemies, s[2]);
+		Assert.Contains(skill, s[3]);
+		Assert.Contains(attack, s[4]);
+		Assert.Contains(attackPanel, s[5]);
+		Assert.Contains(skillText, s[6]);
+		Assert.DoesNotContain(allEnemies, s[6].Split('\n'));	// no target picker
+		Assert.All(Frames(shown), f => Assert.Equal(34, f.phase));
+	}
+
+	[Theory]
+	[InlineData("ja", "戦闘結果", "ＥＸＰ", "ＧＯＬＤ", "Ｌｖ．")]
+	[InlineData("en", "Results", "EXP", "Gold", "Lv．")]
+	public void WinningShowsTheResultsAndLevelsUp(string lang, string results, string exp, string gold, string level)
+	{
+		// Auto battle fights on and leaves the result screen by itself. One weak monster is
+		// enough for level 2, two for level 3.
+		Play play = Prepared();
+		string shown = play.Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + (lang == "ja" ? "ＨＰ" : "HP") + " 400; wait 100; click 40 400; "
+			+ "until " + results + " 900; wait 50; print; wait 400; print; " + Walk("LeftArrow", 1) + "wait 30", lang);
+		string[] s = Screens(shown);
+		Assert.Contains(results, s[0]);
+		Assert.Matches(exp + "[:： ]+[１-９]", s[0]);
+		Assert.Matches(gold + "[:： ]+[１-９]", s[0]);
+		Assert.Matches(level + " [２３]", s[0]);
+		// Back on the field where the battle began; the step after it leaves a quick save.
+		var f = Frames(shown);
+		Assert.Equal((13, 2, f[0].x, f[0].y), f[1]);
+		byte[] rec = play.Record(4);
+		Assert.True(Gold(rec) > 3000);
+		Assert.True(Hensu(rec, 738) >= 1);			// stored level 1 is level 2
+		// The monster book marks the monsters met: bit 2 * monster from scr_flg[1331].
+		Assert.True(Seen(rec, 24) || Seen(rec, 19));
+	}
+
+	static bool Seen(byte[] rec, int monster) { return (rec[1331 + monster * 2 / 8] >> monster * 2 % 8 & 1) != 0; }
+
+	[Theory]
+	[InlineData("ja", "ＨＰ", "戦闘から離脱しますか？", "アレフは逃げ出した")]
+	[InlineData("en", "HP", "Flee from battle?", "Aleph fled!")]
+	public void FleeingEndsTheBattleOnTheFieldWhereItBegan(string lang, string hp, string ask, string fled)
+	{
+		Play play = Prepared();
+		string shown = play.Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + hp + " 400; wait 100; print; "
+			// the side column (escape), then yes
+			+ "press RightArrow; wait 5; press Return; wait 20; print; press Return; wait 10; print; wait 200; print; "
+			+ Walk("LeftArrow", 1) + "wait 30", lang);
+		string[] s = Screens(shown);
+		var f = Frames(shown);
+		Assert.Contains(ask, s[1]);
+		Assert.Contains(fled, s[2]);
+		Assert.Equal((13, 2, f[0].x, f[0].y), f[3]);	// back where the battle began
+		Assert.Equal(3000, Gold(play.Record(4)));	// fleeing wins nothing
+	}
+
+	[Theory]
+	[InlineData("ja", "ＮＥＷ ＧＡＭＥ", "ゲームオーバー", "この戦闘の始めから再挑戦する", "あきらめてタイトルに戻る", "ＨＰ ４０")]
+	[InlineData("en", "New Game", "Game Over", "I'll have another go!", "Give up and return to title", "HP ４０")]
+	public void LosingShowsGameOverWhereRetryRestartsTheBattleAndQuitGoesToTheTitle(string lang, string title, string over, string retry, string quit, string hp)
+	{
+		// The bottom row of the field is the undead knight's; it strikes first, or right after the
+		// hero when the hero gets a first strike (auto battle then takes the hero's turn). The
+		// game-over choices are revive, retry and quit; each asks once more, with yes on the box
+		// above (Up).
+		Play play = Prepared(rec => SetHensu(rec, 295, 720));
+		string choose = "press Return; wait 30; press UpArrow; wait 10; press Return; ";
+		string shown = play.Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + hp + " 400; wait 100; click 40 400; "
+			+ "until " + over + " 600; wait 30; print; "
+			+ "press DownArrow; wait 10; " + choose + "until " + hp + " 300; print; "
+			+ "until " + over + " 600; wait 30; press DownArrow; wait 10; press DownArrow; wait 10; " + choose + "until " + title + " 600; print", lang);
+		string[] s = Screens(shown);
+		var f = Frames(shown);
+		Assert.Contains(retry, s[0]);
+		Assert.Contains(quit, s[0]);
+		Assert.Equal(39, f[0].phase);
+		Assert.Equal(34, f[1].phase);				// the battle again, from its start
+		Assert.Contains(hp, s[1]);
+		Assert.Equal(7, f[2].phase);				// the title
+	}
+}
