@@ -20,6 +20,7 @@
 //   click X Y       the mouse pressed at the game's screen point X,Y (960x640), up on the next frame
 //   print           print the screen of the last frame
 //   until TEXT [M]  run frames until the screen shows TEXT, at most M (3000) frames
+//   clock S         move the stand-in clock (Time) on by S seconds before the next frame
 // Besides the printed screens, "== url URL" is printed for each URL the game opens and
 // "== billing REQUEST" for each request to the billing service (stubs/Billing), as they happen.
 // The run ends with the script or when the game quits. Exit code 1 on an error.

@@ -111,6 +111,13 @@ public class Runner
 		}
 	}
 
+	/// <summary>
+	/// Moves the stand-in clock (UnityEngine.Time) on by the given seconds before the next frame,
+	/// as a pause between two frames would: the game's play time, which it reads from that clock,
+	/// moves on with it. The frames themselves keep their length.
+	/// </summary>
+	public void Clock(float seconds) { UnityEngine.Time.Advance(seconds); }
+
 	public bool Shows(string text) { return string.Join("\n", ScreenLines()).Contains(text); }
 
 	/// <summary>Runs a key script: commands separated by newlines or ';' (see Program.cs).</summary>
@@ -127,6 +134,7 @@ public class Runner
 			case "hold": Hold(Key(w[1]), int.Parse(w[2])); break;
 			case "click": Click(int.Parse(w[1]), int.Parse(w[2])); break;
 			case "print": Print(); break;
+			case "clock": Clock(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "until":
 				// The last word is MAX when it is a number and not the only one.
 				string text = cmd.Substring(5).Trim();

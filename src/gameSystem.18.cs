@@ -12,13 +12,14 @@ public partial class gameSystem
     private sbyte[] otomon_skill_kaihou_lv_tbl;
     // Characters a name is stored with (two scr_flg bytes per character, the index here): codes
     // 0-66 are narrow and take one of the ten cells, 67 and up are full-width and take two
-    // (name_data_set, 31.cs). Letters, digits and a few signs, then hiragana and katakana.
+    // (name_data_set, 31.cs). Letters, digits and a few signs, then 81 hiragana (67-147, with the
+    // long-vowel mark) and 81 katakana (148-228), as the name entry groups them (get_input_info).
     private string name_str_tbl =
         "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789 !?.-" +
         "あいうえおかきくけこさしすせそたちつてとなにぬねのはひふへほまみむめもやゆよらりるれろわをん" +
-        "がぎぐげござじずぜぞだぢづでどばびぶべぼぱぴぷぺぽぁぃぅぇぉっゃゅょ" +
+        "がぎぐげござじずぜぞだぢづでどばびぶべぼぱぴぷぺぽぁぃぅぇぉっゃゅょー" +
         "アイウエオカキクケコサシスセソタチツテトナニヌネノハヒフヘホマミムメモヤユヨラリルレロワヲン" +
-        "ガギグゲゴザジズゼゾダヂヅデドバビブベボパピプペポァィゥェォッャュョヴー";
+        "ガギグゲゴザジズゼゾダヂヅデドバビブベボパピプペポァィゥェォッャュョヴ";
     private string[] otomon_name;
     private string[] e_otomon_name;
 

@@ -9,11 +9,39 @@ using System;
 #endregion
 public partial class gameSystem
 {
-	private short[][][] name_input_btn_tbl;
-	private string[] name_input_str_tbl;
-	private string[] name_input_str2_tbl;
-	private string[] name_input_str3_tbl;
-	private string[][] name_input_btn_str_tbl;
+	// The name entry's keypad: by mode, the characters (name_str_tbl codes) each of its 15 keys
+	// (5 rows of 3) gives, pressed once, twice… Modes 0-2 are the left column's letters, small
+	// letters and digits, 3-5 the right column's hiragana, katakana and signs (get_input_info
+	// groups the codes the same way: below 26, 52, 67, 148 and 277). No sign is shipped.
+	private short[][][] name_input_btn_tbl = {
+		// 0: ABC DEF GHI JKL MNO PQRS TUV WXYZ
+		new short[][] { new short[] { 0, 1, 2 }, new short[] { 3, 4, 5 }, new short[] { 6, 7, 8 }, new short[] { 9, 10, 11 }, new short[] { 12, 13, 14 }, new short[] { 15, 16, 17, 18 }, new short[] { 19, 20, 21 }, new short[] { 22, 23, 24, 25 } },
+		// 1: abc def ghi jkl mno pqrs tuv wxyz
+		new short[][] { new short[] { 26, 27, 28 }, new short[] { 29, 30, 31 }, new short[] { 32, 33, 34 }, new short[] { 35, 36, 37 }, new short[] { 38, 39, 40 }, new short[] { 41, 42, 43, 44 }, new short[] { 45, 46, 47 }, new short[] { 48, 49, 50, 51 } },
+		// 2: 1 2 3 4 5 6 7 8 9 0 (space) ! ? . -
+		new short[][] { new short[] { 53 }, new short[] { 54 }, new short[] { 55 }, new short[] { 56 }, new short[] { 57 }, new short[] { 58 }, new short[] { 59 }, new short[] { 60 }, new short[] { 61 }, new short[] { 52 }, new short[] { 62 }, new short[] { 63 }, new short[] { 64 }, new short[] { 65 }, new short[] { 66 } },
+		// 3: あいうえおぁぃぅぇぉ かきくけこがぎぐげご さしすせそざじずぜぞ たちつてとっだぢづでど なにぬねの はひふへほばびぶべぼぱぴぷぺぽ まみむめも やゆよゃゅょ らりるれろ わをんー
+		new short[][] { new short[] { 67, 68, 69, 70, 71, 138, 139, 140, 141, 142 }, new short[] { 72, 73, 74, 75, 76, 113, 114, 115, 116, 117 }, new short[] { 77, 78, 79, 80, 81, 118, 119, 120, 121, 122 }, new short[] { 82, 83, 84, 85, 86, 143, 123, 124, 125, 126, 127 }, new short[] { 87, 88, 89, 90, 91 }, new short[] { 92, 93, 94, 95, 96, 128, 129, 130, 131, 132, 133, 134, 135, 136, 137 }, new short[] { 97, 98, 99, 100, 101 }, new short[] { 102, 103, 104, 144, 145, 146 }, new short[] { 105, 106, 107, 108, 109 }, new short[] { 110, 111, 112, 147 } },
+		// 4: アイウエオァィゥェォヴ カキクケコガギグゲゴ サシスセソザジズゼゾ タチツテトッダヂヅデド ナニヌネノ ハヒフヘホバビブベボパピプペポ マミムメモ ヤユヨャュョ ラリルレロ ワヲンー
+		new short[][] { new short[] { 148, 149, 150, 151, 152, 219, 220, 221, 222, 223, 228 }, new short[] { 153, 154, 155, 156, 157, 194, 195, 196, 197, 198 }, new short[] { 158, 159, 160, 161, 162, 199, 200, 201, 202, 203 }, new short[] { 163, 164, 165, 166, 167, 224, 204, 205, 206, 207, 208 }, new short[] { 168, 169, 170, 171, 172 }, new short[] { 173, 174, 175, 176, 177, 209, 210, 211, 212, 213, 214, 215, 216, 217, 218 }, new short[] { 178, 179, 180, 181, 182 }, new short[] { 183, 184, 185, 225, 226, 227 }, new short[] { 186, 187, 188, 189, 190 }, new short[] { 191, 192, 193, 147 } },
+		// 5: none
+		new short[0][],
+	};
+	// The left column, rows 0-3: modes 0-2 and "ret", the delete key.
+	private string[] name_input_str_tbl = { "ABC", "abc", "123", "ret" };
+	// The right column, rows 0-3: modes 3-5 and the key that takes the name.
+	private string[] name_input_str2_tbl = { "かな", "カナ", "記号", "OK" };
+	// The sign pages (mode 5): previous page, next page, back, delete.
+	private string[] name_input_str3_tbl = { "前へ", "次へ", "戻る", "削除" };
+	// The keys' labels, by mode.
+	private string[][] name_input_btn_str_tbl = {
+		new string[] { "ABC", "DEF", "GHI", "JKL", "MNO", "PQRS", "TUV", "WXYZ" },
+		new string[] { "abc", "def", "ghi", "jkl", "mno", "pqrs", "tuv", "wxyz" },
+		new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0", "SPACE", "!", "?", ".", "-" },
+		new string[] { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ" },
+		new string[] { "ア", "カ", "サ", "タ", "ナ", "ハ", "マ", "ヤ", "ラ", "ワ" },
+		new string[0],
+	};
 
     private void name_input_ctrl(GameLib app, int input_mode)
 	{

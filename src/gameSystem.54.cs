@@ -5,7 +5,12 @@ using System.Xml.XPath;
 
 public partial class gameSystem
 {
-	private int[] para_icon_tbl;
+	// Icon pattern of each weapon slot type 1-32 (the option ids gatya_op_tbl rolls), by type - 1.
+	// The art is blank: free patterns.
+	private int[] para_icon_tbl = {
+		360, 361, 362, 363, 364, 365, 366, 367, 368, 369, 370, 371, 372, 373, 374, 375,
+		376, 377, 378, 379, 380, 381, 382, 383, 384, 385, 386, 387, 388, 389, 390, 391,
+	};
 
 
 

@@ -13,7 +13,10 @@ public partial class gameSystem {
 	// Sub-quests that count beaten monsters: {quest, flag of the quest taken, count wanted, flag
 	// that counts, monster}; none shipped.
 	private short[,] sub_quest_mon_cnt = new short[0, 5];
-	private int[] mayose_gauge_kijyun;
+	// The lure's rate stops 0-4 (none, half, normal, double, triple): the range value
+	// (scr_hensu[1275 + area]) each needs, as mayose_lv_min_get / mayose_lv_max_get open them:
+	// 100 all five, 50 stops 1-3, less only stop 2.
+	private int[] mayose_gauge_kijyun = { 100, 50, 0, 50, 100 };
 	// Gauge rows of the records screen, row 3 + record (rows 0-2 are read by no code): the reward
 	// icon's scale in percent and its y offset from the gauge, then { threshold, icon pattern }
 	// for the three reward stages (the icon of the stage's reward item, get_item_icon).

@@ -10,14 +10,15 @@ public partial class gameSystem
         new short[] { 20, -1, -1, -1, 1, 1, -1, -1 } };
     // Monsters, columns 0-5 (the rest comes from set1_022): image (model number, colour in the
     // high byte), size class (1 one area), size percent, level (0-based, monster_set), a value no
-    // field code reads, habitat point (-1 none). Only the monsters of monster_group_tbl have rows.
+    // field code reads, habitat point (seisoku_point_tbl, -1 none; all live in the field). Only
+    // the monsters of monster_group_tbl have rows.
     private short[][] monster_dat_tbl2 = {
         null, null, null, null, null, null, null, null, null, null,
         null, null, null, null, null, null, null, null, null,
-        new short[] { 1, 1, 100, 0, 0, -1 },     // 19 archer
-        new short[] { 2, 1, 120, 9, 0, -1 },     // 20 undead knight
+        new short[] { 1, 1, 100, 0, 0, 0 },      // 19 archer
+        new short[] { 2, 1, 120, 9, 0, 0 },      // 20 undead knight
         null, null, null,
-        new short[] { 0, 1, 100, 0, 0, -1 } };   // 24 snowman
+        new short[] { 0, 1, 100, 0, 0, 0 } };    // 24 snowman
     // Height of a floating monster over the frames of its bobbing (btl_char_disp, sysTim % 40).
     private float[] fuyuu_pos_ofs = fuyuu_pos_ofs_make();
     private string[] hako_name_tbl;

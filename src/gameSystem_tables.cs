@@ -136,32 +136,11 @@ public partial class gameSystem
 	// The ending's scrolling text, { colour index into col_tbl, text } per line (Src:1260). The
 	// code reads one table in both languages, so it follows japan.
 	private string[][] prologue2_str { get { return japan ? prologue2_str_ja : prologue2_str_en; } }
+	// The story's own closing text is not in the code: one plain line.
 	private static readonly string[][] prologue2_str_ja = {
-		new string[] { "0", "長い旅が終わった。" },
-		new string[] { "0", "" },
-		new string[] { "0", "仲間たちと力を合わせ、" },
-		new string[] { "0", "世界にふたたび平和が戻った。" },
-		new string[] { "0", "" },
-		new string[] { "0", "人々は笑顔を取り戻し、" },
-		new string[] { "0", "村には穏やかな日々が訪れた。" },
-		new string[] { "0", "" },
-		new string[] { "0", "けれど、旅の空はまだ続いている。" },
-		new string[] { "0", "新たな冒険が、どこかで待っている。" },
-		new string[] { "0", "" },
 		new string[] { "0", "ＴＨＥ　ＥＮＤ" },
 	};
 	private static readonly string[][] prologue2_str_en = {
-		new string[] { "0", "The long journey is over." },
-		new string[] { "0", "" },
-		new string[] { "0", "Side by side with their friends," },
-		new string[] { "0", "the heroes brought peace back to the world." },
-		new string[] { "0", "" },
-		new string[] { "0", "Smiles returned to the people's faces," },
-		new string[] { "0", "and quiet days came to the village." },
-		new string[] { "0", "" },
-		new string[] { "0", "Yet the road goes on under the open sky." },
-		new string[] { "0", "A new adventure is waiting somewhere." },
-		new string[] { "0", "" },
 		new string[] { "0", "THE END" },
 	};
 	private string[][] pre_response_tbl;		// [genFlg - 1][choice], 11.cs:259

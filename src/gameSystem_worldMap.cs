@@ -6,7 +6,9 @@ public partial class gameSystem {
 	private string[][]		quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "村の南東の道から野原へ出られる。", "野原にはモンスターがすんでいる。" } });
 	private string[][]		e_quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "The road south-east of the village", "leads to the field, where monsters live." } });
 	private int[]			world_map_img_tbl;
-	private short[,]		seisoku_point_tbl;
+	// The monster book's habitats (monster_dat_tbl2 column 5): x, y on the world map and the world.
+	// One is shipped: the field's point (world_point_tbl2, world 0), where every monster lives.
+	private short[,]		seisoku_point_tbl = { { 600, 300, 0 } };
 	private int[][]			world_point_tbl;
 	private int[]			point_col_tb;
 	private short[,]		world_point_str_pos_tbl;
@@ -14,18 +16,23 @@ public partial class gameSystem {
 	// Encounter steps per map from map 1 up ({base, least}, the base above the least;
 	// encounter_init): row 0 is the world map's place, which encounter_init does not read.
 	private sbyte[][]		encount_hosuu_tbl = { new sbyte[] { 25, 19 }, new sbyte[] { 25, 19 }, new sbyte[] { 20, 10 } };
-	private string[]		seisoku_point_name;
-	private string[]		e_seisoku_point_name;
+	// The habitats' names: the field's place name (mini_map_str).
+	private string[]		seisoku_point_name = { "しずかな野原" };
+	private string[]		e_seisoku_point_name = { "Quiet Field" };
 	// The questions of the menus' choice windows and their answers, by row (sel_window_draw).
 	// Rows 8 and 9 are the option screen's resets (57.cs menu_option_draw): answer 1 (the right
 	// button) is yes.
 	private string[][]		menu_sel_str_tbl = {
-		null, null, null, null, null, null, null, null,
+		null, null, null, null,
+		new string[] { "タイトルに戻りますか？" },		// 4 system menu: return to the title (3-01.cs menu_sys_draw)
+		null, null, null,
 		new string[] { "ＢＧＭと効果音の音量を", "初期値に戻しますか？" },
 		new string[] { "すべての設定を", "初期値に戻しますか？" },
 		new string[] { "誰に使いますか？" },		// 10 item menu: use on whom? (11.cs; the answers are the party)
 		new string[] { "使いますか？" },		// 11 item menu: an item for the whole party (11.cs): answer 1 uses it
-		null, null, null,
+		null,
+		new string[] { "最強装備にしますか？" },		// 13 equipment: the strongest for the member shown (65.cs)
+		new string[] { "全員を最強装備にしますか？" },		// 14 equipment: the strongest for the whole party
 		new string[] { "この場所から", "脱出しますか？" },		// 15 map escape (28.cs, 50.cs riremito)
 		null, null,
 		new string[] { "購入しますか？" },		// 18 shop: buy? (11.cs, the code writes the total below; 19 sells)
@@ -67,12 +74,16 @@ public partial class gameSystem {
 		new string[] { "交換しますか？" },		// 63 the gem shop's exchange (11.cs); the code writes the total below
 	};
 	private string[][]		e_menu_sel_str_tbl = {
-		null, null, null, null, null, null, null, null,
+		null, null, null, null,
+		new string[] { "Return to the title?" },		// 4 system menu: return to the title
+		null, null, null,
 		new string[] { "Return the BGM and sound effect volumes", "to their defaults?" },
 		new string[] { "Return all settings", "to their defaults?" },
 		new string[] { "Use on whom?" },		// 10 item menu: use on whom?
 		new string[] { "Use it?" },		// 11 item menu: an item for the whole party
-		null, null, null,
+		null,
+		new string[] { "Equip the strongest equipment?" },		// 13 equipment: the member shown
+		new string[] { "Equip the whole party", "with the strongest equipment?" },		// 14 equipment: the whole party
 		new string[] { "Escape from", "this place?" },		// 15 map escape
 		null, null,
 		new string[] { "Buy?" },		// 18 shop: buy
@@ -114,14 +125,18 @@ public partial class gameSystem {
 		new string[] { "Exchange?" },		// 63 the gem shop's exchange
 	};
 	private string[][]		menu_sel_ans_str_tbl = {
-		null, null, null, null, null, null,
+		null, null, null, null,
+		new string[] { "いいえ", "はい" },		// 4 answer 1 returns to the title
+		null,
 		new string[] { "いいえ", "はい" },		// 6 save to a slot? (55.cs menu_save_draw)
 		new string[] { "いいえ", "はい" },		// 7 load a slot? (56.cs menu_load_draw)
 		new string[] { "いいえ", "はい" },
 		new string[] { "いいえ", "はい" },
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members in order (get_pname_chg %In)
 		new string[] { "いいえ", "はい" },		// 11 answer 1 uses the item
-		null, null, null,
+		null,
+		new string[] { "いいえ", "はい" },		// 13 answer 1 equips
+		new string[] { "いいえ", "はい" },		// 14 answer 1 equips
 		new string[] { "いいえ", "はい" },		// 15 map escape: answer 1 is yes
 		null, null,
 		new string[] { "いいえ", "はい" },		// 18 shop: answer 1 buys
@@ -165,14 +180,18 @@ public partial class gameSystem {
 		new string[] { "いいえ", "ここにセーブする" },		// 64 the gem shop's save: "use slot n?" (55.cs); [1] is also the save button (save_item_draw)
 	};
 	private string[][]		e_menu_sel_ans_str_tbl = {
-		null, null, null, null, null, null,
+		null, null, null, null,
+		new string[] { "No", "Yes" },		// 4 answer 1 returns to the title
+		null,
 		new string[] { "No", "Yes" },		// 6 save to a slot? (55.cs menu_save_draw)
 		new string[] { "No", "Yes" },		// 7 load a slot? (56.cs menu_load_draw)
 		new string[] { "No", "Yes" },
 		new string[] { "No", "Yes" },
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members
 		new string[] { "No", "Yes" },		// 11 answer 1 uses the item
-		null, null, null,
+		null,
+		new string[] { "No", "Yes" },		// 13 answer 1 equips
+		new string[] { "No", "Yes" },		// 14 answer 1 equips
 		new string[] { "No", "Yes" },		// 15 map escape
 		null, null,
 		new string[] { "No", "Yes" },		// 18 shop: answer 1 buys

@@ -137,14 +137,7 @@ public class FieldTests
 	{
 		// An encounter comes within 37 tiles of the field (encount_hosuu_tbl); the walk is 80.
 		string walk = string.Concat(Enumerable.Repeat(Walk("RightArrow", 10) + "print; " + Walk("LeftArrow", 10) + "print; ", 4));
-		string shown;
-		try {
-			shown = new Play().Run(NewGame(lang) + Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until " + place + " 200; wait 60; " + walk, lang);
-		} catch (Exception e) {
-			// The battle is another job: its set-up may still stop the host, which then prints
-			// the last screen.
-			shown = e.Message;
-		}
+		string shown = new Play().Run(NewGame(lang) + Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until " + place + " 200; wait 60; " + walk, lang);
 		Assert.Contains(Frames(shown), f => f.map == 2 && f.phase != 13);
 		Assert.DoesNotContain(Frames(shown), f => f.phase != 13 && f.phase < 32);
 	}

@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The gem shop, its gacha, the billing service and the review jump, played from a quick save made
+// in the field. The shop is field menu entry 9 (F, then the second row's last entry), open once
+// the story is far enough on (scr_hensu[185] 99, set in the save). The gems are the first run's
+// gift, 1000, kept in the system record XOR 273 at byte 256; only a test's own edit of a save
+// changes them otherwise. The shop top's buttons are 90 px apart from y 124 (item exchange,
+// gacha, buy gems, restore purchases); its dialogs put Yes on the upper of two buttons at y 447.
+public class GemsTests
+{
+	// A quick save made in the field one step after arriving, and the system record beside it.
+	static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave = new Lazy<(byte[], byte[])>(() => {
+		Play play = new Play();
+		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
+			+ "hold RightArrow 61; wait 5; hold DownArrow 21; wait 5; until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
+		return (play.Record(0), play.Record(4));
+	});
+
+	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
+	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
+
+	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
+
+	static int Gems(byte[] sys) { return BitConverter.ToInt32(sys, 256) ^ 273; }
+
+	// Held weapons: the list at scr_hensu[1700..1849], -1 where free.
+	static int Weapons(byte[] rec) { return Enumerable.Range(0, 150).Count(i => Hensu(rec, 1700 + i) != -1); }
+
+	/// <summary>
+	/// A play whose quick save is the field save with the shop open (scr_hensu[185] 99), changed
+	/// further by edit; gems, when given, replace the balance in the system record.
+	/// </summary>
+	static Play Prepared(Action<byte[]> edit = null, int? gems = null)
+	{
+		Play play = new Play();
+		Directory.CreateDirectory(play.Save);
+		byte[] rec = (byte[])FieldSave.Value.quick.Clone();
+		byte[] sys = (byte[])FieldSave.Value.sys.Clone();
+		SetHensu(rec, 185, 99);
+		edit?.Invoke(rec);
+		if (gems.HasValue) BitConverter.GetBytes(gems.Value ^ 273).CopyTo(sys, 256);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), sys);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
+		return play;
+	}
+
+	static string Continue(string lang)
+	{
+		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
+	}
+
+	// The field menu, entry 9: the gem shop.
+	const string Shop = "press F; wait 40; press DownArrow; wait 5; press RightArrow; wait 5; press RightArrow; wait 5; "
+		+ "press RightArrow; wait 5; press RightArrow; wait 5; press Return; wait 60; ";
+
+	// The first visit: the gift notice's OK, then slot 1 as the shop's save slot (Yes), and the
+	// "set as save slot" notice closed.
+	const string FirstVisit = "click 480 460; wait 60; click 230 440; wait 20; click 620 364; wait 5; click 620 364; wait 60; "
+		+ "click 480 320; wait 40; ";
+
+	// The gacha from the shop top; its page shows the single pull at y 440, the multi pull at
+	// y 560 and the page arrows at the sides (left: the previous page).
+	const string Gacha = "click 480 254; wait 10; click 480 254; wait 30; ";
+
+	// Yes on a pull's question (Right, Return); Return skips the reveal.
+	const string Pull = "press RightArrow; wait 10; press Return; wait 30; press Return; wait 60; ";
+
+	static string[] Screens(string output)
+	{
+		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
+	}
+
+	[Theory]
+	[InlineData("ja", "ジェムを1000個プレゼントします", "セーブする場所を", "データ．１をセーブ場所にしました。", "アイテム交換", "交換しました。")]
+	[InlineData("en", "ジェム x1000 received", "Choose where", "Used File １ as save space.", "Item Exchange", "Made the exchange!")]
+	public void TheFirstVisitPicksASaveSlotAndAnExchangeSpendsGemsAndSaves(string lang, string gift, string choose, string chosen, string top, string done)
+	{
+		// The exchange: the first good (10 gems) once more, then Buy and Yes.
+		Play play = Prepared();
+		string shown = play.Run(Continue(lang) + Shop + "print; click 480 460; wait 60; print; click 230 440; wait 20; click 620 364; wait 5; "
+			+ "click 620 364; wait 60; print; click 480 320; wait 40; print; "
+			+ "click 480 164; wait 30; click 409 294; wait 10; click 107 592; wait 20; click 650 377; wait 30; print", lang);
+		string[] s = Screens(shown);
+		Assert.Contains(gift, s[0]);
+		Assert.Contains(choose, s[1]);
+		Assert.Contains(chosen, s[2]);
+		Assert.Contains(top, s[3]);
+		Assert.Contains("１０００", s[3]);
+		Assert.Contains(done, s[4]);
+		Assert.Contains("９９０", s[4]);
+		// Saved at once: the chosen slot and the quick slot hold the item (3), the system record
+		// the balance and the first visit.
+		Assert.Equal(1, play.Record(1)[660 + 3]);
+		Assert.Equal(1, play.Record(4)[660 + 3]);
+		Assert.Equal(990, Gems(play.Record(0)));
+		Assert.Equal(1, play.Record(0)[47]);
+	}
+
+	[Fact]
+	public void TheGachaPullsWithGemsAndWithATicketAndRefusesAPullItCannotPay()
+	{
+		// Three pot tickets (item 360, counted at scr_flg[600 + 40]).
+		Play play = Prepared(rec => rec[640] = 3);
+		string shown = play.Run(Continue("ja") + Shop + FirstVisit + Gacha
+			// eleven pulls for 40 gems: the results listed, Right shows the next
+			+ "click 480 560; wait 20; print; " + Pull + "print; press RightArrow; wait 5; print; press Return; wait 30; press Return; wait 30; "
+			// the ticket page (left of the first), one pull for a ticket
+			+ "click 40 200; wait 40; click 480 440; wait 20; print; " + Pull + "print; press Return; wait 30; press Return; wait 30; print");
+		string[] s = Screens(shown);
+		Assert.Contains("４０ジェムを消費して１１回挑戦します。", s[0]);
+		Assert.Matches("【★+】", s[1]);
+		Assert.Contains("を手に入れました！", s[1]);
+		Assert.Contains("９６０", s[1]);
+		Assert.Matches("【★+】", s[2]);
+		Assert.Contains("ツボチケットを消費して挑戦します。", s[3]);
+		Assert.Contains("を手に入れました！", s[4]);
+		Assert.Contains("２枚", s[5]);
+		// Twelve weapons in the bag, saved with the tickets left; the balance in the system record.
+		byte[] slot = play.Record(1);
+		Assert.Equal(12, Weapons(slot));
+		Assert.Equal(2, slot[640]);
+		Assert.Equal(960, Gems(play.Record(0)));
+
+		// With 3 gems a pull (5) is refused, and nothing is spent.
+		Play poor = Prepared(gems: 3);
+		shown = poor.Run(Continue("ja") + Shop + FirstVisit + Gacha + "click 480 440; wait 20; print; press RightArrow; wait 10; press Return; wait 30; print");
+		s = Screens(shown);
+		Assert.Contains("ジェムが足りません！", s[0]);
+		Assert.Contains("【武具練成】１回でジェム５個必要です。", s[0]);
+		Assert.Contains("３", s[1]);
+		Assert.Equal(3, Gems(poor.Record(0)));
+		Assert.Equal(0, Weapons(poor.Record(1)));
+	}
+
+	[Theory]
+	[InlineData("ja", "未反映のジェムがあれば", "購入済みで未反映のジェムを")]
+	[InlineData("en", "If a purchase is not reflected", "bought but not yet received")]
+	public void RestoringPurchasesAsksTheBillingServiceWhichAnswersUnpaid(string lang, string help, string ask)
+	{
+		// Restore purchases (the fourth button), then Yes: the request goes to the billing service,
+		// which answers unpaid; the balance stays and no thanks dialog shows.
+		Play play = Prepared();
+		string shown = play.Run(Continue(lang) + Shop + FirstVisit + "click 480 434; wait 10; print; click 480 434; wait 30; print; "
+			+ "click 480 447; wait 10; click 480 447; wait 100; print", lang);
+		string[] s = Screens(shown);
+		Assert.Contains(help, s[0]);
+		Assert.Contains(ask, s[1]);
+		Assert.Contains("== billing Restore", shown);
+		Assert.Single(Regex.Matches(shown, "== billing"));
+		Assert.Contains("１０００", s[2]);
+		Assert.Equal(1000, Gems(play.Record(0)));
+	}
+
+	[Fact]
+	public void TheReviewJumpOpensTheStorePageAndMarksTheSystemRecord()
+	{
+		// A save whose message game is the review jump (scr_hensu[276] 3, [277] 9): on the field
+		// it opens the store page, which the host prints, and sets sys_save[32] in the system record.
+		Play play = Prepared(rec => { SetHensu(rec, 276, 3); SetHensu(rec, 277, 9); });
+		string shown = play.Run(Continue("ja") + "wait 30");
+		Assert.Matches(@"== url market://details\?id=\S+", shown);
+		Assert.Equal(1, play.Record(0)[32]);
+	}
+}
