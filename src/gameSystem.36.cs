@@ -16,7 +16,15 @@ public partial class gameSystem
 	// Tinted areas drawn over the map: {flag, map, RGB, alpha, alpha mode, area...}; none.
 	private int[][] top_half_area_tbl = new int[0][];
 
-	private int[,] top_obj_make_tbl;
+	// Clouds drifting over the map, one row picked at random every 600 frames: { x from the
+	// screen's left, pattern (one of three from it), speed x, speed y } (speeds 65535 a pixel).
+	// Rows 0-7 are the clouds of kumo00_ptn (555), rows 8-15 those of kumo02_ptn (558).
+	private int[,] top_obj_make_tbl = {
+		{ 60, 555, 16383, 65535 }, { 180, 555, -16383, 65535 }, { 300, 555, 16383, 65535 }, { 420, 555, -16383, 65535 },
+		{ 540, 555, 16383, 65535 }, { 660, 555, -16383, 65535 }, { 780, 555, 16383, 65535 }, { 900, 555, -16383, 65535 },
+		{ 60, 558, 16383, 65535 }, { 180, 558, -16383, 65535 }, { 300, 558, 16383, 65535 }, { 420, 558, -16383, 65535 },
+		{ 540, 558, 16383, 65535 }, { 660, 558, -16383, 65535 }, { 780, 558, 16383, 65535 }, { 900, 558, -16383, 65535 },
+	};
 
 	private int[] kumo2_col_tbl;
 

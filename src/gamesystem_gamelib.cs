@@ -19,9 +19,10 @@ public partial class gameSystem
     // The teams of each course's three rounds, by cup * 9 + course * 3 + round.
     private string[] tougijyou_emy_grp_name = { "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ" };
     private string[] e_tougijyou_emy_grp_name = { "Team A", "Team B", "Team C", "Team A", "Team B", "Team C", "Team A", "Team B", "Team C" };
-    // Prizes, by course: text before and after the medal count (tougijyou_syouhin_coin_num).
-    private string[,] tougijyou_syouhin_list = { { "メダル", "枚" }, { "メダル", "枚" }, { "メダル", "枚" } };
-    private string[,] e_tougijyou_syouhin_list = { { "", " medals" }, { "", " medals" }, { "", " medals" } };
+    // Prizes, by course: text before and after the count of arena coins (tougijyou_syouhin_coin_num,
+    // the coins the exchange shop takes, scr_hensu[255]).
+    private string[,] tougijyou_syouhin_list = { { "コイン", "枚" }, { "コイン", "枚" }, { "コイン", "枚" } };
+    private string[,] e_tougijyou_syouhin_list = { { "", " coins" }, { "", " coins" }, { "", " coins" } };
     private short[] tougijyou_syouhin_coin_num = { 1, 2, 3 };
     // Early bonus, by course: what the course gives a party at most 5 levels above its level.
     private string[,] tougijyou_souki_list = { { "薬草" }, { "聖水" }, { "毒消草" } };

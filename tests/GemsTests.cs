@@ -165,4 +165,26 @@ public class GemsTests
 		Assert.Matches(@"== url market://details\?id=\S+", shown);
 		Assert.Equal(1, play.Record(0)[32]);
 	}
+	[Fact]
+	public void TheEndingLeadsToTheClearSaveAndTheTitle()
+	{
+		// A new game's quick save in the village with the story through (progress scr_hensu[20]
+		// 250): the elder (five tiles right of the inn, two rows up) plays the ending; its notice
+		// takes keys after 600 frames; the save screen's slot 1 takes the clear data (◆), and
+		// the back key returns to the title.
+		Play play = new Play();
+		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; hold RightArrow 5; wait 30");
+		byte[] rec = play.Record(4);
+		SetHensu(rec, 20, 250);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
+		string shown = play.Run(Continue("ja") + "hold RightArrow 53; wait 5; hold UpArrow 9; wait 5; press UpArrow; wait 3; "
+			+ "press Return; wait 40; press Return; wait 30; press Return; wait 30; press Return; wait 30; press Return; "
+			+ "until クリアデータをセーブすると 3000; print; wait 700; press Return; wait 60; press Return; until セーブをする 300; wait 30; "
+			+ "press Return; wait 10; press RightArrow; wait 5; press Return; until セーブしました 100; print; "
+			+ "press Return; wait 60; press Escape; wait 30; press RightArrow; wait 5; press Return; until ＮＥＷ 600");
+		Assert.Matches(@"== frame \d+  phase 44 ", shown);		// the clear-data notice
+		Assert.Contains("◆", shown);
+		Assert.Equal(1, play.Record(0)[19]);		// the system record marks the game cleared
+		Assert.True(File.Exists(Path.Combine(play.Save, "savedata1")));
+	}
 }

@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The field menu's items, equipment, strategy and system entries, played from a quick save made
+// for the run: a new game takes one step in the village, and the save is then given items, gear
+// and story progress. The menu (F) has two rows of five entries (items, equipment, memo, records,
+// customise; status, strategy, system, farm, gems); Escape steps back. Its first key only shows
+// the cursor when it is Return, so each route starts with a direction key. A weapon is a slot
+// scr_hensu[1700 + n] = record << 8 | item - 100, with its level at scr_hensu[1850 + 8 * (record - 1) + 1].
+public class MenuTests
+{
+	// The quick save and the system record beside it, made once for all the tests.
+	static readonly Lazy<(byte[] sys, byte[] quick)> Base = new Lazy<(byte[], byte[])>(() => {
+		Play play = new Play();
+		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
+			+ "hold DownArrow 5; wait 30");
+		return (play.Record(0), play.Record(4));
+	});
+
+	const string Open = "press F; wait 60; ";
+	const string Items = Open + "press RightArrow; wait 10; press LeftArrow; wait 10; press Return; wait 30; ";
+	const string Equipment = Open + "press RightArrow; wait 10; press Return; wait 30; ";
+	const string Strategy = Open + "press DownArrow; wait 10; press RightArrow; wait 10; press Return; wait 30; ";
+	const string SystemMenu = Open + "press DownArrow; wait 10; press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 30; ";
+
+	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
+	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
+
+	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
+
+	static void Weapon(byte[] rec, int slot, int item, int record)
+	{
+		SetHensu(rec, 1700 + slot, record << 8 | item - 100);
+		for (int k = 0; k < 8; k++) SetHensu(rec, 1850 + (record - 1) * 8 + k, k == 1 ? 1 : 0);
+	}
+
+	// A play that continues from the base save changed by edit.
+	static Play Prepared(Action<byte[]> edit)
+	{
+		Play play = new Play();
+		Directory.CreateDirectory(play.Save);
+		byte[] rec = (byte[])Base.Value.quick.Clone();
+		edit(rec);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), Base.Value.sys);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
+		return play;
+	}
+
+	static string Continue(string lang, string script)
+	{
+		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; " + script;
+	}
+
+	static string[] Screens(string output)
+	{
+		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
+	}
+
+	static int Phase(string screen) { return int.Parse(Regex.Match(screen, @"phase (\d+)").Groups[1].Value); }
+
+	[Theory]
+	[InlineData("ja", "薬草", "誰に使いますか？", "ＨＰ")]
+	[InlineData("en", "Herb", "Use on whom?", "HP")]
+	public void TheHerbHealsAHurtMemberAndIsUsedUp(string lang, string herb, string ask, string hp)
+	{
+		// Three herbs and 20 of 40 HP; the list, the herb, the hero.
+		Play play = Prepared(rec => { rec[660] = 3; SetHensu(rec, 394, 20); });
+		string[] s = Screens(play.Run(Continue(lang, Items + "press Return; wait 20; press Return; wait 20; print; press Return; wait 30; print"), lang));
+		Assert.Contains(ask, s[0]);
+		Assert.Contains(herb + " ３", s[0]);
+		Assert.Contains(hp + " ２０", s[0]);
+		Assert.Contains(herb + " ２", s[1]);
+		Assert.Contains(hp + " ４０", s[1]);
+	}
+
+	[Fact]
+	public void DiscardingAMarkedWeaponRemovesIt()
+	{
+		// The weapons tab: mark the sword, up to the discard button, yes.
+		Play play = Prepared(rec => { Weapon(rec, 0, 104, 1); Weapon(rec, 1, 106, 2); });
+		string[] s = Screens(play.Run(Continue("ja", Items + "press RightArrow; wait 20; print; press Return; wait 20; press Return; wait 20; "
+			+ "press UpArrow; wait 10; press Return; wait 20; print; press RightArrow; wait 10; press Return; wait 20; print")));
+		Assert.Contains("２／１５０", s[0]);
+		Assert.Contains("はやぶさの剣＋１", s[0]);
+		Assert.Contains("選択した武器を捨てます。", s[1]);	// the button's note; the question's window
+		Assert.Contains("いいえ はい", s[1]);				// overlaps the list's line
+		Assert.Contains("武器を捨てました。", s[2]);
+		Assert.Contains("１／１５０", s[2]);
+		Assert.DoesNotContain("はやぶさの剣", s[2]);
+		Assert.Contains("けんじゃの杖＋１", s[2]);
+	}
+
+	[Fact]
+	public void TheWarpItemIsRefusedOffTheWorldMap()
+	{
+		// Its town list opens only where scr_hensu[299] <= 0, the world map, which opens no items.
+		Play play = Prepared(rec => { rec[663] = 1; });
+		string[] s = Screens(play.Run(Continue("ja", Items + "press Return; wait 20; print; press Return; wait 30; print")));
+		Assert.Contains("行ったことのある町へ飛んで行ける。", s[0]);
+		Assert.Contains("使用できませんでした。", s[1]);
+		Assert.Contains("キメラのつばさ １", s[1]);
+	}
+
+	[Fact]
+	public void AnEmptyTabListsNothing()
+	{
+		// The armour tab with only a herb in the bag: no entries, and Return stays on the tabs.
+		Play play = Prepared(rec => { rec[660] = 3; });
+		string[] s = Screens(play.Run(Continue("ja", Items + "print; press RightArrow; wait 10; press RightArrow; wait 20; print; press Return; wait 20; print")));
+		Assert.Contains("薬草 ３", s[0]);
+		Assert.DoesNotContain("薬草", s[1]);
+		Assert.DoesNotContain("薬草", s[2]);
+		Assert.DoesNotContain("回復", s[2]);
+	}
+
+	[Theory]
+	[InlineData("ja", "装備を外します")]
+	[InlineData("en", "Unequip")]
+	public void EquippingAWeaponRaisesAttackAndTakingItOffLowersIt(string lang, string off)
+	{
+		// Equipment opens at story progress 35. The hero (STR 8) takes the sword (15 + 1), then
+		// the weapon slot's first entry takes it off.
+		Play play = Prepared(rec => { SetHensu(rec, 20, 35); Weapon(rec, 0, 104, 1); });
+		string[] s = Screens(play.Run(Continue(lang, Equipment + "print; press Return; wait 20; press Return; wait 20; press Return; wait 20; print; "
+			+ "press Return; wait 20; print; press Return; wait 20; print"), lang));
+		Assert.Matches("ＡＴＫ <８>|ATK <８>", s[0]);
+		Assert.Matches("ＡＴＫ <２４>|ATK <２４>", s[1]);
+		Assert.Contains(off, s[2]);
+		Assert.Matches("ＡＴＫ <８>|ATK <８>", s[3]);
+	}
+
+	[Fact]
+	public void BestEquipmentTakesTheStrongestWeapon()
+	{
+		// Down twice from the weapon slot reaches the member's best-equipment button; yes.
+		Play play = Prepared(rec => { SetHensu(rec, 20, 35); Weapon(rec, 0, 106, 1); Weapon(rec, 1, 104, 2); });
+		string[] s = Screens(play.Run(Continue("ja", Equipment + "press Return; wait 20; press DownArrow; wait 10; press DownArrow; wait 10; "
+			+ "press Return; wait 20; print; press RightArrow; wait 10; press Return; wait 20; print")));
+		Assert.Contains("最強装備にしますか？", s[0]);
+		Assert.Contains("装備を最強にしました。", s[1]);
+		Assert.Contains("はやぶさの剣＋１", s[1]);
+		Assert.Contains("ＡＴＫ <２４>", s[1]);
+	}
+
+	[Fact]
+	public void TheFormationMovesTheHeroToTheOtherColumn()
+	{
+		// The formation page: take the hero, one cell left, put him there; out of the menu, a
+		// step leaves a quick save.
+		Play play = Prepared(rec => { });
+		Assert.Equal(0, Hensu(Base.Value.quick, 538));
+		string[] s = Screens(play.Run(Continue("ja", Strategy + "press Return; wait 20; press Return; wait 20; print; press LeftArrow; wait 10; press Return; wait 20; print; "
+			+ "press Escape; wait 20; press Escape; wait 30; press Escape; wait 30; hold LeftArrow 5; wait 30")));
+		Assert.Contains("移動させたい場所を選んでください。", s[0]);
+		Assert.Contains("移動させたいキャラを選んでください。", s[1]);
+		Assert.Equal(1, Hensu(play.Record(4), 538));
+	}
+
+	[Fact]
+	public void ATacticSetForThePartyIsKept()
+	{
+		// The tactics tab, the collective setting, the fifth tactic.
+		Play play = Prepared(rec => { });
+		string[] s = Screens(play.Run(Continue("ja", Strategy + "press RightArrow; wait 20; press Return; wait 20; press Return; wait 20; "
+			+ "press DownArrow; wait 10; press DownArrow; wait 10; press DownArrow; wait 10; press DownArrow; wait 10; press Return; wait 20; print; "
+			+ "press Escape; wait 20; press Escape; wait 20; press Escape; wait 30; hold LeftArrow 5; wait 30")));
+		string[] lines = s[0].Split('\n');
+		int hero = Array.IndexOf(lines, "アレフ");
+		Assert.StartsWith("防御に徹せよ！", lines[hero + 1]);
+		Assert.Equal(4, Hensu(play.Record(4), 1013));
+	}
+
+	[Fact]
+	public void TheCompanionBookStaysLockedWithoutACompanion()
+	{
+		Play play = Prepared(rec => { });
+		string[] s = Screens(play.Run(Continue("ja", Strategy + "print; press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 20; print")));
+		Assert.Contains("[エイユウ図鑑]", s[0]);
+		Assert.Contains("現在この機能は解放されていません。", s[1]);
+	}
+
+	[Fact]
+	public void TheSystemMenuOpensOptionsAndHelpAndReturnsToTheTitle()
+	{
+		// Entries: save, load, skills, options; monster book, help, title.
+		Play play = Prepared(rec => { });
+		string[] s = Screens(play.Run(Continue("ja", SystemMenu + "press RightArrow; wait 10; press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 40; print; "
+			+ "press Escape; wait 30; press DownArrow; wait 10; press LeftArrow; wait 10; press Return; wait 40; print; "
+			+ "press Escape; wait 30; press RightArrow; wait 10; press Return; wait 30; print; press RightArrow; wait 10; press Return; wait 150; print")));
+		Assert.Contains("ＢＧＭ音量", s[0]);
+		Assert.Contains("OLD COCK", s[1]);
+		Assert.Contains("タイトルに戻りますか？", s[2]);
+		Assert.Equal(7, Phase(s[3]));
+		Assert.Contains("ＮＥＷ ＧＡＭＥ", s[3]);
+	}
+}
