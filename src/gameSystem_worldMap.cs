@@ -66,7 +66,8 @@ public partial class gameSystem {
 		new string[] { "このお種を", "植えますか？" },		// 51 farm: plant the chosen seed (75.cs)
 		new string[] { "加速器Σを{0}個使って", "すぐに収穫しますか？" },		// 52 farm: a planter's accelerator ({0} the count)
 		new string[] { "ジェムを１００個使って", "この部屋を解放しますか？" },		// 53 farm: unlock a room (74.cs takes 100 gems)
-		null, null, null,
+		new string[] { "ジェムを１００個使って", "リング枠を解放しますか？" },		// 54 equipment: unlock a member's third ring slot (65.cs takes 100 gems)
+		null, null,
 		new string[] { "{0}に", "入れ替えますか？" },		// 57 farm: put another kind ({0}) into a room
 		null,
 		new string[] { "加速器Σを{0}個使って", "すぐに帰還させますか？" },		// 59 farm: a dispatch's accelerator
@@ -117,7 +118,8 @@ public partial class gameSystem {
 		new string[] { "Plant", "this seed?" },		// 51
 		new string[] { "Use {0} Accelerator(s)", "to harvest now?" },		// 52
 		new string[] { "Use 100 Gems", "to unlock this room?" },		// 53
-		null, null, null,
+		new string[] { "Use 100 Gems", "to unlock the ring slot?" },		// 54
+		null, null,
 		new string[] { "Replace it with {0}?", "" },		// 57
 		null,
 		new string[] { "Use {0} Accelerator(s)", "to return now?" },		// 59
@@ -171,7 +173,8 @@ public partial class gameSystem {
 		new string[] { "いいえ", "はい" },		// 51 answer 1 plants
 		new string[] { "いいえ", "はい" },		// 52
 		new string[] { "いいえ", "はい" },		// 53
-		null, null, null,
+		new string[] { "いいえ", "はい" },		// 54 answer 1 unlocks
+		null, null,
 		new string[] { "いいえ", "はい" },		// 57
 		null,
 		new string[] { "いいえ", "はい" },		// 59
@@ -226,7 +229,8 @@ public partial class gameSystem {
 		new string[] { "No", "Yes" },		// 51
 		new string[] { "No", "Yes" },		// 52
 		new string[] { "No", "Yes" },		// 53
-		null, null, null,
+		new string[] { "No", "Yes" },		// 54 answer 1 unlocks
+		null, null,
 		new string[] { "No", "Yes" },		// 57
 		null,
 		new string[] { "No", "Yes" },		// 59

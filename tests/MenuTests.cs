@@ -7,9 +7,9 @@ using Xunit;
 // The field menu's items, equipment, strategy and system entries, played from a quick save made
 // for the run: a new game takes one step in the village, and the save is then given items, gear
 // and story progress. The menu (F) has two rows of five entries (items, equipment, memo, records,
-// customise; status, strategy, system, farm, gems); Escape steps back. Its first key only shows
-// the cursor when it is Return, so each route starts with a direction key. A weapon is a slot
-// scr_hensu[1700 + n] = record << 8 | item - 100, with its level at scr_hensu[1850 + 8 * (record - 1) + 1].
+// customise; status, strategy, system, farm, gems); Escape steps back. A Return as the first
+// key after it opens is not taken, so each route starts with a direction key. A held weapon is
+// scr_hensu[1700 + n] = record << 8 | item - 100, its level at scr_hensu[1850 + 8 * (record - 1) + 1].
 public class MenuTests
 {
 	// The quick save and the system record beside it, made once for all the tests.
@@ -183,17 +183,24 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TheSystemMenuOpensOptionsAndHelpAndReturnsToTheTitle()
+	public void TheSystemMenuOpensItsEntriesAndReturnsToTheTitle()
 	{
-		// Entries: save, load, skills, options; monster book, help, title.
+		// Entries: save, load, skills (locked before story 95), options; monster book, help,
+		// title. A slot record (savedata1) lets load open.
 		Play play = Prepared(rec => { });
-		string[] s = Screens(play.Run(Continue("ja", SystemMenu + "press RightArrow; wait 10; press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 40; print; "
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata1"), Base.Value.quick);
+		string[] s = Screens(play.Run(Continue("ja", SystemMenu + "press Return; wait 40; print; press Escape; wait 30; "
+			+ "press RightArrow; wait 10; press Return; wait 40; print; press Escape; wait 30; "
+			+ "press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 40; print; "
 			+ "press Escape; wait 30; press DownArrow; wait 10; press LeftArrow; wait 10; press Return; wait 40; print; "
 			+ "press Escape; wait 30; press RightArrow; wait 10; press Return; wait 30; print; press RightArrow; wait 10; press Return; wait 150; print")));
-		Assert.Contains("ＢＧＭ音量", s[0]);
-		Assert.Contains("OLD COCK", s[1]);
-		Assert.Contains("タイトルに戻りますか？", s[2]);
-		Assert.Equal(7, Phase(s[3]));
-		Assert.Contains("ＮＥＷ ＧＡＭＥ", s[3]);
+		Assert.Contains("セーブをする", s[0]);
+		Assert.Contains("データ．１", s[0]);
+		Assert.Contains("ロードをする", s[1]);
+		Assert.Contains("ＢＧＭ音量", s[2]);
+		Assert.Contains("OLD COCK", s[3]);
+		Assert.Contains("タイトルに戻りますか？", s[4]);
+		Assert.Equal(7, Phase(s[5]));
+		Assert.Contains("ＮＥＷ ＧＡＭＥ", s[5]);
 	}
 }
