@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The battle jobs, played from a quick save on the field (map 2) whose encounter is due on the
 // next step. The field's weak monsters (zone 1) are a snowman and an archer, one or two of them;
@@ -16,24 +17,9 @@ public class BattleTests
 	// beside it; made once for all the tests.
 	static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave = new Lazy<(byte[], byte[])>(() => {
 		Play play = new Play();
-		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
-			+ Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
+		play.Run(NewGame() + Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
 		return (play.Record(0), play.Record(4));
 	});
-
-	static string Walk(string key, int tiles) { return string.Format("hold {0} {1}; wait 5; ", key, tiles * 4 + 1); }
-
-	static string Continue(string lang)
-	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
-	}
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
-
-	static int Gold(byte[] rec) { return Hensu(rec, 308) & 0xffff | Hensu(rec, 309) << 16; }
 
 	/// <summary>
 	/// A play whose quick save is the field save with the encounter countdown (scr_hensu[1107])
@@ -50,20 +36,6 @@ public class BattleTests
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), FieldSave.Value.sys);
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
 		return play;
-	}
-
-	// The printed frames' headers: phase, map and the leader's position.
-	static (int phase, int map, int x, int y)[] Frames(string output)
-	{
-		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
-			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
-			.ToArray();
-	}
-
-	// The printed frames, each with its header.
-	static string[] Screens(string output)
-	{
-		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
 	}
 
 	[Theory]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The field jobs, played from the title in both languages. The village (map 1) has the leader at
 // tile (3,6), a villager at (5,3), a chest at (9,3), an innkeeper at (13,3) and a warp at (18,11)
@@ -10,39 +11,11 @@ using Xunit;
 // 4n + 1 frames walks n tiles (the first frame only turns).
 public class FieldTests
 {
-	// The difficulty screen: the cursor starts on NORMAL, one step right is HARD; then the field.
-	static string NewGame(string lang)
-	{
-		return lang == "ja"
-			? "until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
-			: "until New Game 600; click 480 439; until Expert 60; wait 30; press RightArrow; wait 5; press Return; wait 100; ";
-	}
-
-	static string Continue(string lang)
-	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
-	}
-
-	static string Walk(string key, int tiles) { return string.Format("hold {0} {1}; wait 5; ", key, tiles * 4 + 1); }
-
 	// Faces up and presses the action key, then runs until the text shows.
 	static string TalkUp(string text) { return "hold UpArrow 1; wait 5; press Return; until " + text + " 200; wait 10; "; }
 
 	// Closes the page on the screen and runs until the next text shows.
 	static string Next(string text) { return "press Return; until " + text + " 200; wait 10; "; }
-
-	// The printed frames' headers: phase, map and the leader's position.
-	static (int phase, int map, int x, int y)[] Frames(string output)
-	{
-		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
-			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
-			.ToArray();
-	}
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, short v) { BitConverter.GetBytes(v).CopyTo(rec, 2000 + i * 2); }
 
 	[Theory]
 	[InlineData("ja")]

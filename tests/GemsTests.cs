@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The gem shop, its gacha, the billing service and the review jump, played from a quick save made
 // in the field. The shop is field menu entry 9 (F, then the second row's last entry), open once
@@ -15,15 +16,9 @@ public class GemsTests
 	// A quick save made in the field one step after arriving, and the system record beside it.
 	static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave = new Lazy<(byte[], byte[])>(() => {
 		Play play = new Play();
-		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
-			+ "hold RightArrow 61; wait 5; hold DownArrow 21; wait 5; until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
+		play.Run(NewGame() + "hold RightArrow 61; wait 5; hold DownArrow 21; wait 5; until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
 		return (play.Record(0), play.Record(4));
 	});
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
 
 	static int Gems(byte[] sys) { return BitConverter.ToInt32(sys, 256) ^ 273; }
 
@@ -48,11 +43,6 @@ public class GemsTests
 		return play;
 	}
 
-	static string Continue(string lang)
-	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
-	}
-
 	// The field menu, entry 9: the gem shop.
 	const string Shop = "press F; wait 40; press DownArrow; wait 5; press RightArrow; wait 5; press RightArrow; wait 5; "
 		+ "press RightArrow; wait 5; press RightArrow; wait 5; press Return; wait 60; ";
@@ -68,11 +58,6 @@ public class GemsTests
 
 	// Yes on a pull's question (Right, Return); Return skips the reveal.
 	const string Pull = "press RightArrow; wait 10; press Return; wait 30; press Return; wait 60; ";
-
-	static string[] Screens(string output)
-	{
-		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
-	}
 
 	[Theory]
 	[InlineData("ja", "ジェムを1000個プレゼントします", "セーブする場所を", "データ．１をセーブ場所にしました。", "アイテム交換", "交換しました。")]
@@ -173,7 +158,7 @@ public class GemsTests
 		// takes keys after 600 frames; the save screen's slot 1 takes the clear data (◆), and
 		// the back key returns to the title.
 		Play play = new Play();
-		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; hold RightArrow 5; wait 30");
+		play.Run(NewGame() + "hold RightArrow 5; wait 30");
 		byte[] rec = play.Record(4);
 		SetHensu(rec, 20, 250);
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The field menu's memo, records, customise, farm and monster book, played from a quick save
 // made for each run: a new game takes one step in the village (the quick save), the save is then
@@ -16,14 +17,9 @@ public class MenuBookTests
 	// The quick save and the system record beside it, made once for all the tests.
 	static readonly Lazy<(byte[] sys, byte[] quick)> Base = new Lazy<(byte[], byte[])>(() => {
 		Play play = new Play();
-		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; hold RightArrow 5; wait 30");
+		play.Run(NewGame() + "hold RightArrow 5; wait 30");
 		return (play.Record(0), play.Record(4));
 	});
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
 
 	// Puts the leader on tile (x, y) of map (also the place).
 	static void At(byte[] rec, int map, int x, int y)
@@ -79,11 +75,6 @@ public class MenuBookTests
 	static string Interleaved(string text)
 	{
 		return string.Join(".*", text.Select(c => Regex.Escape(c.ToString())));
-	}
-
-	static string[] Screens(string output)
-	{
-		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
 	}
 
 	[Theory]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The field menu's items, equipment, strategy and system entries, played from a quick save made
 // for the run: a new game takes one step in the village, and the save is then given items, gear
@@ -15,8 +16,7 @@ public class MenuTests
 	// The quick save and the system record beside it, made once for all the tests.
 	static readonly Lazy<(byte[] sys, byte[] quick)> Base = new Lazy<(byte[], byte[])>(() => {
 		Play play = new Play();
-		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
-			+ "hold DownArrow 5; wait 30");
+		play.Run(NewGame() + "hold DownArrow 5; wait 30");
 		return (play.Record(0), play.Record(4));
 	});
 
@@ -25,11 +25,6 @@ public class MenuTests
 	const string Equipment = Open + "press RightArrow; wait 10; press Return; wait 30; ";
 	const string Strategy = Open + "press DownArrow; wait 10; press RightArrow; wait 10; press Return; wait 30; ";
 	const string SystemMenu = Open + "press DownArrow; wait 10; press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 30; ";
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
 
 	static void Weapon(byte[] rec, int slot, int item, int record)
 	{
@@ -52,11 +47,6 @@ public class MenuTests
 	static string Continue(string lang, string script)
 	{
 		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; " + script;
-	}
-
-	static string[] Screens(string output)
-	{
-		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
 	}
 
 	static int Phase(string screen) { return int.Parse(Regex.Match(screen, @"phase (\d+)").Groups[1].Value); }

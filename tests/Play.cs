@@ -4,7 +4,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 public class Play
 {
@@ -58,5 +60,46 @@ public class Play
 	{
 		string f = Path.Combine(Save, "savedata" + id);
 		return File.Exists(f) ? File.ReadAllBytes(f) : null;
+	}
+
+	// What the tests read from the saves and the printout, shared by them (`using static Play`).
+
+	// A new game on HARD (the difficulty cursor starts on NORMAL, one step right), to the village.
+	public static string NewGame(string lang = "ja")
+	{
+		return lang == "ja"
+			? "until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
+			: "until New Game 600; click 480 439; until Expert 60; wait 30; press RightArrow; wait 5; press Return; wait 100; ";
+	}
+
+	// CONTINUE on the title: the quick save.
+	public static string Continue(string lang)
+	{
+		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
+	}
+
+	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
+	public static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
+
+	public static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
+
+	// The gold, scr_hensu[308] low and [309] high.
+	public static int Gold(byte[] rec) { return Hensu(rec, 308) & 0xffff | Hensu(rec, 309) << 16; }
+
+	// Holding a direction key for 4n + 1 frames walks n tiles (the first frame only turns).
+	public static string Walk(string key, int tiles) { return string.Format("hold {0} {1}; wait 5; ", key, tiles * 4 + 1); }
+
+	// The printed frames' headers: phase, map and the leader's position.
+	public static (int phase, int map, int x, int y)[] Frames(string output)
+	{
+		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
+			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
+			.ToArray();
+	}
+
+	// The printed frames, each with its header.
+	public static string[] Screens(string output)
+	{
+		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // Save, load and continue, played from the title. In the field the save shortcut (E) opens the
 // save screen on the slot used last; Left/Right turn its pages (one slot a page), Return asks
@@ -30,16 +31,6 @@ public class SaveLoadTests
 			"press Return; wait 10; press RightArrow; wait 5; press Return; until データ．" + no + "にセーブしました。 300; wait 10; " +
 			"press Return; wait 20; " + close;
 	}
-
-	static (int phase, int map, int x, int y)[] Frames(string output)
-	{
-		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
-			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
-			.ToArray();
-	}
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
 
 	[Fact]
 	public void SaveWritesTheSlotTheQuickSaveAndTheSystemRecord()

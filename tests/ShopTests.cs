@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The town services, played from a quick save in the village (map 1) made in front of the arena
 // desk at tile (11,3). The village's shopkeeper stands at (7,3), the name changer at (15,3); the
@@ -16,27 +17,12 @@ public class ShopTests
 	// beside it; made once for all the tests.
 	static readonly Lazy<(byte[] sys, byte[] quick)> VillageSave = new Lazy<(byte[], byte[])>(() => {
 		Play play = new Play();
-		play.Run("until ＮＥＷ ＧＡＭＥ 600; click 480 439; until ＫＩＬＬ 60; wait 30; press RightArrow; wait 5; press Return; wait 100; "
-			+ Walk("RightArrow", 8) + Walk("UpArrow", 2) + "wait 30");
+		play.Run(NewGame() + Walk("RightArrow", 8) + Walk("UpArrow", 2) + "wait 30");
 		return (play.Record(0), play.Record(4));
 	});
 
-	static string Walk(string key, int tiles) { return string.Format("hold {0} {1}; wait 5; ", key, tiles * 4 + 1); }
-
-	static string Continue(string lang)
-	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
-	}
-
 	// Faces up and presses the action key, then runs until the text shows.
 	static string TalkUp(string text) { return "hold UpArrow 1; wait 5; press Return; until " + text + " 200; wait 20; "; }
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
-
-	static int Gold(byte[] rec) { return Hensu(rec, 308) & 0xffff | Hensu(rec, 309) << 16; }
 
 	static void SetGold(byte[] rec, int gold) { SetHensu(rec, 308, gold & 0xffff); SetHensu(rec, 309, gold >> 16); }
 
@@ -50,20 +36,6 @@ public class ShopTests
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), VillageSave.Value.sys);
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
 		return play;
-	}
-
-	// The printed frames' headers: phase, map and the leader's position.
-	static (int phase, int map, int x, int y)[] Frames(string output)
-	{
-		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
-			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
-			.ToArray();
-	}
-
-	// The printed frames, each with its header.
-	static string[] Screens(string output)
-	{
-		return Regex.Split(output, @"(?m)^(?=== frame )").Where(s => s.StartsWith("== frame")).ToArray();
 	}
 
 	// Walks to the shopkeeper and opens the list of the answer (0 buy, 1 sell).

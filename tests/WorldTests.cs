@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // The world map and the field's keys, played from a quick save made for each run: a new game
 // takes one step in the village (the quick save), the save is then changed (place, position,
@@ -12,11 +13,6 @@ using Xunit;
 public class WorldTests
 {
 	static string Title(string lang) { return lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; "; }
-
-	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.
-	static int Hensu(byte[] rec, int i) { return BitConverter.ToInt16(rec, 2000 + i * 2); }
-
-	static void SetHensu(byte[] rec, int i, int v) { BitConverter.GetBytes((short)v).CopyTo(rec, 2000 + i * 2); }
 
 	// Makes the quick save, hands it to change and writes it back.
 	static Play Saved(string lang, Action<byte[]> change)
@@ -40,13 +36,6 @@ public class WorldTests
 		SetHensu(rec, 260, map);
 		SetHensu(rec, 294, x * 60);
 		SetHensu(rec, 295, y * 60);
-	}
-
-	static (int phase, int map, int x, int y)[] Frames(string output)
-	{
-		return Regex.Matches(output, @"== frame \d+  phase (\d+)  map (-?\d+)  (-?\d+),(-?\d+)")
-			.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)))
-			.ToArray();
 	}
 
 	[Theory]
