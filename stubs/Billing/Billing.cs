@@ -1,7 +1,7 @@
 // Stand-in for the store's billing service (the platform's in-app purchase), which the Unity side
 // asks when the game leaves a request in kakin_req_flg (goKakinPointThread, gameSystem-3-01.cs):
 // buy gems, or restore purchases not yet reflected in the game. No store can be reached here, so
-// every request is answered unpaid: no gems. Only a test's own call to AnswerPaid changes that.
+// every request is answered unpaid: no gems.
 // Each request is kept in Requests, so that a host or a test can see it.
 using System.Collections.Generic;
 
@@ -17,22 +17,14 @@ namespace Billing
 
 	public static class Store
 	{
-		static int paid_gems;
-
 		/// <summary>Every request asked so far, in order.</summary>
 		public static readonly List<Request> Requests = new List<Request>();
 
-		/// <summary>Asks the store; returns the gems paid for, 0 when unpaid.</summary>
+		/// <summary>Asks the store; returns the gems paid for: 0, unpaid.</summary>
 		public static int Ask(Request req)
 		{
 			Requests.Add(req);
-			return paid_gems;
-		}
-
-		/// <summary>For a test's own use only: the gems later requests report as paid (0 = unpaid).</summary>
-		public static void AnswerPaid(int gems)
-		{
-			paid_gems = gems;
+			return 0;
 		}
 	}
 }
