@@ -10,8 +10,6 @@ namespace UnityEngine
 	{
 		public float length;
 		public float normalizedTime;
-		public int fullPathHash;
-		public bool IsName(string name) { return fullPathHash == name.GetHashCode(); }
 	}
 
 	public class Animator : Behaviour
@@ -21,7 +19,6 @@ namespace UnityEngine
 		float time;
 		public float speed { get; set; } = 1f;
 		public AnimatorCullingMode cullingMode { get; set; }
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
@@ -31,8 +28,7 @@ namespace UnityEngine
 
 		// A trigger or bool names the state to enter, when the controller has a clip of that name.
 		public void SetTrigger(string name) { Enter(name); }
-		public void SetBool(string name, bool value) { bools[name] = value; if (value) Enter(name); }
-		public bool GetBool(string name) { return bools.TryGetValue(name, out bool b) && b; }
+		public void SetBool(string name, bool value) { if (value) Enter(name); }
 		public void Play(string name) { Enter(name); }
 
 		void Enter(string name)
@@ -44,7 +40,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			float len = current == null ? 0 : current.length;
-			return new AnimatorStateInfo { length = len, normalizedTime = len > 0 ? time / len : 1, fullPathHash = current == null ? 0 : current.name.GetHashCode() };
+			return new AnimatorStateInfo { length = len, normalizedTime = len > 0 ? time / len : 1 };
 		}
 
 		/// <summary>Host hook: advances the current state by one frame.</summary>

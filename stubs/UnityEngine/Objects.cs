@@ -22,7 +22,6 @@ namespace UnityEngine
 			if (obj is GameObject go) GameObject.scene.Remove(go);
 			if (obj is Component c && c.gameObject != null) c.gameObject.components.Remove(c);
 		}
-		public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
 		/// <summary>Every GameObject of type T, or component of type T on one, that is active in the scene.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Object
@@ -215,8 +214,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p) { parent = p; }
-
 		public Vector3 position
 		{
 			get { return _parent == null ? localPosition : _parent.position + _parent.rotation * Vector3.Scale(_parent.lossyScale, localPosition); }
@@ -237,11 +234,8 @@ namespace UnityEngine
 
 		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = FromTo(Vector3.up, value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 
 		public Transform Find(string n)
 		{

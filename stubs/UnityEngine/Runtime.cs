@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's runtime services (UnityEngine): Time, Input, Application,
 // Screen, Debug, Random and WWW. Called members only. Time advances when the host calls
-// Time.Advance; Input answers from the key, button, axis and mouse state the host sets for each
-// frame; WWW does a real HTTP GET.
+// Time.Advance; Input answers from the key and mouse state the host sets for each frame (no pad
+// is attached: its buttons and axes stay at rest); WWW does a real HTTP GET.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -42,8 +42,6 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly HashSet<string> bHeld = new HashSet<string>(), bDown = new HashSet<string>(), bUp = new HashSet<string>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static readonly bool[] mHeld = new bool[3], mDown = new bool[3], mUp = new bool[3];
 		static readonly List<Touch> touches = new List<Touch>();
 
@@ -54,10 +52,10 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-		public static bool GetButton(string b) { return bHeld.Contains(b); }
-		public static bool GetButtonDown(string b) { return bDown.Contains(b); }
-		public static bool GetButtonUp(string b) { return bUp.Contains(b); }
-		public static float GetAxis(string a) { return axes.TryGetValue(a, out float v) ? v : 0f; }
+		public static bool GetButton(string b) { return false; }
+		public static bool GetButtonDown(string b) { return false; }
+		public static bool GetButtonUp(string b) { return false; }
+		public static float GetAxis(string a) { return 0f; }
 		public static float GetAxisRaw(string a) { return GetAxis(a); }
 		public static bool GetMouseButton(int b) { return mHeld[b]; }
 		public static bool GetMouseButtonDown(int b) { return mDown[b]; }
@@ -66,7 +64,7 @@ namespace UnityEngine
 		/// <summary>Host hook: clears the edges of the last frame; what is held stays held.</summary>
 		public static void NextFrame()
 		{
-			down.Clear(); up.Clear(); bDown.Clear(); bUp.Clear();
+			down.Clear(); up.Clear();
 			for (int i = 0; i < 3; i++) { mDown[i] = false; mUp[i] = false; }
 		}
 
@@ -76,16 +74,6 @@ namespace UnityEngine
 			if (press && held.Add(k)) down.Add(k);
 			if (!press && held.Remove(k)) up.Add(k);
 		}
-
-		/// <summary>Host hook: presses or releases a named button this frame.</summary>
-		public static void SetButton(string b, bool press)
-		{
-			if (press && bHeld.Add(b)) bDown.Add(b);
-			if (!press && bHeld.Remove(b)) bUp.Add(b);
-		}
-
-		/// <summary>Host hook: sets an axis value until changed.</summary>
-		public static void SetAxis(string a, float v) { axes[a] = v; }
 
 		/// <summary>Host hook: presses or releases a mouse button at a point this frame.</summary>
 		public static void SetMouse(int b, bool press, Vector3 at)
@@ -120,13 +108,11 @@ namespace UnityEngine
 		public static readonly List<string> errors = new List<string>();
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 		public static void LogError(object message) { errors.Add(message?.ToString()); Console.Error.WriteLine("error: " + message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("warning: " + message); }
 	}
 
 	public static class Random
 	{
-		static System.Random rnd = new System.Random();
-		public static void InitState(int seed) { rnd = new System.Random(seed); }
+		static readonly System.Random rnd = new System.Random();
 		public static float value { get { return (float)rnd.NextDouble(); } }
 		public static int Range(int min, int max) { return max <= min ? min : rnd.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)rnd.NextDouble() * (max - min); }
