@@ -13,29 +13,17 @@ using static Play;
 // to the side column (escape), Return takes the entry.
 public class BattleTests
 {
-	// A quick save made in the field one step after arriving (at 195,360), and the system record
-	// beside it; made once for all the tests.
-	static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave = new Lazy<(byte[], byte[])>(() => {
-		Play play = new Play();
-		play.Run(NewGame() + Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
-		return (play.Record(0), play.Record(4));
-	});
-
 	/// <summary>
 	/// A play whose quick save is the field save with the encounter countdown (scr_hensu[1107])
 	/// run out, so the next step meets monsters, changed further by edit.
 	/// </summary>
 	static Play Prepared(Action<byte[]> edit = null)
 	{
-		Play play = new Play();
-		Directory.CreateDirectory(play.Save);
 		byte[] rec = (byte[])FieldSave.Value.quick.Clone();
 		SetHensu(rec, 1107, 0);
 		SetHensu(rec, 310, 0);
 		edit?.Invoke(rec);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), FieldSave.Value.sys);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
-		return play;
+		return FromSaves(FieldSave.Value.sys, rec);
 	}
 
 	[Theory]

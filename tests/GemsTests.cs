@@ -13,13 +13,6 @@ using static Play;
 // gacha, buy gems, restore purchases); its dialogs put Yes on the upper of two buttons at y 447.
 public class GemsTests
 {
-	// A quick save made in the field one step after arriving, and the system record beside it.
-	static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave = new Lazy<(byte[], byte[])>(() => {
-		Play play = new Play();
-		play.Run(NewGame() + "hold RightArrow 61; wait 5; hold DownArrow 21; wait 5; until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
-		return (play.Record(0), play.Record(4));
-	});
-
 	static int Gems(byte[] sys) { return BitConverter.ToInt32(sys, 256) ^ 273; }
 
 	// Held weapons: the list at scr_hensu[1700..1849], -1 where free.
@@ -31,16 +24,12 @@ public class GemsTests
 	/// </summary>
 	static Play Prepared(Action<byte[]> edit = null, int? gems = null)
 	{
-		Play play = new Play();
-		Directory.CreateDirectory(play.Save);
 		byte[] rec = (byte[])FieldSave.Value.quick.Clone();
 		byte[] sys = (byte[])FieldSave.Value.sys.Clone();
 		SetHensu(rec, 185, 99);
 		edit?.Invoke(rec);
 		if (gems.HasValue) BitConverter.GetBytes(gems.Value ^ 273).CopyTo(sys, 256);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), sys);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
-		return play;
+		return FromSaves(sys, rec);
 	}
 
 	// The field menu, entry 9: the gem shop.

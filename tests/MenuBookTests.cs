@@ -15,20 +15,7 @@ using static Play;
 public class MenuBookTests
 {
 	// The quick save and the system record beside it, made once for all the tests.
-	static readonly Lazy<(byte[] sys, byte[] quick)> Base = new Lazy<(byte[], byte[])>(() => {
-		Play play = new Play();
-		play.Run(NewGame() + "hold RightArrow 5; wait 30");
-		return (play.Record(0), play.Record(4));
-	});
-
-	// Puts the leader on tile (x, y) of map (also the place).
-	static void At(byte[] rec, int map, int x, int y)
-	{
-		SetHensu(rec, 299, map);
-		SetHensu(rec, 260, map);
-		SetHensu(rec, 294, x * 60);
-		SetHensu(rec, 295, y * 60);
-	}
+	static readonly Lazy<(byte[] sys, byte[] quick)> Base = SavesAfter(NewGame() + "hold RightArrow 5; wait 30");
 
 	// In the field, three tiles from its left edge, with the monsters kept away.
 	static void InTheField(byte[] rec)
@@ -46,18 +33,9 @@ public class MenuBookTests
 
 	static Play Prepared(Action<byte[]> edit)
 	{
-		Play play = new Play();
-		Directory.CreateDirectory(play.Save);
 		byte[] rec = (byte[])Base.Value.quick.Clone();
 		edit(rec);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), Base.Value.sys);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
-		return play;
-	}
-
-	static string Continue(string lang, string script)
-	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; " + script;
+		return FromSaves(Base.Value.sys, rec);
 	}
 
 	// Opens the field menu's entry at row, column (from 0).

@@ -14,11 +14,7 @@ using static Play;
 public class MenuTests
 {
 	// The quick save and the system record beside it, made once for all the tests.
-	static readonly Lazy<(byte[] sys, byte[] quick)> Base = new Lazy<(byte[], byte[])>(() => {
-		Play play = new Play();
-		play.Run(NewGame() + "hold DownArrow 5; wait 30");
-		return (play.Record(0), play.Record(4));
-	});
+	static readonly Lazy<(byte[] sys, byte[] quick)> Base = SavesAfter(NewGame() + "hold DownArrow 5; wait 30");
 
 	const string Open = "press F; wait 60; ";
 	const string Items = Open + "press RightArrow; wait 10; press LeftArrow; wait 10; press Return; wait 30; ";
@@ -35,18 +31,9 @@ public class MenuTests
 	// A play that continues from the base save changed by edit.
 	static Play Prepared(Action<byte[]> edit)
 	{
-		Play play = new Play();
-		Directory.CreateDirectory(play.Save);
 		byte[] rec = (byte[])Base.Value.quick.Clone();
 		edit(rec);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), Base.Value.sys);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
-		return play;
-	}
-
-	static string Continue(string lang, string script)
-	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; " + script;
+		return FromSaves(Base.Value.sys, rec);
 	}
 
 	static int Phase(string screen) { return int.Parse(Regex.Match(screen, @"phase (\d+)").Groups[1].Value); }

@@ -72,10 +72,43 @@ public class Play
 			: "until New Game 600; click 480 439; until Expert 60; wait 30; press RightArrow; wait 5; press Return; wait 100; ";
 	}
 
-	// CONTINUE on the title: the quick save.
-	public static string Continue(string lang)
+	// CONTINUE on the title: the quick save; then the script.
+	public static string Continue(string lang, string script = "")
 	{
-		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; ";
+		return (lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; ") + "click 160 439; wait 150; " + script;
+	}
+
+	/// <summary>The system record and the quick save a new play leaves after script, made once.</summary>
+	public static Lazy<(byte[] sys, byte[] quick)> SavesAfter(string script)
+	{
+		return new Lazy<(byte[], byte[])>(() => {
+			Play play = new Play();
+			play.Run(script);
+			return (play.Record(0), play.Record(4));
+		});
+	}
+
+	// A new game's saves in the field (map 2), one step after arriving there (at 195,360).
+	public static readonly Lazy<(byte[] sys, byte[] quick)> FieldSave =
+		SavesAfter(NewGame() + Walk("RightArrow", 15) + Walk("DownArrow", 5) + "until しずかな野原 200; wait 60; hold RightArrow 5; wait 30");
+
+	/// <summary>A play whose save folder holds the system record sys and the quick save quick.</summary>
+	public static Play FromSaves(byte[] sys, byte[] quick)
+	{
+		Play play = new Play();
+		Directory.CreateDirectory(play.Save);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), sys);
+		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), quick);
+		return play;
+	}
+
+	// Puts the leader on tile (x, y) of map (also the place).
+	public static void At(byte[] rec, int map, int x, int y)
+	{
+		SetHensu(rec, 299, map);
+		SetHensu(rec, 260, map);
+		SetHensu(rec, 294, x * 60);
+		SetHensu(rec, 295, y * 60);
 	}
 
 	// A slot record is 2000 bytes of scr_flg, then 6000 scr_hensu shorts, low byte first.

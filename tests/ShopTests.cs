@@ -15,11 +15,7 @@ public class ShopTests
 {
 	// A quick save made one step after arriving in front of the arena desk, and the system record
 	// beside it; made once for all the tests.
-	static readonly Lazy<(byte[] sys, byte[] quick)> VillageSave = new Lazy<(byte[], byte[])>(() => {
-		Play play = new Play();
-		play.Run(NewGame() + Walk("RightArrow", 8) + Walk("UpArrow", 2) + "wait 30");
-		return (play.Record(0), play.Record(4));
-	});
+	static readonly Lazy<(byte[] sys, byte[] quick)> VillageSave = SavesAfter(NewGame() + Walk("RightArrow", 8) + Walk("UpArrow", 2) + "wait 30");
 
 	// Faces up and presses the action key, then runs until the text shows.
 	static string TalkUp(string text) { return "hold UpArrow 1; wait 5; press Return; until " + text + " 200; wait 20; "; }
@@ -29,13 +25,9 @@ public class ShopTests
 	/// <summary>A play whose quick save is the village save, changed by edit.</summary>
 	static Play Prepared(Action<byte[]> edit = null)
 	{
-		Play play = new Play();
-		Directory.CreateDirectory(play.Save);
 		byte[] rec = (byte[])VillageSave.Value.quick.Clone();
 		edit?.Invoke(rec);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata0"), VillageSave.Value.sys);
-		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
-		return play;
+		return FromSaves(VillageSave.Value.sys, rec);
 	}
 
 	// Walks to the shopkeeper and opens the list of the answer (0 buy, 1 sell).

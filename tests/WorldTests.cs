@@ -12,30 +12,15 @@ using static Play;
 // arrival from the world map is tile (17,11).
 public class WorldTests
 {
-	static string Title(string lang) { return lang == "ja" ? "until ＮＥＷ ＧＡＭＥ 600; " : "until New Game 600; "; }
-
 	// Makes the quick save, hands it to change and writes it back.
 	static Play Saved(string lang, Action<byte[]> change)
 	{
 		Play play = new Play();
-		play.Run(Title(lang) + (lang == "ja" ? "click 480 439; until ＫＩＬＬ 60; " : "click 480 439; until Expert 60; ")
-			+ "wait 30; press RightArrow; wait 5; press Return; wait 100; hold RightArrow 5; wait 30", lang);
+		play.Run(NewGame(lang) + "hold RightArrow 5; wait 30", lang);
 		byte[] rec = play.Record(4);
 		change(rec);
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata4"), rec);
 		return play;
-	}
-
-	// Continue on the title, then the script.
-	static string Continue(string lang, string script) { return Title(lang) + "click 160 439; wait 150; " + script; }
-
-	// Puts the leader on tile (x, y) of map (also the place).
-	static void At(byte[] rec, int map, int x, int y)
-	{
-		SetHensu(rec, 299, map);
-		SetHensu(rec, 260, map);
-		SetHensu(rec, 294, x * 60);
-		SetHensu(rec, 295, y * 60);
 	}
 
 	[Theory]
