@@ -20,8 +20,9 @@ public partial class gameSystem
         "がぎぐげござじずぜぞだぢづでどばびぶべぼぱぴぷぺぽぁぃぅぇぉっゃゅょー" +
         "アイウエオカキクケコサシスセソタチツテトナニヌネノハヒフヘホマミムメモヤユヨラリルレロワヲン" +
         "ガギグゲゴザジズゼゾダヂヅデドバビブベボパピプペポァィゥェォッャュョヴ";
-    private string[] otomon_name;
-    private string[] e_otomon_name;
+    // Buddy names by buddy number: 0 and 1, the two a new game puts at scr_hensu[248]/[249].
+    private string[] otomon_name = { "オトモン１", "オトモン２" };
+    private string[] e_otomon_name = { "Buddy 1", "Buddy 2" };
 
     /// <summary>
     /// With idx == -1 every id in trr_def_idx is graded, and exec receives trr_do = 1. Otherwise
@@ -704,7 +705,7 @@ public partial class gameSystem
             }
 
         }
-        else if (app.battle_flg && chr_no >= 6)
+        else if (chr_no >= 6)
         {
             //オトモン名
             if (japan)

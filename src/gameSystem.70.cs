@@ -9,8 +9,8 @@ public partial class gameSystem {
 		private short[] mon_zukan_narabi_tbl = { -2, 19, 20, -4, 24 };
 		// Positions of the Japanese headings in mon_zukan_narabi_tbl.
 		private short[] mon_zukan_atama_tbl = { 0, 3 };
-		// The buddy book's order: buddy numbers (otomon_name), the one shipped buddy.
-		private short[] otomon_zukan_narabi_tbl = { 0 };
+		// The buddy book's order: buddy numbers (otomon_name), the two a new game names.
+		private short[] otomon_zukan_narabi_tbl = { 0, 1 };
 		// The book's camera: x, y, z, rotation x, y, z, field of view (row 0; 75.cs takes z, the
 		// rotation and the field of view from it for the model view).
 		private float[,] zukan_cam_tbl = { { 0f, 1f, -6f, 5f, 0f, 0f, 30f } };
@@ -19,7 +19,11 @@ public partial class gameSystem {
 		private float[,] zukan_mon_cam_tbl = { { 0f, 1f }, { 0f, 1f }, { 0f, 1f } };
 		// A monster model's x, y scale in the book, by model number.
 		private float[,] mon_zukan_scale_tbl = { { 1.5f, 1.5f }, { 1.5f, 1.5f }, { 1.5f, 1.5f } };
-		private short[][] otomon_para_tbl;
+		// A buddy's element (-1 none), HP, MP and four stats as percentages of its partner's
+		// (otomon_para_get), its rank in half stars, and six skills (-1 none); buddies 0 and 1.
+		private short[][] otomon_para_tbl = {
+			new short[] { -1, 50, 50, 50, 50, 50, 50, 2, -1, -1, -1, -1, -1, -1 },
+			new short[] { -1, 50, 50, 50, 50, 50, 50, 2, -1, -1, -1, -1, -1, -1 } };
 		private short[] otomon_get_gcoin_tbl;
 		// English monster names beside monster_name_tbl; only the monsters the battles meet
 		// (monster_group_tbl) have one.

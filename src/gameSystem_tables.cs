@@ -211,8 +211,9 @@ public partial class gameSystem
 		"You will go to the Gem purchase page.\nGems are paid content.\nProceed?",
 		"The store will be asked for Gems\nbought but not yet received.\nProceed?",
 	};
-	private string[] otomon_memo;				// two lines per companion, zukan_draw.cs:546
-	private string[] e_otomon_memo;
+	// Two lines per buddy (zukan_draw.cs:546), buddies 0 and 1.
+	private string[] otomon_memo = { "ともに戦うエイユウ。", "", "ともに戦うエイユウ。", "" };
+	private string[] e_otomon_memo = { "A buddy who fights beside you.", "", "A buddy who fights beside you.", "" };
 	private string[,] personal_data;			// [chr, field], 63.cs:811
 	private string[,] e_personal_data;
 	private string[] personal_data_idx;			// field captions, 63.cs:827
