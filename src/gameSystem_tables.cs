@@ -214,14 +214,23 @@ public partial class gameSystem
 	// Two lines per buddy (zukan_draw.cs:546), buddies 0 and 1.
 	private string[] otomon_memo = { "ともに戦うエイユウ。", "", "ともに戦うエイユウ。", "" };
 	private string[] e_otomon_memo = { "A buddy who fights beside you.", "", "A buddy who fights beside you.", "" };
-	private string[,] personal_data;			// [chr, field], 63.cs:811
-	private string[,] e_personal_data;
-	private string[] personal_data_idx;			// field captions, 63.cs:827
-	private string[] e_personal_data_idx;
-	private string[] trust_skl_name_str;		// per chr, 63.cs:848
-	private string[] e_trust_skl_name_str;
-	private string[] trust_skl_str;				// six lines per chr, 63.cs:862
-	private string[] e_trust_skl_str;
+	// The status screen's second page (63.cs:811): per hero, three texts under the captions of
+	// personal_data_idx, then height and weight. The code names none of them: numbered captions,
+	// the values unknown.
+	private string[,] personal_data = {
+		{ "", "", "", "？？？", "？？？" }, { "", "", "", "？？？", "？？？" },
+		{ "", "", "", "？？？", "？？？" }, { "", "", "", "？？？", "？？？" } };
+	private string[,] e_personal_data = {
+		{ "", "", "", "???", "???" }, { "", "", "", "???", "???" },
+		{ "", "", "", "???", "???" }, { "", "", "", "???", "???" } };
+	private string[] personal_data_idx = { "◆データ１", "◆データ２", "◆データ３" };
+	private string[] e_personal_data_idx = { "◆Data 1", "◆Data 2", "◆Data 3" };
+	// Its third page (63.cs:848, after the battle guide sets scr_flg[89]): each hero's brave
+	// strike, skill 113 + hero, and six lines about it (none).
+	private string[] trust_skl_name_str = { skill_name_tbl[113], skill_name_tbl[114], skill_name_tbl[115], skill_name_tbl[116] };
+	private string[] e_trust_skl_name_str = { e_skill_name_tbl[113], e_skill_name_tbl[114], e_skill_name_tbl[115], e_skill_name_tbl[116] };
+	private string[] trust_skl_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 24));
+	private string[] e_trust_skl_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 24));
 	// The heroes' five attributes (zoku_lv_idx; a skill is learned at a level of one, 72.cs; the
 	// battle's rank-up, 102.cs:398). The code names none of them: numbered.
 	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５" };

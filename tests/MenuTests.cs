@@ -160,6 +160,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheStatusScreenTurnsToItsSecondPage()
+	{
+		// Return gives the pages focus, Right turns to the hero's personal data.
+		Play play = Prepared(rec => { });
+		string[] s = Screens(play.Run(Continue("ja", Open + "press DownArrow; wait 10; press Return; wait 30; print; press Return; wait 30; press RightArrow; wait 30; print")));
+		Assert.Contains("ＳＴＲ ８", s[0]);
+		Assert.Contains("身長 ？？？ｃｍ", s[1]);
+		Assert.Contains("◆データ１", s[1]);
+		Assert.DoesNotContain("ＳＴＲ ８", s[1]);
+	}
+
+	[Fact]
 	public void ACompanionInThePartyIsInTheCompanionBook()
 	{
 		// Buddy 0 (scr_hensu[248]) behind the hero (battle order 1053), released (3591); the
