@@ -2,13 +2,14 @@ using UnityEngine;
 public partial class gameSystem {
 		private short[] bup12_ptn;
 		private short[] bup13_ptn;
-		// The monster book's order (Japanese): a heading marker -2 - n (zukan_kasira_str[n]) before
-		// each kana row that has monsters, then the monsters in kana order; the shipped ones are
-		// the archer (19), the undead knight (20) and the snowman (24). The English book sorts the
-		// monsters by initial and inserts its own headings (menu_zukan_init).
-		private short[] mon_zukan_narabi_tbl = { -2, 19, 20, -4, 24 };
+		// The monster book's order (Japanese): a heading marker -2 - n (zukan_kasira_str[n]) for
+		// each kana row, each followed by that row's monsters in kana order; the shipped ones are
+		// the archer (19), the undead knight (20) and the snowman (24). Every row is listed, as the
+		// book's searches pull the page start to 6 rows before the end (menu_zukan_ctrl). The
+		// English book sorts the monsters by initial and inserts its own headings (menu_zukan_init).
+		private short[] mon_zukan_narabi_tbl = { -2, 19, 20, -3, -4, 24, -5, -6, -7, -8, -9, -10, -11 };
 		// Positions of the Japanese headings in mon_zukan_narabi_tbl.
-		private short[] mon_zukan_atama_tbl = { 0, 3 };
+		private short[] mon_zukan_atama_tbl = { 0, 3, 4, 6, 7, 8, 9, 10, 11, 12 };
 		// The buddy book's order: buddy numbers (otomon_name), the two a new game names.
 		private short[] otomon_zukan_narabi_tbl = { 0, 1 };
 		// The book's camera: x, y, z, rotation x, y, z, field of view (row 0; 75.cs takes z, the

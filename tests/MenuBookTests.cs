@@ -187,4 +187,15 @@ public class MenuBookTests
 		Assert.DoesNotContain(hp, s[2]);
 		Assert.Contains(hp, s[3]);
 	}
+
+	[Fact]
+	public void TheBooksHeadingSearchTurnsToTheNextRow()
+	{
+		// The buttons are right of the list: new search, then heading search.
+		Play play = Prepared(rec => { });
+		string[] s = Screens(play.Run(Continue("ja", Menu(1, 2) + "press DownArrow; wait 5; press Return; wait 40; "
+			+ "press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 20; print; press Return; wait 20; print")));
+		Assert.StartsWith("【カ行】", s[0].Split('\n')[1]);
+		Assert.StartsWith("【サ行】", s[1].Split('\n')[1]);
+	}
 }
