@@ -1677,6 +1677,11 @@ public partial class gameSystem
 		app.btl_item_use_cnt = 0;
 		app.btl_start_mov = false;
 		if (!keep) {
+			// The party order as the battle finds it, which pha_btl_end puts back.
+			for (i = 0; i < 6; i++) {
+				app.keep_chr_narabi[i] = app.scr_hensu[269 + i];
+				app.keep_chr_tairetu[i] = app.scr_hensu[1050 + i];
+			}
 			app.btl_ply_max = (short)tairetu_num_get(app);
 			app.btl_chr_max = 0;
 			app.btl_ply_death = 0;

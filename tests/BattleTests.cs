@@ -120,7 +120,11 @@ public class BattleTests
 		Assert.Contains(ask, s[1]);
 		Assert.Contains(fled, s[2]);
 		Assert.Equal((13, 2, f[0].x, f[0].y), f[3]);	// back where the battle began
-		Assert.Equal(3000, Gold(play.Record(4)));	// fleeing wins nothing
+		byte[] rec = play.Record(4);
+		Assert.Equal(3000, Gold(rec));	// fleeing wins nothing
+		// The party order (269 and 1050 on) is the hero alone, as before the battle.
+		Assert.Equal(new[] { 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1 },
+			Enumerable.Range(0, 12).Select(i => Hensu(rec, i < 6 ? 269 + i : 1044 + i)));
 	}
 
 	[Theory]
