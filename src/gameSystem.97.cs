@@ -11,13 +11,15 @@ public partial class gameSystem
     // Monsters, columns 0-5 (the rest comes from set1_022): image (model number, colour in the
     // high byte), size class (1 one area), size percent, level (0-based, monster_set), a value no
     // field code reads, habitat point (seisoku_point_tbl, -1 none; all live in the field). Only
-    // the monsters of monster_group_tbl have rows.
+    // the monsters of monster_group_tbl have data; the others, none shipped, are zero rows (the
+    // buddy book looks a buddy's number up here too, menu_zukan_ctrl).
     private short[][] monster_dat_tbl2 = {
-        null, null, null, null, null, null, null, null, null, null,
-        null, null, null, null, null, null, null, null, null,
+        new short[6], new short[6], new short[6], new short[6], new short[6], new short[6], new short[6],
+        new short[6], new short[6], new short[6], new short[6], new short[6], new short[6], new short[6],
+        new short[6], new short[6], new short[6], new short[6], new short[6],
         new short[] { 1, 1, 100, 0, 0, 0 },      // 19 archer
         new short[] { 2, 1, 120, 9, 0, 0 },      // 20 undead knight
-        null, null, null,
+        new short[6], new short[6], new short[6],
         new short[] { 0, 1, 100, 0, 0, 0 } };    // 24 snowman
     // Height of a floating monster over the frames of its bobbing (btl_char_disp, sysTim % 40).
     private float[] fuyuu_pos_ofs = fuyuu_pos_ofs_make();
