@@ -21,10 +21,15 @@ public partial class gameSystem {
 		// A monster model's x, y scale in the book, by model number.
 		private float[,] mon_zukan_scale_tbl = { { 1.5f, 1.5f }, { 1.5f, 1.5f }, { 1.5f, 1.5f } };
 		// A buddy's element (-1 none), HP, MP and four stats as percentages of its partner's
-		// (otomon_para_get), its rank in half stars, and six skills (-1 none); buddies 0 and 1.
+		// (otomon_para_get), its rank in half stars, and six skills (-1 none): buddies 0 and 1; the
+		// others of the 38 the records keep (game_data_init), none shipped, are zero rows.
 		private short[][] otomon_para_tbl = {
 			new short[] { -1, 50, 50, 50, 50, 50, 50, 2, -1, -1, -1, -1, -1, -1 },
-			new short[] { -1, 50, 50, 50, 50, 50, 50, 2, -1, -1, -1, -1, -1, -1 } };
+			new short[] { -1, 50, 50, 50, 50, 50, 50, 2, -1, -1, -1, -1, -1, -1 },
+			new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
+			new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
+			new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
+			new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14] };
 		private short[] otomon_get_gcoin_tbl;
 		// English monster names beside monster_name_tbl; only the monsters the battles meet
 		// (monster_group_tbl) have one.
