@@ -1174,6 +1174,8 @@ public partial class gameSystem
 		}
 		snd_req_sub(app, KEY_DIR_10, 1);
 		app.btl_result_flg = false;
+		// Out of the battle, as fleeing (btl_escape_set) and losing (btlm_lose_set) leave it.
+		app.battle_flg = false;
 		app.cptDrw &= ~2048;
 		app.gamPha = KEY_DIR_ASTER;
 	}

@@ -79,15 +79,16 @@ public class BattleTests
 	}
 
 	[Theory]
-	[InlineData("ja", "戦闘結果", "ＥＸＰ", "ＧＯＬＤ", "Ｌｖ．")]
-	[InlineData("en", "Results", "EXP", "Gold", "Lv．")]
-	public void WinningShowsTheResultsAndLevelsUp(string lang, string results, string exp, string gold, string level)
+	[InlineData("ja", "戦闘結果", "ＥＸＰ", "ＧＯＬＤ", "Ｌｖ．", "誰に使いますか？")]
+	[InlineData("en", "Results", "EXP", "Gold", "Lv．", "Use on whom?")]
+	public void WinningShowsTheResultsAndLevelsUp(string lang, string results, string exp, string gold, string level, string ask)
 	{
 		// Auto battle fights on and leaves the result screen by itself. One weak monster is
-		// enough for level 2, two for level 3.
-		Play play = Prepared();
+		// enough for level 2, two for level 3. Then, out of the battle, the field menu's herb.
+		Play play = Prepared(rec => { rec[660] = 1; });
 		string shown = play.Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + (lang == "ja" ? "ＨＰ" : "HP") + " 400; wait 100; click 40 400; "
-			+ "until " + results + " 900; wait 50; print; wait 400; print; " + Walk("LeftArrow", 1) + "wait 30", lang);
+			+ "until " + results + " 900; wait 50; print; wait 400; print; " + Walk("LeftArrow", 1) + "wait 30; "
+			+ "press F; wait 60; press RightArrow; wait 10; press LeftArrow; wait 10; press Return; wait 30; press Return; wait 20; press Return; wait 20; print", lang);
 		string[] s = Screens(shown);
 		Assert.Contains(results, s[0]);
 		Assert.Matches(exp + "[:： ]+[１-９]", s[0]);
@@ -101,6 +102,8 @@ public class BattleTests
 		Assert.True(Hensu(rec, 738) >= 1);			// stored level 1 is level 2
 		// The monster book marks the monsters met: bit 2 * monster from scr_flg[1331].
 		Assert.True(Seen(rec, 24) || Seen(rec, 19));
+		// Out of the battle, the herb asks whom it is for, as on the field.
+		Assert.Contains(ask, s[2]);
 	}
 
 	static bool Seen(byte[] rec, int monster) { return (rec[1331 + monster * 2 / 8] >> monster * 2 % 8 & 1) != 0; }
