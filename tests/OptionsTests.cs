@@ -35,16 +35,23 @@ public class OptionsTests
 		Assert.Equal(0, sys[63]);
 	}
 
-	[Fact]
-	public void HelpTopicTurnsAPage()
+	[Theory]
+	[InlineData("ja", "ＮＥＷ ＧＡＭＥ", "基本操作", "右のバーをクリック", "？？？")]
+	[InlineData("en", "New Game", "Basic Controls", "Click the bar on the right", "???")]
+	public void HelpTopicTurnsAPageAndTheListReachesTheLastTopics(string lang, string title, string head, string last, string unknown)
 	{
-		string shown = new Play().Run("until ＮＥＷ ＧＡＭＥ 600; click 146 531; wait 5; click 146 531; wait 30;" +
-			"click 277 150; wait 10; print; press RightArrow; wait 10; print");
+		// Escape goes back to the topic list (two columns of five); the key cursor to topic 8,
+		// below it 10, left of that 9: their two heading lines are unknown.
+		string shown = new Play().Run("until " + title + " 600; click 146 531; wait 5; click 146 531; wait 30;" +
+			"click 277 150; wait 10; print; press RightArrow; wait 10; print; press Escape; wait 10; " +
+			"press DownArrow; wait 5; press DownArrow; wait 5; press DownArrow; wait 5; press RightArrow; wait 10; " +
+			"press DownArrow; wait 10; press LeftArrow; wait 10; print", lang);
 		string[] frames = Regex.Split(shown, "== frame");
-		Assert.Contains("基本操作", frames[1]);
-		Assert.DoesNotContain("右のバーをクリック", frames[1]);
-		Assert.DoesNotContain("基本操作", frames[2]);
-		Assert.Contains("右のバーをクリック", frames[2]);
+		Assert.Contains(head, frames[1]);
+		Assert.DoesNotContain(last, frames[1]);
+		Assert.DoesNotContain(head, frames[2]);
+		Assert.Contains(last, frames[2]);
+		Assert.Contains(unknown, frames[3]);
 	}
 
 	[Fact]
