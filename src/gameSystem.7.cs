@@ -8,9 +8,10 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	// Field character animations: per pattern set (image_ptn of the character's image, the
-	// leader's 46 + character included), 4 frames per facing (right, up, left, down) of a chr_ptn
-	// pattern, -1 for a shorter loop. The art is blank: every set shows pattern 0.
-	private short[][] chr_ptn_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 54), i => new short[16]));
+	// leader's 46 + character included, and its standing set 16 on: up to 65 for the fourth
+	// hero), 4 frames per facing (right, up, left, down) of a chr_ptn pattern, -1 for a shorter
+	// loop. The art is blank: every set shows pattern 0.
+	private short[][] chr_ptn_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 66), i => new short[16]));
 
 	private void gchr_Chara( gameSystem.GameLib app, int num, short x, short y, sbyte image_num, sbyte muki, sbyte char_type, sbyte move_type, short char_hp, short char_str, short char_def1, short char_def2, short char_spd, sbyte char_think, sbyte char_dam, sbyte char_alp, short char_eve, sbyte char_ang )
 	{

@@ -56,13 +56,15 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void TheLeaderSwitchKeyPutsTheSecondMemberInFront()
+	public void TheLeaderSwitchKeyPutsEachMemberInFrontInTurn()
 	{
-		Play play = Saved("ja", rec => { SetHensu(rec, 270, 1); SetHensu(rec, 1051, 1); });
+		// Heroes 1, 2 and 3 behind hero 0 (party 269.., battle order 1050..).
+		Play play = Saved("ja", rec => { for (int i = 1; i < 4; i++) { SetHensu(rec, 269 + i, i); SetHensu(rec, 1050 + i, i); } });
 		Assert.Equal(0, Hensu(play.Record(4), 1058));
-		// The leader hops and turns; the step after it leaves a quick save.
-		play.Run(Continue("ja", "press C; wait 40; hold DownArrow 5; wait 30"), "ja");
-		Assert.Equal(1, Hensu(play.Record(4), 1058));
+		// The leader hops and turns, each hero standing in front for a while; the step after the
+		// third switch leaves a quick save.
+		play.Run(Continue("ja", "press C; wait 40; press C; wait 40; press C; wait 40; hold DownArrow 5; wait 30"), "ja");
+		Assert.Equal(3, Hensu(play.Record(4), 1058));
 	}
 
 	[Fact]
