@@ -8,7 +8,10 @@ public partial class gameSystem
     // Level of attribute n for character chr at scr_hensu[zoku_lv_idx[n] + chr], 8 characters each
     // (896.., 98.cs:2043 reads 896 + chr + attr * 8).
     private int[] zoku_lv_idx = { 896, 904, 912, 920, 928 };
-    private int[] skill_start_tbl;
+    // Group g's skills run from skill_start_tbl[g] to before [g + 1]: the skill lists of modes 9-13
+    // (groups 0-4) and 18 (the status skill view's group tab, the hero's number as g). None is
+    // known: every group is empty.
+    private int[] skill_start_tbl = { 0, 0, 0, 0, 0, 0 };
     private sbyte[] otomon_skill_kaihou_lv_tbl;
     // Characters a name is stored with (two scr_flg bytes per character, the index here): codes
     // 0-66 are narrow and take one of the ten cells, 67 and up are full-width and take two

@@ -84,12 +84,13 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// A skill description table (two lines per skill number) that describes skill skl only; the
-	/// other skills up to it have empty lines.
+	/// A skill description table (two lines per skill number, for skills 0 to 112, all that the
+	/// skill lists hold: use_skill_list_set) that describes skill skl only; the others have empty
+	/// lines.
 	/// </summary>
 	static string[] skill_setumei_make(int skl, string line1, string line2)
 	{
-		string[] tbl = new string[(skl + 1) * 2];
+		string[] tbl = new string[113 * 2];
 		for (int i = 0; i < tbl.Length; i++) {
 			tbl[i] = string.Empty;
 		}

@@ -231,10 +231,11 @@ public partial class gameSystem
 	private string[] e_trust_skl_name_str = { e_skill_name_tbl[113], e_skill_name_tbl[114], e_skill_name_tbl[115], e_skill_name_tbl[116] };
 	private string[] trust_skl_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 24));
 	private string[] e_trust_skl_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 24));
-	// The heroes' five attributes (zoku_lv_idx; a skill is learned at a level of one, 72.cs; the
-	// battle's rank-up, 102.cs:398). The code names none of them: numbered.
-	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５" };
-	private string[] e_zoku_name_tbl = { "Attribute 1", "Attribute 2", "Attribute 3", "Attribute 4", "Attribute 5" };
+	// The heroes' five attributes (zoku_lv_idx; the battle's rank-up, 102.cs:398), and the status
+	// screen's attribute of an unlearned skill, math_log of its skill_data_tbl column 2 (72.cs:452),
+	// up to 7. The code names none of them: numbered.
+	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５", "属性６", "属性７", "属性８" };
+	private string[] e_zoku_name_tbl = { "Attribute 1", "Attribute 2", "Attribute 3", "Attribute 4", "Attribute 5", "Attribute 6", "Attribute 7", "Attribute 8" };
 	// A monster's element (monster_dat_tbl column 13, the battle's btl_mst_zoku: 0 none, 1-4 as
 	// zoku_hosei_chk pairs them; named as the skill names list the element kinds), for the book
 	// (zukan_draw.cs:257); a buddy's element (otomon_para_tbl column 0, -1 none) starts at 1.

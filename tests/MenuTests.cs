@@ -159,16 +159,24 @@ public class MenuTests
 		Assert.Contains("現在この機能は解放されていません。", s[1]);
 	}
 
-	[Fact]
-	public void TheStatusScreenTurnsToItsSecondPage()
+	[Theory]
+	[InlineData("ja", "ＳＴＲ ８", "身長 ？？？ｃｍ", "◆データ１", "属性８ＬＶ３５で習得")]
+	[InlineData("en", "STR ８", "Height: ???", "◆Data 1", "Attribute 8 - Learned at level ３５.")]
+	public void TheStatusScreenTurnsToItsSecondPageAndShowsTheSkills(string lang, string str, string height, string data, string unlearned)
 	{
-		// Return gives the pages focus, Right turns to the hero's personal data.
-		Play play = Prepared(rec => { });
-		string[] s = Screens(play.Run(Continue("ja", Open + "press DownArrow; wait 10; press Return; wait 30; print; press Return; wait 30; press RightArrow; wait 30; print")));
-		Assert.Contains("ＳＴＲ ８", s[0]);
-		Assert.Contains("身長 ？？？ｃｍ", s[1]);
-		Assert.Contains("◆データ１", s[1]);
-		Assert.DoesNotContain("ＳＴＲ ８", s[1]);
+		// Return gives the pages focus, Right turns to the hero's personal data. Return opens the
+		// skill view on its first tab, skills 32-41, of which 36 and 37 are learned (scr_hensu[604]
+		// bits 4 and 5) and the others tell their attribute. Right goes through the tabs (two more
+		// attributes, the group list) back to the first; the cursor (down two rows, right) on skill 37.
+		Play play = Prepared(rec => SetHensu(rec, 604, 48));
+		string[] s = Screens(play.Run(Continue(lang, Open + "press DownArrow; wait 10; press Return; wait 30; print; press Return; wait 30; press RightArrow; wait 30; print; "
+			+ "press Return; wait 30; " + string.Concat(Enumerable.Repeat("press RightArrow; wait 10; ", 4)) + string.Concat(Enumerable.Repeat("press DownArrow; wait 10; ", 3))
+			+ "press RightArrow; wait 10; print"), lang));
+		Assert.Contains(str, s[0]);
+		Assert.Contains(height, s[1]);
+		Assert.Contains(data, s[1]);
+		Assert.DoesNotContain(str, s[1]);
+		Assert.Contains(unlearned, s[2]);
 	}
 
 	[Fact]
