@@ -30,7 +30,7 @@ public partial class gameSystem {
 		new string[] { "すべての設定を", "初期値に戻しますか？" },
 		new string[] { "誰に使いますか？" },		// 10 item menu: use on whom? (11.cs; the answers are the party)
 		new string[] { "使いますか？" },		// 11 item menu: an item for the whole party (11.cs): answer 1 uses it
-		null,
+		new string[] { "どちらのエイユウと", "入れ替えますか？" },		// 12 buddy book: a freed buddy takes the party's first or second buddy place (70.cs, scr_hensu[248 + answer])
 		new string[] { "最強装備にしますか？" },		// 13 equipment: the strongest for the member shown (65.cs)
 		new string[] { "全員を最強装備にしますか？" },		// 14 equipment: the strongest for the whole party
 		new string[] { "この場所から", "脱出しますか？" },		// 15 map escape (28.cs, 50.cs riremito)
@@ -82,7 +82,7 @@ public partial class gameSystem {
 		new string[] { "Return all settings", "to their defaults?" },
 		new string[] { "Use on whom?" },		// 10 item menu: use on whom?
 		new string[] { "Use it?" },		// 11 item menu: an item for the whole party
-		null,
+		new string[] { "Which buddy will", "this one replace?" },		// 12 buddy book: the first or second buddy place
 		new string[] { "Equip the strongest equipment?" },		// 13 equipment: the member shown
 		new string[] { "Equip the whole party", "with the strongest equipment?" },		// 14 equipment: the whole party
 		new string[] { "Escape from", "this place?" },		// 15 map escape
@@ -136,7 +136,7 @@ public partial class gameSystem {
 		new string[] { "いいえ", "はい" },
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members in order (get_pname_chg %In)
 		new string[] { "いいえ", "はい" },		// 11 answer 1 uses the item
-		null,
+		new string[] { "１人目", "２人目" },		// 12 the party's two buddy places in order
 		new string[] { "いいえ", "はい" },		// 13 answer 1 equips
 		new string[] { "いいえ", "はい" },		// 14 answer 1 equips
 		new string[] { "いいえ", "はい" },		// 15 map escape: answer 1 is yes
@@ -192,7 +192,7 @@ public partial class gameSystem {
 		new string[] { "No", "Yes" },
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members
 		new string[] { "No", "Yes" },		// 11 answer 1 uses the item
-		null,
+		new string[] { "First", "Second" },		// 12 the party's two buddy places in order
 		new string[] { "No", "Yes" },		// 13 answer 1 equips
 		new string[] { "No", "Yes" },		// 14 answer 1 equips
 		new string[] { "No", "Yes" },		// 15 map escape

@@ -174,15 +174,19 @@ public class MenuTests
 	[Fact]
 	public void ACompanionInThePartyIsInTheCompanionBook()
 	{
-		// Buddy 0 (scr_hensu[248]) behind the hero (battle order 1053); buddies 0 and 1 released
-		// (3591 on). The menu's party panel names it. The book, then select on its second entry.
-		Play play = Prepared(rec => { SetHensu(rec, 1053, 6); SetHensu(rec, 3591, 1); SetHensu(rec, 3592, 1); });
+		// Buddy 0 in both buddy places (scr_hensu[248], [249]), behind the hero (battle order
+		// 1053); buddies 0 and 1 released (3591 on). The menu's party panel names it. The book,
+		// then select on its second entry, buddy 1: it takes the second place, then is in the
+		// party.
+		Play play = Prepared(rec => { SetHensu(rec, 1053, 6); SetHensu(rec, 249, 0); SetHensu(rec, 3591, 1); SetHensu(rec, 3592, 1); });
 		string[] s = Screens(play.Run(Continue("ja", Strategy + "press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 20; print; "
-			+ "press DownArrow; wait 20; press Return; wait 30; print")));
+			+ "press DownArrow; wait 20; press Return; wait 30; print; press RightArrow; wait 10; press Return; wait 30; press Return; wait 30; print")));
 		Assert.Contains("オトモン１", s[0]);
 		Assert.Contains("オトモン２", s[0]);
 		Assert.Contains("ともに戦うエイユウ。", s[0]);
-		Assert.Contains("このエイユウはパーティメンバーに入っています。", s[1]);
+		Assert.Contains("入れ替えますか？", s[1]);
+		Assert.Contains("１人目 ２人目", s[1]);
+		Assert.Contains("このエイユウはパーティメンバーに入っています。", s[2]);
 	}
 
 	[Fact]
