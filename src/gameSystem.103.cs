@@ -26,7 +26,12 @@ public partial class gameSystem {
 		new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 }, new short[] { 4, 4 },
 		new short[] { 4, 4 }, new short[] { 4, 4 },
 	};
-	private short[] gattai_magic_ptn_tbl;
+	// The member skills of combined skills 45-68 (KEY_DIR_31 + n: entries 2n and 2n + 1, in either
+	// order; gattai_magic_chk): none is shipped, so each names the party's one skill, 36.
+	private short[] gattai_magic_ptn_tbl = {
+		36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36,
+		36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36, 36,
+	};
 	// Effects of equipment 100-379 ([item - 100]): { effect, second effect, value, second value };
 	// effect -1 is none. The shipped weapons have none.
 	private int[][] soubi_kouka_tbl = soubi_kouka_tbl_make();

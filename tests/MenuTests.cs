@@ -192,22 +192,24 @@ public class MenuTests
 	[Fact]
 	public void TheSystemMenuOpensItsEntriesAndReturnsToTheTitle()
 	{
-		// Entries: save, load, skills (locked before story 95), options; monster book, help,
-		// title. A slot record (savedata1) lets load open.
-		Play play = Prepared(rec => { });
+		// Entries: save, load, skills (open from story 95: the combined skills, each shown by its
+		// member skills until learned), options; monster book, help, title. A slot record
+		// (savedata1) lets load open.
+		Play play = Prepared(rec => { SetHensu(rec, 20, 95); });
 		File.WriteAllBytes(Path.Combine(play.Save, "savedata1"), Base.Value.quick);
 		string[] s = Screens(play.Run(Continue("ja", SystemMenu + "press Return; wait 40; print; press Escape; wait 30; "
 			+ "press RightArrow; wait 10; press Return; wait 40; print; press Escape; wait 30; "
-			+ "press RightArrow; wait 10; press RightArrow; wait 10; press Return; wait 40; print; "
+			+ "press RightArrow; wait 10; press Return; wait 40; print; press Escape; wait 30; press RightArrow; wait 10; press Return; wait 40; print; "
 			+ "press Escape; wait 30; press DownArrow; wait 10; press LeftArrow; wait 10; press Return; wait 40; print; "
 			+ "press Escape; wait 30; press RightArrow; wait 10; press Return; wait 30; print; press RightArrow; wait 10; press Return; wait 150; print")));
 		Assert.Contains("セーブをする", s[0]);
 		Assert.Contains("データ．１", s[0]);
 		Assert.Contains("ロードをする", s[1]);
-		Assert.Contains("ＢＧＭ音量", s[2]);
-		Assert.Contains("OLD COCK", s[3]);
-		Assert.Contains("タイトルに戻りますか？", s[4]);
-		Assert.Equal(7, Phase(s[5]));
-		Assert.Contains("ＮＥＷ ＧＡＭＥ", s[5]);
+		Assert.Contains("全撃ｘ全撃", s[2]);
+		Assert.Contains("ＢＧＭ音量", s[3]);
+		Assert.Contains("OLD COCK", s[4]);
+		Assert.Contains("タイトルに戻りますか？", s[5]);
+		Assert.Equal(7, Phase(s[6]));
+		Assert.Contains("ＮＥＷ ＧＡＭＥ", s[6]);
 	}
 }
