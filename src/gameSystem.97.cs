@@ -3,11 +3,13 @@ using UnityEngine;
 public partial class gameSystem
 {
     // Battle groups (scr_hensu[317]): rows below 150 are four candidate monsters, the least and
-    // most count, a monster with a cap and the cap (-1 none). Group 0: one or two of the snowman
-    // (24) and the archer (19); group 1: the undead knight (20) alone.
-    private short[][] monster_group_tbl = {
+    // most count, a monster with a cap and the cap (-1 none); other rows are the monsters
+    // themselves. Group 0: one or two of the snowman (24) and the archer (19); group 1: the
+    // undead knight (20) alone. The monster lure's bonus jars (220 + tier) and blocks (226 +
+    // tier, mayose_ctrl), none shipped: a snowman each.
+    private short[][] monster_group_tbl = monster_group_tbl_make(new short[] { 24 },
         new short[] { 24, 19, -1, -1, 1, 2, -1, -1 },
-        new short[] { 20, -1, -1, -1, 1, 1, -1, -1 } };
+        new short[] { 20, -1, -1, -1, 1, 1, -1, -1 });
     // Monsters, columns 0-5 (the rest comes from set1_022): image (model number, colour in the
     // high byte), size class (1 one area), size percent, level (0-based, monster_set), a value no
     // field code reads, habitat point (seisoku_point_tbl, -1 none; all live in the field). Only

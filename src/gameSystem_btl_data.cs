@@ -84,6 +84,20 @@ public partial class gameSystem
 	}
 
 	/// <summary>
+	/// The battle groups: the given rows from group 0, and the row lure for the monster lure's
+	/// twelve groups from 220 (its jars, then its blocks, six tiers each); none between.
+	/// </summary>
+	static short[][] monster_group_tbl_make(short[] lure, params short[][] rows)
+	{
+		short[][] tbl = new short[232][];
+		rows.CopyTo(tbl, 0);
+		for (int i = 220; i < tbl.Length; i++) {
+			tbl[i] = lure;
+		}
+		return tbl;
+	}
+
+	/// <summary>
 	/// A skill description table (two lines per skill number) that describes skill skl only; the
 	/// other skills up to it have empty lines.
 	/// </summary>

@@ -140,16 +140,19 @@ public class ShopTests
 	}
 
 	[Theory]
-	[InlineData("ja", "しずかな野原", "すぐに戦闘開始！", "戦闘を開始しますか？", "防御")]
-	[InlineData("en", "Quiet Field", "Fight!", "Start the battles?", "Guard")]
-	public void TheLureFromItsItemStartsItsFight(string lang, string field, string fight, string ask, string panel)
+	[InlineData("ja", "しずかな野原", "すぐに戦闘開始！", "", "戦闘を開始しますか？", "防御")]
+	[InlineData("en", "Quiet Field", "Fight!", "", "Start the battles?", "Guard")]
+	[InlineData("ja", "しずかな野原", "すぐに戦闘開始！", "press LeftArrow; wait 20; ", "壺ボーナス敵を", "防御")]
+	[InlineData("en", "Quiet Field", "Fight!", "press RightArrow; wait 20; ", "Summon the bonus blocks?", "Guard")]
+	public void TheLureFromItsItemStartsItsFight(string lang, string field, string fight, string entry, string ask, string panel)
 	{
 		// With the lure (item 371, scr_flg[600 + 371 - 320]) in the bag, the field shows its
-		// button at the top right. The lure's screen opens on "fight now"; the first key after the
-		// touch only brings the key cursor back.
+		// button at the top right. The lure's screen opens on "fight now", between the bonus jars
+		// and blocks (10 gems each, of the first run's 1000); the first key after the touch only
+		// brings the key cursor back.
 		Play play = Prepared(rec => rec[651] = 1);
 		string shown = play.Run(Continue(lang) + Walk("RightArrow", 7) + Walk("DownArrow", 7) + "until " + field + " 200; wait 60; "
-			+ "click 900 160; until " + fight + " 100; wait 30; print; press Return; wait 20; press Return; wait 20; print; "
+			+ "click 900 160; until " + fight + " 100; wait 30; print; press Return; wait 20; " + entry + "press Return; wait 20; print; "
 			+ "press RightArrow; wait 10; press Return; until " + panel + " 400; print", lang);
 		string[] s = Screens(shown);
 		var f = Frames(shown);
