@@ -33,13 +33,30 @@ public partial class gameSystem
 	// Map files of each area (map_dat_tbl[map] + place, which gctrl_map_idx_get counts the same
 	// way): type 0 tiles, 1 and 2 the overlay layers, 3 scroll stops, 4 map warps, 5 encounter
 	// zones ("" for an area without encounters), 6 unused, 7 heights (map_data_read).
-	// Area 0 is the world map, 6 the village (map 1), 12 the field (map 2).
+	// Area 0 is the world map, 6 the village (map 1), 12 the field (map 2), 94 map 17 (where the
+	// clear data starts, GameSystem.2.cs clear_save_make).
 	private string[][] map_ptn_file_tbl = {
 		new string[] { "map_000_0", "map_000_1", "map_000_2", "map_000_3", "map_000_4", "", "", "map_000_7" },
 		null, null, null, null, null,
 		new string[] { "map_006_0", "map_006_1", "map_006_2", "map_006_3", "map_006_4", "", "", "map_006_7" },
 		null, null, null, null, null,
 		new string[] { "map_012_0", "map_012_1", "map_012_2", "map_012_3", "map_012_4", "map_012_5", "", "map_012_7" },
+		null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		null, null, null, null, null, null,
+		new string[] { "map_094_0", "map_094_1", "map_094_2", "map_094_3", "map_094_4", "", "", "map_094_7" },
 	};
 
 

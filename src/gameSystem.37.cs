@@ -9,11 +9,14 @@ public partial class gameSystem
 {
 	private short[] data_download_tbl;
 	// Escape target per place (scr_hensu[260]): map, x, y, the place after (-1 unchanged); a
-	// negative map forbids escaping. 0 world map, 1 village, 2 field (back to the village).
+	// negative map forbids escaping. 0 world map, 1 village, 2 field (back to the village), 17
+	// where the clear data starts.
 	private short[][] map_escape_tbl = {
 		new short[] { -1, 0, 0, -1 },
 		new short[] { -1, 0, 0, -1 },
 		new short[] { 1, 17, 11, 1 },
+		null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+		new short[] { -1, 0, 0, -1 },
 	};
 	private short[,] world_ride_map_flg_idx_tbl;
 	private short[,] world_ride_pos_idx_tbl;

@@ -9,11 +9,13 @@ public partial class gameSystem{
 	short[] chr_ptn = { 0, 0, 60, 60, 0, 0 };
 
 	// Per map file set (map_file_tbl_idx_get): the attribute file, the map image (slot 50), the
-	// tile sheet (slot 51, 17 columns of 60 px cells) and the mini map (slot 57). The three maps
-	// share one set.
+	// tile sheet (slot 51, 17 columns of 60 px cells) and the mini map (slot 57). The maps shipped
+	// (0-2 and 17) share one set.
 	string[][] map_atr_file_table = {
 		new string[] { "map_atr", "map_img", "map_chip", "map_mini" },
 		new string[] { "map_atr", "map_img", "map_chip", "map_mini" },
+		new string[] { "map_atr", "map_img", "map_chip", "map_mini" },
+		null, null, null, null, null, null, null, null, null, null, null, null, null, null,
 		new string[] { "map_atr", "map_img", "map_chip", "map_mini" },
 	};
 	// Areas (places) of each map: the steps of map_dat_tbl (3.cs), so that gctrl_map_idx_get and

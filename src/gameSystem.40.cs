@@ -12,14 +12,15 @@ public partial class gameSystem {
 	};
 
 	// Per map, (scroll stop area, tile) pairs for what is drawn beyond the map's edge; none, so
-	// nothing is drawn there.
-	private short[][] map_over_ptn_tbl = { new short[0], new short[0], new short[0] };
+	// nothing is drawn there. Maps 0-2 and 17 (where the clear data starts) are shipped.
+	private short[][] map_over_ptn_tbl = { new short[0], new short[0], new short[0],
+		null, null, null, null, null, null, null, null, null, null, null, null, null, null, new short[0] };
 
 	// Fade (percent taken off) of the walk target marker over 10 steps of 4 frames: a pulse.
 	private int[] mark_alpha_tbl = { 0, 10, 20, 30, 40, 50, 40, 30, 20, 10 };
 
 	// Per map, the tile drawn for an empty ground cell; -1 draws nothing.
-	private short[] map_null_parts_idx_tbl = { -1, -1, -1 };
+	private short[] map_null_parts_idx_tbl = { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
 
 	// Per map, the tile sheet row from which overlay tiles are drawn over the characters.
 	private sbyte[] map_kabuse_start_tbl = { 0, 0, 0 };

@@ -145,7 +145,9 @@ public class GemsTests
 		// A new game's quick save in the village with the story through (progress scr_hensu[20]
 		// 250): the elder (five tiles right of the inn, two rows up) plays the ending; its notice
 		// takes keys after 600 frames; the save screen's slot 1 takes the clear data (◆), and
-		// the back key returns to the title.
+		// the back key returns to the title. LOAD GAME loads it (the list takes keys once its
+		// cursor has moved) on map 17 at (106,32), whose warp five tiles left leads to the
+		// village's arrival (17,11).
 		Play play = new Play();
 		play.Run(NewGame() + "hold RightArrow 5; wait 30");
 		byte[] rec = play.Record(4);
@@ -155,10 +157,17 @@ public class GemsTests
 			+ "press Return; wait 40; press Return; wait 30; press Return; wait 30; press Return; wait 30; press Return; "
 			+ "until クリアデータをセーブすると 3000; print; wait 700; press Return; wait 60; press Return; until セーブをする 300; wait 30; "
 			+ "press Return; wait 10; press RightArrow; wait 5; press Return; until セーブしました 100; print; "
-			+ "press Return; wait 60; press Escape; wait 30; press RightArrow; wait 5; press Return; until ＮＥＷ 600");
+			+ "press Return; wait 60; press Escape; wait 30; press RightArrow; wait 5; press Return; until ＮＥＷ 600; "
+			+ "click 800 439; wait 5; click 800 439; wait 40; press RightArrow; wait 30; press LeftArrow; wait 30; "
+			+ "press Return; wait 30; press RightArrow; wait 5; press Return; wait 150; print; " + Walk("UpArrow", 2) + "print; "
+			+ Walk("DownArrow", 2) + Walk("LeftArrow", 5) + "wait 100; print");
 		Assert.Matches(@"== frame \d+  phase 44 ", shown);		// the clear-data notice
 		Assert.Contains("◆", shown);
 		Assert.Equal(1, play.Record(0)[19]);		// the system record marks the game cleared
 		Assert.True(File.Exists(Path.Combine(play.Save, "savedata1")));
+		var f = Frames(shown).TakeLast(3).ToArray();
+		Assert.Equal((13, 17, 6360, 1920), f[0]);
+		Assert.True(f[1].map == 17 && f[1].x == 6360 && f[1].y < 1920);	// the leader walks there
+		Assert.Equal((13, 1, 1020, 660), f[2]);
 	}
 }
