@@ -1034,7 +1034,7 @@ public partial class gameSystem
 									///ガチャ一覧をカテゴリー別に取得
 									if (gatya_category_tbl[j, app.selEqu]!=1) {
 										//武具
-										for (i = 0; i < gatya_item_tbl[app.selOpt][app.selOdr].Length; i++) {
+										for (i = 0; i < gatya_rare_tbl[0][app.selOpt].Length; i++) {
 											///値段を固定値とする。
 											idx = 0;
 											for (n = 0; n < gatya_item_tbl[app.selOpt][app.selOdr][i].Length; n++) {

@@ -439,11 +439,11 @@ public partial class gameSystem {
 										} else {
 											drawString_sub(app , "Weapon: " , posX + 480, posY + 76 - 2, 9);
 										}
-										// Page n starts at rarity index n * gatya_item_page.
+										// Page n starts at rarity index n * gatya_item_draw_cnt.
 										// shop_price_list[j] is the number of names listed for
 										// rarity j, and have_item_list holds those names KEY_DIR_6
 										// slots apart per rarity.
-										nn = n * gatya_item_page;
+										nn = n * gatya_item_draw_cnt;
 										y = 0;
 										for(i = 0 ; i < gatya_item_draw_cnt ; i++) {
 											j = nn + i;
@@ -504,7 +504,7 @@ public partial class gameSystem {
 											drawString_sub(app , "Effects: " , posX + 536 - KEY_DIR_MAX, posY + 76, 9);
 										}
 										y = 0;
-										for(i = 0 ; i < gatya_op_tbl[app.selOpt].Length ; i++) {
+										for(i = 0 ; i < gatya_rare_tbl[1][app.selOpt].Length ; i++) {
 											__setColor(app , 0xffff00);
 											if(japan) {
 												drawString_sub(app , "付与確率【" + get_str_large_num(app , gatya_rare_tbl[1][app.selOpt][i] , 1) + "％】" , posX + 536 - KEY_DIR_MAX, posY + (102) + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);

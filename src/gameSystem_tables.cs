@@ -145,8 +145,21 @@ public partial class gameSystem
 	};
 	private string[][] pre_response_tbl;		// [genFlg - 1][choice], 11.cs:259
 	private string[][] e_pre_response_tbl;
-	private string[] add_para_name;				// parameter names, 34.cs:521
-	private string[] e_add_para_name;
+	// Names of the weapon effects 1-32 (the option ids gatya_op_tbl rolls, by id - 1), which the
+	// prize list's effect page shows (34.cs:521). The names are unknown: numbered.
+	private string[] add_para_name = {
+		"効果１", "効果２", "効果３", "効果４", "効果５", "効果６", "効果７", "効果８",
+		"効果９", "効果１０", "効果１１", "効果１２", "効果１３", "効果１４", "効果１５", "効果１６",
+		"効果１７", "効果１８", "効果１９", "効果２０", "効果２１", "効果２２", "効果２３", "効果２４",
+		"効果２５", "効果２６", "効果２７", "効果２８", "効果２９", "効果３０", "効果３１", "効果３２",
+	};
+	private string[] e_add_para_name = {
+		"Effect 1", "Effect 2", "Effect 3", "Effect 4", "Effect 5", "Effect 6", "Effect 7", "Effect 8",
+		"Effect 9", "Effect 10", "Effect 11", "Effect 12", "Effect 13", "Effect 14", "Effect 15",
+		"Effect 16", "Effect 17", "Effect 18", "Effect 19", "Effect 20", "Effect 21", "Effect 22",
+		"Effect 23", "Effect 24", "Effect 25", "Effect 26", "Effect 27", "Effect 28", "Effect 29",
+		"Effect 30", "Effect 31", "Effect 32",
+	};
 	// The gacha's rules page (34.cs, selItm 3), one line each 30 dots from y 76: gatya_help for the
 	// weapon and ticket pages, gatya_ace_help for the page of category 1 (the ring pull).
 	private string[] gatya_help = {

@@ -74,30 +74,60 @@ public class GemsTests
 		Assert.Equal(1, play.Record(0)[47]);
 	}
 
+	// The prize list (リスト) from the gacha page: four pages, Right to the next (from the last to
+	// the first), Left back (from the first to the last); Escape returns to the gacha page.
+	const string List = "click 192 44; wait 30; print; press RightArrow; wait 30; print; press RightArrow; wait 30; print; "
+		+ "press RightArrow; wait 30; print; press RightArrow; wait 30; print; press LeftArrow; wait 30; print; press LeftArrow; wait 30; print; "
+		+ "press Escape; wait 30; ";
+
+	// The list's pages as printed by List: the tiers the pull can give two to a page (the first
+	// page ★★ and ★★★, the second ★★★★ alone), the effects, the strengths.
+	static void AssertList(string[] s, string tiers, string tiers2, string effects, string strengths)
+	{
+		string[] page = { tiers, tiers2, effects, strengths, tiers, strengths, effects };
+		for (int i = 0; i < page.Length; i++) Assert.Contains(page[i], s[i]);
+		Assert.DoesNotContain("★★★★★", s[1]);
+	}
+
 	[Fact]
 	public void TheGachaPullsWithGemsAndWithATicketAndRefusesAPullItCannotPay()
 	{
 		// Three pot tickets (item 360, counted at scr_flg[600 + 40]).
 		Play play = Prepared(rec => rec[640] = 3);
-		string shown = play.Run(Continue("ja") + Shop + FirstVisit + Gacha
+		string shown = play.Run(Continue("ja") + Shop + FirstVisit + Gacha + List
 			// eleven pulls for 40 gems: the results listed, Right shows the next
 			+ "click 480 560; wait 20; print; " + Pull + "print; press RightArrow; wait 5; print; press Return; wait 30; press Return; wait 30; "
 			// the ticket page (left of the first), one pull for a ticket
-			+ "click 40 200; wait 40; click 480 440; wait 20; print; " + Pull + "print; press Return; wait 30; press Return; wait 30; print");
+			+ "click 40 200; wait 40; click 480 440; wait 20; print; " + Pull + "print; press Return; wait 30; press Return; wait 30; print; "
+			// out to the field, the bag's weapons
+			+ "press Escape; wait 30; press Escape; wait 30; press Escape; wait 30; press F; wait 60; press RightArrow; wait 10; "
+			+ "press LeftArrow; wait 10; press Return; wait 30; press RightArrow; wait 20; print");
 		string[] s = Screens(shown);
+		AssertList(s, "★★出現確率【３４％】", "★★★★出現確率【３３％】", "効果１", "付与される強さ");
+		s = s.Skip(7).ToArray();
 		Assert.Contains("４０ジェムを消費して１１回挑戦します。", s[0]);
 		Assert.Matches("【★+】", s[1]);
-		Assert.Contains("を手に入れました！", s[1]);
+		// A weapon by its number (256 + the gacha's number), with its level when above 0.
+		const string got = "武器[０-９]+(＋[０-９]+)?を手に入れました！";
+		Assert.Matches(got, s[1]);
 		Assert.Contains("９６０", s[1]);
 		Assert.Matches("【★+】", s[2]);
 		Assert.Contains("ツボチケットを消費して挑戦します。", s[3]);
-		Assert.Contains("を手に入れました！", s[4]);
+		Assert.Matches(got, s[4]);
 		Assert.Contains("２枚", s[5]);
+		// The bag's weapons: the twelve, by their numbers, with their attack.
+		Assert.Contains("１２／１５０", s[6]);
+		Assert.Matches("武器[０-９]+", s[6]);
+		Assert.Contains("ＡＴＫ １５", s[6]);
 		// Twelve weapons in the bag, saved with the tickets left; the balance in the system record.
 		byte[] slot = play.Record(1);
 		Assert.Equal(12, Weapons(slot));
 		Assert.Equal(2, slot[640]);
 		Assert.Equal(960, Gems(play.Record(0)));
+
+		// The list in English.
+		Play en = Prepared();
+		AssertList(Screens(en.Run(Continue("en") + Shop + FirstVisit + Gacha + List, "en")), "★★ Rate: 【３４％】", "★★★★ Rate: 【３３％】", "Effect 1", "Strength:");
 
 		// With 3 gems a pull (5) is refused, and nothing is spent.
 		Play poor = Prepared(gems: 3);
