@@ -3,33 +3,64 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    // Arena courses, by cup * 3 + course (only the first cup is open in our data: the others need
-    // flags 122 and on, which nothing sets): {level the course is meant for, entry fee}.
-    private int[,] tougijyou_info_tbl = { { 5, 100 }, { 10, 300 }, { 15, 500 } };
+    // Arena courses, by cup * 3 + course (a cup opens with the win of the previous cup's last
+    // course, flag 122 + (cup - 1) * 3): {level the course is meant for, entry fee}.
+    private int[,] tougijyou_info_tbl = { { 5, 100 }, { 10, 300 }, { 15, 500 }, { 20, 700 }, { 25, 900 }, { 30, 1100 },
+        { 35, 1300 }, { 40, 1500 }, { 45, 1700 }, { 50, 1900 }, { 55, 2100 }, { 60, 2300 } };
     // Prize and early-bonus icons, a pair per course: pattern (-1 none), size.
-    private int[] tougijyou_syouhin_icon_tbl = { -1, 0, -1, 0, -1, 0 };
-    private int[] tougijyou_souki_icon_tbl = { -1, 0, -1, 0, -1, 0 };
+    private int[] tougijyou_syouhin_icon_tbl = { -1, 0, -1, 0, -1, 0,
+        -1, 0, -1, 0, -1, 0,
+        -1, 0, -1, 0, -1, 0,
+        -1, 0, -1, 0, -1, 0 };
+    private int[] tougijyou_souki_icon_tbl = { -1, 0, -1, 0, -1, 0,
+        -1, 0, -1, 0, -1, 0,
+        -1, 0, -1, 0, -1, 0,
+        -1, 0, -1, 0, -1, 0 };
     // Choice buttons in a 944-wide window, by button count - 1: x offset, width, pitch. Four are
     // the customise menu's four heroes (62.cs, favourites).
     private short[,] sel_btn_pos_tbl = { { 317, 310, 0 }, { 141, 310, 352 }, { 32, 280, 300 }, { 25, 210, 228 } };
-    private string[] tougijyou_cup_tbl = { "ブロンズ" };
+    private string[] tougijyou_cup_tbl = { "ブロンズ", "シルバー", "ゴールド", "メイド" };
     private string[] tougijyou_level_tbl = { "初級", "中級", "上級" };
-    private string[] e_tougijyou_cup_tbl = { "Bronze" };
+    private string[] e_tougijyou_cup_tbl = { "Bronze", "Silver", "Gold", "Maid" };
     private string[] e_tougijyou_level_tbl = { "Easy", "Normal", "Hard" };
     // The teams of each course's three rounds, by cup * 9 + course * 3 + round.
-    private string[] tougijyou_emy_grp_name = { "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ" };
-    private string[] e_tougijyou_emy_grp_name = { "Team A", "Team B", "Team C", "Team A", "Team B", "Team C", "Team A", "Team B", "Team C" };
+    private string[] tougijyou_emy_grp_name = { "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ",
+        "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ",
+        "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ",
+        "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ", "魔物チームＡ", "魔物チームＢ", "魔物チームＣ" };
+    private string[] e_tougijyou_emy_grp_name = { "Team A", "Team B", "Team C", "Team A", "Team B", "Team C", "Team A", "Team B", "Team C",
+        "Team A", "Team B", "Team C", "Team A", "Team B", "Team C", "Team A", "Team B", "Team C",
+        "Team A", "Team B", "Team C", "Team A", "Team B", "Team C", "Team A", "Team B", "Team C",
+        "Team A", "Team B", "Team C", "Team A", "Team B", "Team C", "Team A", "Team B", "Team C" };
     // Prizes, by course: text before and after the count of arena coins (tougijyou_syouhin_coin_num,
     // the coins the exchange shop takes, scr_hensu[255]).
-    private string[,] tougijyou_syouhin_list = { { "コイン", "枚" }, { "コイン", "枚" }, { "コイン", "枚" } };
-    private string[,] e_tougijyou_syouhin_list = { { "", " coins" }, { "", " coins" }, { "", " coins" } };
-    private short[] tougijyou_syouhin_coin_num = { 1, 2, 3 };
+    private string[,] tougijyou_syouhin_list = { { "コイン", "枚" }, { "コイン", "枚" }, { "コイン", "枚" },
+        { "コイン", "枚" }, { "コイン", "枚" }, { "コイン", "枚" },
+        { "コイン", "枚" }, { "コイン", "枚" }, { "コイン", "枚" },
+        { "コイン", "枚" }, { "コイン", "枚" }, { "コイン", "枚" } };
+    private string[,] e_tougijyou_syouhin_list = { { "", " coins" }, { "", " coins" }, { "", " coins" },
+        { "", " coins" }, { "", " coins" }, { "", " coins" },
+        { "", " coins" }, { "", " coins" }, { "", " coins" },
+        { "", " coins" }, { "", " coins" }, { "", " coins" } };
+    private short[] tougijyou_syouhin_coin_num = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
     // Early bonus, by course: what the course gives a party at most 5 levels above its level.
-    private string[,] tougijyou_souki_list = { { "薬草" }, { "聖水" }, { "毒消草" } };
-    private string[,] e_tougijyou_souki_list = { { "Herb" }, { "Water of healing" }, { "Antidote herb" } };
+    private string[,] tougijyou_souki_list = { { "薬草" }, { "聖水" }, { "毒消草" },
+        { "薬草" }, { "聖水" }, { "毒消草" },
+        { "薬草" }, { "聖水" }, { "毒消草" },
+        { "薬草" }, { "聖水" }, { "毒消草" } };
+    private string[,] e_tougijyou_souki_list = { { "Herb" }, { "Water of healing" }, { "Antidote herb" },
+        { "Herb" }, { "Water of healing" }, { "Antidote herb" },
+        { "Herb" }, { "Water of healing" }, { "Antidote herb" },
+        { "Herb" }, { "Water of healing" }, { "Antidote herb" } };
     // Special rules, by course.
-    private string[] tougijyou_jyouken_list = { "なし", "なし", "なし" };
-    private string[] e_tougijyou_jyouken_list = { "None", "None", "None" };
+    private string[] tougijyou_jyouken_list = { "なし", "なし", "なし",
+        "なし", "なし", "なし",
+        "なし", "なし", "なし",
+        "なし", "なし", "なし" };
+    private string[] e_tougijyou_jyouken_list = { "None", "None", "None",
+        "None", "None", "None",
+        "None", "None", "None",
+        "None", "None", "None" };
 
     // Answer 0 is no, answer 1 yes (the arena's selAsk 0 backs out; the quit dialog quits on its
     // button 0, labelled ask_str[1 - a]).
