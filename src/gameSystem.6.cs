@@ -1,6 +1,7 @@
 public partial class gameSystem {
     private static int gchr_rinsetu_idx = -1;
-    private short[] map_bgm_tbl = new short[] { 0, 5, 5, 5 };
+    // BGM of maps 1-17 (map - 1); map 17, where the clear data starts, plays the field's.
+    private short[] map_bgm_tbl = new short[] { 0, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5 };
     private int[,] num_size_tbl = new int[,] { { 13, 13, 0 }, { 14, 14, 0 }, { 13, 14, 0 }, { 13, 13, 0 }, { 25, 25, 0 }, { 48, 48, 0 }, { 48, 48, 0 }, { 48, 48, 0 }, { 13, 13, 0 } };
     private int[] ptn_col_tbl = unchecked(new int[] { (int)4294967295, (int)4294901888, (int)4278255360, (int)4278190335, (int)4286543103, (int)4294902015, (int)4278255615, (int)4294967040 });
     /// <summary>
@@ -631,7 +632,7 @@ public partial class gameSystem {
 
     private void map_bgm_req_set(gameSystem.GameLib app) {
         // A negative scr_hensu[60] means no one-shot request. scr_flg[75] then forces BGM 1.
-        // Otherwise scr_hensu[299] picks from map_bgm_tbl, counting from 1, so it must be 0 to 4.
+        // Otherwise scr_hensu[299] picks from map_bgm_tbl, counting from 1, so it must be 0 to 17.
         if (app.scr_hensu[60] < 0) {
             if (app.scr_flg[75] != 0) {
                 bgm_req(app, 1);

@@ -176,8 +176,8 @@ public class GemsTests
 		// 250): the elder (five tiles right of the inn, two rows up) plays the ending; its notice
 		// takes keys after 600 frames; the save screen's slot 1 takes the clear data (◆), and
 		// the back key returns to the title. LOAD GAME loads it (the list takes keys once its
-		// cursor has moved) on map 17 at (106,32), whose warp five tiles left leads to the
-		// village's arrival (17,11).
+		// cursor has moved) on map 17 at (106,32); after a walk there, CONTINUE from the title
+		// comes back to it, and its warp five tiles left leads to the village's arrival (17,11).
 		Play play = new Play();
 		play.Run(NewGame() + "hold RightArrow 5; wait 30");
 		byte[] rec = play.Record(4);
@@ -190,14 +190,16 @@ public class GemsTests
 			+ "press Return; wait 60; press Escape; wait 30; press RightArrow; wait 5; press Return; until ＮＥＷ 600; "
 			+ "click 800 439; wait 5; click 800 439; wait 40; press RightArrow; wait 30; press LeftArrow; wait 30; "
 			+ "press Return; wait 30; press RightArrow; wait 5; press Return; wait 150; print; " + Walk("UpArrow", 2) + "print; "
+			+ "press Escape; wait 30; press RightArrow; wait 5; press Return; " + Continue("ja", "print; ")
 			+ Walk("DownArrow", 2) + Walk("LeftArrow", 5) + "wait 100; print");
 		Assert.Matches(@"== frame \d+  phase 44 ", shown);		// the clear-data notice
 		Assert.Contains("◆", shown);
 		Assert.Equal(1, play.Record(0)[19]);		// the system record marks the game cleared
 		Assert.True(File.Exists(Path.Combine(play.Save, "savedata1")));
-		var f = Frames(shown).TakeLast(3).ToArray();
+		var f = Frames(shown).TakeLast(4).ToArray();
 		Assert.Equal((13, 17, 6360, 1920), f[0]);
 		Assert.True(f[1].map == 17 && f[1].x == 6360 && f[1].y < 1920);	// the leader walks there
-		Assert.Equal((13, 1, 1020, 660), f[2]);
+		Assert.Equal(f[1], f[2]);		// and CONTINUE from the title goes back there
+		Assert.Equal((13, 1, 1020, 660), f[3]);
 	}
 }
