@@ -108,23 +108,23 @@ public partial class gameSystem  {
 					j = app.scr_hensu[1050+app.btl_chr_area[app.btl_act_que_tbl[0]]];
 					
 					f_turn_bg_heal( app , (sbyte)(app.btl_act_que_tbl[0]) );
-					if( app.scr_hensu[KEY_DIR_6] >= 95 ){
-						f_turn_bg_heal( app , (sbyte)(btl_area_chr_get( app , (sbyte)(app.btl_chr_area[app.btl_act_que_tbl[0]] + 3) ) ) );
+					k = btl_area_chr_get( app , (sbyte)(app.btl_chr_area[app.btl_act_que_tbl[0]] + 3) );
+					if( app.scr_hensu[KEY_DIR_6] >= 95 && k != -1 ){
+						f_turn_bg_heal( app , (sbyte)k );
 					}
 					if( srnd( app ) % 100 < soubi_kouka_chk_sub( app , app.btl_act_que_tbl[0] , 168 , 1 ) ){		//杖「オートシトリス」装備
 						item_kouka_msg_set( app , app.kouka_hatudou_soubi , 0 );
 						app.stat_msg_set = true;
 					}
 					// All 401 cooldowns tick down once per own turn and stop at zero. When
-					// scr_hensu[KEY_DIR_6] is at least 95, the character in area +3 ticks too.
+					// scr_hensu[KEY_DIR_6] is at least 95, the character in area +3 ticks too, if there is one.
 					for( i = 0; i < 401; i++ ){
 						if( app.skill_cool_time[app.btl_act_que_tbl[0],i] > 0 ){
 							app.skill_cool_time[app.btl_act_que_tbl[0],i]--;
 						}
-						if( app.scr_hensu[KEY_DIR_6] >= 95 ){
-							j = btl_area_chr_get( app , (sbyte)(app.btl_chr_area[app.btl_act_que_tbl[0]] + 3) );
-							if( app.skill_cool_time[j,i] > 0 ){
-								app.skill_cool_time[j,i]--;
+						if( app.scr_hensu[KEY_DIR_6] >= 95 && k != -1 ){
+							if( app.skill_cool_time[k,i] > 0 ){
+								app.skill_cool_time[k,i]--;
 							}
 						}
 					}

@@ -106,6 +106,16 @@ public class BattleTests
 		Assert.Contains(ask, s[2]);
 	}
 
+	[Fact]
+	public void FromStory95TheHeroAloneInFrontStillFightsToTheResults()
+	{
+		// From story 95 on (scr_hensu[20]) each turn also heals and ticks the one behind the
+		// actor; the new game's hero has nobody behind him.
+		string shown = Prepared(rec => SetHensu(rec, 20, 95)).Run(Continue("en") + "hold RightArrow 5; wait 5; until HP 400; wait 100; click 40 400; "
+			+ "until Results 900; print", "en");
+		Assert.Contains("Results", Screens(shown)[0]);
+	}
+
 	static bool Seen(byte[] rec, int monster) { return (rec[1331 + monster * 2 / 8] >> monster * 2 % 8 & 1) != 0; }
 
 	[Theory]
