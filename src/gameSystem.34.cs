@@ -504,7 +504,7 @@ public partial class gameSystem {
 											drawString_sub(app , "Effects: " , posX + 536 - KEY_DIR_MAX, posY + 76, 9);
 										}
 										y = 0;
-										for(i = 0 ; i < gatya_rare_tbl[1][app.selOpt].Length ; i++) {
+										for(i = 0 ; gatya_op_num_tbl[app.selOpt] > 0 && i < gatya_rare_tbl[1][app.selOpt].Length ; i++) {
 											__setColor(app , 0xffff00);
 											if(japan) {
 												drawString_sub(app , "付与確率【" + get_str_large_num(app , gatya_rare_tbl[1][app.selOpt][i] , 1) + "％】" , posX + 536 - KEY_DIR_MAX, posY + (102) + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
@@ -516,8 +516,9 @@ public partial class gameSystem {
 												__setColor(app , 0xffffff);
 												if(japan) {
 													// Values in gatya_op_tbl are 1-based and are shifted
-													// down by one to index the name table. A 0 there
-													// would index -1.
+													// down by one to index the name table. Rank 0's pool
+													// holds a 0, but rank 0 gives no effects
+													// (gatya_op_num_tbl), so its list shows none.
 													drawString_sub(app , add_para_name[gatya_op_tbl[app.selOpt][i][j] - 1] , posX + 536 - KEY_DIR_MAX - 200 + (y % 3) * 200 , posY + 102 + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
 												} else {
 													drawString_sub(app , e_add_para_name[gatya_op_tbl[app.selOpt][i][j] - 1] , posX + 536 - KEY_DIR_MAX - 200 + (y % 3) * 200 , posY + 102 + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
@@ -557,7 +558,7 @@ public partial class gameSystem {
 											drawString_sub(app , "Rate: " , posX + 400 - KEY_DIR_ANA_ALL + 130 * 2, posY + 76 + (87 * 2), 9);
 										}
 										__setColor(app , 0xffffff);
-										for(i = 0 ; i < gatya_rare_tbl[2][app.selOpt].Length ; i++) {
+										for(i = 0 ; gatya_op_num_tbl[app.selOpt] > 0 && i < gatya_rare_tbl[2][app.selOpt].Length ; i++) {
 											drawString_sub(app , get_str_large_num(app , gatya_rare_tbl[2][app.selOpt][i] , 1) + "％", posX + 400 - KEY_DIR_ANA_ALL + 130 * 2, posY + 76 + 203 + i * KEY_DIR_15, 9);
 											drawString_sub(app , string.Format("{0}", get_str_large_num(app , gatya_op_lv_tbl[app.selOpt][i] , 1)), posX + 400 - KEY_DIR_ANA_ALL, posY + 76 + 203 + i * KEY_DIR_15, 9);
 										}

@@ -97,8 +97,8 @@ public class GemsTests
 		string shown = play.Run(Continue("ja") + Shop + FirstVisit + Gacha + List
 			// eleven pulls for 40 gems: the results listed, Right shows the next
 			+ "click 480 560; wait 20; print; " + Pull + "print; press RightArrow; wait 5; print; press Return; wait 30; press Return; wait 30; "
-			// the ticket page (left of the first), one pull for a ticket
-			+ "click 40 200; wait 40; click 480 440; wait 20; print; " + Pull + "print; press Return; wait 30; press Return; wait 30; print; "
+			// the ticket page (left of the first), its list, one pull for a ticket
+			+ "click 40 200; wait 40; " + List + "click 480 440; wait 20; print; " + Pull + "print; press Return; wait 30; press Return; wait 30; print; "
 			// out to the field, the bag's weapons
 			+ "press Escape; wait 30; press Escape; wait 30; press Escape; wait 30; press F; wait 60; press RightArrow; wait 10; "
 			+ "press LeftArrow; wait 10; press Return; wait 30; press RightArrow; wait 20; print");
@@ -112,6 +112,10 @@ public class GemsTests
 		Assert.Matches(got, s[1]);
 		Assert.Contains("９６０", s[1]);
 		Assert.Matches("【★+】", s[2]);
+		// The ticket's list (rank 0): its weapons and strengths, and no effects, which it never gives.
+		AssertList(s.Skip(3).ToArray(), "★出現確率【３４％】", "★★★出現確率【３３％】", "付与される効果", "付与される強さ");
+		Assert.All(s.Skip(3).Take(7), page => Assert.DoesNotMatch("効果[０-９]", page));
+		s = s.Skip(7).ToArray();
 		Assert.Contains("ツボチケットを消費して挑戦します。", s[3]);
 		Assert.Matches(got, s[4]);
 		Assert.Contains("２枚", s[5]);
