@@ -84,17 +84,18 @@ public class ShopTests
 	}
 
 	[Theory]
-	[InlineData("ja", "ここは闘技場です。", "ランクを選んで下さいね～。", "参加費 １００Ｇ", "いいえ はい", "がんばってくださいね！", "防御",
+	[InlineData("ja", "ここは闘技場です。", "試合をしますか？", "ランクを選んで下さいね～。", "参加費 １００Ｇ", "いいえ はい", "がんばってくださいね！", "防御",
 		"魔物チームＣ、試合開始です！", "おつかれさまでした。", "優勝です！", "おまけの薬草もどうぞ。")]
-	[InlineData("en", "This is the arena.", "Which will it be for you today?", "Fee: １００ gold", "No Yes", "Good luck!", "Guard",
+	[InlineData("en", "This is the arena.", "Will you enter a cup?", "Which will it be for you today?", "Fee: １００ gold", "No Yes", "Good luck!", "Guard",
 		"Your match with Team C begins!", "Well fought.", "You won the cup!", "And a Herb, your level bonus.")]
-	public void TheArenaTakesTheFeeForACupAndItsThreeFightsWinThePrize(string lang, string desk, string cups, string fee, string ask,
+	public void TheArenaTakesTheFeeForACupAndItsThreeFightsWinThePrize(string lang, string desk, string join, string cups, string fee, string ask,
 		string entered, string panel, string final, string fought, string won, string bonus)
 	{
-		// The desk opens the cup choice; the first cup's first course costs 100 gold. Yes is the
-		// right-hand answer.
+		// The desk asks whether to take part (yes, the upper answer) and opens the cup choice;
+		// the first cup's first course costs 100 gold. Yes to the fee is the right-hand answer.
 		Play play = Prepared();
-		string shown = play.Run(Continue(lang) + TalkUp(desk) + "press Return; until " + cups + " 100; wait 10; print; "
+		string toTheCups = TalkUp(desk) + "press Return; until " + join + " 100; wait 20; press Return; wait 20; press Return; until " + cups + " 100; wait 10; ";
+		string shown = play.Run(Continue(lang) + toTheCups + "print; "
 			+ "press Return; wait 20; print; press Return; wait 20; print; press RightArrow; wait 10; press Return; until " + entered + " 100; print; "
 			+ "wait 30; press Return; wait 30; press Return; wait 30; press Return; wait 30; " + Walk("DownArrow", 1) + "wait 20; print", lang);
 		string[] s = Screens(shown);
@@ -110,23 +111,26 @@ public class ShopTests
 		Assert.Equal(1, rec[142]);
 		// From that save, each talk starts the next of the three rounds; auto battle, turned on in
 		// the first (its button's touch), wins it, and the desk's two pages follow (after the
-		// touch, the first key only brings the key cursor back), the prize's after the third. The
-		// step after them saves.
+		// touch, the first key only brings the key cursor back), the prize's after the third. Then,
+		// in the same visit, the next course (Normal, the prize 2 coins and a holy water). The step
+		// after them saves.
 		Func<string, string, string> fight = (auto, end) => "hold UpArrow 1; wait 5; press Return; until " + final.Substring(0, 4)
 			+ " 100; wait 80; print; press Return; until " + (lang == "ja" ? "ＨＰ" : "HP") + " 400; wait 100; print; " + auto
 			+ "until " + end + " 1500; wait 60; print; press Return; wait 10; press Return; wait 60; press Return; wait 30; ";
 		shown = play.Run(Continue(lang) + Walk("UpArrow", 1) + fight("click 40 400; ", fought) + fight("", fought) + fight("", won)
-			+ "wait 30; print; press Return; wait 30; " + Walk("DownArrow", 1) + "wait 20", lang);
+			+ "wait 30; print; press Return; wait 30; " + toTheCups + "press Return; wait 20; press RightArrow; wait 10; press Return; wait 20; "
+			+ "press RightArrow; wait 10; press Return; until " + entered + " 100; wait 30; press Return; wait 30; press Return; wait 30; press Return; wait 30; "
+			+ fight("", fought) + fight("", fought) + fight("", won) + "wait 90; press Return; wait 30; " + Walk("DownArrow", 1) + "wait 20", lang);
 		s = Screens(shown);
 		Assert.Equal(34, Frames(shown)[1].phase);	// the match
 		Assert.Contains(panel, s[1]);
 		Assert.Contains(final, s[6]);
 		Assert.Contains(won, s[8]);
 		Assert.Contains(bonus, s[9]);
-		// One arena coin (scr_hensu[255]), the bonus herb, the win kept (scr_flg[120], which opens
-		// the next course) and the cup over.
+		// 1 + 2 arena coins (scr_hensu[255]), the bonus herb and holy water, both wins kept
+		// (scr_flg[120], 121, each opens the next course) and the cup over.
 		rec = play.Record(4);
-		Assert.Equal((1, 1, 1, 0), (Hensu(rec, 255), (int)rec[660], (int)rec[120], (int)rec[142]));
+		Assert.Equal((3, 1, 1, 1, 1, 0), (Hensu(rec, 255), (int)rec[660], (int)rec[661], (int)rec[120], (int)rec[121], (int)rec[142]));
 	}
 
 	static string Keys(string key, int times) { return string.Concat(Enumerable.Repeat("press " + key + "; wait 5; ", times)); }
