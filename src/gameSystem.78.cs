@@ -541,10 +541,10 @@ public partial class gameSystem
             }
             if (mode == 0)
             {
-                // Mode 0 also feeds the character three areas along, scr_hensu[1050 + area + 3]. A
-                // -1 there means that area is empty and it is skipped.
+                // Mode 0 also feeds a front member's partner three areas along, scr_hensu[1050 +
+                // area + 3]. A -1 there means that area is empty and it is skipped.
                 cha = app.scr_hensu[1050 + app.btl_chr_area[idx] + 3];
-                if (cha != -1)
+                if (app.btl_chr_area[idx] < 3 && cha != -1)
                 {
                     int i;
 

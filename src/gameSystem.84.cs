@@ -198,8 +198,9 @@ public partial class gameSystem {
             Animator anm = GSYS.cobj_data_obj[app.scr_hensu[1050 + app.btl_chr_area[idx]]].GetComponent<Animator>();
             anm.speed = 1.5f;
 
-            // When scr_hensu[20] is 95 or more, the paired slot's animator is sped up as well.
-            if(app.scr_hensu[20] >= 95)
+            // When scr_hensu[20] is 95 or more, the paired slot's animator, if the slot holds
+            // someone, is sped up as well.
+            if(app.scr_hensu[20] >= 95 && app.scr_hensu[1050 + app.btl_chr_area[idx] + 3] != -1)
             {
                 anm = GSYS.cobj_data_obj[app.scr_hensu[1050 + app.btl_chr_area[idx] + 3]].GetComponent<Animator>();
                 anm.speed = 1.5f;

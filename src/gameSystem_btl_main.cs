@@ -194,8 +194,9 @@ public partial class gameSystem
 			}
 			app.bcombo_ply_flg = false;
 			app.koudou_nyuuryoku_idx = 0;
-			// The partner acted in the leader's turn; the leader gets its queue slot back.
-			app.btl_act_que_tbl[0] = app.main_koudou_data[0, 0];
+			// The partner acted in the leader's turn; the leader gets its queue slot back, and
+			// the turn counts as the leader's, so the queue moves on.
+			app.now_turn_chr = app.btl_act_que_tbl[0] = app.main_koudou_data[0, 0];
 			btl_main_char_cmd_reset(app);
 		}
 

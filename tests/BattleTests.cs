@@ -110,10 +110,29 @@ public class BattleTests
 	public void FromStory95TheHeroAloneInFrontStillFightsToTheResults()
 	{
 		// From story 95 on (scr_hensu[20]) each turn also heals and ticks the one behind the
-		// actor; the new game's hero has nobody behind him.
-		string shown = Prepared(rec => SetHensu(rec, 20, 95)).Run(Continue("en") + "hold RightArrow 5; wait 5; until HP 400; wait 100; click 40 400; "
-			+ "until Results 900; print", "en");
+		// actor; the new game's hero has nobody behind him. VIT 200 (490) keeps him standing.
+		Play play = Prepared(rec => { SetHensu(rec, 20, 95); SetHensu(rec, 490, 200); });
+		string shown = play.Run(Continue("en") + "hold RightArrow 5; wait 5; until HP 400; wait 100; click 40 400; until Results 900; print", "en");
 		Assert.Contains("Results", Screens(shown)[0]);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void FromStory95ALostBattleReachesTheGameOverWithOrWithoutSomeoneBehind(bool behind)
+	{
+		// The bottom row's undead knight hits the whole party; from story 95 on a fall and a hit
+		// also reach the one behind: nobody, or Miel behind the hero (party 270, area 3 at 1053),
+		// who acts in the hero's turn. Both have HP 1 (394 on), STR 1 (474 on) and AGL 999 (506
+		// on): the party acts first, the knight only once the queue moves on past its turn.
+		Play play = Prepared(rec => {
+			SetHensu(rec, 20, 95);
+			SetHensu(rec, 295, 720);
+			for (int i = 0; i < 2; i++) { SetHensu(rec, 394 + i, 1); SetHensu(rec, 474 + i, 1); SetHensu(rec, 506 + i, 999); }
+			if (behind) { SetHensu(rec, 270, 1); SetHensu(rec, 1053, 1); }
+		});
+		string shown = play.Run(Continue("en") + "hold RightArrow 5; wait 5; until HP 400; wait 100; click 40 400; until Game 600; print", "en");
+		Assert.Equal(39, Frames(shown)[0].phase);
 	}
 
 	static bool Seen(byte[] rec, int monster) { return (rec[1331 + monster * 2 / 8] >> monster * 2 % 8 & 1) != 0; }
