@@ -540,6 +540,7 @@ public partial class gameSystem
 			app.btl_pha = 7;
 			fast_tag_set(app, 1);
 			app.not_flip_cnt = 1;
+			app.sftKeyChg = 3;	// the back key (戻る) while the picker or a list is open
 			break;
 		case 2:		// skill
 		case 1:		// item
@@ -550,6 +551,7 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_10, 1);
 			app.btl_pha = 8;
 			app.not_flip_cnt = 1;
+			app.sftKeyChg = 3;
 			break;
 		case 0:		// defend
 			snd_req_sub(app, KEY_DIR_10, 1);
@@ -768,6 +770,7 @@ public partial class gameSystem
 		app.cptDrw &= ~4;
 		app.item_show_mode = 0;
 		app.dialogFlg = 0;
+		app.sftKeyChg = 0;
 	}
 
 	//==============================================================

@@ -26,6 +26,8 @@ public class BattleTests
 		return FromSaves(FieldSave.Value.sys, rec);
 	}
 
+	static string[] Monsters(string lang) => lang == "ja" ? new[] { "スノーマン", "アーチャー" } : new[] { "Snowman", "Archer" };
+
 	[Theory]
 	[InlineData("ja", "防御", "ＨＰ ４０")]
 	[InlineData("en", "Guard", "HP ４０")]
@@ -37,8 +39,7 @@ public class BattleTests
 		Assert.All(Frames(shown), f => Assert.Equal((34, 2), (f.phase, f.map)));
 		Assert.Contains(panel, s[0]);
 		Assert.Contains(hp, s[0]);
-		string[] monsters = lang == "ja" ? new[] { "スノーマン", "アーチャー" } : new[] { "Snowman", "Archer" };
-		Assert.Contains(monsters, m => s[1].Contains(m));
+		Assert.Contains(Monsters(lang), m => s[1].Contains(m));
 	}
 
 	[Theory]
@@ -65,7 +66,10 @@ public class BattleTests
 			// auto on (the side button), the hero attacks by itself; auto off (the auto-battle button)
 			+ "wait 400; click 40 400; until " + attack + " 300; print; wait 40; click 40 410; until " + attackPanel + " 600; wait 20; print; "
 			// the skill again: no MP left, the list stays open
-			+ "press UpArrow; wait 5; press Return; wait 20; press Return; wait 20; print", lang);
+			+ "press UpArrow; wait 5; press Return; wait 20; press Return; wait 20; print; "
+			// the back key leaves the list, then the target picker, for the panel; an attack goes on
+			+ "press Escape; wait 20; print; press DownArrow; wait 5; press Return; wait 20; print; press Escape; wait 20; print; "
+			+ "press Return; wait 20; press Return; until " + attack + " 300; print", lang);
 		string[] s = Screens(shown);
 		Assert.Contains(hurt, s[0]);
 		Assert.Contains(healed, s[1]);
@@ -75,6 +79,11 @@ public class BattleTests
 		Assert.Contains(attackPanel, s[5]);
 		Assert.Contains(skillText, s[6]);
 		Assert.DoesNotContain(allEnemies, s[6].Split('\n'));	// no target picker
+		Assert.Contains(s[8].Split('\n'), l => Monsters(lang).Contains(l));
+		Assert.All(new[] { s[7], s[9] }, p => Assert.Contains(attackPanel, p));
+		Assert.All(new[] { s[7], s[9] }, p => Assert.DoesNotContain(skillText, p));
+		Assert.DoesNotContain(s[9].Split('\n'), l => Monsters(lang).Contains(l));
+		Assert.Contains(attack, s[10]);
 		Assert.All(Frames(shown), f => Assert.Equal(34, f.phase));
 	}
 
