@@ -679,7 +679,7 @@ public partial class gameSystem {
 			// The sine is scaled to 65535. sin90_tbl is read at indexes 0 to 90 and must rise in
 			// that order.
 			iy = (int)(((long)y2-(long)y1) * 65535 / lo);
-			iz = iy;
+			iz = Math.Abs( iy );
 			for ( ix=0; ix<90; ++ix ) {
 				if ( iz >= sin90_tbl[ix] && iz <= sin90_tbl[ix+1] ) {
 					if ( iz - sin90_tbl[ix] > sin90_tbl[ix]-iz ) {
