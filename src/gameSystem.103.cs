@@ -495,7 +495,7 @@ public partial class gameSystem {
 		int result = 0;
 		
 		if( app.scr_flg[218] < 10 ) {
-			lv = app.scr_hensu[738 + app.scr_hensu[1050]] + app.btl_chr_area[1];
+			lv = app.scr_hensu[738 + app.scr_hensu[1050]] + 1;
 			i = 1;
 			for( ; i < app.btl_ply_max; i++ ) {
 				// The highest party level plus one decides the tier.
