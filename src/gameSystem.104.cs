@@ -826,9 +826,10 @@ public partial class gameSystem
                     drawLayoutPtn(app, li, lir, ref rect, act, sca, alp, rgb);
                     break;
                 case (int)eLayout.LY_STR:
-                    col = getRGBColorCalc(col, rgb);
-                    cols = getRGBColorCalc(cols, rgb);
-                    drawLayoutStr(app, li, lir, ref rect, sca, col, cols, dtype);
+                    int c = getRGBColorCalc((col != 0xffffff) ? col : li.col, rgb);
+                    int cs = (cols != 0) ? cols : li.cols;
+                    if (cs != 0) cs = getRGBColorCalc(cs, rgb);
+                    drawLayoutStr(app, li, lir, ref rect, sca, c, cs, dtype);
                     break;
             }
         }
