@@ -622,6 +622,7 @@ public partial class gameSystem
 
 		_katamuki_key_work._katamuki_key = (long) 0;  // key off
 
+		_katamuki_key_work._key_asobix = asobix;
 		_katamuki_key_work._key_asobiy = asobiy;
 		_katamuki_key_work._katamuki_key_pos.x = _katamuki_key_work._katamuki_key_pos.y = _katamuki_key_work._katamuki_key_pos.z = 9999f;
 
