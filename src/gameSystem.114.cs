@@ -434,6 +434,7 @@ public partial class gameSystem
 						} else {
 							if ( GetDirButton( aButton ) ) {
 								if ( ( _analogFlg & _ButtonBit( aButton ) ) == 0 ) {
+									_analogFlg |= _ButtonBit( aButton );
 									button = true;
 								}
 							}
