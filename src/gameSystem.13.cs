@@ -1236,15 +1236,12 @@ public partial class gameSystem {
                                                 } else {
                                                     use_flg = 0;
                                                 }
-                                                if (hit_cnt != 0) {
-                                                    // effect_cnt never goes above 1 here, so
-                                                    // item_chk_cnt is 1 whatever use_num is.
-                                                    if (effect_cnt == 0) {
-                                                        effect_cnt++;
-                                                    }
-                                                } else if (use_num > 1) {
-                                                    break;
-                                                }
+                                            }
+                                            // One item is spent per repeat that affected anyone.
+                                            if (hit_cnt != 0) {
+                                                effect_cnt++;
+                                            } else if (use_num > 1) {
+                                                break;
                                             }
                                         }
                                         if (effect_cnt == 0) {
@@ -1627,14 +1624,15 @@ public partial class gameSystem {
                                 shared_data.key_spr_not_draw = 0;
                                 return;
                             }
-                            // The skill heal uses the same half-and-half split as items, always on
-                            // the slot pair of selUse. The per-side cap is limited to 99999.
-                            if (skill_type == 10 && heal_val > 0 && hitItem1 != KEY_DIR_5 && hitItem2 != KEY_DIR_5) {
+                            // The skill heal uses the same half-and-half split as items, on the
+                            // slot pair of the target position; a whole-party heal takes each front
+                            // position's pair once. The per-side cap is limited to 99999.
+                            if (skill_type == 10 && heal_val > 0 && (skill_data_tbl[skill_no][4] == 0 || idx < 3) && hitItem1 != KEY_DIR_5 && hitItem2 != KEY_DIR_5) {
                                 int hp_chr;
                                 int[] tgt_hp = new int[2];
                                 tgt_hp[0] = tgt_hp[1] = heal_val / 2;
                                 for (int side = 0; side < 2; side++) {
-                                    hp_chr = app.scr_hensu[1050 + app.selUse + side * 3];
+                                    hp_chr = app.scr_hensu[1050 + idx + side * 3];
                                     if (hp_chr != -1) {
                                         if (tgt_hp[side] > chr_para_get(app, hp_chr, 8) - sint_get2(app, app.scr_hensu, 394 + hp_chr, 1115 + hp_chr)) {
                                             if (side == 0) {
@@ -1650,7 +1648,7 @@ public partial class gameSystem {
                                     }
                                 }
                                 for (int side = 0; side < 2; side++) {
-                                    hp_chr = app.scr_hensu[1050 + app.selUse + side * 3];
+                                    hp_chr = app.scr_hensu[1050 + idx + side * 3];
                                     if (hp_chr != -1 && sint_get2(app, app.scr_hensu, 394 + hp_chr, 1115 + hp_chr) > 0) {
                                         max_hp = chr_para_get(app, hp_chr, 8);
                                         if (max_hp > 99999) {
