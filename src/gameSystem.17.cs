@@ -775,8 +775,8 @@ public partial class gameSystem
     void have_item_list_reset(GameLib app)
     {
         int i, j, item_num;
-        // item_buf holds 230 entries, so at most 230 surviving entries fit.
-        short[] item_buf = new short[230];
+        // item_buf is sized to the current list count, so every surviving entry fits.
+        short[] item_buf = new short[app.scr_hensu[1337]];
         // 作業用に確保
         j = 0;
         for (i = 0; i < app.scr_hensu[1337]; i++)
