@@ -697,7 +697,7 @@ public partial class gameSystem
 		int i = 0;
 		for (; i < length; i++)
 		{
-			if (str[i] == '&' && text == string.Empty && i + 1 < length && str[i + 1] >= '0' && str[i + 1] <= '9')
+			if (str[i] == '&' && i + 1 < length && str[i + 1] >= '0' && str[i + 1] <= '9')
 			{
 				if (pos != 0)
 				{
