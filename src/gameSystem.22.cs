@@ -710,6 +710,7 @@ public partial class gameSystem {
 						app.scr_now_chk_msg = dat;
 					}
 				}
+				sb.Length = 0;
 				start++;
 			}
 		} while( ret == -1 && start >= 0 );
