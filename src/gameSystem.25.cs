@@ -160,7 +160,7 @@ public partial class gameSystem
                             a--;
                             break;
                         case '~': //	%~nn	= 会話選択肢
-                            a += 2;
+                            a++;
                             break;
                         case 'D': //	%D(<フラグ番号>)			= フラグOFF
                         case 'F': //	%F(<フラグ番号>,<値>)		= フラグ設定
@@ -513,6 +513,7 @@ public partial class gameSystem
                                         by = j;
                                         if (by > 3)
                                         {
+                                            by -= 4;
                                             by %= 3;
                                         }
                                         app.face_type[by] = 0;

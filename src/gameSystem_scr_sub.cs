@@ -89,9 +89,9 @@ public partial class gameSystem
 			case '@':
 				break;
 			case 'V':
+			case '~':
 				a += 2;
 				break;
-			case '~':
 			case 'h':
 			case 'M':
 			case 'N':
