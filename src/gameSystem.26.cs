@@ -187,7 +187,7 @@ public partial class gameSystem {
             do
             {
                 i = srnd(app) % rmax;
-            } while (i == rnot);
+            } while (i == rnot && rmax > 1);
 
             if (typ == 0)
             {
