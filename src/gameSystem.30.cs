@@ -237,7 +237,7 @@ public partial class gameSystem
 			{
 				this.zoom_tx = (this.zoom_ty = -1);
 			}
-			if (this.zoom_tx != -1 && this.zoom_tx != 0)
+			if (this.zoom_tx != -1)
 			{
 				if (this.layer_zoom[1] == 1f)
 				{
