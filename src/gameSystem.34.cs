@@ -512,16 +512,16 @@ public partial class gameSystem {
 												drawString_sub(app , " Rate: 【" + get_str_large_num(app , gatya_rare_tbl[1][app.selOpt][i] , 1) + "％】" , posX + 536 - KEY_DIR_MAX, posY + (102) + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
 											}
 											y = y + 3;
-											for(j = 0 ; j < gatya_op_tbl[app.selOpt][i].Length ; j++) {
+											for(j = 0 ; j < gatya_op_tbl[i][app.selOpt].Length ; j++) {
 												__setColor(app , 0xffffff);
 												if(japan) {
 													// Values in gatya_op_tbl are 1-based and are shifted
 													// down by one to index the name table. Rank 0's pool
 													// holds a 0, but rank 0 gives no effects
 													// (gatya_op_num_tbl), so its list shows none.
-													drawString_sub(app , add_para_name[gatya_op_tbl[app.selOpt][i][j] - 1] , posX + 536 - KEY_DIR_MAX - 200 + (y % 3) * 200 , posY + 102 + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
+													drawString_sub(app , add_para_name[gatya_op_tbl[i][app.selOpt][j] - 1] , posX + 536 - KEY_DIR_MAX - 200 + (y % 3) * 200 , posY + 102 + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
 												} else {
-													drawString_sub(app , e_add_para_name[gatya_op_tbl[app.selOpt][i][j] - 1] , posX + 536 - KEY_DIR_MAX - 200 + (y % 3) * 200 , posY + 102 + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
+													drawString_sub(app , e_add_para_name[gatya_op_tbl[i][app.selOpt][j] - 1] , posX + 536 - KEY_DIR_MAX - 200 + (y % 3) * 200 , posY + 102 + (y / 3) * KEY_DIR_15 + i * KEY_DIR_15, 9);
 												}
 												y = y + 1;
 											}

@@ -283,11 +283,11 @@ public partial class gameSystem {
 			// Each rank's three option pools are copied into working rows of KEY_DIR_6 slots, with
 			// -1 after the last real entry. op_work_cnt holds the live length of each pool.
 			for (wep = 0; wep < 3; wep++) {
-				cnt = gatya_op_tbl[rank][wep].Length;
+				cnt = gatya_op_tbl[wep][rank].Length;
 				op_work_cnt[wep] = 0;
 				for (i = 0; i < KEY_DIR_6; i++) {
 					if (i < cnt) {
-						op_work[wep][i] = gatya_op_tbl[rank][wep][i];
+						op_work[wep][i] = gatya_op_tbl[wep][rank][i];
 						op_work_cnt[wep]++;
 					} else {
 						op_work[wep][i] = -1;

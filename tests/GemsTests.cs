@@ -90,6 +90,17 @@ public class GemsTests
 	}
 
 	[Fact]
+	public void TheTopGachaLevelPullsAWeapon()
+	{
+		// Far on in the story (scr_hensu[21] 15) the gems' pull is of the top rank (3), whose
+		// weapons take their effects from each pool's rank-3 row.
+		Play play = Prepared(rec => SetHensu(rec, 21, 15));
+		string[] s = Screens(play.Run(Continue("ja") + Shop + FirstVisit + Gacha + "click 480 440; wait 20; " + Pull + "print"));
+		Assert.Matches("武器[０-９]+(＋[０-９]+)?を手に入れました！", s[0]);
+		Assert.Contains("９９５", s[0]);
+	}
+
+	[Fact]
 	public void TheGachaPullsWithGemsAndWithATicketAndRefusesAPullItCannotPay()
 	{
 		// Three pot tickets (item 360, counted at scr_flg[600 + 40]).
