@@ -149,8 +149,11 @@ public partial class gameSystem
 						array5[num5++] = num7;
 					}
 				}
-				// Total missing HP over the party: max HP (parameter 8) minus current HP.
-				num3 += chr_para_get(app, num7, 8) - sint_get2(app, app.scr_hensu, 394 + num7, 1115 + num7);
+				// Total missing HP over the living party: max HP (parameter 8) minus current HP.
+				if (sint_get2(app, app.scr_hensu, 394 + num7, 1115 + num7) > 0)
+				{
+					num3 += chr_para_get(app, num7, 8) - sint_get2(app, app.scr_hensu, 394 + num7, 1115 + num7);
+				}
 			}
 			if (num3 == 0 || num4 > 0 || num5 > 0)
 			{
@@ -208,7 +211,7 @@ public partial class gameSystem
 			for (int num6 = 0; num6 < 6; num6++)
 			{
 				int num7 = app.scr_hensu[1050 + array6[num6]];
-				if (num7 != -1)
+				if (num7 != -1 && sint_get2(app, app.scr_hensu, 394 + num7, 1115 + num7) > 0)
 				{
 					int num15 = chr_para_get(app, num7, 8) - sint_get2(app, app.scr_hensu, 394 + num7, 1115 + num7);
 					num21 += num15;
