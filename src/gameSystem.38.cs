@@ -14,8 +14,8 @@ using System.Security.Cryptography;
         // data:書き込むデータ
         private void ver_file_write(string path, byte[] data){
             // The write is skipped only when every byte of the existing file equals data at the
-            // same position and the file is shorter than KEY_DIR_2 bytes; any mismatch or reaching
-            // KEY_DIR_2 sets the 9999 marker and forces a rewrite.
+            // same position, both have the same length and the file is shorter than KEY_DIR_2
+            // bytes; any mismatch or reaching KEY_DIR_2 sets the 9999 marker and forces a rewrite.
             byte[] buf = null;
 		    try{
                 buf = File.ReadAllBytes( path );
@@ -26,6 +26,9 @@ using System.Security.Cryptography;
                         i = 9999;
                         break;
                     }
+                }
+                if( buf.Length != data.Length ){
+                    i = 9999;
                 }
                 // Success is flagged before the rewrite; if WriteAllBytes then throws, buf is
                 // already set, so the catch turns the flag into 3.
@@ -836,9 +839,9 @@ using System.Security.Cryptography;
                 // State 3 uses TENSOU_KIKAN_TIME; any other state looks up the table at stage -
                 // KEY_DIR_10.
                 if( app.scr_hensu[3530+ueki_idx] == 3 ) {
-                    work = (int)( getUekiSyuukakuTime(TENSOU_KIKAN_TIME,mode) - ts.TotalHours );
+                    work = (int)( ( getUekiSyuukakuTime(TENSOU_KIKAN_TIME,1) - ts.TotalMinutes ) / 60 );
                 }else{
-                    work = (int)( getUekiSyuukakuTimeIdx( app.scr_hensu[3536+ueki_idx]-KEY_DIR_10, mode ) - ts.TotalHours );
+                    work = (int)( ( getUekiSyuukakuTimeIdx( app.scr_hensu[3536+ueki_idx]-KEY_DIR_10, 1 ) - ts.TotalMinutes ) / 60 );
                 }
                 if( work < 0 ){
                     work = 0;
