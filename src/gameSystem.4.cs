@@ -31,7 +31,7 @@ public partial class gameSystem{
             // unlock value is reached and the hide variable lies outside the range.
             if ((world_point_tbl2[world][idx][2] == 0 && app.scr_hensu[world_point_tbl2[world][idx][3]] >= world_point_tbl2[world][idx][4]) ||
                 (world_point_tbl2[world][idx][2] == 1 && app.scr_flg[world_point_tbl2[world][idx][3]] >= world_point_tbl2[world][idx][4])) {
-                if (world_point_tbl2[world][idx][5] == -1 || app.scr_hensu[world_point_tbl2[world][idx][5]] <= world_point_tbl2[world][idx][6] ||
+                if (world_point_tbl2[world][idx][5] == -1 || app.scr_hensu[world_point_tbl2[world][idx][5]] < world_point_tbl2[world][idx][6] ||
                     app.scr_hensu[world_point_tbl2[world][idx][5]] > world_point_tbl2[world][idx][7]) {
                     ret = 1;
                 }
