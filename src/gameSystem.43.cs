@@ -41,6 +41,7 @@ public partial class gameSystem {
                 speed = 0;
             }
             code = app.gchr_old_move[num];
+            tmpCode = code;
         }
         app.gchr_spd[num] = (short)speed;
         app.gchr_move_muki[num] = (sbyte)(code & 15);
@@ -559,7 +560,7 @@ public partial class gameSystem {
             } else {
                 step = spd * 65536;
             }
-            if (app.chg_key_flg != 0L || ((int)app.ply_efe_num >= 3 || (int)app.ply_efe_num <= 5) && (int)app.ply_efe_cnt >= 0) {
+            if (app.chg_key_flg != 0L || ((int)app.ply_efe_num >= 3 && (int)app.ply_efe_num <= 5) && (int)app.ply_efe_cnt >= 0) {
             } else if (rslt != 0 && rslf != 0) {
                 long rw;
                 int rp = (int)49152;
