@@ -718,7 +718,7 @@ public partial class gameSystem
 				break;
 			}
 			int hitValue = app.map_data[posX / 60][posY / 60] & 4095;
-			if ((hitValue >= (int)app.atrWlk[21] && hitValue <= (int)app.atrWlk[7]) || ((int)app.atrWlk[7] == 0 && hitValue >= (int)app.atrWlk[21] && hitValue <= (int)app.atrWlk[3]))
+			if ((hitValue >= (int)app.atrWlk[21] && hitValue <= (int)app.atrWlk[7]) || ((int)app.atrWlk[7] == 0 && hitValue >= (int)app.atrWlk[21] && (hitValue <= (int)app.atrWlk[3] || hitValue <= (int)app.atrWlk[5])))
 			{
 				if (hitValue <= (int)app.atrWlk[3])
 				{
