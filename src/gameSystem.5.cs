@@ -442,7 +442,7 @@ public partial class gameSystem
                     int fy = (app.scr_ofs_y - (app.scr_y % app.map_cel_size)) + app.map_write_ofy;
                     if (fx > 0)
                     {
-                        this._fillRect(0, fy, fx, 240);
+                        this._fillRect(0, fy, fx, 640);
                     }
                 }
             }
