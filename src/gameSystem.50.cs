@@ -740,12 +740,12 @@ public partial class gameSystem
 							}
 							else if (app.ply_up_cnt > 0)
 							{
-								app.ply_up_cnt = 0;
-								if (app.plyIdx == 0)
+								if (app.plyIdx == 0 && (app.ply_up_cnt < KEY_DIR_6 || app.scr_flg[KEY_DIR_23] != 0))
 								{
 									app.joyTrg |= 67108864L;
 									app.joy |= 67108864L;
 								}
+								app.ply_up_cnt = 0;
 							}
 						}
 						else
