@@ -78,7 +78,7 @@ public partial class gameSystem
                     if (app.hako_nose_chr[0][ii] == (sbyte)pp) break;
                 }
                 if (ii >= app.hako_nose_cnt) break;
-                if (app.gchr_image_num[app.hako_nose_chr[1][ii]] != app.gchr_image_num[app.hako_nose_chr[1][if_not_]])
+                if (app.gchr_image_num[app.hako_nose_chr[1][ii] & 0xff] != app.gchr_image_num[app.hako_nose_chr[1][if_not_] & 0xff])
                 {
                     temp_ii = 1;
                 }
