@@ -238,13 +238,13 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Frees every weapon record that is not referenced. Only the equipped slots of characters 0-3
+    /// Frees every weapon record that is not referenced. Only the equipped slots of characters 0-5
     /// and the held list count as references.
     /// </summary>
     private void wep_work_err_chk(gameSystem.GameLib app)
     {
       int[] used = new int[150];
-      for (int index = 0; index < 4; ++index)
+      for (int index = 0; index < 6; ++index)
       {
         if (app.scr_hensu[514 + index] >= 100 && app.scr_hensu[514 + index] < 180 && (int) app.scr_hensu[1694 + index] > 0)
           used[(int) app.scr_hensu[1694 + index] - 1] = 1;
