@@ -873,6 +873,11 @@ if((app.mnuFlg&134217728)==0)
 else{
 	app.mnuFlg&=~134217728;
 	app.use_item_num=-1;
+	app.genCnt=0;
+	if(app.have_item_list_max<=0){
+		app.selSys=0;
+		sel_ctrl_init(app,1,app.selGrp,5);
+	}
 }
 }
 
