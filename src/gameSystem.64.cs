@@ -705,6 +705,7 @@ public partial class gameSystem
 			}
 			app.itemIdx			= app.itemIdxKeep;
 			app.itemIdxSta		= app.itemIdxStaKeep;
+			app.selMax			= app.bk_selMax;
 			app.selGrp			= 0;
 		}
 		else
