@@ -272,7 +272,7 @@ public partial class gameSystem {
 					} else {
 						drawString_sub(app,"Reward: ",px+456,y+322-60+KEY_DIR_16-KEY_DIR_15+1,9);
 					}
-					if((japan && quest_setumei_tbl[i].Length>=8) || (!japan && e_quest_setumei_tbl[i].Length>=8)) {
+					if((japan && quest_setumei_tbl[i].Length>=7) || (!japan && e_quest_setumei_tbl[i].Length>=7)) {
 						__setColor(app,16777215);
 						for(j=0;j<2;j++) {
 							if(japan) {

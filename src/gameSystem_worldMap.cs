@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem {
 	// The lines describing quests 0-95 (the quest log, the world map's current quest); a
-	// subquest's lines 5 and 6 are its reward when it has eight or more (67.cs).
+	// subquest's lines 5 and 6 are its reward when it has seven or more (67.cs).
 	private string[][]		quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "村の南東の道から野原へ出られる。", "野原にはモンスターがすんでいる。" } });
 	private string[][]		e_quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "The road south-east of the village", "leads to the field, where monsters live." } });
 	private int[]			world_map_img_tbl;
