@@ -122,7 +122,7 @@ public partial class gameSystem
             n = 5;
             if (fsi + n > b)
             {
-                n = b - 5;
+                n = b - fsi;
             }
 
             __setColor(app, 0xFFFFFF);
