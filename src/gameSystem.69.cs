@@ -139,7 +139,7 @@ public partial class gameSystem
 						if ((int)app.selPos < 3)
 						{
 							app.scr_hensu[538 + app.scr_hensu[1050 + (int)app.selCurPos]] = app.selSubPos;
-							if ((int)app.selCurPos < 3)
+							if ((int)app.selCurPos < 3 && app.scr_hensu[1050 + (int)app.selCurPos + 3] != -1)
 							{
 								app.scr_hensu[538 + app.scr_hensu[1050 + (int)app.selCurPos + 3]] = app.selSubPos;
 							}

@@ -134,6 +134,8 @@ public class MenuTests
 		Assert.Contains("移動させたい場所を選んでください。", s[0]);
 		Assert.Contains("移動させたいキャラを選んでください。", s[1]);
 		Assert.Equal(1, Hensu(play.Record(4), 538));
+		// With nobody behind him, no other character's word (537) is written.
+		Assert.Equal(0, Hensu(play.Record(4), 537));
 	}
 
 	[Fact]
