@@ -218,7 +218,7 @@ public partial class gameSystem {
 			this._cam = new Vector3(this.zukan_cam_tbl[camIdx, 0], this.zukan_cam_tbl[camIdx, 1], this.zukan_cam_tbl[camIdx, 2]);
 			this._rot = Quaternion.Euler(this.zukan_cam_tbl[camIdx, 3], this.zukan_cam_tbl[camIdx, 4], this.zukan_cam_tbl[camIdx, 5]);
 			this.field_of_view = this.zukan_cam_tbl[camIdx, 6];
-			if (!gameSystem.japan && app.have_item_list[(int)app.itemIdx] >= 0 && app.have_item_list[(int)app.itemIdx] != 9999) {
+			if (app.otomon_zukan_flg && app.have_item_list[(int)app.itemIdx] >= 0 && app.have_item_list[(int)app.itemIdx] != 9999) {
 				float scaleX = -1.5f;
 				float scaleY = 1.5f;
 				if (app.monster_dat_tbl[0][1] == 2) {
