@@ -658,7 +658,7 @@ public partial class gameSystem
                 {
                     string[] strtmp = new string[2];
 
-                    if (app.scr_hensu[3530 + i] == 0)
+                    if (app.scr_hensu[3530 + app.selCurPos] == 0)
                     {
                         if (japan)
                         {
