@@ -62,11 +62,18 @@ public partial class gameSystem
                 {
                     // On retry or a follow-on battle the models stay loaded; only the controller
                     // is reloaded.
-                    ani = GSYS.cobj_data_obj[i].GetComponent<Animator>();
+                    ani = GSYS.cobj_data_obj[idx].GetComponent<Animator>();
 
                     ani.runtimeAnimatorController = null;
 
-                    ani.runtimeAnimatorController = GSYS.loadResourceRuntimeAnimatorController("cha/player0" + i);
+                    if (ctype < 6)
+                    {
+                        ani.runtimeAnimatorController = GSYS.loadResourceRuntimeAnimatorController("cha/player0" + idx);
+                    }
+                    else
+                    {
+                        ani.runtimeAnimatorController = GSYS.loadResourceRuntimeAnimatorController("otomo/otomon" + string.Format("{0:D2}", app.scr_hensu[248 + (ctype - 6)]) + "a");
+                    }
                     ani.speed = 1.5f;
                     if (GSYS.cobj_data_obj[idx] != null)
                     {
