@@ -18,7 +18,7 @@ public partial class gameSystem
 		int n;
 
 		//死亡キャラ？
-		if(app.btl_chr_hp[idx]<0){
+		if(app.btl_chr_hp[idx]<=0){
 			return;
 		}
 

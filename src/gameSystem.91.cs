@@ -647,10 +647,10 @@ public partial class gameSystem {
 	}
 	/// <summary>
 	/// Reinserts idx so queue time counts run from high to low, with ties placed after fighters
-	/// already there. Fighters with hp of exactly 0 are still sorted.
+	/// already there.
 	/// </summary>
 	void btl_que_chr_sort( GameLib app, int  idx ) {
-		if( (((( app.btl_chr_hp[idx] < 0 )))) ) {
+		if( (((( app.btl_chr_hp[idx] <= 0 )))) ) {
 			return;
 		}
 		int  a;
