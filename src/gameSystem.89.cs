@@ -21,7 +21,7 @@ public partial class gameSystem {
 					app.btl_com_dat = 1;
 					app.moji_time = KEY_DIR_SC_UP;
 					// Equipment widens the counter: range 1 hits every enemy slot, range 0 hits
-					// enemies sharing (area-6)%4 with the current actor, and range 2 hits enemies
+					// enemies sharing (area-6)%3 with the current actor, and range 2 hits enemies
 					// in the actor's position. Otherwise only the actor is hit.
 					if (atk_hani_chg_soubi_chk(app, idx, 1) != 0) {
 						i = app.btl_ply_max;
@@ -36,7 +36,7 @@ public partial class gameSystem {
 						i = app.btl_ply_max;
 						for (; i < app.btl_chr_max; i++) {
 							app.nor_atk_hit_flg[i] = false;
-							if ((app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 6) % 4 == (app.btl_chr_area[i] - 6) % 4 && zen_tag_chk(app, i) != 0) {
+							if ((app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 6) % 3 == (app.btl_chr_area[i] - 6) % 3 && zen_tag_chk(app, i) != 0) {
 								atk_hit_chk(app, idx, i, 1);
 								app.nor_atk_hit_flg[i] = app.attack_hit_flg;
 							}

@@ -443,8 +443,8 @@ public partial class gameSystem
 								int savedQue = (int)app.btl_act_que_tbl[0];
 								for (int scan = app.btl_ply_max; scan < app.btl_chr_max; scan++)
 								{
-									// Same column test. Areas 7 and 11 both give (area-6)%4 == 1.
-									if (((int)app.btl_chr_area[savedQue] - 6) % 4 == ((int)app.btl_chr_area[scan] - 6) % 4 && this.zen_tag_chk(app, (int)scan) != 0)
+									// Same column test, (area-6)%3, as the counter's hit test and tag 7 use.
+									if (((int)app.btl_chr_area[savedQue] - 6) % 3 == ((int)app.btl_chr_area[scan] - 6) % 3 && this.zen_tag_chk(app, (int)scan) != 0)
 									{
 										app.btl_act_que_tbl[0] = (short)scan;
 										this.btl_efe_draw(app, (int)target);
