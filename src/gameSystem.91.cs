@@ -665,5 +665,8 @@ public partial class gameSystem {
 			}
 			app.btl_act_que_tbl[a] = app.btl_act_que_tbl[a-1];
 		}
+		if( ((a == 0 )) ) {
+			app.btl_act_que_tbl[0] = (short) idx;
+		}
 	}
 }
