@@ -208,8 +208,8 @@ public partial class gameSystem {
 
 	private int[] slot_rnd_tbl = { 100, 50, 25 };
 	/// <summary>
-	/// Pairs of (threshold, used flag). btl_wep_get writes the used flags, so the table changes at
-	/// run time.
+	/// Pairs of (threshold, used flag), ended by the pair (-1, the roll's range). btl_wep_get writes
+	/// the used flags, so the table changes at run time.
 	/// </summary>
 	private int[] slot_param_mode_rnd_tbl = { 14, 0, 20, 0, 24, 0, 11, 0, 15, 0, 16, 0, 20, 0, 23, 0, 28, 0, 29, 0, -1, 44 };
 	/// <summary>
@@ -784,13 +784,13 @@ public partial class gameSystem {
 			num = 4 - rare;
 		}
 		maxbns = slot_param_mode_rnd_tbl.Length / 2;
-		for (i = 0; i < maxbns; i++) {
+		for (i = 0; i < maxbns - 1; i++) {
 			// Odd entries are the per-weapon used marks of each (threshold, used) pair. They are
 			// cleared on every call because the table is an instance field shared by all rolls.
 			slot_param_mode_rnd_tbl[i*2+1] = 0;
 		}
 		bnslv = -1;
-		rnd_max = slot_param_mode_rnd_tbl[slot_param_mode_rnd_tbl.Length - 2];
+		rnd_max = slot_param_mode_rnd_tbl[slot_param_mode_rnd_tbl.Length - 1];
 		for (i = 0; i < (s - num); i++) {
 			rnd = srnd(app) % rnd_max;
 			//　idは最初からカウントだけど
