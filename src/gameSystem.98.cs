@@ -2213,7 +2213,7 @@ public partial class gameSystem {
 								break;
 							}else{
 								app.scr_hensu[3629 + m]++; 
-								if(app.scr_hensu[3629 + m] < 98){
+								if(app.scr_hensu[3629 + m] < otomon_next_lv.Length){
 									app.scr_hensu[3667 + m] += otomon_next_lv[app.scr_hensu[3629 + m]];	
 								}
 							} 
@@ -2244,7 +2244,7 @@ public partial class gameSystem {
 							break;
 						}else{
 							app.lvup_cnt[0][s]++;
-							if(app.scr_hensu[3629 + app.scr_hensu[248 + i]] + app.lvup_cnt[0][s] < 98){
+							if(app.scr_hensu[3629 + app.scr_hensu[248 + i]] + app.lvup_cnt[0][s] < otomon_next_lv.Length){
 								app.scr_hensu[3667 + app.scr_hensu[248 + i]] += otomon_next_lv[app.scr_hensu[3629 + app.scr_hensu[248 + i]] + app.lvup_cnt[0][s]];
 							}
 						} 
@@ -2267,7 +2267,7 @@ public partial class gameSystem {
 				}else{
 					// Here the level is raised directly, not kept pending.
 					app.scr_hensu[3629 + otmo_idx]++; 
-					if(app.scr_hensu[3629 + otmo_idx] < 98){
+					if(app.scr_hensu[3629 + otmo_idx] < otomon_next_lv.Length){
 						app.scr_hensu[3667 + otmo_idx] += otomon_next_lv[app.scr_hensu[3629 + otmo_idx]];	
 					}
 				} 
