@@ -781,12 +781,14 @@ public partial class gameSystem{
         else
         {
             chr = btl_tairetu_idx_get2(app, 6 + ohidx);
-
-            sint_set2(app, app.scr_hensu,
-                    400 + ohidx,//HP1000
-                    400 + 721 + ohidx,// HP Max
-                    otomon_para_get(app, app.scr_hensu[248 + ohidx], 1, app.scr_hensu[1050 + chr - 3]));
-            app.scr_hensu[416 + ohidx] = (short)otomon_para_get(app, app.scr_hensu[248 + ohidx], 2, app.scr_hensu[1050 + chr - 3]);
+            if (chr != -1)
+            {//オトモンを配列に設定した時
+                sint_set2(app, app.scr_hensu,
+                        400 + ohidx,//HP1000
+                        400 + 721 + ohidx,// HP Max
+                        otomon_para_get(app, app.scr_hensu[248 + ohidx], 1, app.scr_hensu[1050 + chr - 3]));
+                app.scr_hensu[416 + ohidx] = (short)otomon_para_get(app, app.scr_hensu[248 + ohidx], 2, app.scr_hensu[1050 + chr - 3]);
+            }
         }
     }
 
