@@ -21,11 +21,11 @@ public partial class gameSystem
 		app.selMnu = 1;
 		app.selEqu = 1;
 		app.selAsk = 0;
-		int num = -1;
+		int num = 0;
 		if (app.scr_hensu[299] > 0)
 		{
 			int num2 = this.monster_group_get(app, (int)app.gchr_x[(int)app.plyIdx] / app.map_cel_size, (int)app.gchr_y[(int)app.plyIdx] / app.map_cel_size, 1);
-			if (num2 >= 0)
+			if (num2 >= 0 && this.map_mayose_dat_tbl[num2 * 2] != -1)
 			{
 				num = (int)this.map_mayose_dat_tbl[num2 * 2];
 			}
@@ -83,7 +83,7 @@ public partial class gameSystem
 				if (app.selEqu != num2)
 				{
 					app.selEqu = num2;
-					this.sel_ctrl_init(app, 1, app.selAsk, app.selMax);
+					this.sel_ctrl_init(app, 1, app.selEqu, app.selMax);
 					if (this.touch_mode == 0)
 					{
 						this.snd_req_sub(app, 23, 1);
