@@ -634,7 +634,7 @@ public partial class gameSystem  {
 			if( app.btl_tag_set_tbl[i] != -1 && app.btl_tag_set_tbl[i] < app.btl_ply_max ){
 				int kaihi = get_wep_param_chk( app , app.scr_hensu[1694+app.scr_hensu[1050+app.btl_chr_area[app.btl_tag_set_tbl[i]]]] , KEY_DIR_6 );
 				if( app.scr_hensu[1050+app.btl_chr_area[app.btl_tag_set_tbl[i]]+3] != -1 && app.scr_hensu[1050+app.btl_chr_area[app.btl_tag_set_tbl[i]]+3] < 6 ){//後衛いる
-					kaihi += get_wep_param_chk( app , app.scr_hensu[1694+app.scr_hensu[1050+app.btl_chr_area[app.btl_tag_set_tbl[i]]]+3] , KEY_DIR_6 );
+					kaihi += get_wep_param_chk( app , app.scr_hensu[1694+app.scr_hensu[1050+app.btl_chr_area[app.btl_tag_set_tbl[i]]+3]] , KEY_DIR_6 );
 					if( ( srnd( app ) % 100 ) < kaihi ){
 						app.btl_kaihi_flg[app.btl_tag_set_tbl[i]] = true;
 					}
