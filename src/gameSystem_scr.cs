@@ -695,6 +695,10 @@ public partial class gameSystem
     {
         // A place uses the first free slot (0) or its own slot. When all four slots belong to
         // other places, nothing is counted. A place of -1 means the current place, scr_hensu[260].
+        if (tbox_pla_no == -1)
+        {
+            tbox_pla_no = app.scr_hensu[260];
+        }
         for (int i = 0; i < 4; i++)
         {
             if ((app.map_item_max_keep_tbl[i][0] == 0) ||
