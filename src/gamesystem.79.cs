@@ -1022,6 +1022,8 @@ public partial class gameSystem
 				if (btl_flg_chk(app, i, 0x42000000, 2) != 0)
 				{
 					app.Attack_Target = (short)i;
+					ret = 1;
+					app.itemIdx = list_idx;
 					break;
 				}
 			}
