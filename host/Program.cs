@@ -8,7 +8,7 @@
 // --save   the save folder (Application.persistentDataPath, made if missing); else $GAME_SAVE,
 //          else ./save.
 // --lang   the language (LogWin.japan); else $GAME_LANG, else ja.
-// --server where the game's download server (GameServer, named in gameSystem.37.cs) is reached,
+// --server where the game's download server (GameServer, named in gameSystem_auto_heal_res_download.cs) is reached,
 //          e.g. the stand-in stubs/DownloadServer at http://127.0.0.1:PORT/; else $GAME_SERVER,
 //          else nowhere (a port of this machine nothing listens on: the downloads fail as
 //          offline). No run reaches the address the game names.
@@ -72,7 +72,7 @@ static class Program
 		}
 	}
 
-	// The game's download server (gameSystem.37.cs coroutine_*_download).
+	// The game's download server (gameSystem_auto_heal_res_download.cs coroutine_*_download).
 	const string GameServer = "https://downloads.example/";
 
 	// The repository's src/Resources, in dir or a folder above it.

@@ -67,7 +67,7 @@ public class Runner
 		for (; billingShown < Billing.Store.Requests.Count; billingShown++)
 			Out.WriteLine("== billing {0}", Billing.Store.Requests[billingShown]);
 		// Frames run as fast as they can, except while a coroutine runs: it may be waiting on the
-		// world outside (a download, gameSystem.37.cs), which keeps real time, so such a frame
+		// world outside (a download, gameSystem_auto_heal_res_download.cs), which keeps real time, so such a frame
 		// lasts its real length, as in Unity.
 		if (Main.RunningCoroutines > 0) {
 			TimeSpan rest = start.AddSeconds(1.0 / fps) - DateTime.UtcNow;
@@ -178,9 +178,9 @@ public class Runner
 	//------------------------------------------------------------------
 	// Screen coordinates
 	//------------------------------------------------------------------
-	// The touch code (108.cs onTouchEvent) turns Input.mousePosition (window pixels, origin bottom
+	// The touch code (gameSystem_g3d_req_touch_event.cs onTouchEvent) turns Input.mousePosition (window pixels, origin bottom
 	// left) into game points: y = pixelHeight - y, then (p - view) / view_scale, where the design
-	// screen is fitted into the window centred with bars (g2d_camera_init, 106.cs). The rest of its
+	// screen is fitted into the window centred with bars (g2d_camera_init, gameSystem_g2d_req_flush.cs). The rest of its
 	// mapping (touch_off*, canvas_scale, onTouchEventSub) stays at 0 and 1 here.
 	static float ViewScale { get { return Math.Min(Screen.width / (float)DESIGN_W, Screen.height / (float)DESIGN_H); } }
 	static float ViewX { get { return (Screen.width - DESIGN_W * ViewScale) / 2; } }
@@ -199,7 +199,7 @@ public class Runner
 	}
 
 	// Where a point of a 2D layer mesh shows, in game points: through the layer's orthographic
-	// camera (turned 180° about x, so y grows downward; 106.cs g2d_camera_init) onto its viewport
+	// camera (turned 180° about x, so y grows downward; gameSystem_g2d_req_flush.cs g2d_camera_init) onto its viewport
 	// rectangle in the window, then back through the window-to-game mapping above.
 	static Vector2 ToGame(Camera cam, Transform t, Vector3 v)
 	{
@@ -224,8 +224,8 @@ public class Runner
 
 	/// <summary>
 	/// The glyphs of the last frame: every quad of a submesh whose texture is the font atlas, in
-	/// the meshes of the active 2D layers (106.cs req_flush: one mesh per layer, one submesh per
-	/// material; 107.cs: one quad per character, its UV cell telling the character). Copies of a
+	/// the meshes of the active 2D layers (gameSystem_g2d_req_flush.cs req_flush: one mesh per layer, one submesh per
+	/// material; gameSystem_draw_texture_font.cs: one quad per character, its UV cell telling the character). Copies of a
 	/// character at nearly the same place (shadow, bold and outline draws) are dropped, keeping
 	/// the brightest.
 	/// </summary>

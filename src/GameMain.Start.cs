@@ -10,7 +10,7 @@ using UnityStandardAssets.ImageEffects;
 /// </summary>
 public partial class GameMain
 {
-	// The margins around the 960x640 design area (at most 88 and 64, 106.cs:417).
+	// The margins around the 960x640 design area (at most 88 and 64, gameSystem_g2d_req_flush.cs:417).
 	public int screen_ofx = 0;
 	public int screen_ofy = 0;
 
@@ -18,7 +18,7 @@ public partial class GameMain
 
 	void Awake()
 	{
-		// Camera 1 renders the first 2D layer and carries the image effects (g2d_init, 106.cs:616).
+		// Camera 1 renders the first 2D layer and carries the image effects (g2d_init, gameSystem_g2d_req_flush.cs:616).
 		GameObject camera1 = new GameObject("camera 1");
 		camera1.AddComponent<Camera>();
 		camera1.AddComponent<Twirl>().enabled = false;
@@ -55,7 +55,7 @@ public partial class GameMain
 			Resources.UnloadUnusedAssets();
 			res_unload_req_flg = 0;
 		}
-		// deleteGameObjectRec and deleteTexRec (106.cs) only mark what is to go.
+		// deleteGameObjectRec and deleteTexRec (gameSystem_g2d_req_flush.cs) only mark what is to go.
 		for (int i = 0; i < cobj_data_obj.Length; i++) {
 			if (game.cobj_data_del_flg[i]) {
 				Destroy(cobj_data_obj[i]);
@@ -82,7 +82,7 @@ public partial class GameMain
 			break;
 		}
 		game.coroutine_make_flg = 0;
-		// kakin_req_flg asks the billing service (goKakinPointThread, 3-01.cs:553): 6 buy gems, 7
+		// kakin_req_flg asks the billing service (goKakinPointThread, gameSystem_menu_sys_kakin_shop.cs:553): 6 buy gems, 7
 		// restore purchases not yet reflected. Its answer, the gems paid for, goes back through
 		// kakin_buy_end.
 		if (game.kakin_req_flg != 0) {

@@ -6,18 +6,18 @@ using UnityEngine;
 /// The start MonoBehaviour of the game scene, reached from gameSystem as GSYS. It holds the 3D
 /// model objects of the battle and loads them, sets the frame rate, and walks the player along
 /// the route to a touched spot (the "spider thread"). Its start-up and per-frame calls are in
-/// GameMain.Start.cs. It calls back into the game through Glb.Wk.game_system, as 3.cs:1273 does.
+/// GameMain.Start.cs. It calls back into the game through Glb.Wk.game_system, as gameSystem_map_load_scroll.cs:1273 does.
 /// </summary>
 public partial class GameMain : MonoBehaviour
 {
 	//------------------------------------------------------------------
 	// 3D model objects
 	//------------------------------------------------------------------
-	// Slots: 0-7 the party by character type (78.cs), 8+n enemy n, 21 + cha * 16 + j accessory j
+	// Slots: 0-7 the party by character type (gameSystem_btl_model_load.cs), 8+n enemy n, 21 + cha * 16 + j accessory j
 	// of character cha, 118 + cha the shadow of character cha, 126 + n the shadow of enemy n.
 	public const int COBJ_MAX = 134;
 	public GameObject[] cobj_data_obj = new GameObject[COBJ_MAX];
-	// The clip each slot was last told to play (77.cs).
+	// The clip each slot was last told to play (gameSystem_btl_motion_req.cs).
 	public string[] cobj_ply_motion_name = new string[COBJ_MAX];
 
 	// Set to 1 after models or textures were let go; the host then unloads the unused assets and
@@ -25,7 +25,7 @@ public partial class GameMain : MonoBehaviour
 	public int res_unload_req_flg;
 	// A battle is on.
 	public bool game_btl_flg;
-	// The next enemy model read reloads its texture even when one of that name is loaded (78.cs).
+	// The next enemy model read reloads its texture even when one of that name is loaded (gameSystem_btl_model_load.cs).
 	public bool btl_release_tex_flg2;
 
 	/// <summary>
@@ -84,10 +84,10 @@ public partial class GameMain : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gives the renderers of slot obj the game's material (makeMaterial, 106.cs) for texture tex of
+	/// Gives the renderers of slot obj the game's material (makeMaterial, gameSystem_g2d_req_flush.cs) for texture tex of
 	/// tex_tbl: lit off, culled, textured, with blend dblend and flg as its z-write index;
 	/// reset_mode 1 rebuilds it. tex -2 means the character's own textures, loaded by
-	/// btl_chr_fbx_road_idx (78.cs): 100 + obj for the body, 114 + obj for the weapon (the meshes
+	/// btl_chr_fbx_road_idx (gameSystem_btl_model_load.cs): 100 + obj for the body, 114 + obj for the weapon (the meshes
 	/// named like the weapon textures, "w0.."), and 122 + obj for its accessory models (slots
 	/// 21 + obj * 16 + j).
 	/// </summary>
@@ -144,19 +144,19 @@ public partial class GameMain : MonoBehaviour
 	//------------------------------------------------------------------
 	// Touch route (the "spider thread")
 	//------------------------------------------------------------------
-	// A tap on the field (touch_pos_chg_key, 30.cs) asks next_map_posi_get for a route from the
+	// A tap on the field (touch_pos_chg_key, gameSystem_ply_next_pos_touch.cs) asks next_map_posi_get for a route from the
 	// player to the tapped tile; the player then walks it waypoint by waypoint, each handed out by
 	// next_map_posi_ctrl. The search runs on the walk map: the field map at quarter-tile (30 px)
 	// resolution, '#' for a blocked quarter. A position is the top left of the player's 60 px box,
 	// which covers 2 x 2 quarters; it is free when all four are open and no solid character stands
-	// there (chr_hit_chk3). This is the test land_hit_chk4 (3.cs) makes on the game side.
+	// there (chr_hit_chk3). This is the test land_hit_chk4 (gameSystem_map_load_scroll.cs) makes on the game side.
 
-	// The blocked quarters ('#') of a tile in each partial-wall group of map_hit_grp_chk (52.cs),
-	// in the order top left, top right, bottom left, bottom right (3.cs:1285). Groups 0-3 are the
-	// top, bottom, left and right strips (atrWlk[8..11], hedge_hit_chk 46.cs), 4-7 the L shapes
+	// The blocked quarters ('#') of a tile in each partial-wall group of map_hit_grp_chk (gameSystem_map_floor_menu_work.cs),
+	// in the order top left, top right, bottom left, bottom right (gameSystem_map_load_scroll.cs:1285). Groups 0-3 are the
+	// top, bottom, left and right strips (atrWlk[8..11], hedge_hit_chk gameSystem_mov_hit_talk_jump.cs), 4-7 the L shapes
 	// top+left, top+right, bottom+left, bottom+right (atrWlk[12..15], L_hit_chk), and 8-11 the
 	// top left, top right, bottom left and bottom right corner squares (atrWlk[16..19],
-	// blk_hit_chk). map_toti_hanten (42.cs) swaps each L with the corner left open by it.
+	// blk_hit_chk). map_toti_hanten (gameSystem_ship_landing_kakoi.cs) swaps each L with the corner left open by it.
 	public char[,] char_map_hit_tbl = new char[,] {
 		{ '#', '#', '.', '.' }, { '.', '.', '#', '#' }, { '#', '.', '#', '.' }, { '.', '#', '.', '#' },
 		{ '#', '#', '#', '.' }, { '#', '#', '.', '#' }, { '#', '.', '#', '#' }, { '.', '#', '#', '#' },
@@ -168,7 +168,7 @@ public partial class GameMain : MonoBehaviour
 
 	// Frames the route holds before handing out its next waypoint. It is set while the player
 	// rides a moving floor and counts down in route_ctrl_exec; the game clears it when a slide
-	// stops against a wall (scr.cs) or a tap kept through a zoom is walked (30.cs).
+	// stops against a wall (scr.cs) or a tap kept through a zoom is walked (gameSystem_ply_next_pos_touch.cs).
 	public int route_key_wait;
 
 	char[,] easy_map;					// the walk map, [x, y] in quarters
@@ -186,7 +186,7 @@ public partial class GameMain : MonoBehaviour
 	/// Ends the route. Mode 1 also marks the walk map for rebuilding at its next use: it is given
 	/// when a map is set up, on warps and events and whenever the field is not in plain play, after
 	/// which tiles or the ride may have changed. Mode 3 only acts while a route is walked (a key
-	/// other than a direction cancels it, 50.cs). Returns 1 when a route was being walked.
+	/// other than a direction cancels it, gameSystem_gctrl_player_main.cs). Returns 1 when a route was being walked.
 	/// </summary>
 	public int route_ctrl_init(int mode)
 	{
@@ -256,7 +256,7 @@ public partial class GameMain : MonoBehaviour
 
 	/// <summary>
 	/// Searches the route from the player at (x, y) to the tile (tx, ty) and returns where it ends,
-	/// or (-1, -1) when there is nowhere to walk. id is what the tap found there (30.cs): 0-999 a
+	/// or (-1, -1) when there is nowhere to walk. id is what the tap found there (gameSystem_ply_next_pos_touch.cs): 0-999 a
 	/// character or chest, whose route ends on a tile beside it and then steps toward it so the
 	/// player faces it; 1000 + n a warp; -1 or 9999 the tile itself. The end comes back negated
 	/// when it is not the tapped tile (the tile is out of reach and the route goes as near as it
@@ -333,7 +333,7 @@ public partial class GameMain : MonoBehaviour
 
 		int w = easy_map_w;
 		int h = easy_map_h;
-		// The player is taken from the cell nearest to it, as ply_next_pos_set snaps it (29.cs).
+		// The player is taken from the cell nearest to it, as ply_next_pos_set snaps it (gameSystem_menu_ckpt_item_mbup.cs).
 		int sx = (x + ROUTE_CEL / 2) / ROUTE_CEL;
 		int sy = (y + ROUTE_CEL / 2) / ROUTE_CEL;
 		int gx = tx / ROUTE_CEL;
@@ -424,7 +424,7 @@ public partial class GameMain : MonoBehaviour
 	/// <summary>
 	/// Builds the walk map from the field map as the player meets it: a tile below atrWlk[1] is
 	/// open, any other is blocked unless its tile is a partial wall, whose blocked quarters come
-	/// from char_map_hit_tbl (the test of land_hit_chk4_sub, 3.cs). On foot the enclosure rule is
+	/// from char_map_hit_tbl (the test of land_hit_chk4_sub, gameSystem_map_load_scroll.cs). On foot the enclosure rule is
 	/// forced as there (mode 1); while riding (get_ride_num) the ride's own rules apply.
 	/// </summary>
 	void easy_map_make()

@@ -1,7 +1,7 @@
 /// <summary>
-/// The soft-key codes of the scrolling map page, as IsButtonDownSoftKey (113.cs) reads them:
+/// The soft-key codes of the scrolling map page, as IsButtonDownSoftKey (gameSystem_icade_key_code.cs) reads them:
 /// MAP_PUSH (pad Y or key E) opens the memo of the map page, MAP_UP (pad L or key Z) and MAP_DN
-/// (pad R or key C) turn the page back and forward (4.cs).
+/// (pad R or key C) turn the page back and forward (gameSystem_world_player_main.cs).
 /// </summary>
 public static class GameScrollRectButtons
 {

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Gatya
 {
 	/// <summary>
-	/// The reveal of a multi-pull (gatya_play, 35.cs) and the list of its results, which the result
-	/// screen (34.cs) lays out in two rows and lets the player browse.
+	/// The reveal of a multi-pull (gatya_play, gameSystem_gatya_play_top_obj.cs) and the list of its results, which the result
+	/// screen (gameSystem_kakin_menu_draw.cs) lays out in two rows and lets the player browse.
 	/// The reveal sends the results out of the centre one after another, REVEAL_STEP seconds apart,
 	/// each taking REVEAL_TIME seconds to reach its place in the result layout. It runs by the
 	/// clock: the screen asks endAnimation every frame while it plays, which moves the results on

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The effect spawner on the scene object "Particle2" (efe_particle_set_sub, 105.cs). Each request
+/// The effect spawner on the scene object "Particle2" (efe_particle_set_sub, gameSystem_effect_req_sound.cs). Each request
 /// makes the effect's object, named as Unity names a copy of a prefab ("ef005(Clone)" for
-/// "efe/ef005"), so the game can find and delete it by that name (32.cs, 104.cs). A par_name other
-/// than "" or "2D" marks a lasting effect (the battle auras, 101.cs): its object takes that name.
+/// "efe/ef005"), so the game can find and delete it by that name (gameSystem_kakin_chk_ctrl.cs, gameSystem_imgctrl_notify_util.cs). A par_name other
+/// than "" or "2D" marks a lasting effect (the battle auras, gameSystem_btl_phase_flow.cs): its object takes that name.
 /// The effect art is not among the game's files, so the objects show nothing.
 /// A passing effect plays EFE_TIME seconds; Update, run once a frame like every MonoBehaviour's,
 /// then removes it and reports its end to gameSystem, whose req_efe_idx counts the effects still

@@ -1384,7 +1384,7 @@ public partial class gameSystem
 		public float gcam_angle;
 		public float gcam_angle_add;
 		public int get_bskill_num;
-		// Board-game rates of the battle's experience and gold (96.cs: late + late2 - 1); 1 leaves
+		// Board-game rates of the battle's experience and gold (gameSystem_btl_escape_result_ini.cs: late + late2 - 1); 1 leaves
 		// them as they are.
 		public int get_exp_late = 1;
 		public int get_exp_late2 = 1;

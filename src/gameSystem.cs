@@ -11,7 +11,7 @@ public partial class gameSystem{
 
     // ----
 
-    // New-game party (rows 0-3) and the rows 8-11 a script's party change reads (25.cs:1603):
+    // New-game party (rows 0-3) and the rows 8-11 a script's party change reads (gameSystem_code_draw_string.cs:1603):
     // stored level (0 = level 1), the three attribute slots (scr_hensu[864..866]: attribute 0-4 or
     // -1), equipment for item_soubi modes 0-3 (-1 none), skills learned at start (-1 none): the
     // hero knows skill 36 (the attack on every enemy, skill_data_tbl).
@@ -46,7 +46,7 @@ public partial class gameSystem{
     };
 
 
-    // Initial trust values scr_hensu[39 + n], a percentage (100 = plain, gamesystem.79.cs:720).
+    // Initial trust values scr_hensu[39 + n], a percentage (100 = plain, gameSystem_btl_auto_brain.cs:720).
     private short[] default_sinraido = { 100, 100, 100, 100, 100, 100, 100, 100 };
 
 

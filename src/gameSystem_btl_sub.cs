@@ -8,7 +8,7 @@ using System;
 public partial class gameSystem
 {
 	//--------------------------------------------------------------
-	// Effect request side buffers. efe_req (105.cs) fills one slot per request and
+	// Effect request side buffers. efe_req (gameSystem_effect_req_sound.cs) fills one slot per request and
 	// draw_req_effect spawns it; shared_data keeps the number and position of each slot.
 	//--------------------------------------------------------------
 	sbyte[] efe_buff_data_mode = new sbyte[200];		// target + 1 (0 = none)
@@ -55,10 +55,10 @@ public partial class gameSystem
 	// so btl_main sees whether the button was on screen last frame.
 	bool isDrawAutoButton;
 
-	// 1 while the player walks on the field (43.cs); the battle start clears it.
+	// 1 while the player walks on the field (gameSystem_gctrl_gchr_move.cs); the battle start clears it.
 	int player_move_flg;
 
-	// Counted up by the field after a battle that asks for a quick save (101.cs:460, 50.cs:1503).
+	// Counted up by the field after a battle that asks for a quick save (gameSystem_btl_phase_flow.cs:460, gameSystem_gctrl_player_main.cs:1503).
 	long game_q_save_flg;
 
 	//--------------------------------------------------------------
@@ -123,7 +123,7 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Enemy numbers that appear only in the arena. None is known, so the list is empty and the
-	/// check in 75.cs returns 0.
+	/// check in gameSystem_menu_farm_draw.cs returns 0.
 	/// </summary>
 	short[] tougijyou_senyou_monster = new short[0];
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// 描画レイヤーの補助：描画状態、文字列描画、スプライト要求、画像スロット
-/// Everything here ends in the request primitives of gameSystem.105-108.cs (drawImage, fillRect,
+/// Everything here ends in the request primitives of gameSystem_draw_texture_font.cs and its neighbours (drawImage, fillRect,
 /// fillTriangle, tex_font_req), so what it draws reaches the layer meshes through req_flush.
 /// </summary>
 public partial class gameSystem
@@ -441,7 +441,7 @@ public partial class gameSystem
 	// 画像スロット
 	//--------------------------------------------------
 	// An image slot i holds its texture in tex_tbl[i] and shared_data.all_img[i] = i, or -1 when
-	// empty (image_copy, gameSystem.5.cs). img_load_type tells how it was loaded, so it is freed
+	// empty (image_copy, gameSystem_world_draw_image_set.cs). img_load_type tells how it was loaded, so it is freed
 	// the matching way: 1 = Resources asset (unloaded), 2 = texture built from bytes (destroyed).
 
 	/// <summary>
@@ -701,7 +701,7 @@ public partial class gameSystem
 	// ウィンドウ
 	//--------------------------------------------------
 	// Frames are built from the sys08 pieces (patterns 515-532, loaded at start-up by
-	// gameSystemSrc.cs and map_img_set) exactly as window_draw3 (gameSystem.28.cs) lays them out:
+	// gameSystemSrc.cs and map_img_set) exactly as window_draw3 (gameSystem_mem_init_cock_waku.cs) lays them out:
 	// 28-dot corners, 4-dot edge pieces stretched between them. Set 1 is 524-531, set 2 (mode
 	// bit 64) is 515-522.
 
@@ -811,7 +811,7 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// 選択肢ウィンドウ, laid out as the hand-built dialogs of draw_end_dialog (gameSystem.106.cs)
+	/// 選択肢ウィンドウ, laid out as the hand-built dialogs of draw_end_dialog (gameSystem_g2d_req_flush.cs)
 	/// and tougijyou_draw (gamesystem_gamelib.cs): a 230-high window from x to 960 - x, the lines of
 	/// msg centred from y + 22 every 32 dots, and num buttons 70 high at y + 123, placed by row
 	/// num - 1 of sel_btn_pos_tbl (x offset, width, pitch), labels centred 24 dots down. The
@@ -832,7 +832,7 @@ public partial class gameSystem
 		for (i = 0; i < msg.Length; i++)
 		{
 			// A line the caller leaves null is blank (the gem shop's save question fills only
-			// line 0, 55.cs).
+			// line 0, gameSystem_menu_save_load_ctrl.cs).
 			if (msg[i] == null)
 			{
 				continue;
@@ -886,7 +886,7 @@ public partial class gameSystem
 	/// when dis != 0). The label is drawn at font size sel_size on the cursor entry and at size
 	/// on the others; both go through setFont, which takes two off in English.
 	/// The tap key is registered with number idx and tag 1, as the end dialog registers its
-	/// buttons (gameSystem.106.cs:271): the keyboard/pad cursor grid then moves selNum to idx
+	/// buttons (gameSystem_g2d_req_flush.cs:271): the keyboard/pad cursor grid then moves selNum to idx
 	/// (icade_csr_move_num_set), icade_key_csr_get(selNum) finds the entry, and a key confirm
 	/// sets selNum to idx and raises the tap key (sys_key_chk).
 	/// </summary>
@@ -919,7 +919,7 @@ public partial class gameSystem
 	//--------------------------------------------------
 	// アプリ画像
 	//--------------------------------------------------
-	// The field images that are let go before a battle (98.cs) and with the list map
+	// The field images that are let go before a battle (gameSystem_skill_tables_btl_exp.cs) and with the list map
 	// (map_img_free), and loaded again after map1 and sys02 (char_font_set, map_img_set,
 	// gameSystemSrc.cs). One row per image: slot, file prefix (0 "set", 1 "set1"), file number.
 	// Which images these are is not in this fragment, so the table is empty.

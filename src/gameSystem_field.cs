@@ -85,7 +85,7 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Draws the overlays of the screen: the place name sign of a newly entered place
-	/// (map_name_ctrl moves it on each frame; messages wait while it shows, 23.cs), then the
+	/// (map_name_ctrl moves it on each frame; messages wait while it shows, gameSystem_scr_go_interpreter.cs), then the
 	/// layers requested in cptDrw (message window, menus, shop, portraits and the rest) through
 	/// cock_wrt. On top: the message log while it is open (rireki_draw runs it and draws the
 	/// cockpit over it), else in the field the cockpit itself (cock_waku_draw: the field's buttons,

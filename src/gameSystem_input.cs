@@ -11,7 +11,7 @@ public partial class gameSystem
 
 	/// <summary>
 	/// One flag bit per button slot: slot i raises bit i in joy (sys_key_req(14, ...) is read back as
-	/// joyTrg & 16384, gameSystem-3-01.cs:740 tests joyTrg & (1L &lt;&lt; idx)). A long holds 64 bits,
+	/// joyTrg & 16384, gameSystem_menu_sys_kakin_shop.cs:740 tests joyTrg & (1L &lt;&lt; idx)). A long holds 64 bits,
 	/// so slots from 64 on raise nothing.
 	/// </summary>
 	private static long[] key_idx_flg_tbl_make()
@@ -24,8 +24,8 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Flag bits of button slots 14 upward: entry 0 is slot 14 (get_tap_key_idx, gameSystem.29.cs:336).
-	/// 32 entries, bits 14..45, the same span as the mask in isTapMenu (gameSystem.110.cs:198).
+	/// Flag bits of button slots 14 upward: entry 0 is slot 14 (get_tap_key_idx, gameSystem_menu_ckpt_item_mbup.cs:336).
+	/// 32 entries, bits 14..45, the same span as the mask in isTapMenu (gameSystem_key_ctrl_drag_area.cs:198).
 	/// </summary>
 	private static long[] sc_key_tbl = new long[] {
 		1L << 14, 1L << 15, 1L << 16, 1L << 17, 1L << 18, 1L << 19, 1L << 20, 1L << 21,
@@ -36,13 +36,13 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Keyboard and pad events for icade_key_event_chk, one row per event, ended by a row with
-	/// code -1. Columns: key code (the cases of key_code_event_*_chk, gameSystem.113.cs), 0 press /
+	/// code -1. Columns: key code (the cases of key_code_event_*_chk, gameSystem_icade_key_code.cs), 0 press /
 	/// 1 release event, virtual button (0 up, 1 right, 2 down, 3 left as icade_setState steps the
 	/// cursor; 0x1000 | n takes the button assigned in sys_save[n]), 0 press test / 1 release test,
 	/// source type.
 	/// Code 24-27 (arrows, WASD, pad directions) drive buttons 0-3; code 28 (pad A) and 34
 	/// (Return, KeypadEnter) press the button of sys_save[102], which icade_setState treats as
-	/// confirm (0x1066 is the example of gameSystem.113.cs:762); code 31 (pad B, Back) presses the
+	/// confirm (0x1066 is the example of gameSystem_icade_key_code.cs:762); code 31 (pad B, Back) presses the
 	/// button of sys_save[103]. Codes 29/30 never report; for the shift and F keys (32, 33, 35-40)
 	/// the code shows no button, they are left out. One source type (0) for all rows.
 	/// </summary>
@@ -68,10 +68,10 @@ public partial class gameSystem
 	/// Joy data per row of icade_joy_data_idx: rows 0-3 are buttons 0-3 (up 1, right 64, down 8,
 	/// left 128, the bits of real_ana_key and key_code_event_down_chk), rows 4-10 the buttons
 	/// assigned in sys_save[102..108]. Column act-1 is taken for an action request, column 0
-	/// otherwise. -2 and -3 are the back and menu requests (gameSystem_key_7.cs:1192).
+	/// otherwise. -2 and -3 are the back and menu requests (gameSystem_dim_key_pad_move.cs:1192).
 	/// Row 4, sys_save[102], is confirm: _KEY_DIR_SELECT. Row 5, sys_save[103], cancel: back.
 	/// Row 6, sys_save[104]: menu. Row 8, sys_save[106], is requested right after the field menu
-	/// button (touch slot 16) is drawn (gameSystem.28.cs:552), so it raises that slot's bit. Rows 7,
+	/// button (touch slot 16) is drawn (gameSystem_mem_init_cock_waku.cs:552), so it raises that slot's bit. Rows 7,
 	/// 9 and 10 are never requested and raise nothing.
 	/// </summary>
 	private long[][] icade_joy_tbl = new long[][] {
@@ -89,8 +89,8 @@ public partial class gameSystem
 	};
 
 	/// <summary>
-	/// Rows of the pad settings screen (gameSystem.38.cs:605ff). Row 0 is sys_save[101], the On/Off
-	/// option that decides icade_active (38.cs:691); type 0 rows have the two choices Off and On.
+	/// Rows of the pad settings screen (gameSystem_ver_kakin_dat_ueki.cs:605ff). Row 0 is sys_save[101], the On/Off
+	/// option that decides icade_active (gameSystem_ver_kakin_dat_ueki.cs:691); type 0 rows have the two choices Off and On.
 	/// Rows 1 and 2 are the confirm and cancel buttons, sys_save[102] and [103]; type 1 rows show
 	/// one button name. syssave_idx ends with 0 (icade_opt_chk).
 	/// </summary>
@@ -102,7 +102,7 @@ public partial class gameSystem
 	// Work fields
 	//==========================================================================================
 
-	// Touch mapping, set by the host (gameSystem.108.cs:660-679).
+	// Touch mapping, set by the host (gameSystem_g3d_req_touch_event.cs:660-679).
 	private int canvas_rotate;
 	private float canvas_scale = 1f;
 	private int sys_width;
@@ -126,7 +126,7 @@ public partial class gameSystem
 	private int sys_key_req_num = -1;
 	private int sys_key_req_tag;
 
-	// Keyboard/pad cursor state (gameSystem_key_7.cs, gameSystem.112.cs, gameSystem.113.cs).
+	// Keyboard/pad cursor state (gameSystem_dim_key_pad_move.cs, gameSystem_dram_button_dim_key.cs, gameSystem_icade_key_code.cs).
 	private int dim_key_flg;
 	private int tag_typ_flg;
 	private int check_dim_key_csr_x;
@@ -208,7 +208,7 @@ public partial class gameSystem
 	private long battle_waza_trg;
 	private long battle_auto_cancel;
 
-	// Saved input of checkLockJoy/returnLockJoy (gameSystem.104.cs:964ff).
+	// Saved input of checkLockJoy/returnLockJoy (gameSystem_imgctrl_notify_util.cs:964ff).
 	private bool isJoyLock;
 	private long memJoy;
 	private long memJoyTrg;
@@ -432,7 +432,7 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Starts a slide from the held direction keys when the player steps on a slippery tile, the
-	/// same start as the walk code's (gameSystem.50.cs:1822-1825).
+	/// same start as the walk code's (gameSystem_gctrl_player_main.cs:1822-1825).
 	/// </summary>
 	private void srip_spc_key_set(GameLib app)
 	{

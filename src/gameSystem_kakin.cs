@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The gem shop's side of the billing request: the answer the Unity side brings back from the
-// billing service for the request goKakinPointThread leaves in kakin_req_flg (gameSystem-3-01.cs).
+// billing service for the request goKakinPointThread leaves in kakin_req_flg (gameSystem_menu_sys_kakin_shop.cs).
 public partial class gameSystem
 {
 	/// <summary>
@@ -17,7 +17,7 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// One button of the shop top (layoutItemKakinTopMenu, 33.cs), 90 apart from y 124 on: the
+	/// One button of the shop top (layoutItemKakinTopMenu, gameSystem_kakin_menu_top_layout.cs), 90 apart from y 124 on: the
 	/// button pattern KEY_DIR_25 (684 x 80, x 138) with tap key 14 + grp and its label centred on
 	/// it.
 	/// </summary>

@@ -29,10 +29,10 @@ public partial class gameSystem
 		screen_ofy = ofy;
 		screen_width = 960 + 2 * ofx;
 		screen_height = 640 + 2 * ofy;
-		// The x margin of the field's pad and button (28.cs, 57.cs): the same widening as
+		// The x margin of the field's pad and button (gameSystem_mem_init_cock_waku.cs, gameSystem_menu_option_draw_setting.cs): the same widening as
 		// screen_ofx, mirrored for the left-hand pad.
 		disp_size_ofs = ofx;
-		// Touch mapping (onTouchEventSub, 108.cs): upright canvas, 1:1, no offset.
+		// Touch mapping (onTouchEventSub, gameSystem_g3d_req_touch_event.cs): upright canvas, 1:1, no offset.
 		screen_rotate = 0;
 		canvas_rotate = 0;
 		canvas_scale = 1f;
@@ -73,7 +73,7 @@ public partial class gameSystem
 		cobj_ani_stop = new short[cobj_max];
 		cobj_ani_loop_flg = new bool[cobj_max];
 		cobj_ani_type = new byte[cobj_max];
-		// The battle's three screen flashes (101.cs).
+		// The battle's three screen flashes (gameSystem_btl_phase_flow.cs).
 		cam_flush_flg = new bool[3];
 		cam_flush_num = new byte[3];
 		cam_flush_tim = new byte[3];
@@ -89,7 +89,7 @@ public partial class gameSystem
 		double_touch_chk_time = new float[3];
 		double_touch_stat = new byte[3];
 		// A flick area per key slot from KEY_DIR_ANA_ALL on (flick_chk). -1 is "no flick
-		// started", the state flick_chk returns them to; the field's tap reads slot 0 (30.cs).
+		// started", the state flick_chk returns them to; the field's tap reads slot 0 (gameSystem_ply_next_pos_touch.cs).
 		flick_start_x = new int[KEY_ALL_WORK_IDX - KEY_DIR_ANA_ALL];
 		flick_start_y = new int[KEY_ALL_WORK_IDX - KEY_DIR_ANA_ALL];
 		flick_time = new int[KEY_ALL_WORK_IDX - KEY_DIR_ANA_ALL];
@@ -244,11 +244,11 @@ public partial class gameSystem
 	/// </summary>
 	public void paint()
 	{
-		// The cursor pulse's clock, and the once-a-frame limits of the sounds (105.cs, 106.cs).
+		// The cursor pulse's clock, and the once-a-frame limits of the sounds (gameSystem_effect_req_sound.cs, gameSystem_g2d_req_flush.cs).
 		deltaAmplitude();
 		clearCheckBaion();
 		clearSeVol();
-		// The quit dialog (draw_end_dialog, 106.cs) is modal, as dialogFlg is in paint_sub: once
+		// The quit dialog (draw_end_dialog, gameSystem_g2d_req_flush.cs) is modal, as dialogFlg is in paint_sub: once
 		// asked for (game_end_flg 1: the title's END, the back key) it alone takes the keys and the
 		// screen and keeps its own clock, until it is closed (4).
 		if (gameLibWork.game_end_flg == 4) gameLibWork.game_end_flg = 0;

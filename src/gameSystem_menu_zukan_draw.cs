@@ -273,7 +273,7 @@ public partial class gameSystem
 					int f,g;
 					f = g = 0;
 					// Bit 0x0800 of column 7 multiplies EXP (column 14) and gold (column
-					// KEY_DIR_1, 15, as the battle pays it, 84.cs) by 10. The *100/100 leaves the value unchanged.
+					// KEY_DIR_1, 15, as the battle pays it, gameSystem_btl_death_drop.cs) by 10. The *100/100 leaves the value unchanged.
 					if( (app.monster_dat_tbl[0][7] & 0x0800) != 0 ){
 						f = app.monster_dat_tbl[0][14] * 100 / 100 * 10;
 						g += app.monster_dat_tbl[0][KEY_DIR_1] * 100 / 100 * 10;
@@ -315,7 +315,7 @@ public partial class gameSystem
                         drawString_sub(app, "ドロップアイテム", 10, 31, 8);
                         drawString_sub(app, "：", 295, 31, 8);
                         // Columns KEY_DIR_2-4 (16-18) are the normal, rare and ultra rare drops,
-                        // as the battle drops them (84.cs), and -1 means none. Column 5 is the
+                        // as the battle drops them (gameSystem_btl_death_drop.cs), and -1 means none. Column 5 is the
                         // location index, and -1 means unknown.
                         if (app.monster_dat_tbl[0][KEY_DIR_2] == -1)
                         {

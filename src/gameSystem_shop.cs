@@ -33,10 +33,10 @@ public partial class gameSystem
 	/// Builds the list select_shop_item works on (shop_item_list, menu_one_page_data,
 	/// shop_price_list, mnuMax) and puts its cursor and cart back at the start.
 	/// shop_no is the kind of shop; select_shop_item reads it as shop_mode = shop_no - 1: 1 buys
-	/// for gold, 2 sells, 5 gives items for arena medals, 9 is the gem shop (32.cs). 0 (the script
-	/// setting scr_hensu[301] back to 0 when the shop closes, 23.cs op 24) opens nothing.
+	/// for gold, 2 sells, 5 gives items for arena medals, 9 is the gem shop (gameSystem_kakin_chk_ctrl.cs). 0 (the script
+	/// setting scr_hensu[301] back to 0 when the shop closes, gameSystem_scr_go_interpreter.cs op 24) opens nothing.
 	/// par is the number of the shop: the shopkeeper's talk parameter when the script opens it
-	/// through scr_hensu[301], 0 when a message opens it (\G with G=1, P=kind, GameSystem.2.cs).
+	/// through scr_hensu[301], 0 when a message opens it (\G with G=1, P=kind, gameSystem_save_slot_game_end.cs).
 	/// Selling takes it as shop_sell_type (0 the weapons, otherwise the other items, as
 	/// select_shop_item rebuilds the list after a sale); the other shops list the items of
 	/// shop_item_tbl[par], and the gem shop the rows of kakin_item_para (column 0 item, column 1
@@ -113,7 +113,7 @@ public partial class gameSystem
 	/// <summary>
 	/// The sell list, from the current inventory (mnuMax from 0): with shop_sell_type 0 the
 	/// weapons, otherwise the other items, each at half its price. shop_menu_make opens the sell
-	/// shop with it, and select_shop_item rebuilds it after each sale (27.cs).
+	/// shop with it, and select_shop_item rebuilds it after each sale (gameSystem_shop_select_item.cs).
 	/// </summary>
 	private void shop_sell_list_make(GameLib app)
 	{
@@ -158,7 +158,7 @@ public partial class gameSystem
 				{
 					// -1 marks the weapon as unsellable. Bulk marking
 					// skips such lines, and single selection shows a
-					// dialog instead (27.cs).
+					// dialog instead (gameSystem_shop_select_item.cs).
 					app.shop_price_list[i] = -1;
 				}
 

@@ -363,7 +363,7 @@ public partial class gameSystem
 	private int data_download_end_flg = 0;
 	private int final_gage_len = 0;
 
-	// Saving-now notice (gameSystem.104.cs)
+	// Saving-now notice (gameSystem_imgctrl_notify_util.cs)
 	private string codeNotifySaveNow = string.Empty;
 	private float timerNotifySaveNow = 0f;
 	private bool isCloseNotifySaveNow = false;
@@ -371,7 +371,7 @@ public partial class gameSystem
 	private bool isDrawBackNotifySaveNow = false;
 	private bool isCheckErrorNotifySaveNow = false;
 
-	// Point shop (gameSystem-3-01.cs)
+	// Point shop (gameSystem_menu_sys_kakin_shop.cs)
 	private bool isKoukokuClear = false;
 	private int indexAutoSaveKakinShop = -1;
 	private int memoPhaseKakinShop = -1;

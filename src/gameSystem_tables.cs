@@ -21,16 +21,16 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Soft key labels by number (sftKeyChg / sftKeyChg2); _setSoftLabel searches the first
-	/// KEY_DIR_28 entries (105.cs:882). Read every frame once a label changes, title included.
+	/// KEY_DIR_28 entries (gameSystem_effect_req_sound.cs:882). Read every frame once a label changes, title included.
 	/// The labels themselves are data: entries left null (no label) until they are known.
 	/// Entry 3 is the label every sub-menu sets (menu_save_init, menu_load_init...): "戻る", the
-	/// label key_ctrl (110.cs) reads as back, so the back key returns from the sub-menu.
+	/// label key_ctrl (gameSystem_key_ctrl_drag_area.cs) reads as back, so the back key returns from the sub-menu.
 	/// Entry 5 is the map escape key's label (sftKeyChg2 5 while scr_hensu[20] >= 90 and [184] >= 10):
-	/// the field draws the escape button for it (28.cs c_menu_return[1] == 5). Entry 41
-	/// (KEY_DIR_27) is the message log key's label while a message shows (23.cs): its button.
+	/// the field draws the escape button for it (gameSystem_mem_init_cock_waku.cs c_menu_return[1] == 5). Entry 41
+	/// (KEY_DIR_27) is the message log key's label while a message shows (gameSystem_scr_go_interpreter.cs): its button.
 	/// Entries 4 and 9 are the other two labels key_ctrl knows on the first key, "やめる" (back,
 	/// as 戻る) and "終了" (end): the screens that set them (the gem shop's waits, the save and
-	/// load screens) draw the back key for them too (28.cs c_menu_return[0] 4 and 9).
+	/// load screens) draw the back key for them too (gameSystem_mem_init_cock_waku.cs c_menu_return[0] 4 and 9).
 	/// </summary>
 	private string[] sftKeyTbl = {
 		null, null, null, "戻る", "やめる", "脱出", null,		// 0-6
@@ -67,7 +67,7 @@ public partial class gameSystem
 	private short[] st_bup02_ptn;		// set1_014, patterns from 608
 	private short[] st_bup03_ptn;		// set1_015, patterns from 632
 	private short[] st_bup05_ptn;		// set1_017, patterns from 680
-	// Companion busts set1_(80 + n), patterns from 705 + 9 * slot (29.cs:391-548).
+	// Companion busts set1_(80 + n), patterns from 705 + 9 * slot (gameSystem_menu_ckpt_item_mbup.cs:391-548).
 	private short[] st_mbup00_ptn;
 	private short[] st_mbup01_ptn;
 	private short[] st_mbup02_ptn;
@@ -106,7 +106,7 @@ public partial class gameSystem
 	private short[] st_mbup35_ptn;
 	private short[] st_mbup36_ptn;
 	private short[] st_mbup37_ptn;
-	// Battle backgrounds set_050..set_068 (btl_map_png_set, 76.cs:781).
+	// Battle backgrounds set_050..set_068 (btl_map_png_set, gameSystem_btl_chr_tween_req.cs:781).
 	private short[] btbg00_ptn = { 0, 0, 960, 640, 0 };	// background 0 (village, field): one picture
 	private short[] btbg01_ptn;
 	private short[] btbg02_ptn;
@@ -143,10 +143,10 @@ public partial class gameSystem
 	private static readonly string[][] prologue2_str_en = {
 		new string[] { "0", "THE END" },
 	};
-	private string[][] pre_response_tbl;		// [genFlg - 1][choice], 11.cs:259
+	private string[][] pre_response_tbl;		// [genFlg - 1][choice], gameSystem_cock_wrt_overlay.cs:259
 	private string[][] e_pre_response_tbl;
 	// Names of the weapon effects 1-32 (the option ids gatya_op_tbl rolls, by id - 1), which the
-	// prize list's effect page shows (34.cs:521). The names are unknown: numbered.
+	// prize list's effect page shows (gameSystem_kakin_menu_draw.cs:521). The names are unknown: numbered.
 	private string[] add_para_name = {
 		"効果１", "効果２", "効果３", "効果４", "効果５", "効果６", "効果７", "効果８",
 		"効果９", "効果１０", "効果１１", "効果１２", "効果１３", "効果１４", "効果１５", "効果１６",
@@ -160,7 +160,7 @@ public partial class gameSystem
 		"Effect 23", "Effect 24", "Effect 25", "Effect 26", "Effect 27", "Effect 28", "Effect 29",
 		"Effect 30", "Effect 31", "Effect 32",
 	};
-	// The gacha's rules page (34.cs, selItm 3), one line each 30 dots from y 76: gatya_help for the
+	// The gacha's rules page (gameSystem_kakin_menu_draw.cs, selItm 3), one line each 30 dots from y 76: gatya_help for the
 	// weapon and ticket pages, gatya_ace_help for the page of category 1 (the ring pull).
 	private string[] gatya_help = {
 		"【武具練成のルール】",
@@ -198,11 +198,11 @@ public partial class gameSystem
 		"a single play uses it instead of Gems.",
 		"The results are saved at once.",
 	};
-	// Rarity names by tier (the result label and the list pages, 34.cs). Tiers 0-2 are rolled
+	// Rarity names by tier (the result label and the list pages, gameSystem_kakin_menu_draw.cs). Tiers 0-2 are rolled
 	// (gatya_rare_tbl), one higher outside the ticket pull; the strength page reads 1-4.
 	private string[] gatya_rare_str_tbl = { "★", "★★", "★★★", "★★★★", "★★★★★" };
 	private string[] e_gatya_rare_str_tbl = { "★", "★★", "★★★", "★★★★", "★★★★★" };
-	// What the shop keeper says on the shop's save screen (drawSaveChar, 3-01.cs:770); a tap on
+	// What the shop keeper says on the shop's save screen (drawSaveChar, gameSystem_menu_sys_kakin_shop.cs:770); a tap on
 	// the balloon shows the next line.
 	private string[] fukidasiShopMessageTable = {
 		"お買い物の結果は\nセーブで確定します。",
@@ -212,7 +212,7 @@ public partial class gameSystem
 		"Purchases are confirmed\nwhen you save.",
 		"Choose where\nto save.",
 	};
-	// The notice before the billing service is asked (drawPointIn, 3-01.cs:842): 0 and 1 buy gems
+	// The notice before the billing service is asked (drawPointIn, gameSystem_menu_sys_kakin_shop.cs:842): 0 and 1 buy gems
 	// (with and without advertising), 2 restores purchases not yet reflected. Yes asks it.
 	private string[] shopPointInMessageTable = {
 		"ジェムの購入ページへ移動します。\nジェムの購入は有料です。\nよろしいですか？",
@@ -227,7 +227,7 @@ public partial class gameSystem
 	// Two lines per buddy (zukan_draw.cs:546), buddies 0 and 1.
 	private string[] otomon_memo = { "ともに戦うエイユウ。", "", "ともに戦うエイユウ。", "" };
 	private string[] e_otomon_memo = { "A buddy who fights beside you.", "", "A buddy who fights beside you.", "" };
-	// The status screen's second page (63.cs:811): per hero, three texts under the captions of
+	// The status screen's second page (gameSystem_menu_custom_end_stat.cs:811): per hero, three texts under the captions of
 	// personal_data_idx, then height and weight. The code names none of them: numbered captions,
 	// the values unknown.
 	private string[,] personal_data = {
@@ -238,14 +238,14 @@ public partial class gameSystem
 		{ "", "", "", "???", "???" }, { "", "", "", "???", "???" } };
 	private string[] personal_data_idx = { "◆データ１", "◆データ２", "◆データ３" };
 	private string[] e_personal_data_idx = { "◆Data 1", "◆Data 2", "◆Data 3" };
-	// Its third page (63.cs:848, after the battle guide sets scr_flg[89]): each hero's brave
+	// Its third page (gameSystem_menu_custom_end_stat.cs:848, after the battle guide sets scr_flg[89]): each hero's brave
 	// strike, skill 113 + hero, and six lines about it (none).
 	private string[] trust_skl_name_str = { skill_name_tbl[113], skill_name_tbl[114], skill_name_tbl[115], skill_name_tbl[116] };
 	private string[] e_trust_skl_name_str = { e_skill_name_tbl[113], e_skill_name_tbl[114], e_skill_name_tbl[115], e_skill_name_tbl[116] };
 	private string[] trust_skl_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 24));
 	private string[] e_trust_skl_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 24));
-	// The heroes' five attributes (zoku_lv_idx; the battle's rank-up, 102.cs:398), and the status
-	// screen's attribute of an unlearned skill, math_log of its skill_data_tbl column 2 (72.cs:452),
+	// The heroes' five attributes (zoku_lv_idx; the battle's rank-up, gameSystem_btl_result_draw.cs:398), and the status
+	// screen's attribute of an unlearned skill, math_log of its skill_data_tbl column 2 (gameSystem_menu_grid_draw.cs:452),
 	// up to 7. The code names none of them: numbered.
 	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５", "属性６", "属性７", "属性８" };
 	private string[] e_zoku_name_tbl = { "Attribute 1", "Attribute 2", "Attribute 3", "Attribute 4", "Attribute 5", "Attribute 6", "Attribute 7", "Attribute 8" };
@@ -256,11 +256,11 @@ public partial class gameSystem
 	private string[] e_zukan_zoku_name_tbl = { "None", "Fire", "Ice", "Wind", "Earth" };
 	private string[] zukan_zoku_name_tbl2 = { "炎", "氷", "風", "地" };		// zukan_draw.cs:141
 	private string[] e_zukan_zoku_name_tbl2 = { "Fire", "Ice", "Wind", "Earth" };
-	private string[] icade_opt_str;				// key config rows, 38.cs:610
+	private string[] icade_opt_str;				// key config rows, gameSystem_ver_kakin_dat_ueki.cs:610
 	private string[] eng_icade_opt_str;
-	private string[] icade_opt_btn_str;			// button names from 4, 38.cs:668
+	private string[] icade_opt_btn_str;			// button names from 4, gameSystem_ver_kakin_dat_ueki.cs:668
 	private string[] eng_icade_opt_btn_str;
-	private LayoutItem[][] e_layoutItemButtonKakinPointShop;	// by mode, 3-01.cs:629
+	private LayoutItem[][] e_layoutItemButtonKakinPointShop;	// by mode, gameSystem_menu_sys_kakin_shop.cs:629
 
 	//----------------------------------------------------------------------------------------
 	// Game data
@@ -273,35 +273,35 @@ public partial class gameSystem
 		{ 3, 10, 0, 1, 99 },		// キメラのつばさ
 		{ 0, 5, 0, 5, 99 },			// 薬草, five at a time
 	};
-	// The gacha's pages (32.cs, 34.cs read row 1; row 0 is the same): 0 weapons for gems, 1 rings
+	// The gacha's pages (gameSystem_kakin_chk_ctrl.cs, gameSystem_kakin_menu_draw.cs read row 1; row 0 is the same): 0 weapons for gems, 1 rings
 	// for gems (kakin_gatya_mode 1), 2 weapons for pot tickets (item 360).
 	private int[,] gatya_category_tbl = { { 0, 1, 2 }, { 0, 1, 2 } };
-	private int[] item_heal_hp_add_tbl = { 30, 80 };	// by eff_no - 1, 13.cs:323: the herb (1) and the holy water (2)
-	private short[] item_heal_mp_add_tbl;		// by eff_no - 9, into a short (13.cs:415)
-	private int[][] item_heal_hmp_add_tbl;		// [0 HP / 1 MP][eff_no - 14], 13.cs:469-507
-	private short[] item_skill_gage_add_tbl;	// by eff_no - 66, into a short (13.cs:1224)
-	private int[,] pre_item_para_chg_tbl;		// { item, value per target }, 13.cs:1355
-	private int[][] rnd_sel_tbl;				// [rnd_idx][line], 23.cs:196
-	private short[][] map_escape_ex_tbl;		// { map, x, y, next }, 25.cs:2586
-	private short[] map_escape_ex_idx_tbl;		// 25.cs:2578
-	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 } };	// by map image group: { first, last, layer } of the damage floor, -1 none (50.cs:1937)
-	private short[][] btl_btbg_chg_tbl = { new short[] { -1 }, new short[] { -1 } };	// per map from map 1: background, stop indices, -1 ... (76.cs:871); -1 first: no change (village, field)
+	private int[] item_heal_hp_add_tbl = { 30, 80 };	// by eff_no - 1, gameSystem_menu_ctrl_main.cs:323: the herb (1) and the holy water (2)
+	private short[] item_heal_mp_add_tbl;		// by eff_no - 9, into a short (gameSystem_menu_ctrl_main.cs:415)
+	private int[][] item_heal_hmp_add_tbl;		// [0 HP / 1 MP][eff_no - 14], gameSystem_menu_ctrl_main.cs:469-507
+	private short[] item_skill_gage_add_tbl;	// by eff_no - 66, into a short (gameSystem_menu_ctrl_main.cs:1224)
+	private int[,] pre_item_para_chg_tbl;		// { item, value per target }, gameSystem_menu_ctrl_main.cs:1355
+	private int[][] rnd_sel_tbl;				// [rnd_idx][line], gameSystem_scr_go_interpreter.cs:196
+	private short[][] map_escape_ex_tbl;		// { map, x, y, next }, gameSystem_code_draw_string.cs:2586
+	private short[] map_escape_ex_idx_tbl;		// gameSystem_code_draw_string.cs:2578
+	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 } };	// by map image group: { first, last, layer } of the damage floor, -1 none (gameSystem_gctrl_player_main.cs:1937)
+	private short[][] btl_btbg_chg_tbl = { new short[] { -1 }, new short[] { -1 } };	// per map from map 1: background, stop indices, -1 ... (gameSystem_btl_chr_tween_req.cs:871); -1 first: no change (village, field)
 	private short[][] btl_mon_thk_tbl = { new short[] { 0 } };			// [think type][0] -> btl_mon_tag_thk_tbl row; think 0
-	private short[][] btl_mon_tag_thk_tbl = { new short[] { 100, 0 } };		// (threshold, target) pairs, 100.cs:688; row 0: target kind 0
+	private short[][] btl_mon_tag_thk_tbl = { new short[] { 100, 0 } };		// (threshold, target) pairs, gameSystem_btl_ini_fighters.cs:688; row 0: target kind 0
 	private int[][] anime_link_tbl2;			// [ani_no - 5100]: wait, effect pairs from 1, -1 ends
-	private int[][] mov_efe_tbl;				// { effect, rule, ... }, 105.cs:318
-	private static int[] job_icon_tbl = { 100, 101, 102 };	// icon pattern of attributes 0-2 (63.cs:710, 65.cs:578 show their levels); blank art, free patterns
-	private static int[] pri_tbl = { 9, 10, 11, 6, 7, 8 };	// enemy areas in draw order, 93.cs:29 (gameSystem.pri_tbl): the middle row (where monsters stand, 100.cs), then the front row
-	// sin 0..90 degrees in 16.16 (sin_get, 105.cs:623; 14.cs:531; divided by _KEY_DIR_2 at
-	// 105.cs:131). Left unfilled: whether 90 degrees is 65535 or 65536 and how entries round are
+	private int[][] mov_efe_tbl;				// { effect, rule, ... }, gameSystem_effect_req_sound.cs:318
+	private static int[] job_icon_tbl = { 100, 101, 102 };	// icon pattern of attributes 0-2 (gameSystem_menu_custom_end_stat.cs:710, gameSystem_menu_equip.cs:578 show their levels); blank art, free patterns
+	private static int[] pri_tbl = { 9, 10, 11, 6, 7, 8 };	// enemy areas in draw order, gameSystem_btl_char_disp.cs:29 (gameSystem.pri_tbl): the middle row (where monsters stand, gameSystem_btl_ini_fighters.cs), then the front row
+	// sin 0..90 degrees in 16.16 (sin_get, gameSystem_effect_req_sound.cs:623; gameSystem_item_chk_efe_draw.cs:531; divided by _KEY_DIR_2 at
+	// gameSystem_effect_req_sound.cs:131). Left unfilled: whether 90 degrees is 65535 or 65536 and how entries round are
 	// not given by the code.
 	private int[] sin90_tbl;
 	// Sliding past a corner, per direction (0 right, 1 up, 2 left, 3 down, 4-7 the diagonals):
 	// rows { dx, dy, slide direction } from the walker's position. Entries 0 and 1 are the extra
-	// point of a fast walker (43.cs), at the walker itself. Then one candidate per group, each
+	// point of a fast walker (gameSystem_gctrl_gchr_move.cs), at the walker itself. Then one candidate per group, each
 	// followed by { -1, 0 } (next group) or { -1, -1 } (the last): a straight walk slides up to
 	// three steps sideways where the way ahead is open, a diagonal one along either axis
-	// (chr_nuru_move_chk, 44.cs).
+	// (chr_nuru_move_chk, gameSystem_land_hit_act_init.cs).
 	private short[][][] nuru_chk_tbl_base = {
 		new short[][] { new short[] { 0, 0, 0 }, new short[] { 0, 0, 0 }, new short[] { 0, -15, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 15, 3 }, new short[] { -1, 0, 0 }, new short[] { 0, -30, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 30, 3 }, new short[] { -1, 0, 0 }, new short[] { 0, -45, 1 }, new short[] { -1, 0, 0 }, new short[] { 0, 45, 3 }, new short[] { -1, -1, 0 } },
 		new short[][] { new short[] { 0, 0, 1 }, new short[] { 0, 0, 1 }, new short[] { -15, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 15, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { -30, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 30, 0, 0 }, new short[] { -1, 0, 0 }, new short[] { -45, 0, 2 }, new short[] { -1, 0, 0 }, new short[] { 45, 0, 0 }, new short[] { -1, -1, 0 } },
@@ -318,11 +318,11 @@ public partial class gameSystem
 	//----------------------------------------------------------------------------------------
 
 	private short[][][] nuru_chk_tbl;			// set to nuru_chk_tbl_base at field start (Src:1536)
-	private short[][][] eve_field_map_tbl;		// [map][row][entry], built at 15.cs:25
-	private short[] mon_zukan_narabi_tbl_w;		// 70.cs:24
+	private short[][][] eve_field_map_tbl;		// [map][row][entry], built at gameSystem_item_csr_soubi_gauge.cs:25
+	private short[] mon_zukan_narabi_tbl_w;		// gameSystem_menu_zukan_ctrl.cs:24
 	private int mon_zukan_narabi_tbl_w_len;
-	private short[] mon_zukan_atama_tbl_w;		// 70.cs:49
+	private short[] mon_zukan_atama_tbl_w;		// gameSystem_menu_zukan_ctrl.cs:49
 	private int mon_zukan_atama_tbl_w_len;
-	private short[] otomon_zukan_narabi_tbl_w;	// 70.cs:108
+	private short[] otomon_zukan_narabi_tbl_w;	// gameSystem_menu_zukan_ctrl.cs:108
 	private int otomon_zukan_narabi_tbl_w_len;
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem {
 	// The lines describing quests 0-95 (the quest log, the world map's current quest); a
-	// subquest's lines 5 and 6 are its reward when it has seven or more (67.cs).
+	// subquest's lines 5 and 6 are its reward when it has seven or more (gameSystem_menu_quest_draw_records.cs).
 	private string[][]		quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "村の南東の道から野原へ出られる。", "野原にはモンスターがすんでいる。" } });
 	private string[][]		e_quest_setumei_tbl = quest_tbl_make(new string[][] { new string[] { "The road south-east of the village", "leads to the field, where monsters live." } });
 	private int[]			world_map_img_tbl;
@@ -20,59 +20,59 @@ public partial class gameSystem {
 	private string[]		seisoku_point_name = { "しずかな野原" };
 	private string[]		e_seisoku_point_name = { "Quiet Field" };
 	// The questions of the menus' choice windows and their answers, by row (sel_window_draw).
-	// Rows 8 and 9 are the option screen's resets (57.cs menu_option_draw): answer 1 (the right
+	// Rows 8 and 9 are the option screen's resets (gameSystem_menu_option_draw_setting.cs menu_option_draw): answer 1 (the right
 	// button) is yes.
 	private string[][]		menu_sel_str_tbl = {
 		null, null, null, null,
-		new string[] { "タイトルに戻りますか？" },		// 4 system menu: return to the title (3-01.cs menu_sys_draw)
+		new string[] { "タイトルに戻りますか？" },		// 4 system menu: return to the title (gameSystem_menu_sys_kakin_shop.cs menu_sys_draw)
 		null, null, null,
 		new string[] { "ＢＧＭと効果音の音量を", "初期値に戻しますか？" },
 		new string[] { "すべての設定を", "初期値に戻しますか？" },
-		new string[] { "誰に使いますか？" },		// 10 item menu: use on whom? (11.cs; the answers are the party)
-		new string[] { "使いますか？" },		// 11 item menu: an item for the whole party (11.cs): answer 1 uses it
-		new string[] { "どちらのエイユウと", "入れ替えますか？" },		// 12 buddy book: a freed buddy takes the party's first or second buddy place (70.cs, scr_hensu[248 + answer])
-		new string[] { "最強装備にしますか？" },		// 13 equipment: the strongest for the member shown (65.cs)
+		new string[] { "誰に使いますか？" },		// 10 item menu: use on whom? (gameSystem_cock_wrt_overlay.cs; the answers are the party)
+		new string[] { "使いますか？" },		// 11 item menu: an item for the whole party (gameSystem_cock_wrt_overlay.cs): answer 1 uses it
+		new string[] { "どちらのエイユウと", "入れ替えますか？" },		// 12 buddy book: a freed buddy takes the party's first or second buddy place (gameSystem_menu_zukan_ctrl.cs, scr_hensu[248 + answer])
+		new string[] { "最強装備にしますか？" },		// 13 equipment: the strongest for the member shown (gameSystem_menu_equip.cs)
 		new string[] { "全員を最強装備にしますか？" },		// 14 equipment: the strongest for the whole party
-		new string[] { "この場所から", "脱出しますか？" },		// 15 map escape (28.cs, 50.cs riremito)
+		new string[] { "この場所から", "脱出しますか？" },		// 15 map escape (gameSystem_mem_init_cock_waku.cs, gameSystem_gctrl_player_main.cs riremito)
 		null, null,
-		new string[] { "購入しますか？" },		// 18 shop: buy? (11.cs, the code writes the total below; 19 sells)
-		new string[] { "", "よろしいですか？" },		// 19 a plain confirmation, shared (KEY_DIR_5 / KEY_DIR_MAX): the shop's sale (11.cs) and the farm's setting of an empty room (75.cs formats [0] with the kind)
+		new string[] { "購入しますか？" },		// 18 shop: buy? (gameSystem_cock_wrt_overlay.cs, the code writes the total below; 19 sells)
+		new string[] { "", "よろしいですか？" },		// 19 a plain confirmation, shared (KEY_DIR_5 / KEY_DIR_MAX): the shop's sale (gameSystem_cock_wrt_overlay.cs) and the farm's setting of an empty room (gameSystem_menu_farm_draw.cs formats [0] with the kind)
 		new string[] { "交換しますか？" },		// 20 shop: exchange for medals?
 		null, null, null,
-		new string[] { "選んだ武器を捨てますか？" },		// 24 item menu: discard the marked weapons? (59.cs)
-		new string[] { "壺ボーナス敵を", "呼び寄せますか？" },		// 25 monster lure (gameSystem2.cs mayose_draw): the jars
+		new string[] { "選んだ武器を捨てますか？" },		// 24 item menu: discard the marked weapons? (gameSystem_menu_item_ctrl_draw.cs)
+		new string[] { "壺ボーナス敵を", "呼び寄せますか？" },		// 25 monster lure (gameSystem_mayose_tougijyou.cs mayose_draw): the jars
 		new string[] { "戦闘を開始しますか？" },		// 26 monster lure: fight now
 		new string[] { "岩ボーナス敵を", "呼び寄せますか？" },		// 27 monster lure: the blocks
 		null, null,
-		new string[] { "誰の名前を変えますか？" },		// 30 name entry (31.cs): whose name? (the answers are the party)
+		new string[] { "誰の名前を変えますか？" },		// 30 name entry (gameSystem_name_input_ctrl_draw.cs): whose name? (the answers are the party)
 		new string[] { "この名前でよろしいですか？" },		// 31 name entry: take the name
 		new string[] { "名前の入力をやめますか？" },		// 32 name entry: stop
-		new string[] { "誰の武器を強化しますか？" },		// 33 customise: upgrade (62.cs; the answers are the party)
+		new string[] { "誰の武器を強化しますか？" },		// 33 customise: upgrade (gameSystem_menu_custom_draw.cs; the answers are the party)
 		new string[] { "誰の武器に効果を移植しますか？" },		// 34 customise: transfer an effect
-		new string[] { "この素材で強化しますか？" },		// 35 customise: confirm the upgrade; answer 1 upgrades (61.cs)
+		new string[] { "この素材で強化しますか？" },		// 35 customise: confirm the upgrade; answer 1 upgrades (gameSystem_menu_custom_ctrl.cs)
 		new string[] { "効果を移植しますか？" },		// 36 customise: confirm the transfer
 		new string[] { "この効果を削除しますか？" },		// 37 customise: confirm deleting an effect
 		null, null,
-		new string[0],		// 40 the gacha's "play again?" (34.cs): the code writes the question itself
-		new string[] { "", "に移動しますか？" },		// 41 world map: [1] follows the place name (5.cs)
+		new string[0],		// 40 the gacha's "play again?" (gameSystem_kakin_menu_draw.cs): the code writes the question itself
+		new string[] { "", "に移動しますか？" },		// 41 world map: [1] follows the place name (gameSystem_world_draw_image_set.cs)
 		null, null,
-		new string[] { "お立ち台をどうしますか？" },		// 44 farm: a stand with a buddy (75.cs): 1 its effects, 2 change the buddy (74.cs)
+		new string[] { "お立ち台をどうしますか？" },		// 44 farm: a stand with a buddy (gameSystem_menu_farm_draw.cs): 1 its effects, 2 change the buddy (gameSystem_menu_farm_ctrl.cs)
 		null,
 		new string[] { "どの効果を削除しますか？" },		// 46 customise: pick one of the weapon's (up to four) effects
-		new string[0],		// 47 the gacha's ticket confirm (34.cs)
-		new string[0],		// 48 the gacha's confirm (34.cs)
-		new string[] { "誰のお気に入り武器を設定しますか？" },		// 49 customise: favourites, by the four heroes (61.cs wep_list_set(show_chr))
+		new string[0],		// 47 the gacha's ticket confirm (gameSystem_kakin_menu_draw.cs)
+		new string[0],		// 48 the gacha's confirm (gameSystem_kakin_menu_draw.cs)
+		new string[] { "誰のお気に入り武器を設定しますか？" },		// 49 customise: favourites, by the four heroes (gameSystem_menu_custom_ctrl.cs wep_list_set(show_chr))
 		null,
-		new string[] { "このお種を", "植えますか？" },		// 51 farm: plant the chosen seed (75.cs)
+		new string[] { "このお種を", "植えますか？" },		// 51 farm: plant the chosen seed (gameSystem_menu_farm_draw.cs)
 		new string[] { "加速器Σを{0}個使って", "すぐに収穫しますか？" },		// 52 farm: a planter's accelerator ({0} the count)
-		new string[] { "ジェムを１００個使って", "この部屋を解放しますか？" },		// 53 farm: unlock a room (74.cs takes 100 gems)
-		new string[] { "ジェムを１００個使って", "リング枠を解放しますか？" },		// 54 equipment: unlock a member's third ring slot (65.cs takes 100 gems)
+		new string[] { "ジェムを１００個使って", "この部屋を解放しますか？" },		// 53 farm: unlock a room (gameSystem_menu_farm_ctrl.cs takes 100 gems)
+		new string[] { "ジェムを１００個使って", "リング枠を解放しますか？" },		// 54 equipment: unlock a member's third ring slot (gameSystem_menu_equip.cs takes 100 gems)
 		null, null,
 		new string[] { "{0}に", "入れ替えますか？" },		// 57 farm: put another kind ({0}) into a room
 		null,
 		new string[] { "加速器Σを{0}個使って", "すぐに帰還させますか？" },		// 59 farm: a dispatch's accelerator
 		null, null, null,
-		new string[] { "交換しますか？" },		// 63 the gem shop's exchange (11.cs); the code writes the total below
+		new string[] { "交換しますか？" },		// 63 the gem shop's exchange (gameSystem_cock_wrt_overlay.cs); the code writes the total below
 	};
 	private string[][]		e_menu_sel_str_tbl = {
 		null, null, null, null,
@@ -130,8 +130,8 @@ public partial class gameSystem {
 		null, null, null, null,
 		new string[] { "いいえ", "はい" },		// 4 answer 1 returns to the title
 		null,
-		new string[] { "いいえ", "はい" },		// 6 save to a slot? (55.cs menu_save_draw)
-		new string[] { "いいえ", "はい" },		// 7 load a slot? (56.cs menu_load_draw)
+		new string[] { "いいえ", "はい" },		// 6 save to a slot? (gameSystem_menu_save_load_ctrl.cs menu_save_draw)
+		new string[] { "いいえ", "はい" },		// 7 load a slot? (gameSystem_menu_load_draw_option.cs menu_load_draw)
 		new string[] { "いいえ", "はい" },
 		new string[] { "いいえ", "はい" },
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members in order (get_pname_chg %In)
@@ -144,7 +144,7 @@ public partial class gameSystem {
 		new string[] { "いいえ", "はい" },		// 18 shop: answer 1 buys
 		new string[] { "いいえ", "はい" },		// 19 answer 1 is yes
 		new string[] { "いいえ", "はい" },		// 20 shop: answer 1 exchanges
-		new string[] { "隊列", "作戦", "エイユウ図鑑" },		// 21 the strategy page tabs (3-01.cs menu_senryaku_draw)
+		new string[] { "隊列", "作戦", "エイユウ図鑑" },		// 21 the strategy page tabs (gameSystem_menu_sys_kakin_shop.cs menu_senryaku_draw)
 		null, null,
 		new string[] { "いいえ", "はい" },		// 24 answer 1 discards
 		new string[] { "いいえ", "はい" },		// 25 monster lure: answer 1 calls them
@@ -180,14 +180,14 @@ public partial class gameSystem {
 		new string[] { "いいえ", "はい" },		// 59
 		null, null, null,
 		new string[] { "いいえ", "はい" },		// 63 the gem shop's exchange: answer 1 buys
-		new string[] { "いいえ", "ここにセーブする" },		// 64 the gem shop's save: "use slot n?" (55.cs); [1] is also the save button (save_item_draw)
+		new string[] { "いいえ", "ここにセーブする" },		// 64 the gem shop's save: "use slot n?" (gameSystem_menu_save_load_ctrl.cs); [1] is also the save button (save_item_draw)
 	};
 	private string[][]		e_menu_sel_ans_str_tbl = {
 		null, null, null, null,
 		new string[] { "No", "Yes" },		// 4 answer 1 returns to the title
 		null,
-		new string[] { "No", "Yes" },		// 6 save to a slot? (55.cs menu_save_draw)
-		new string[] { "No", "Yes" },		// 7 load a slot? (56.cs menu_load_draw)
+		new string[] { "No", "Yes" },		// 6 save to a slot? (gameSystem_menu_save_load_ctrl.cs menu_save_draw)
+		new string[] { "No", "Yes" },		// 7 load a slot? (gameSystem_menu_load_draw_option.cs menu_load_draw)
 		new string[] { "No", "Yes" },
 		new string[] { "No", "Yes" },
 		new string[] { "%I0", "%I1", "%I2", "%I3", "%I4", "%I5" },		// 10 the party members

@@ -17,7 +17,7 @@ public partial class gameSystem
         -1, 0, -1, 0, -1, 0,
         -1, 0, -1, 0, -1, 0 };
     // Choice buttons in a 944-wide window, by button count - 1: x offset, width, pitch. Four are
-    // the customise menu's four heroes (62.cs, favourites).
+    // the customise menu's four heroes (gameSystem_menu_custom_draw.cs, favourites).
     private short[,] sel_btn_pos_tbl = { { 317, 310, 0 }, { 141, 310, 352 }, { 32, 280, 300 }, { 25, 210, 228 } };
     private string[] tougijyou_cup_tbl = { "ブロンズ", "シルバー", "ゴールド", "メイド" };
     private string[] tougijyou_level_tbl = { "初級", "中級", "上級" };

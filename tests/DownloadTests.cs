@@ -5,7 +5,7 @@ using Xunit;
 
 public class DownloadTests
 {
-	// The ticket count is kept plus 23 at 142 of record 0 (AddTicket, 38.cs); 143 keeps the EVENT.
+	// The ticket count is kept plus 23 at 142 of record 0 (AddTicket, gameSystem_ver_kakin_dat_ueki.cs); 143 keeps the EVENT.
 	static int Tickets(byte[] sys) { return (sbyte)sys[142] - 23; }
 
 	[Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the store's billing service (the platform's in-app purchase), which the Unity side
-// asks when the game leaves a request in kakin_req_flg (goKakinPointThread, gameSystem-3-01.cs):
+// asks when the game leaves a request in kakin_req_flg (goKakinPointThread, gameSystem_menu_sys_kakin_shop.cs):
 // buy gems, or restore purchases not yet reflected in the game. No store can be reached here, so
 // every request is answered unpaid: no gems.
 // Each request is kept in Requests, so that a host or a test can see it.

@@ -1,5 +1,5 @@
 // Stand-in for the game's download server (the address the download coroutines of
-// gameSystem.37.cs fetch from): that server can't be had here, so this serves a folder of files
+// gameSystem_auto_heal_res_download.cs fetch from): that server can't be had here, so this serves a folder of files
 // over HTTP on this machine only (127.0.0.1) and logs each request. The host's --server option
 // sends the game's address to it; the folder mirrors the server's paths
 // (DIR/apk_files/AD01210000/ver.txt answers https://downloads.example/apk_files/AD01210000/ver.txt).

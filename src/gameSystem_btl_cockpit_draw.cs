@@ -29,9 +29,9 @@ public partial class gameSystem
     // The columns the code reads (columns 4-7 are read nowhere):
     // item_dat_tbl[アイテム番号][0] : kind bits: 1 weapon, 2 armour, 4 accessory (anyone may
     //   wear it), 16 usable from the item menu (exactly 20: a buddy item), 64 cannot be thrown
-    //   away (item_type_tbl, 13.cs, 16.cs, 59.cs, 27.cs)
+    //   away (item_type_tbl, gameSystem_menu_ctrl_main.cs, gameSystem_party_stat_draw.cs, gameSystem_menu_item_ctrl_draw.cs, gameSystem_shop_select_item.cs)
     // item_dat_tbl[アイテム番号][1] : grade of a boost item; the kind of a weapon or armour
-    // item_dat_tbl[アイテム番号][2] : effect number (13.cs menu_ctrl; 1-8 HP, 21 cure bit 512
+    // item_dat_tbl[アイテム番号][2] : effect number (gameSystem_menu_ctrl_main.cs menu_ctrl; 1-8 HP, 21 cure bit 512
     //   of the status, 43 warp to a town)
     // item_dat_tbl[アイテム番号][3] : bit n: character n may equip it
     // Items 0-3: herb, holy water (a bigger heal), antidote herb, chimaera wing (the warp item).
@@ -130,7 +130,7 @@ public partial class gameSystem
 	};
     /// <summary>
     /// Column 1 selects the target name for an item. Rows are indexed by the held item's value.
-    /// Column 2 holds the battle effect bits (81.cs btl_efe_draw; 0x02 restores MP): the herb (row
+    /// Column 2 holds the battle effect bits (gameSystem_btl_efe_draw.cs btl_efe_draw; 0x02 restores MP): the herb (row
     /// 0) has none of the MP, gauge, full-recovery or rock bits, so in battle it restores HP as on
     /// the field (item_dat_tbl effect 1).
     /// </summary>

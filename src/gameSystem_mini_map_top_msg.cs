@@ -4,7 +4,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private int[] top_msg_col_tbl;
-	private int[] stat_taisei_darw_list = { };	// resistance bits shown as icons (91.cs): none shipped
+	private int[] stat_taisei_darw_list = { };	// resistance bits shown as icons (gameSystem_btl_status_counter.cs): none shipped
 	/// <summary>
 	/// Draws the mini-map, 3 pixels per 60-pixel cell (60 / scale = 20 map pixels per mini-map
 	/// pixel), then a blinking dot for the player. With no map or no mini-map image (all_img[57] ==

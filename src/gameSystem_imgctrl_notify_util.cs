@@ -50,10 +50,10 @@ public partial class gameSystem
     short[] otachidai_kouka_tbl;
     // First item number of each item group: 0 items, 100 weapons, 180 armour, 230 items that
     // cannot be thrown away, 320 key items (scr_flg[600 + n]); the last entry ends group 4
-    // (17.cs item_list_make, 14.cs:134).
+    // (gameSystem_encounter_map_name.cs item_list_make, gameSystem_item_chk_efe_draw.cs:134).
     short[] item_base_tbl = { 0, 100, 180, 230, 320, 320 + KEY_DIR_ALL };
     // Chests whose picture and text colour follow the item inside (itemSt..itemEd); none, so
-    // every chest keeps its own picture (7.cs tbx_open_set).
+    // every chest keeps its own picture (gameSystem_gchr_setup_draw_chr.cs tbx_open_set).
     ItemTbxPicChangeTbl[] itemTbxPicChangeTbl = new ItemTbxPicChangeTbl[0];
     public static long BFIXED;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem {
   // Text colours (RGB) by colour number: %C0-%C9 in messages, 10 + item category for a found
-  // item (25.cs:799), 15 a voiced line (26.cs). The code names no colours, so all are the plain
+  // item (gameSystem_code_draw_string.cs:799), 15 a voiced line (gameSystem_scr_make_mov_ctrl.cs). The code names no colours, so all are the plain
   // white of message text.
   int[] col_tbl = { 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff,
     0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff };

@@ -12,7 +12,7 @@ public partial class gameSystem
         map_monster_group_tbl = { new short[] { 0 }, new short[] { 0 }, new short[] { 1 } };
     // Per zone, two entries: the lure state slot (scr_hensu[1235 + n], -1 none) and a second
     // value no code here reads. Zone 1, the field, has slot 0: the lure and the map escape button
-    // (28.cs) work there.
+    // (gameSystem_mem_init_cock_waku.cs) work there.
     short[] map_mayose_dat_tbl = { -1, -1, 0, 0, -1, -1 };
     // World map tiles that make encounters rarer: {first tile, last tile, steps added}; none.
     short[,] world_ptn_enc_tbl = new short[0, 3];

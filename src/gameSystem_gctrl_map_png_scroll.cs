@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public partial class gameSystem{
 
 	// Field character patterns, six values each: source x, y, width, height and the anchor x, y
-	// drawn at the character's position (7.cs draw_chr). One 60 px cell.
+	// drawn at the character's position (gameSystem_gchr_setup_draw_chr.cs draw_chr). One 60 px cell.
 	short[] chr_ptn = { 0, 0, 60, 60, 0, 0 };
 
 	// Per map file set (map_file_tbl_idx_get): the attribute file, the map image (slot 50), the
@@ -18,12 +18,12 @@ public partial class gameSystem{
 		null, null, null, null, null, null, null, null, null, null, null, null, null, null,
 		new string[] { "map_atr", "map_img", "map_chip", "map_mini" },
 	};
-	// Areas (places) of each map: the steps of map_dat_tbl (3.cs), so that gctrl_map_idx_get and
+	// Areas (places) of each map: the steps of map_dat_tbl (gameSystem_map_load_scroll.cs), so that gctrl_map_idx_get and
 	// map_idx_get give the same area.
 	sbyte[] map_pla_cnt_tbl = { 6, 6, 6, 6, 6, 6, 2, 6, 6, 6, 6, 2, 6, 6, 6, 6, 6, 2, 6, 6, 6, 6, 6, 2, 6 };
 	// Field of map_worp that byte j of an 11-byte map warp record goes to (the fields in file
 	// order: x, y, facing, width, height, height level, target x, target y, unused, target width,
-	// target height; 26.cs worp_make_ctrl).
+	// target height; gameSystem_scr_make_mov_ctrl.cs worp_make_ctrl).
 	short[] worp_data_get_tbl = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
 	// {map << 2 | place, file set} pairs for places that use another file set; none.
 	short[][] map_file_chg_tbl = { new short[] { -1, -1 } };

@@ -60,7 +60,7 @@ string[] e_opt_setumei_tbl = {
 
 //オプション
 // Rows start at y 170 (OptGyoSta4) every 84 dots, 70 high, their texts 23 dots down; a volume
-// gauge (42 high) sits 14 dots down its row (OptGyoSta3, 56.cs).
+// gauge (42 high) sits 14 dots down its row (OptGyoSta3, gameSystem_menu_load_draw_option.cs).
 public	static readonly	int		OptGyo2 = 84;//オプションの１行の大きさ
 public	static readonly	int		OptGyoSta1 = 193;//オプション文字　縦位置
 public	static readonly	int		OptGyoSta2 = 193;//オプション文字　縦位置

@@ -11,7 +11,7 @@ public partial class gameSystem
 	// of the index table: 0 item exchange, 1 the gacha, 2 buy gems, 3 restore purchases, 4 the
 	// legal notice (Japanese only: kakin_sel_ctrl_init gives 5 entries in Japanese and 4 in
 	// English, so the English entry 4 is empty). Each is a button (KEY_DIR_25) with tap key
-	// 14 + selGrp, read back as joyTrg & 507904 (32.cs), and its label centred on it; the shop
+	// 14 + selGrp, read back as joyTrg & 507904 (gameSystem_kakin_chk_ctrl.cs), and its label centred on it; the shop
 	// help sits above them (y 15-79) and the gem count below (y 581).
 	private int[][]	layoutItemKakinTopMenuIdxTbl = { new int[] { 0, 1, 2, 3, 4 }, new int[] { 0, 1, 2, 3, 4 } };
 	private LayoutItem[][] layoutItemKakinTopMenu = {

@@ -9,7 +9,7 @@ public partial class gameSystem {
 	private short[][] bt_map_kousei_dat = { new short[] { 1, 1, ACT_NAME_STANDBY, 0, 0, 0, 0, 1, 1, 0, 0 },
 		new short[] { 1, 1, ACT_NAME_STANDBY, 0, 0, 0, 0, 1, 1, 0, 0 },
 		new short[] { 1, 1, ACT_NAME_STANDBY, 0, 0, 0, 0, 1, 1, 0, 0 } };
-	// The level bonus barrels (monster 29, from story 95 on; bonus_kibako_chk, 88.cs:531): ten
+	// The level bonus barrels (monster 29, from story 95 on; bonus_kibako_chk, gameSystem_btl_act_end_chest.cs:531): ten
 	// tiers of the party's top level + 1 reached, the item and its count. None shipped: no tier
 	// is within the levels (below 100).
 	private short[] lv_toppa_bonus_taru_tbl = { 999, 0, 0, 999, 0, 0, 999, 0, 0, 999, 0, 0, 999, 0, 0,

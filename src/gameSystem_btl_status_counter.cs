@@ -4,12 +4,12 @@ using  UnityEngine.UI;
 using  System;
 public partial class gameSystem {
 	// The raised and lowered stat arrows of a fighter (agl, str, def, mnd): the status bits that show
-	// them and each stat's icon. No shipped status has an arrow (as stat_darw_list, 16.cs): none
+	// them and each stat's icon. No shipped status has an arrow (as stat_darw_list, gameSystem_party_stat_draw.cs): none
 	// is drawn.
 	int [] stat_up_flg_list = { 0, 0, 0, 0 };
 	int [] stat_down_flg_list = { 0, 0, 0, 0 };
 	int [] stat_icon_list = { 0, 0, 0, 0 };
-	// Resistance icons (stat_taisei_darw_list, 19.cs): none shipped.
+	// Resistance icons (stat_taisei_darw_list, gameSystem_mini_map_top_msg.cs): none shipped.
 	short [] stat_taisei_darw_icon_tbl = { };
 	/// <summary>
 	/// Draws one fighter's status icons in a grid of w columns (3 for party, 4 for enemies), plus

@@ -8,7 +8,7 @@ public partial class gameSystem
     // Portrait expressions (menu_bup_draw_sub) by chr: the first of the chr's expression
     // patterns (expression k draws start + k - 1 and start + 7 + k - 1), here the start of its
     // bust set (st_bup00_ptn ... st_bup05_ptn, 24 patterns each from 560; chr 5 is the gem shop's
-    // clerk, 3-01.cs drawShopChar), and where the two overlays sit on the bust (x, y of the
+    // clerk, gameSystem_menu_sys_kakin_shop.cs drawShopChar), and where the two overlays sit on the bust (x, y of the
     // first, x, y of the second). The art is blank, so the overlays sit at the bust's corner.
     private int[] stat_hyoujyou_start_tbl = { 560, 584, 608, 632, 656, 680 };
     private short[,] stat_hyoujyou_ofs_tbl = new short[6, 4];

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem{
 // Moving floors kept in the save, per map and place; the maps have none. Rows go up to map 19:
-// the clear-data save puts the party on map 17, or 19 (clear_save_make, GameSystem.2.cs), and
+// the clear-data save puts the party on map 17, or 19 (clear_save_make, gameSystem_save_slot_game_end.cs), and
 // saving reads the row of the party's map (sp_chr_save).
 sbyte[][] map_flo_max_tbl = { new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 }, new sbyte[] { 0 } };
 short[][] flo_thk_tbl;

@@ -34,7 +34,7 @@ public partial class gameSystem
 	// way): type 0 tiles, 1 and 2 the overlay layers, 3 scroll stops, 4 map warps, 5 encounter
 	// zones ("" for an area without encounters), 6 unused, 7 heights (map_data_read).
 	// Area 0 is the world map, 6 the village (map 1), 12 the field (map 2), 94 map 17 (where the
-	// clear data starts, GameSystem.2.cs clear_save_make).
+	// clear data starts, gameSystem_save_slot_game_end.cs clear_save_make).
 	private string[][] map_ptn_file_tbl = {
 		new string[] { "map_000_0", "map_000_1", "map_000_2", "map_000_3", "map_000_4", "", "", "map_000_7" },
 		null, null, null, null, null,

@@ -6,8 +6,8 @@ public partial class gameSystem : System.Object {
 
     // Effect chains by effect number - 5100 (draw_2d_req): (effect, wait) pairs ended by -1. Only
     // the gacha's reveals are asked for: 5182 + n shows a weapon pull, 5187 + n a ring pull, n the
-    // rolled tier (one higher outside the ticket pull, gatya_play 35.cs); each puts up the two
-    // effects its skip deletes again (efe_name_tbl, 32.cs).
+    // rolled tier (one higher outside the ticket pull, gatya_play gameSystem_gatya_play_top_obj.cs); each puts up the two
+    // effects its skip deletes again (efe_name_tbl, gameSystem_kakin_chk_ctrl.cs).
     private int[][] anime_link_tbl = {
         null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
         null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,

@@ -8,8 +8,8 @@ public partial class gameSystem
 	// blank, so besides pattern 0 only the patterns whose size the code lays out with have one:
 	// 195, the page tab that page_window_draw scales to the width its callers ask for (28);
 	// KEY_DIR_25, the button of the gem shop's dialogs, which drawPointIn centres on the screen and
-	// stacks 90 apart, as wide as the shop's other buttons (684 x 80, 34.cs); the battle command
-	// panel's buttons, whose touch areas btl_cock_draw sizes by them (95.cs): the four main
+	// stacks 90 apart, as wide as the shop's other buttons (684 x 80, gameSystem_kakin_menu_draw.cs); the battle command
+	// panel's buttons, whose touch areas btl_cock_draw sizes by them (gameSystem_btl_cockpit_draw.cs): the four main
 	// buttons 66, 61, 65, 63 in a column at x 870 stacked 112 apart (90 x 104), the side buttons
 	// 67 (escape), 74 (auto) and 73 at x 10 and the auto-battle button 64, which is given a
 	// 68 x 68 touch area (68 x 68).
@@ -35,10 +35,10 @@ public partial class gameSystem
 	private short[] kumo02_ptn = new short[6] { 0, 1, 2, 3, 4, 5 };
 
 	// Per character image number: pattern set (image_ptn), image slot, and two values no code
-	// reads. The code draws image numbers up to 87 (8.cs gchr_disp: 61-64 map monsters, 65 and
+	// reads. The code draws image numbers up to 87 (gameSystem_gchr_disp_fukidasi.cs gchr_disp: 61-64 map monsters, 65 and
 	// up objects such as the chests 65-68), but only rows 0-19 are given; rows 20-68 are added
 	// for the images the maps use: pattern set 0 on slot 0 (set_002, loaded with every map,
-	// 37.cs).
+	// gameSystem_auto_heal_res_download.cs).
 	private short[][] chr_ptn_idx_tbl = new short[69][]
 	{
 		new short[4] { 0, 1, 0, 2 },

@@ -23,7 +23,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Per button slot: columns 0-3 are the hit rectangle x, y, width, height, with both edges
 	/// inclusive; column 0 = -1 marks an empty slot. Columns 4, 6, 8 and 5, 7, 9 give the analog
-	/// pad centre. gameSystem_key_7.cs also uses column 11 (flag bit number), KEY_DIR_SC_UP (key
+	/// pad centre. gameSystem_dim_key_pad_move.cs also uses column 11 (flag bit number), KEY_DIR_SC_UP (key
 	/// number, -1 when free), KEY_DIR_SC_DN (tag) and 14 (lifetime).
 	/// </summary>
 	public long[,] sys_button_key = new long[KEY_ALL_WORK_IDX, 15];

@@ -470,6 +470,6 @@ public partial class gameSystem {
 
 	int[,] hukidasi_ptn_tbl;
 	// Hops {upward speed, speed lost per frame} by kind (gchr_old_z / 10; row 5 is the leader
-	// swap hop of 50.cs, which must still be in the air on its 7th frame): one plain hop for all.
+	// swap hop of gameSystem_gctrl_player_main.cs, which must still be in the air on its 7th frame): one plain hop for all.
 	int[][] pyon_spd_tbl = { new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 }, new int[] { 12, 2 } };
 }

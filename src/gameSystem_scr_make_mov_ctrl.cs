@@ -8,7 +8,7 @@ public partial class gameSystem {
     //  セーブメモリ
     // Event block lists of the script (scr_action_chk), by list: 0 the characters of the map
     // (scr_hensu[1]: a 16-byte header read by char_make_ctrl and worp_make_ctrl), 1 the talk
-    // and touch events (scr_hensu[15]: marker and event number, 26.cs:983), 2 the message
+    // and touch events (scr_hensu[15]: marker and event number, gameSystem_scr_make_mov_ctrl.cs:983), 2 the message
     // blocks of opcode 8 (marker and a label reference). base is the header size, makFlg the scan
     // mode: 1 records every block, 2 goes on from scr_hensu[2], 0 takes the first that passes.
     private int[] tbl_make_base = { 16, 2, 3 };

@@ -5,7 +5,7 @@ public partial class gameSystem
 	/// Corner codes probed per direction: 0 is the body's top-left, 1 adds the width, 2 adds the
 	/// height, 3 adds both. The codes also index gchr_height, so each corner keeps its own level.
 	/// Directions: 0 right, 1 up, 2 left, 3 down, 4 up-right, 5 up-left, 6 down-left, 7
-	/// down-right (48.cs blocks 2, 5, 6 against a warp facing right). A straight move probes the
+	/// down-right (gameSystem_mov_flor_sikake_worp.cs blocks 2, 5, 6 against a warp facing right). A straight move probes the
 	/// two corners of its leading edge, a diagonal the three around its leading corner, that one
 	/// first.
 	/// </summary>

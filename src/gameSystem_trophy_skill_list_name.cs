@@ -6,7 +6,7 @@ using System.Text;
 public partial class gameSystem
 {
     // Level of attribute n for character chr at scr_hensu[zoku_lv_idx[n] + chr], 8 characters each
-    // (896.., 98.cs:2043 reads 896 + chr + attr * 8).
+    // (896.., gameSystem_skill_tables_btl_exp.cs:2043 reads 896 + chr + attr * 8).
     private int[] zoku_lv_idx = { 896, 904, 912, 920, 928 };
     // Group g's skills run from skill_start_tbl[g] to before [g + 1]: the skill lists of modes 9-13
     // (groups 0-4) and 18 (the status skill view's group tab, the hero's number as g). None is
@@ -15,7 +15,7 @@ public partial class gameSystem
     private sbyte[] otomon_skill_kaihou_lv_tbl;
     // Characters a name is stored with (two scr_flg bytes per character, the index here): codes
     // 0-66 are narrow and take one of the ten cells, 67 and up are full-width and take two
-    // (name_data_set, 31.cs). Letters, digits and a few signs, then 81 hiragana (67-147, with the
+    // (name_data_set, gameSystem_name_input_ctrl_draw.cs). Letters, digits and a few signs, then 81 hiragana (67-147, with the
     // long-vowel mark) and 81 katakana (148-228), as the name entry groups them (get_input_info).
     private string name_str_tbl =
         "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789 !?.-" +

@@ -12,7 +12,7 @@ public partial class gameSystem {
 		private short[] mon_zukan_atama_tbl = { 0, 3, 4, 6, 7, 8, 9, 10, 11, 12 };
 		// The buddy book's order: buddy numbers (otomon_name), the two a new game names.
 		private short[] otomon_zukan_narabi_tbl = { 0, 1 };
-		// The book's camera: x, y, z, rotation x, y, z, field of view (row 0; 75.cs takes z, the
+		// The book's camera: x, y, z, rotation x, y, z, field of view (row 0; gameSystem_menu_farm_draw.cs takes z, the
 		// rotation and the field of view from it for the model view).
 		private float[,] zukan_cam_tbl = { { 0f, 1f, -6f, 5f, 0f, 0f, 30f } };
 		// The camera's x, y by monster model number (monster_dat_tbl column 0, low byte): the
