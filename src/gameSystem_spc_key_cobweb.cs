@@ -45,7 +45,7 @@ public partial class gameSystem
     /// </summary>
     private short hako_nose_chk(GameLib app)
     {
-        int if_not_;
+        int box;
         int pp;
         int ii;
         int kk;
@@ -63,29 +63,29 @@ public partial class gameSystem
             hako_nize = 0;
             // temp_ii is reused from here as the mismatch flag.
             temp_ii = 0;
-            for (if_not_ = 0; if_not_ < app.hako_nose_cnt; if_not_++)
+            for (box = 0; box < app.hako_nose_cnt; box++)
             {
-                ii = app.hako_nose_chr[1][if_not_] & 0xff;
+                ii = app.hako_nose_chr[1][box] & 0xff;
                 pp = -1;
                 if ((app.gchr_flg[ii] & 1) != 0 && (app.ply_act_num != ii))
                 {
                     pp = talk_chk(app, ii, app.gchr_x[ii], app.gchr_y[ii], app.gchr_move_muki[ii], 0);
                 }
-                // Any break leaves if_not_ below hako_nose_cnt, so the result stays 0.
+                // Any break leaves box below hako_nose_cnt, so the result stays 0.
                 if (pp < 0) break;
                 for (ii = 0; ii < app.hako_nose_cnt; ii++)
                 {
                     if (app.hako_nose_chr[0][ii] == (sbyte)pp) break;
                 }
                 if (ii >= app.hako_nose_cnt) break;
-                if (app.gchr_image_num[app.hako_nose_chr[1][ii] & 0xff] != app.gchr_image_num[app.hako_nose_chr[1][if_not_] & 0xff])
+                if (app.gchr_image_num[app.hako_nose_chr[1][ii] & 0xff] != app.gchr_image_num[app.hako_nose_chr[1][box] & 0xff])
                 {
                     temp_ii = 1;
                 }
                 else
                 {
-                    hak_nch[if_not_] = pp;
-                    for (kk = 0; kk < if_not_; kk++)
+                    hak_nch[box] = pp;
+                    for (kk = 0; kk < box; kk++)
                     {
                         if (hak_nch[kk] == pp)
                         {
@@ -95,7 +95,7 @@ public partial class gameSystem
                     }
                 }
             }
-            if (if_not_ == app.hako_nose_cnt)
+            if (box == app.hako_nose_cnt)
             {
                 if (temp_ii != 0)
                 {
