@@ -900,7 +900,7 @@ public partial class gameSystem
 
     void drawLayoutStr(GameLib app, LayoutItem li, LayoutItem lir, ref RectInt rect, int sca = 100, int col = 0xffffff, int cols = 0, int dtype = 0)
     {
-        int x, y, s;
+        int x, y;
         int fontSize;
         int backupFontSize;
         int scax, scay;
@@ -931,11 +931,10 @@ public partial class gameSystem
             y = lir.y + (li.y * scay) / 100;
         }
 
-        // A col of 0xffffff, cols of 0 or dtype of 0 means the item's own value is used.
-        s = (col != 0xffffff) ? col : li.col;
-        __setColor(app, s);
-        s = (cols != 0) ? cols : li.cols;
-        setShadowColor(app, s);
+        // col and cols come from drawLayoutItem with the item's own values already put in for
+        // the defaults; a dtype of 0 means the item's own value is used.
+        __setColor(app, col);
+        setShadowColor(app, cols);
         btyp = (dtype != 0) ? dtype : li.dtype;
         drawString_sub(app, li.str, x, y, btyp);
 
