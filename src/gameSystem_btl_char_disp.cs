@@ -490,8 +490,8 @@ public partial class gameSystem
 						{
 							if ((int)app.btl_chr_hp_write[(int)app.btl_act_que_tbl[0]] > 0)
 							{
-								// tagIdx is read after the loop has ended.
-								app.Attack_Target = (app.btl_counter_use_idx = (short)app.btl_tag_set_tbl[tagIdx]);
+								// The loop has ended, so tagIdx - 1 is the last target entry.
+								app.Attack_Target = (app.btl_counter_use_idx = (short)app.btl_tag_set_tbl[tagIdx - 1]);
 							}
 							else
 							{
@@ -872,7 +872,10 @@ public partial class gameSystem
 					}
 				}
 			}
-			app.dam_ani_time -= 1;
+			if (app.dam_ani_time > 0)
+			{
+				app.dam_ani_time -= 1;
+			}
 			if (app.btl_auto_flg)
 			{
 				app.dam_ani_time = 0;

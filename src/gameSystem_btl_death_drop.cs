@@ -349,7 +349,7 @@ public partial class gameSystem {
                 n = 100;
 
                 //レベル差による補正
-                if(app.btl_chr_lv_ave > app.btl_emy_lv[idx - app.btl_ply_max])
+                if(app.btl_chr_lv_ave > app.btl_emy_lv[idx - app.btl_ply_max] + pos)
                 {
                     n -= (10 * (app.btl_chr_lv_ave - (app.btl_emy_lv[idx - app.btl_ply_max] + pos)));
                     if(n < 50)
@@ -692,14 +692,6 @@ public partial class gameSystem {
                             {
                                 item_drop_set(app, idx, 2);
                                 deathSetItem = true;
-
-                                app.getItemEmyLv[app.get_item_cnt] = (short)app.btl_emy_lv[idx - app.btl_ply_max];
-                                app.getItemRareLv[app.get_item_cnt] = 2;
-                                app.getItem[app.get_item_cnt++] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_4];
-
-                                efe_pos_set(app, idx, 0);
-                                effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_4], 2),
-                                    app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, 0, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx));
                             }
                         }
                     }

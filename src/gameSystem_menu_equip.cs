@@ -568,7 +568,7 @@ public partial class gameSystem {
 		} else {
 			drawString_sub( app, "DEF", x + 79 + 300, y + 80, 9, KEY_DIR_6 );
 		}
-		a = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr];
+		a = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr];
         if (app.scr_hensu[522 + chr] >= 180) a += (int)amr_def_tbl[app.scr_hensu[522 + chr] - 180];
 		old_para[7] = a;
 		draw_kazu_str_sub( app, a, 1, x + 298 - 4 - 112 + 300, y + 80, 1, 8, KEY_DIR_2, 0 );

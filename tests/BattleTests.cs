@@ -125,6 +125,21 @@ public class BattleTests
 		Assert.Contains("Results", Screens(shown)[0]);
 	}
 
+	[Fact]
+	public void OnHardTheRewardsAreOneAndAHalfTimesWhileThePartyIsWithinSevenLevels()
+	{
+		// Difficulty 2 (scr_flg[140]) counts the enemy 7 levels higher: the level-1 hero against
+		// level-0 monsters takes no level cut and no bonus. One or two of the snowman (EXP 3, gold
+		// 5) and the archer (4, 8) give 4 and 7, or 6 and 12, each.
+		Play play = Prepared(rec => { rec[660] = 1; rec[140] = 2; });
+		string shown = play.Run(Continue("ja") + "hold RightArrow 5; wait 5; until ＨＰ 400; wait 100; click 40 400; until 戦闘結果 900; wait 50; print", "ja");
+		Match m = Regex.Match(Screens(shown)[0], "ＥＸＰ ([０-９]+).*ＧＯＬＤ ([０-９]+)");
+		int Number(Group g) => int.Parse(string.Concat(g.Value.Select(c => (char)(c - '０' + '0'))));
+		var each = new[] { (4, 7), (6, 12) };
+		var rewards = each.Concat(each.SelectMany(a => each.Select(b => (a.Item1 + b.Item1, a.Item2 + b.Item2))));
+		Assert.Contains((Number(m.Groups[1]), Number(m.Groups[2])), rewards);
+	}
+
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]

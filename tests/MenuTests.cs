@@ -99,12 +99,14 @@ public class MenuTests
 	public void EquippingAWeaponRaisesAttackAndTakingItOffLowersIt(string lang, string off)
 	{
 		// Equipment opens at story progress 35. The hero (STR 8) takes the sword (15 + 1), then
-		// the weapon slot's first entry takes it off.
-		Play play = Prepared(rec => { SetHensu(rec, 20, 35); Weapon(rec, 0, 104, 1); });
+		// the weapon slot's first entry takes it off. His DEF is VIT 6 and a bonus 2 (976), which
+		// the sword leaves as it is.
+		Play play = Prepared(rec => { SetHensu(rec, 20, 35); SetHensu(rec, 976, 2); Weapon(rec, 0, 104, 1); });
 		string[] s = Screens(play.Run(Continue(lang, Equipment + "print; press Return; wait 20; press Return; wait 20; press Return; wait 20; print; "
 			+ "press Return; wait 20; print; press Return; wait 20; print"), lang));
 		Assert.Matches("ＡＴＫ <８>|ATK <８>", s[0]);
 		Assert.Matches("ＡＴＫ <２４>|ATK <２４>", s[1]);
+		Assert.Matches("ＤＥＦ <８ |DEF <８ ", s[1]);
 		Assert.Contains(off, s[2]);
 		Assert.Matches("ＡＴＫ <８>|ATK <８>", s[3]);
 	}
