@@ -92,9 +92,10 @@ public class BattleTests
 	[InlineData("en", "Results", "EXP", "Gold", "Lv．", "Use on whom?")]
 	public void WinningShowsTheResultsAndLevelsUp(string lang, string results, string exp, string gold, string level, string ask)
 	{
-		// Auto battle fights on and leaves the result screen by itself. One weak monster is
-		// enough for level 2, two for level 3. Then, out of the battle, the field menu's herb.
-		Play play = Prepared(rec => { rec[660] = 1; });
+		// Auto battle fights on and leaves the result screen by itself. With 4 experience still
+		// needed (scr_hensu[746]), one weak monster is enough for level 2 on HARD (a snowman
+		// gives 4). Then, out of the battle, the field menu's herb.
+		Play play = Prepared(rec => { rec[660] = 1; SetHensu(rec, 746, 4); });
 		string shown = play.Run(Continue(lang) + "hold RightArrow 5; wait 5; until " + (lang == "ja" ? "ＨＰ" : "HP") + " 400; wait 100; click 40 400; "
 			+ "until " + results + " 900; wait 50; print; wait 400; print; " + Walk("LeftArrow", 1) + "wait 30; "
 			+ "press F; wait 60; press RightArrow; wait 10; press LeftArrow; wait 10; press Return; wait 30; press Return; wait 20; press Return; wait 20; print", lang);
